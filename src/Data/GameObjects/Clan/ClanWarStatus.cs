@@ -1,0 +1,12 @@
+namespace Data.GameObjects.Clan
+{
+    /// <summary>
+    /// Phase of a clan war.
+    /// </summary>
+    public enum ClanWarStatus
+    {
+        prepared,
+        battle,
+        finish
+    }
+}

@@ -1,0 +1,10 @@
+namespace Game.Auxiliary
+{
+    /// <summary>
+    /// Makes IRandom instances from a seed.
+    /// </summary>
+    public interface IPseudorandomTable
+    {
+        IRandom getRandomizer(int seed = 0);
+    }
+}

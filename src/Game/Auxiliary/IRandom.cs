@@ -1,0 +1,8 @@
+namespace Game.Auxiliary
+{
+    public interface IRandom
+    {
+        void init(int seed);
+        double next();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Game.Battle
+{
+    public enum BattleDifficulty
+    {
+        Easy,
+        Normal,
+        Hard
+    }
+}

@@ -1,0 +1,10 @@
+namespace Game
+{
+    /// <summary>
+    /// Restarts the cooldown update cycle.
+    /// </summary>
+    public interface ICooldownsUpdateModel
+    {
+        void restart();
+    }
+}

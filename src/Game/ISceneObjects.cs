@@ -1,0 +1,9 @@
+using Game.Cameras;
+
+namespace Game
+{
+    public interface ISceneObjects
+    {
+        IPlayerCamera playerCamera { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Game
+{
+    public interface IUserIdentification
+    {
+        string getUserId();
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using Core;
+using App;
+using GameGUI.ScreenManagement;
+
+namespace Game.Mission
+{
+    /// <summary>
+    /// Registers RegionTransporter as the IRegionTransporter implementation.
+    /// </summary>
+    public class RegionTransporterServiceInitializer : IServiceInitializer
+    {
+        public void registerServices(IIoC ioc)
+        {
+            ioc.register<IRegionTransporter, RegionTransporter>();
+        }
+    }
+}

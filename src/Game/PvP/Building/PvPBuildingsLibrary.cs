@@ -1,0 +1,25 @@
+using Platform.Storage;
+
+namespace Game.PvP.Building
+{
+	/// <summary>
+	/// PvP building templates, loaded by the base library from pvp_buildings.json.
+	/// </summary>
+	public class PvPBuildingsLibrary : SimpleLibrary<PvPBuildingTemplate>
+	{
+		private const string TemplatesFilePath = "pvp_buildings.json";
+
+		public PvPBuildingsLibrary(ILog log, ISimpleDiskStorage simpleStorage)
+			: base(log, simpleStorage, "pvp_buildings.json")
+		{
+		}
+
+		protected override string rootName
+		{
+			get
+			{
+				return "buildings";
+			}
+		}
+	}
+}

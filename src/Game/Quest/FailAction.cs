@@ -1,0 +1,14 @@
+namespace Game.Quest
+{
+    /// <summary>
+    /// Carries no ActionData attribute, so the data factory never registers it.
+    /// </summary>
+    public class FailAction : BaseActionData
+    {
+        public override QuestActionType actionType { get { return QuestActionType.server; } }
+
+        public FailAction() : base()
+        {
+        }
+    }
+}

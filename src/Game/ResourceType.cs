@@ -1,0 +1,9 @@
+namespace Game
+{
+    public enum ResourceType
+    {
+        Hero,
+        Weapon,
+        Ship
+    }
+}

@@ -1,0 +1,12 @@
+namespace Game
+{
+    public enum SceneType
+	{
+		Undefined,
+		Bootstrap,
+		GlobalMap,
+		MapRegion,
+		Mission,
+		Battle
+	}
+}

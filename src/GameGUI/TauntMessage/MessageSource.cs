@@ -1,0 +1,12 @@
+namespace GameGUI.TauntMessage
+{
+	/// <summary>
+	/// Where a taunt message is shown.
+	/// </summary>
+	public enum MessageSource
+	{
+		Building,
+		Tournament,
+		PvPShip
+	}
+}

@@ -1,0 +1,18 @@
+#pragma warning disable 1591
+
+using Core;
+using Game.Chat;
+
+namespace GameGUI.Windows.Clan
+{
+    /// <summary>
+    /// Binds the clan events interface to its model in the IoC container.
+    /// </summary>
+    public class ClaEventModelReg : IServiceInitializer
+    {
+        public void registerServices(IIoC ioc)
+        {
+            ioc.register<IClanEventsModel, ClanEventsModel>();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Core;
+using Data.GameObjects;
+using Data.Library;
+using Data.Loca;
+using Data.Repository;
+using Data.Repository.Hashtable;
+using Game.Mission;
+
+namespace GameGUI.Windows.Encounter {
+    public class MissionHelperServiceInitializer : IServiceInitializer {
+        /// <summary>
+        /// Each IEncounterModel request is served by a factory that builds an EncounterModel.
+        /// </summary>
+        public void registerServices(IIoC ioc) {
+            ioc.register<ISmartFactory<IEncounterModel>, Core.SmartFactory<IEncounterModel, EncounterModel>>();
+        }
+    }
+}

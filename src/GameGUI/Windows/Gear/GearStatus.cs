@@ -1,0 +1,13 @@
+namespace GameGUI.Windows.Gear
+{
+	/// <summary>
+	/// Ordered from least to most owned.
+	/// </summary>
+	public enum GearStatus
+	{
+		None,
+		CraftableNow,
+		Obtained,
+		Equipped
+	}
+}

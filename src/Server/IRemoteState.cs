@@ -1,0 +1,10 @@
+namespace Server {
+    public interface IRemoteState {
+        /// <summary>
+        /// Two connect overloads: one host-with-port string, or host and port passed separately.
+        /// </summary>
+        void connect(string hostWithPort);
+        void connect(string host, int port);
+        void shutdown();
+    }
+}
