@@ -1,3 +1,5 @@
+global using ILog = Platform.Log.ILog;
+
 namespace Platform.Log
 {
     /// <summary>
