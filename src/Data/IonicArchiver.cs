@@ -1,6 +1,4 @@
-using Ionic.Zlib;
 using JetBrains.Annotations;
-using Scripts.Data;
 
 namespace Data
 {
