@@ -1,0 +1,40 @@
+// Part of the engine stand-in (stubs/UnityEngine): UnityEvent and UnityAction, the listeners UI components fire.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase
+    {
+        private readonly List<Delegate> _calls = new List<Delegate>();
+
+        protected void AddCall(Delegate call) { if (call != null) _calls.Add(call); }
+
+        protected void RemoveCall(Delegate call) { _calls.RemoveAll(c => c.Equals(call)); }
+
+        /// <summary>Removes the listeners added from code (there are no persistent ones here).</summary>
+        public void RemoveAllListeners() { _calls.Clear(); }
+
+        /// <summary>A listener added or removed while the event runs takes effect from the next Invoke.</summary>
+        protected Delegate[] Calls() { return _calls.ToArray(); }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { AddCall(call); }
+        public void RemoveListener(UnityAction call) { RemoveCall(call); }
+        public void Invoke() { foreach (var c in Calls()) ((UnityAction)c)(); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0) { foreach (var c in Calls()) ((UnityAction<T0>)c)(arg0); }
+    }
+}
