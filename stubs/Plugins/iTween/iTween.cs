@@ -3,6 +3,7 @@
 // onupdate and oncomplete handlers by SendMessage. Hash keys are read without regard to case.
 using System;
 using System.Collections;
+using System.Reflection;
 using UnityEngine;
 
 public class iTween : MonoBehaviour {
@@ -220,11 +221,25 @@ public class iTween : MonoBehaviour {
             return;
         }
         GameObject receiver = _args[key + "target"] as GameObject ?? gameObject;
-        if (value == null) {
-            receiver.SendMessage(method, SendMessageOptions.DontRequireReceiver);
-        } else {
-            receiver.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
+        receiver.SendMessage(method, fit(receiver, method, value), SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>A handler that takes an int gets the value cut down to a whole number.</summary>
+    private static object fit(GameObject receiver, string method, object value) {
+        if (!(value is float)) {
+            return value;
         }
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        foreach (MonoBehaviour behaviour in receiver.GetComponents<MonoBehaviour>()) {
+            for (Type type = behaviour.GetType(); type != null; type = type.BaseType) {
+                foreach (MethodInfo m in type.GetMethods(flags | BindingFlags.DeclaredOnly)) {
+                    if (m.Name == method && m.GetParameters().Length == 1) {
+                        return m.GetParameters()[0].ParameterType == typeof(int) ? (object)(int)(float)value : value;
+                    }
+                }
+            }
+        }
+        return value;
     }
 
     /// <summary>A sine that dies away within the time and ends at rest.</summary>
