@@ -4,18 +4,16 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace EZCameraShake {
-    /// <summary>Moves its transform by the sum of the running shakes, around where it stood at Awake.</summary>
+    /// <summary>Offsets its transform by the sum of the running shakes, on top of wherever else it is moved.</summary>
     public class CameraShaker : MonoBehaviour {
         public static CameraShaker Instance;
 
         private readonly List<CameraShakeInstance> _shakes = new List<CameraShakeInstance>();
-        private Vector3 _restPosition;
-        private Vector3 _restRotation;
+        private Vector3 _position;
+        private Vector3 _rotation;
 
         private void Awake() {
             Instance = this;
-            _restPosition = transform.localPosition;
-            _restRotation = transform.localEulerAngles;
         }
 
         public CameraShakeInstance StartShake(float magnitude, float roughness, float fadeInTime) {
@@ -38,8 +36,10 @@ namespace EZCameraShake {
                 position += Vector3.Scale(offset, shake.PositionInfluence);
                 rotation += Vector3.Scale(offset, shake.RotationInfluence);
             }
-            transform.localPosition = _restPosition + position;
-            transform.localEulerAngles = _restRotation + rotation;
+            transform.localPosition += position - _position;
+            transform.localEulerAngles += rotation - _rotation;
+            _position = position;
+            _rotation = rotation;
         }
     }
 
