@@ -17,7 +17,7 @@ namespace UnityEngine
             GameObject go = original as GameObject ?? (original as Component)?.gameObject;
             if (go == null)
             {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
+                Object copy = original.shallowCopy();
                 var same = new Dictionary<object, object>(ReferenceEqualityComparer.Instance) { [original] = copy };
                 copyFields(original, copy, same, true);
                 copy.name = original.name + "(Clone)";
@@ -96,7 +96,7 @@ namespace UnityEngine
 
         internal static bool serialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsNotSerialized) return false;
+            if (f.IsStatic || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             if (f.IsPublic) return true;
             foreach (object a in f.GetCustomAttributes(true)) if (a.GetType().Name == "SerializeField") return true;
             return false;
@@ -128,7 +128,7 @@ namespace UnityEngine
                 copy = list;
                 return true;
             }
-            if (!(vt.IsSerializable || engineType(vt)) || value is IDictionary || vt.IsAbstract) return engine;
+            if (!(vt.IsDefined(typeof(SerializableAttribute), false) || engineType(vt)) || value is IDictionary || vt.IsAbstract) return engine;
             object inst = RuntimeHelpers.GetUninitializedObject(vt);
             ConstructorInfo ctor = vt.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             if (ctor != null) inst = ctor.Invoke(null);

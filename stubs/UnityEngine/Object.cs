@@ -10,7 +10,7 @@ namespace UnityEngine
     public partial class Object
     {
         static int _nextId;
-        readonly int _id = ++_nextId;
+        int _id = ++_nextId;
         string _name = "";
         internal bool _destroyed;
         internal bool _destroyPending;
@@ -18,6 +18,7 @@ namespace UnityEngine
         public virtual string name { get { return _name; } set { _name = value; } }
         public HideFlags hideFlags { get; set; }
         public int GetInstanceID() { return _id; }
+        internal Object shallowCopy() { var c = (Object)MemberwiseClone(); c._id = ++_nextId; c._destroyPending = false; return c; }
 
         internal static bool alive(Object o) { return !ReferenceEquals(o, null) && !o._destroyed; }
         public static implicit operator bool(Object o) { return alive(o); }

@@ -201,7 +201,7 @@ namespace UnityEngine
                         value = list;
                     }
                     else if (typeof(Object).IsAssignableFrom(ft)) value = depth < MaxDepth ? blank(mb, f.Name, ft, depth) : null;
-                    else if (ft.IsClass && !ft.IsAbstract && (ft.IsSerializable || ft.Assembly == typeof(Object).Assembly) && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(IDictionary).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    else if (ft.IsClass && !ft.IsAbstract && (ft.IsDefined(typeof(SerializableAttribute), false) || ft.Assembly == typeof(Object).Assembly) && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(IDictionary).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
                         value = Activator.CreateInstance(ft);
                     if (value != null) f.SetValue(mb, value);
                 }
