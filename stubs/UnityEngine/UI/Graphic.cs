@@ -9,6 +9,7 @@ namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
+    [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
         public bool overrideSorting { get; set; }
@@ -56,6 +57,7 @@ namespace UnityEngine.UI
 {
     public enum CanvasUpdate { Prelayout = 0, Layout = 1, PostLayout = 2, PreRender = 3, LatePreRender = 4, MaxUpdateValue = 5 }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Graphic : UIBehaviour
     {
         private static Material s_DefaultGraphicMaterial;
@@ -64,7 +66,7 @@ namespace UnityEngine.UI
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
+        public RectTransform rectTransform { get { return transform as RectTransform ?? gameObject.AddComponent<RectTransform>(); } }
 
         public virtual Material defaultMaterial
         {

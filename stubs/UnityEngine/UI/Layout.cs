@@ -1,6 +1,7 @@
 // Part of the engine stand-in (stubs/UnityEngine): layout components. They hold their settings; no layout is computed.
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public class LayoutElement : EventSystems.UIBehaviour
     {
         public bool ignoreLayout { get; set; }
@@ -11,6 +12,7 @@ namespace UnityEngine.UI
         public float flexibleHeight { get; set; } = -1f;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class LayoutGroup : EventSystems.UIBehaviour
     {
         private readonly RectOffset m_Padding = new RectOffset();

@@ -308,10 +308,11 @@ namespace UnityEngine.UI
     }
 
     /// <summary>Keeps its scroll position; a change of it fires onValueChanged with the new normalized position.</summary>
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour
     {
         [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
+    public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         private Vector2 m_NormalizedPosition = new Vector2(0f, 1f), m_Velocity;
 
