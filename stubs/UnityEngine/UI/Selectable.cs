@@ -312,7 +312,7 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         [Serializable]
-    public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         private Vector2 m_NormalizedPosition = new Vector2(0f, 1f), m_Velocity;
 
