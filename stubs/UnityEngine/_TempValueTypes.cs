@@ -1,5 +1,6 @@
-// Part of the engine stand-in (stubs/UnityEngine): temporary declaration until eng-misc's Camera is merged; delete then.
+// Part of the engine stand-in (stubs/UnityEngine): temporary declarations until eng-misc's Camera and Animator are merged; delete then.
 namespace UnityEngine
 {
     public partial class Camera : Behaviour { }
+    public partial class Animator : Behaviour { public void SetTrigger(string name) { } }
 }
