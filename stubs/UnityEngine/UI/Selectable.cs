@@ -308,6 +308,7 @@ namespace UnityEngine.UI
     }
 
     /// <summary>Keeps its scroll position; a change of it fires onValueChanged with the new normalized position.</summary>
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour
     {
         [Serializable]
