@@ -68,6 +68,7 @@ namespace UnityEngine.UI
         public AnimationTriggers animationTriggers { get; set; } = new AnimationTriggers();
         public Graphic targetGraphic { get; set; }
         public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
+        public Animator animator { get { return GetComponent<Animator>(); } }
 
         public bool interactable
         {
@@ -135,8 +136,8 @@ namespace UnityEngine.UI
             }
             if (transition == Transition.ColorTint && targetGraphic != null)
                 targetGraphic.CrossFadeColor(tint * colors.colorMultiplier, instant ? 0f : colors.fadeDuration, true, true);
-            else if (transition == Transition.Animation && GetComponent<Animator>() != null)
-                GetComponent<Animator>().SetTrigger(trigger);
+            else if (transition == Transition.Animation && animator != null)
+                animator.SetTrigger(trigger);
         }
 
         private void evaluate() { if (IsActive()) DoStateTransition(currentSelectionState, false); }
