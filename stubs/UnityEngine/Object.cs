@@ -163,6 +163,7 @@ namespace UnityEngine
         bool _activeSelf = true;
 
         public Transform transform { get; internal set; }
+        public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public SceneManagement.Scene scene { get { return new SceneManagement.Scene(_scene); } }
