@@ -52,6 +52,8 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+        // Nothing is drawn: no graphics device.
+        public static Rendering.GraphicsDeviceType graphicsDeviceType { get { return Rendering.GraphicsDeviceType.Null; } }
         public static string deviceModel { get { return RuntimeInformation.OSArchitecture + " " + Environment.MachineName; } }
         public static string deviceUniqueIdentifier
         {
