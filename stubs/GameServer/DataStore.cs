@@ -1,0 +1,95 @@
+// Part of the server stand-in (stubs/GameServer): a plain stand-in for the game's servers.
+// The data it serves, read from data/: dict/ holds the client's dictionaries, l10n/ one JSON of
+// texts per locale, server/ the player, clans, other players and chat rooms the servers answer with.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public class DataStore
+	{
+		public const string UserId = "1001";
+		public const string DictPath = "/s/dict";
+
+		/// <summary>Files by path on the server, e.g. "/s/dict/heroes.json" or "/l10n/en_US/l.lng".</summary>
+		public readonly SortedDictionary<string, byte[]> files = new SortedDictionary<string, byte[]>();
+		public readonly byte[] dictZip;
+		public readonly string fileList;
+		public readonly string checksums;
+
+		public readonly JsonObject player;
+		public readonly JsonObject clans;
+		public readonly JsonObject players;
+		public readonly JsonObject chatRooms;
+		public readonly object sync = new object();
+
+		private readonly Dictionary<string, string> _localPaths = new Dictionary<string, string>();
+
+		public DataStore(string dir)
+		{
+			var dictDir = Path.Combine(dir, "dict");
+			foreach (var file in Directory.GetFiles(dictDir, "*", SearchOption.AllDirectories))
+			{
+				var local = Path.GetRelativePath(dictDir, file).Replace('\\', '/');
+				add(DictPath + "/" + local, local, File.ReadAllBytes(file));
+			}
+			foreach (var file in Directory.GetFiles(Path.Combine(dir, "l10n"), "*.json"))
+			{
+				var locale = Path.GetFileNameWithoutExtension(file);
+				add(string.Format("/l10n/{0}/l.lng", locale), string.Format("localization/{0}/l.lng", locale), zlib(File.ReadAllBytes(file)));
+			}
+
+			// Revision list: a header line, then "/path revision size" lines.
+			fileList = "files 1\n" + string.Concat(files.Select(x => string.Format("{0} 1 {1}\n", x.Key, x.Value.Length)));
+			checksums = string.Concat(files.Select(x => string.Format("{0} {1}\n", x.Key, Convert.ToHexStringLower(MD5.HashData(x.Value)))));
+			dictZip = zip();
+
+			var serverDir = Path.Combine(dir, "server");
+			JsonObject read(string name) => JsonNode.Parse(File.ReadAllText(Path.Combine(serverDir, name))).AsObject();
+			player = read("player.json");
+			clans = read("clans.json");
+			players = read("players.json");
+			chatRooms = read("chat_rooms.json");
+		}
+
+		public static byte[] zlib(byte[] bytes)
+		{
+			var output = new MemoryStream();
+			using (var z = new ZLibStream(output, CompressionLevel.Optimal))
+				z.Write(bytes, 0, bytes.Length);
+			return output.ToArray();
+		}
+
+		public static byte[] utf8(string text)
+		{
+			return Encoding.UTF8.GetBytes(text);
+		}
+
+		private void add(string serverPath, string localPath, byte[] bytes)
+		{
+			files[serverPath] = bytes;
+			_localPaths[serverPath] = localPath;
+		}
+
+		/// <summary>dict.zip: every served file under the path the client keeps it at.</summary>
+		private byte[] zip()
+		{
+			var output = new MemoryStream();
+			using (var archive = new ZipArchive(output, ZipArchiveMode.Create, true))
+			{
+				foreach (var file in files)
+				{
+					using (var entry = archive.CreateEntry(_localPaths[file.Key]).Open())
+						entry.Write(file.Value, 0, file.Value.Length);
+				}
+			}
+			return output.ToArray();
+		}
+	}
+}
