@@ -16,6 +16,7 @@ namespace GameServer
 	{
 		public const string UserId = "1001";
 		public const string DictPath = "/s/dict";
+		public const string BundlesPath = "/s/bundles/Android/";
 
 		/// <summary>Files by path on the server, e.g. "/s/dict/heroes.json" or "/l10n/en_US/l.lng".</summary>
 		public readonly SortedDictionary<string, byte[]> files = new SortedDictionary<string, byte[]>();
@@ -45,8 +46,12 @@ namespace GameServer
 				add(string.Format("/l10n/{0}/l.lng", locale), string.Format("localization/{0}/l.lng", locale), zlib(File.ReadAllBytes(file)));
 			}
 
-			// Revision list: a header line, then "/path revision size" lines.
-			fileList = "files 1\n" + string.Concat(files.Select(x => string.Format("{0} 1 {1}\n", x.Key, x.Value.Length)));
+			// Revision list: a header line, then "/path revision size" lines; the bundles that
+			// bundles.json names are listed too, as empty files.
+			var catalogue = JsonNode.Parse(File.ReadAllText(Path.Combine(dictDir, "bundles.json")))["bundles"].AsObject();
+			var bundles = catalogue.SelectMany(level => level.Value.AsArray().Select(x => BundlesPath + (level.Key == "" ? "" : level.Key + "/") + x));
+			fileList = "files 1\n" + string.Concat(files.Select(x => string.Format("{0} 1 {1}\n", x.Key, x.Value.Length)))
+				+ string.Concat(bundles.Select(x => x + " 1 0\n"));
 			checksums = string.Concat(files.Select(x => string.Format("{0} {1}\n", x.Key, Convert.ToHexStringLower(MD5.HashData(x.Value)))));
 			dictZip = zip();
 
