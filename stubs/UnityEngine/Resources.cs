@@ -149,10 +149,16 @@ namespace UnityEngine
             return blank;
         }
 
-        internal static Object blankAsset(Type type)
+        internal static Object blankAsset(Type type, int depth = 0)
         {
             if (type.IsAbstract || type.ContainsGenericParameters) return null;
-            if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) {
+                var so = (ScriptableObject)Activator.CreateInstance(type, true);
+                fill(so, null, depth);
+                Messages.call(so, "Awake");
+                Messages.call(so, "OnEnable");
+                return so;
+            }
             try { return (Object)Activator.CreateInstance(type, true); } catch (MissingMethodException) { return null; }
         }
 
@@ -161,7 +167,7 @@ namespace UnityEngine
         {
             var go = new GameObject(name, false, true);
             Type own = behaviourNamed(name);
-            if (own != null) fill((MonoBehaviour)go.AddComponent(own), 0);
+            if (own != null) fill(go.AddComponent(own), go.transform, 0);
             if (wanted != null && go.GetComponent(wanted) == null) addWanted(go, wanted);
             return go;
         }
@@ -170,14 +176,14 @@ namespace UnityEngine
         {
             if (wanted.IsAbstract || wanted.IsInterface) return;
             Component c = go.AddComponent(wanted);
-            if (c is MonoBehaviour mb) fill(mb, 0);
+            if (c is MonoBehaviour) fill(c, go.transform, 0);
         }
 
         /// Gives the serialized fields what the engine would deserialize: blank child objects for Component and
         /// GameObject fields (and their arrays and lists), empty arrays, lists and strings, new serializable objects.
-        static void fill(MonoBehaviour mb, int depth)
+        static void fill(Object mb, Transform owner, int depth)
         {
-            for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -188,7 +194,7 @@ namespace UnityEngine
                     else if (ft.IsArray)
                     {
                         Type et = ft.GetElementType();
-                        object one = depth < MaxDepth ? blank(mb, f.Name + "0", et, depth) : null;
+                        object one = depth < MaxDepth ? blank(owner, f.Name + "0", et, depth) : null;
                         Array a = Array.CreateInstance(et, one == null ? 0 : 1);
                         if (one != null) a.SetValue(one, 0);
                         value = a;
@@ -196,11 +202,11 @@ namespace UnityEngine
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     {
                         var list = (IList)Activator.CreateInstance(ft);
-                        object one = depth < MaxDepth ? blank(mb, f.Name + "0", ft.GetGenericArguments()[0], depth) : null;
+                        object one = depth < MaxDepth ? blank(owner, f.Name + "0", ft.GetGenericArguments()[0], depth) : null;
                         if (one != null) list.Add(one);
                         value = list;
                     }
-                    else if (typeof(Object).IsAssignableFrom(ft)) value = depth < MaxDepth ? blank(mb, f.Name, ft, depth) : null;
+                    else if (typeof(Object).IsAssignableFrom(ft)) value = depth < MaxDepth ? blank(owner, f.Name, ft, depth) : null;
                     else if (ft.IsClass && !ft.IsAbstract && (ft.IsDefined(typeof(SerializableAttribute), false) || ft.Assembly == typeof(Object).Assembly) && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(IDictionary).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
                         value = Activator.CreateInstance(ft);
                     if (value != null) f.SetValue(mb, value);
@@ -209,19 +215,19 @@ namespace UnityEngine
         }
 
         /// A blank child object (GameObject or component) for a field, or a blank asset for other engine objects.
-        static object blank(MonoBehaviour owner, string name, Type type, int depth)
+        static object blank(Transform owner, string name, Type type, int depth)
         {
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract || type.IsInterface) return null;
                 var child = new GameObject(name, false, true);
-                child.transform.SetParent(owner.transform, false);
+                if (owner != null) child.transform.SetParent(owner, false);
                 if (type == typeof(GameObject)) return child;
                 Component c = typeof(Transform).IsAssignableFrom(type) ? child.transform : child.AddComponent(type);
-                if (c is MonoBehaviour mb) fill(mb, depth + 1);
+                if (c is MonoBehaviour) fill(c, child.transform, depth + 1);
                 return c;
             }
-            if (typeof(Object).IsAssignableFrom(type)) { Object a = blankAsset(type); if (a != null) a.name = name; return a; }
+            if (typeof(Object).IsAssignableFrom(type)) { Object a = blankAsset(type, depth + 1); if (a != null) a.name = name; return a; }
             return null;
         }
     }
