@@ -253,6 +253,9 @@ namespace UnityEngine
                 if (!(transform is RectTransform)) transform.becomeRect();
                 return transform;
             }
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                    if (t != null && !t.IsAbstract && (t == typeof(RectTransform) ? !(transform is RectTransform) : GetComponent(t) == null)) AddComponent(t);
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.gameObject = this;
             _components.Add(c);

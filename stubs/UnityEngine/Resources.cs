@@ -113,14 +113,23 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         internal static void reset() { _prefabs.Clear(); }
 
+        static List<Type> _candidates;
+        static int _assemblyCount;
+
         internal static Type behaviourNamed(string name)
         {
-            if (_behaviours.TryGetValue(name, out Type found)) return found;
-            var candidates = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+            Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            if (_candidates == null || assemblies.Length != _assemblyCount)
             {
-                try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
-            }).Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters).ToList();
-            found = candidates.FirstOrDefault(t => t.Name == name) ?? candidates.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+                _assemblyCount = assemblies.Length;
+                _behaviours.Clear();
+                _candidates = assemblies.Where(a => !a.IsDynamic).SelectMany(a =>
+                {
+                    try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
+                }).Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters).ToList();
+            }
+            if (_behaviours.TryGetValue(name, out Type found)) return found;
+            found = _candidates.FirstOrDefault(t => t.Name == name) ?? _candidates.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
             _behaviours[name] = found;
             return found;
         }
