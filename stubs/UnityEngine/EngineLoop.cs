@@ -227,6 +227,7 @@ namespace UnityEngine
             _world.Clear(); _behaviours.Clear(); _coroutines.Clear(); _invokes.Clear(); _destroys.Clear(); _nextFrame.Clear();
             SceneManagement.SceneManager.reset();
             Resources.reset();
+            Input.reset();
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0; Time.frameCount = 0; Time.timeScale = 1f;
             QuitRequested = false;
         }

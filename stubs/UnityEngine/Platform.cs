@@ -12,7 +12,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string persistentDataPath { get { return EngineLoop.PersistentDataPath; } }
+        public static string persistentDataPath { get { Directory.CreateDirectory(EngineLoop.PersistentDataPath); return EngineLoop.PersistentDataPath; } }
         public static string streamingAssetsPath { get { return EngineLoop.StreamingAssetsPath; } }
         public static string dataPath { get { return EngineLoop.DataPath; } }
         public static string version { get { return EngineLoop.Version; } }
@@ -87,6 +87,12 @@ namespace UnityEngine
         static HashSet<int> _down = new HashSet<int>(), _up = new HashSet<int>();
         static HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
         internal static Touch[] _touches = new Touch[0];
+
+        internal static void reset()
+        {
+            _held.Clear(); _downQueued.Clear(); _upQueued.Clear(); _keysHeld.Clear(); _keysQueued.Clear();
+            _down.Clear(); _up.Clear(); _keysDown.Clear(); _touches = new Touch[0]; mousePosition = default(Vector3);
+        }
 
         internal static void beginFrame()
         {
