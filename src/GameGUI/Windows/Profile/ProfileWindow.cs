@@ -27,7 +27,6 @@ using GameGUI.Utils;
 using GameGUI.Widgets;
 using MovementEffects;
 using TMPro;
-using UnityEngine.Experimental.PlayerLoop;
 using Data.GameObjects.Relay;
 
 using UnityRpcService;
