@@ -27,20 +27,28 @@ namespace UnityEngine.Networking
         public bool isDone { get; internal set; }
         public byte[] data => _data;
         public string text => _data == null ? null : Encoding.UTF8.GetString(_data);
-        internal virtual void received(byte[] body) { _data = body; }
+        internal virtual void received(byte[] body, long code) { _data = body; }
         public void Dispose() { }
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
-    /// <summary>Keeps the downloaded bytes; the bundle made of them is a placeholder bundle named after the URL.</summary>
+    /// <summary>A bundle downloaded with success is a placeholder bundle named after the URL's file; a versioned one is then cached.</summary>
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
     {
         readonly string _url;
+        readonly uint? _version;
+        bool _ok;
         AssetBundle _bundle;
         public DownloadHandlerAssetBundle(string url, uint crc) { _url = url; }
-        public DownloadHandlerAssetBundle(string url, uint version, uint crc) { _url = url; }
-        public AssetBundle assetBundle => _bundle ?? (_bundle = isDone && _data != null ? new AssetBundle(System.IO.Path.GetFileNameWithoutExtension(new Uri(_url).AbsolutePath)) : null);
+        public DownloadHandlerAssetBundle(string url, uint version, uint crc) { _url = url; _version = version; }
+        internal override void received(byte[] body, long code)
+        {
+            base.received(body, code);
+            _ok = code < 400;
+            if (_ok && _version.HasValue) Caching.markCached(_url, (int)_version.Value, body.Length);
+        }
+        public AssetBundle assetBundle => _bundle ?? (_bundle = isDone && _ok ? new AssetBundle(System.IO.Path.GetFileNameWithoutExtension(new Uri(_url).AbsolutePath)) : null);
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -145,7 +153,7 @@ namespace UnityEngine.Networking
                         }
                         responseCode = (long)resp.StatusCode;
                         if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase;
-                        downloadHandler?.received(buffer.ToArray());
+                        downloadHandler?.received(buffer.ToArray(), responseCode);
                     }
                 }
             }
