@@ -62,10 +62,21 @@ namespace UnityEngine
         class Layer { public int state, path; public float enteredAt, startTime, weight; }
 
         static readonly Dictionary<int, string> _names = new Dictionary<int, string>();
-        readonly Dictionary<int, AnimatorControllerParameter> _params = new Dictionary<int, AnimatorControllerParameter>();
-        readonly Dictionary<int, object> _values = new Dictionary<int, object>();
+        Dictionary<int, AnimatorControllerParameter> _params = new Dictionary<int, AnimatorControllerParameter>();
+        Dictionary<int, object> _values = new Dictionary<int, object>();
+        List<StateMachineBehaviour> _behaviours = new List<StateMachineBehaviour>();
         readonly List<Layer> _layers = new List<Layer> { new Layer { weight = 1f } };
-        readonly List<StateMachineBehaviour> _behaviours = new List<StateMachineBehaviour>();
+        int _owner;
+
+        /// <summary>Instantiate copies fields by reference; a copy takes its own tables (and behaviours) on first use.</summary>
+        void own()
+        {
+            if (_owner == GetInstanceID()) return;
+            _owner = GetInstanceID();
+            _params = new Dictionary<int, AnimatorControllerParameter>(_params);
+            _values = new Dictionary<int, object>(_values);
+            _behaviours = new List<StateMachineBehaviour>();
+        }
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
@@ -91,6 +102,7 @@ namespace UnityEngine
 
         void set(int id, AnimatorControllerParameterType type, object value)
         {
+            own();
             if (!_params.ContainsKey(id)) { string n; lock (_names) _names.TryGetValue(id, out n); _params[id] = new AnimatorControllerParameter { name = n ?? id.ToString(), type = type }; }
             _values[id] = value;
         }
@@ -142,6 +154,7 @@ namespace UnityEngine
         /// <summary>The behaviour of type T on the controller's states: one kept per animator, made on first request.</summary>
         public T GetBehaviour<T>() where T : StateMachineBehaviour
         {
+            own();
             var b = _behaviours.OfType<T>().FirstOrDefault();
             if (b == null) _behaviours.Add(b = ScriptableObject.CreateInstance<T>());
             return b;

@@ -86,68 +86,61 @@ namespace UnityEngine
         static readonly Dictionary<string, Shader> _found = new Dictionary<string, Shader>();
 
         internal Shader() { }
-        public bool isSupported => true;
         public static Shader Find(string name) { if (!_found.TryGetValue(name, out var s) || s == null) _found[name] = s = new Shader { name = name }; return s; }
         public static int PropertyToID(string name) { lock (_ids) { if (!_ids.TryGetValue(name, out var id)) _ids[name] = id = _ids.Count + 1; return id; } }
         public static void SetGlobalFloat(string name, float value) => _globals[PropertyToID(name)] = value;
         public static void SetGlobalFloat(int id, float value) => _globals[id] = value;
         public static void SetGlobalVector(string name, Vector4 value) => _globals[PropertyToID(name)] = value;
         public static void SetGlobalVector(int id, Vector4 value) => _globals[id] = value;
-        public static void SetGlobalColor(string name, Color value) => _globals[PropertyToID(name)] = value;
         public static void SetGlobalTexture(string name, Texture value) => _globals[PropertyToID(name)] = value;
         public static void SetGlobalTexture(int id, Texture value) => _globals[id] = value;
-        public static float GetGlobalFloat(string name) => _globals.TryGetValue(PropertyToID(name), out var v) && v is float f ? f : 0f;
-        public static Vector4 GetGlobalVector(string name) => _globals.TryGetValue(PropertyToID(name), out var v) && v is Vector4 f ? f : Vector4.zero;
         public static void EnableKeyword(string keyword) => _keywords.Add(keyword);
         public static void DisableKeyword(string keyword) => _keywords.Remove(keyword);
-        public static bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
     }
 
     public class Material : Object
     {
-        readonly Dictionary<int, object> _values = new Dictionary<int, object>();
-        readonly HashSet<string> _keywords = new HashSet<string>();
+        Dictionary<int, object> _values = new Dictionary<int, object>();
+        HashSet<string> _keywords = new HashSet<string>();
+        int _owner;
         internal Material() { }
         public Material(Shader shader) { this.shader = shader; name = shader?.name; }
         public Material(Material source)
         {
-            shader = source.shader; name = source.name; renderQueue = source.renderQueue;
+            shader = source.shader; name = source.name;
             foreach (var kv in source._values) _values[kv.Key] = kv.Value;
             _keywords.UnionWith(source._keywords);
         }
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = 2000;
-        public int passCount => 1;
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public string[] shaderKeywords { get => new List<string>(_keywords).ToArray(); set { _keywords.Clear(); if (value != null) _keywords.UnionWith(value); } }
 
+        /// <summary>Instantiate copies fields by reference; a copy takes its own tables on its first change.</summary>
+        Dictionary<int, object> values { get { if (_owner != GetInstanceID()) { _owner = GetInstanceID(); _values = new Dictionary<int, object>(_values); _keywords = new HashSet<string>(_keywords); } return _values; } }
+        HashSet<string> keywords { get { var _ = values; return _keywords; } }
         T get<T>(int id, T fallback) => _values.TryGetValue(id, out var v) && v is T t ? t : fallback;
         public bool HasProperty(string name) => _values.ContainsKey(Shader.PropertyToID(name));
         public bool HasProperty(int id) => _values.ContainsKey(id);
-        public void SetFloat(string name, float value) => _values[Shader.PropertyToID(name)] = value;
-        public void SetFloat(int id, float value) => _values[id] = value;
+        public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
+        public void SetFloat(int id, float value) => values[id] = value;
         public float GetFloat(string name) => get(Shader.PropertyToID(name), 0f);
         public float GetFloat(int id) => get(id, 0f);
-        public void SetInt(string name, int value) => SetFloat(name, value);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public void SetColor(string name, Color value) => _values[Shader.PropertyToID(name)] = value;
-        public void SetColor(int id, Color value) => _values[id] = value;
+        public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
+        public void SetColor(int id, Color value) => values[id] = value;
         public Color GetColor(string name) => get(Shader.PropertyToID(name), Color.white);
         public Color GetColor(int id) => get(id, Color.white);
-        public void SetVector(string name, Vector4 value) => _values[Shader.PropertyToID(name)] = value;
-        public void SetVector(int id, Vector4 value) => _values[id] = value;
+        public void SetVector(string name, Vector4 value) => values[Shader.PropertyToID(name)] = value;
+        public void SetVector(int id, Vector4 value) => values[id] = value;
         public Vector4 GetVector(string name) => get(Shader.PropertyToID(name), Vector4.zero);
         public Vector4 GetVector(int id) => get(id, Vector4.zero);
-        public void SetTexture(string name, Texture value) => _values[Shader.PropertyToID(name)] = value;
-        public void SetTexture(int id, Texture value) => _values[id] = value;
+        public void SetTexture(string name, Texture value) => values[Shader.PropertyToID(name)] = value;
+        public void SetTexture(int id, Texture value) => values[id] = value;
         public Texture GetTexture(string name) => get<Texture>(Shader.PropertyToID(name), null);
         public Texture GetTexture(int id) => get<Texture>(id, null);
-        public void EnableKeyword(string keyword) => _keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
+        public void EnableKeyword(string keyword) => keywords.Add(keyword);
+        public void DisableKeyword(string keyword) => keywords.Remove(keyword);
         public bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
         public bool SetPass(int pass) => pass >= 0;
-        public void CopyPropertiesFromMaterial(Material m) { foreach (var kv in m._values) _values[kv.Key] = kv.Value; }
     }
 
     public class Mesh : Object

@@ -16,7 +16,8 @@ namespace UnityEngine.AI
 
     public class NavMeshAgent : Behaviour
     {
-        bool _hasPath, _scheduled;
+        bool _hasPath;
+        int _scheduledFor;
         Vector3 _destination;
 
         public float speed { get; set; } = 3.5f;
@@ -55,11 +56,11 @@ namespace UnityEngine.AI
         public void Stop() { isStopped = true; velocity = Vector3.zero; }
         public void Resume() { isStopped = false; schedule(); }
 
-        void schedule() { if (!_scheduled) { _scheduled = true; EngineLoop.onNextFrame(step); } }
+        void schedule() { if (_scheduledFor != GetInstanceID()) { _scheduledFor = GetInstanceID(); EngineLoop.onNextFrame(step); } }
 
         void step()
         {
-            _scheduled = false;
+            _scheduledFor = 0;
             if (this == null || !_hasPath) return;
             if (isStopped || !isActiveAndEnabled) { schedule(); return; }
             var t = transform;
