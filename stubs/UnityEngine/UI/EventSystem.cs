@@ -108,7 +108,8 @@ namespace UnityEngine.EventSystems
 
     /// <summary>
     /// Sends an event to the handlers of a GameObject: its active and enabled components that implement the handler.
-    /// A host click on go: ExecuteHierarchy(go, data, pointerDownHandler), then pointerUpHandler, then pointerClickHandler.
+    /// A host click on go: ExecuteHierarchy(go, data, pointerDownHandler), then pointerUpHandler, then pointerClickHandler,
+    /// with data = new PointerEventData(EventSystem.current); a press selects a Selectable only when an EventSystem is enabled.
     /// </summary>
     public static class ExecuteEvents
     {
