@@ -5,7 +5,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
 
     public struct Ray
     {
@@ -21,7 +20,6 @@ namespace UnityEngine
     {
         public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
         public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).OrderBy(c => c.depth).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
@@ -34,9 +32,7 @@ namespace UnityEngine
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture { get; set; }
         public bool hdr { get; set; }
-        public bool allowHDR { get => hdr; set => hdr = value; }
         public bool useOcclusionCulling { get; set; } = true;
-        public DepthTextureMode depthTextureMode { get; set; }
         /// <summary>Normalized viewport rectangle on the target.</summary>
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public Rect pixelRect => new Rect(rect.x * targetWidth, rect.y * targetHeight, rect.width * targetWidth, rect.height * targetHeight);
@@ -44,7 +40,6 @@ namespace UnityEngine
         public int pixelHeight => (int)pixelRect.height;
         float _aspect = -1f;
         public float aspect { get => _aspect > 0 ? _aspect : pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; set => _aspect = value; }
-        public void ResetAspect() { _aspect = -1f; }
         int targetWidth => targetTexture != null ? targetTexture.width : Screen.width;
         int targetHeight => targetTexture != null ? targetTexture.height : Screen.height;
 

@@ -18,7 +18,6 @@ namespace UnityEngine
         public Keyframe[] keys { get => (Keyframe[])_keys.Clone(); set { _keys = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(_keys, (p, q) => p.time.CompareTo(q.time)); } }
         public int length => _keys.Length;
         public Keyframe this[int i] => _keys[i];
-        public int AddKey(float time, float value) { var k = keys; Array.Resize(ref k, k.Length + 1); k[k.Length - 1] = new Keyframe(time, value); this.keys = k; return Array.FindIndex(_keys, x => x.time == time); }
 
         /// <summary>Hermite interpolation between the keys around t; clamped outside them.</summary>
         public float Evaluate(float t)
@@ -52,7 +51,6 @@ namespace UnityEngine
     {
         public GradientColorKey[] colorKeys { get; set; } = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         public GradientAlphaKey[] alphaKeys { get; set; } = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-        public void SetKeys(GradientColorKey[] c, GradientAlphaKey[] a) { colorKeys = c; alphaKeys = a; }
 
         public Color Evaluate(float t)
         {

@@ -4,7 +4,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 offset { get; set; }
-        public bool isTrigger { get; set; }
     }
 
     /// <summary>Gizmos are drawn only in the editor's scene view; the calls keep the colour and draw nothing.</summary>

@@ -17,7 +17,6 @@ namespace UnityEngine
         float elapsed => _paused ? _simulated : _simulated + (Time.time - _startedAt) * playbackSpeed;
         bool stopped => _stoppedAt >= _startedAt;
         public bool isPlaying => _playing && !_paused && (stopped ? Time.time - _stoppedAt < startLifetime && (loop || elapsed < duration + startLifetime) : loop || elapsed < duration + startLifetime);
-        public bool isPaused => _paused;
 
         ParticleSystem[] family(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 

@@ -11,7 +11,6 @@ namespace UnityEngine
         public bool isVisible => false;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public Bounds bounds { get; set; }
 
         /// <summary>A renderer made without a material has Unity's default one.</summary>
@@ -44,10 +43,7 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh { get; set; }
-    }
+    public class SkinnedMeshRenderer : Renderer { }
 
     public class ParticleSystemRenderer : Renderer
     {

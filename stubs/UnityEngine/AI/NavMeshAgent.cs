@@ -11,7 +11,6 @@ namespace UnityEngine.AI
         internal Vector3[] _corners = new Vector3[0];
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
         public Vector3[] corners => (Vector3[])_corners.Clone();
-        public void ClearCorners() { _corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
     }
 
     public class NavMeshAgent : Behaviour
@@ -22,7 +21,6 @@ namespace UnityEngine.AI
 
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
-        public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
@@ -32,9 +30,7 @@ namespace UnityEngine.AI
         public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
         public bool hasPath => _hasPath;
-        public bool pathPending => false;
         public Vector3 velocity { get; private set; }
-        public Vector3 nextPosition => transform.position;
         public Vector3 steeringTarget => _hasPath ? _destination : transform.position;
         public float remainingDistance => _hasPath ? Vector3.Distance(transform.position, _destination) : 0f;
         public Vector3 destination { get => _hasPath ? _destination : transform.position; set => SetDestination(value); }

@@ -58,11 +58,10 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbHEAD = "HEAD", kHttpVerbDELETE = "DELETE";
+        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST";
         static readonly HttpClient Client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
         readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
-        readonly Dictionary<string, string> _responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         System.Threading.CancellationTokenSource _cancel;
         UnityWebRequestAsyncOperation _op;
         volatile bool _done;
@@ -80,8 +79,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         /// <summary>Seconds; 0 waits for ever.</summary>
         public int timeout { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
         public bool isDone => _done;
         public string error { get; private set; }
         public bool isNetworkError => _done && error != null && responseCode == 0;
@@ -90,7 +87,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public ulong downloadedBytes => (ulong)System.Threading.Interlocked.Read(ref _received);
         public float downloadProgress => _done ? 1f : _expected > 0 ? (float)downloadedBytes / _expected : _expected == 0 ? 0.5f : -1f;
-        public float uploadProgress => uploadHandler == null || _received > 0 || _done ? 1f : 0f;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         public static UnityWebRequest Post(string uri, WWWForm formData)
@@ -105,8 +101,6 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) { _headers[name] = value; }
         public string GetRequestHeader(string name) => _headers.TryGetValue(name, out var v) ? v : null;
-        public string GetResponseHeader(string name) => _responseHeaders.TryGetValue(name, out var v) ? v : null;
-        public Dictionary<string, string> GetResponseHeaders() => _done ? new Dictionary<string, string>(_responseHeaders) : null;
 
         public UnityWebRequestAsyncOperation Send() => SendWebRequest();
 
@@ -140,8 +134,6 @@ namespace UnityEngine.Networking
                             msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                     using (var resp = await Client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead, _cancel.Token))
                     {
-                        foreach (var h in resp.Headers) _responseHeaders[h.Key] = string.Join(", ", h.Value);
-                        foreach (var h in resp.Content.Headers) _responseHeaders[h.Key] = string.Join(", ", h.Value);
                         _expected = resp.Content.Headers.ContentLength ?? -1;
                         var buffer = new System.IO.MemoryStream();
                         using (var stream = await resp.Content.ReadAsStreamAsync(_cancel.Token))
@@ -168,8 +160,8 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             if (!_done) _cancel?.Cancel();
-            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
-            if (disposeUploadHandlerOnDispose) uploadHandler?.Dispose();
+            downloadHandler?.Dispose();
+            uploadHandler?.Dispose();
         }
     }
 }
