@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Controls;
 using Data;
 using GameGUI.Other;
-using Game.Core;
 using GameGUI;
 using Game.Events;
 using GameGUI.Windows.Location.RBM.Model.Data.Part;

@@ -9,8 +9,8 @@ namespace Core
     {
         string logTag { get; set; }
 
-        void executeEvent(string eventName, object parameter);
-        void executeEventImmediately(string eventName, object parameter);
+        void executeEvent(string eventName, object parameter = null);
+        void executeEventImmediately(string eventName, object parameter = null);
 
         /// <summary>
         /// The returned IDisposable can be used in place of a matching removeEventListener call.

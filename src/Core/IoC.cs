@@ -148,6 +148,8 @@ namespace Core {
 			where T : class {
 			return createClass(typeof(T), false) as T;
 		}
+
+		public object create( Type type ) { return createClass( type ); }
 		
 		/// <summary>
 		/// Like the createClass<T>() but with dynamically set class type

@@ -1,6 +1,5 @@
 using Common;
 
-using Game.Core;
 using Platform.Storage;
 
 

@@ -1,5 +1,5 @@
 using System.Linq;
-using Game.Core;
+using Core;
 using Data.GameObjects;
 
 namespace Game.Quest

@@ -1,5 +1,4 @@
 using System;
-using Game.Core;
 
 namespace Game.Quest
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Data.GameObjects;
 using Data.GameObjects.GameEffects;
-using Game.Core;
+using Core;
 using Game.Stat;
 using Server;
 

@@ -1,5 +1,5 @@
 using Platform;
-using Game.Core;
+using Core;
 using GameGUI;
 
 namespace Game.Quest

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Game.Core;
+using Core;
 using Server;
 
 namespace Game.Quest

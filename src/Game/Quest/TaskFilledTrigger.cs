@@ -1,5 +1,5 @@
 using System;
-using Game.Core;
+using Core;
 using GameGUI;
 
 namespace Game.Quest

@@ -1,4 +1,3 @@
-using Game.Builders;
 
 namespace Platform.SocialStuff {
     /// <summary>
