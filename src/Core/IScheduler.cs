@@ -8,6 +8,7 @@ public interface ISchedulerTask
 {
     Action<object> method { get; set; }
     object parameter { get; set; }
+    int timeout { get; }
     DateTime timeToExecute { get; set; }
 }
 
