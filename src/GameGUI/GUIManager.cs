@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Core;
+using GameGUI.ScreenManagement;
+
+namespace GameGUI
+{
+    public class GUIManager : IGUIManager
+    {
+        private const string LogTag = "GUIManager";
+
+        private readonly IGUILoader _guiLoader;
+        private readonly IScreenManager _screenManager;
+        private readonly IEventDispatcher _eventDispatcher;
+        private readonly List<IGUIDialog> _windows = new List<IGUIDialog>();
+        private readonly Dictionary<IGUIDialog, IGUIDialog> _hiddenBy = new Dictionary<IGUIDialog, IGUIDialog>();
+        private readonly Queue<Action> _dialogQueue = new Queue<Action>();
+        private readonly List<KeyValuePair<Type, Action<IGUIScreen>>> _screenCallbacks = new List<KeyValuePair<Type, Action<IGUIScreen>>>();
+        private IGUIScreen _currentScreen;
+        private bool _blockWindowQueue;
+        private bool _runningQueue;
+
+        public event Action onBeforeScreenOpening;
+        public event Action onAfterScreenOpened;
+
+        public GUIManager(IGUILoader guiLoader, IScreenManager screenManager, IEventDispatcher eventDispatcher)
+        {
+            _guiLoader = guiLoader;
+            _screenManager = screenManager;
+            _eventDispatcher = eventDispatcher;
+        }
+
+        public IGUIScreen currentScreen { get { return _currentScreen != null && _currentScreen.isLoaded() ? _currentScreen : null; } }
+
+        public IGUIDialog currentWindow
+        {
+            get
+            {
+                _windows.RemoveAll(w => !w.isLoaded());
+                return _windows.Count > 0 ? _windows[_windows.Count - 1] : null;
+            }
+        }
+
+        public int currentWindowStackSize { get { return currentWindow == null ? 0 : _windows.Count; } }
+
+        private List<ScreenInstanceData> screenStack
+        {
+            get { var mapper = _screenManager as SceneMapper; return mapper != null ? mapper.stack : new List<ScreenInstanceData>(); }
+        }
+
+        public int screenStackSize { get { return screenStack.Count; } }
+
+        public List<string> screenNamesStack { get { return screenStack.Select(s => s.name).ToList(); } }
+
+        public bool blockWindowQueue
+        {
+            get { return _blockWindowQueue; }
+            set { _blockWindowQueue = value; tryShowQueued(); }
+        }
+
+        #region screens
+
+        public void registerScreen(GUIScreen screen)
+        {
+            _currentScreen = screen;
+            screen.onDestroy += s => _eventDispatcher.executeEvent("screen_closed", s.name);
+            screen.ifOrOnReadyOnce(() => _eventDispatcher.executeEvent("screen_ready", screen.name));
+
+            var callbacks = _screenCallbacks.Where(c => c.Key.IsInstanceOfType(screen)).ToList();
+            _screenCallbacks.RemoveAll(callbacks.Contains);
+            if (onAfterScreenOpened != null) onAfterScreenOpened();
+            foreach (var callback in callbacks) callback.Value(screen);
+            tryShowQueued();
+        }
+
+        public void openScreen(string screenName, string condition = "", bool addToStack = true)
+        {
+            beforeScreenChange();
+            if (addToStack)
+                _screenManager.pushScreen(screenName, condition);
+            else
+                _screenManager.replaceScreen(screenName, condition);
+        }
+
+        public void openScreen<T>(string condition = "", Action<T> onOpened = null) where T : class, IGUIScreen
+        {
+            if (onOpened != null)
+                _screenCallbacks.Add(new KeyValuePair<Type, Action<IGUIScreen>>(typeof(T), s => onOpened(s as T)));
+            openScreen(typeof(T).Name, condition);
+        }
+
+        public void openPreviousScreen()
+        {
+            openPreviousScreen(null);
+        }
+
+        public void openPreviousScreen(string skipScreenName)
+        {
+            var names = screenNamesStack;
+            if (names.Count < 2) return;
+            int times = 1;
+            while (skipScreenName != null && names.Count - times > 1 && names[names.Count - 1 - times] == skipScreenName)
+                times++;
+            beforeScreenChange();
+            _screenManager.goBack(times);
+        }
+
+        public void clearScreenStack()
+        {
+            var stack = screenStack;
+            if (stack.Count > 1) stack.RemoveRange(0, stack.Count - 1);
+        }
+
+        /// <summary>
+        /// The windows of the screen being left close without animation.
+        /// </summary>
+        private void beforeScreenChange()
+        {
+            if (onBeforeScreenOpening != null) onBeforeScreenOpening();
+            closeAllWindows();
+        }
+
+        #endregion
+
+        #region windows
+
+        public T loadWindow<T>() where T : class
+        {
+            var window = _guiLoader.loadDialog<T>();
+            var dialog = window as IGUIDialog;
+            if (dialog == null) return window;
+
+            _windows.Add(dialog);
+            dialog.onClosing += removeWindow;
+            dialog.onClosed += v => removeWindow(dialog);
+            dialog.onReadyOnce += v => _eventDispatcher.executeEvent("dialog_ready", v.name);
+            var guiDialog = dialog as GUIDialog;
+            if (guiDialog != null) guiDialog.onShow += onWindowShow;
+            return window;
+        }
+
+        public List<T> getAllWindows<T>() where T : class
+        {
+            _windows.RemoveAll(w => !w.isLoaded());
+            return _windows.OfType<T>().ToList();
+        }
+
+        private void onWindowShow(GUIDialog dialog)
+        {
+            _eventDispatcher.executeEvent("dialog_showed", dialog.name);
+            int index = _windows.IndexOf(dialog);
+            if (index < 1 || !dialog.hidePrevious) return;
+            var previous = _windows[index - 1];
+            if (previous.isLoaded() && previous.isShowed && !previous.isModal)
+            {
+                previous.hide();
+                _hiddenBy[dialog] = previous;
+            }
+        }
+
+        private void removeWindow(IGUIDialog dialog)
+        {
+            if (!_windows.Remove(dialog)) return;
+            IGUIDialog previous;
+            if (_hiddenBy.TryGetValue(dialog, out previous))
+            {
+                _hiddenBy.Remove(dialog);
+                if (previous.isLoaded() && _windows.Contains(previous)) previous.show();
+            }
+            _eventDispatcher.executeEvent("dialog_closed", dialog.name);
+            if (currentWindow == null)
+            {
+                _eventDispatcher.executeEvent("no_dialogs_opened", null);
+                tryShowQueued();
+            }
+        }
+
+        /// <summary>
+        /// The queue waits meanwhile: the windows of the next screen are not open yet.
+        /// </summary>
+        private void closeAllWindows()
+        {
+            bool running = _runningQueue;
+            _runningQueue = true;
+            foreach (var window in _windows.ToArray())
+                if (window.isLoaded()) window.close(true, false);
+            _runningQueue = running;
+            _windows.Clear();
+            _hiddenBy.Clear();
+        }
+
+        public void enqueueDialog(Action openDialog)
+        {
+            _dialogQueue.Enqueue(openDialog);
+            tryShowQueued();
+        }
+
+        /// <summary>
+        /// A queued action that opens no window lets the next one run at once.
+        /// </summary>
+        private void tryShowQueued()
+        {
+            if (_runningQueue) return;
+            _runningQueue = true;
+            try
+            {
+                while (!_blockWindowQueue && _dialogQueue.Count > 0 && currentWindow == null)
+                    _dialogQueue.Dequeue()();
+            }
+            finally
+            {
+                _runningQueue = false;
+            }
+        }
+
+        #endregion
+
+        public bool isGameOnPause()
+        {
+            var window = currentWindow;
+            return window != null && window.isShowed && (window.uiMode & UIMode.Pause) != 0;
+        }
+
+        public void reset()
+        {
+            _dialogQueue.Clear();
+            _screenCallbacks.Clear();
+            _blockWindowQueue = false;
+            closeAllWindows();
+        }
+    }
+}
