@@ -1,7 +1,6 @@
 using System;
 using Common;
 using Game;
-using GameGUI.Extension.Tooltip;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -13,7 +13,7 @@ using Game.Stat;
 using GameGUI.Windows.Gear;
 using GameGUI.Windows.HeroCollection;
 using TMPro;
-using Tooltip = GameGUI.Windows.Tooltip;
+using Tooltip = GameGUI.Tooltip;
 
 namespace GameGUI.Windows.HeroInfo
 {
