@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using Game;
+using Server;
+using UnityEngine;
+
+namespace GameGUI.Notification
+{
+    /// <summary>
+    /// Shows notification popups in a column under the global canvas, a few at a time; the rest
+    /// wait their turn. When a popup goes, the ones below it move up.
+    /// </summary>
+    public class NotificationQueue : ServerModel, INotificationQueue
+    {
+        private const string LogTag = "NotificationQueue";
+        public const int MaxShown = 3;
+
+        private readonly IGUILoader _guiLoader;
+        private readonly Queue<NotificationQueueItemData> _pending = new Queue<NotificationQueueItemData>();
+        private readonly List<NotificationQueueItem> _shown = new List<NotificationQueueItem>();
+        private bool _disposed;
+
+        public NotificationQueue(ILog log, IServer server, IGUILoader guiLoader) : base(log, server)
+        {
+            _guiLoader = guiLoader;
+        }
+
+        public int pendingCount { get { return _pending.Count; } }
+        public int shownCount { get { return _shown.Count; } }
+
+        public void enqueue(NotificationQueueItemData item)
+        {
+            _pending.Enqueue(item);
+            showNext();
+        }
+
+        private void showNext()
+        {
+            while (!_disposed && _shown.Count < MaxShown && _pending.Count > 0)
+            {
+                var container = Object.FindObjectOfType<GUICanvasGlobalContainer>();
+                var item = _guiLoader.loadWidget<NotificationQueueItem>(container != null ? container.notificationQueue : null);
+                if (item == null) return;
+                _shown.Add(item);
+                item.onDestroyed += () => onItemDestroyed(item);
+                item.show(_pending.Dequeue());
+            }
+        }
+
+        private void onItemDestroyed(NotificationQueueItem item)
+        {
+            int index = _shown.IndexOf(item);
+            if (index < 0) return;
+            _shown.RemoveAt(index);
+            for (int i = index; i < _shown.Count; i++)
+                if (_shown[i] != null) _shown[i].moveUp();
+            showNext();
+        }
+
+        public override void Dispose()
+        {
+            _disposed = true;
+            _pending.Clear();
+            base.Dispose();
+        }
+    }
+}
