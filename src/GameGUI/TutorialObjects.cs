@@ -99,7 +99,7 @@ namespace GameGUI
         public void changeLinkedObjectsVisible(bool visible)
         {
             if (string.IsNullOrEmpty(linkedTutorObjName)) return;
-            foreach (var tutorialObject in Resources.FindObjectsOfTypeAll<TutorialObject>())
+            foreach (var tutorialObject in Platform.SceneUtils.objectsFromAll<TutorialObject>())
                 if (tutorialObject != this && tutorialObject.name == linkedTutorObjName)
                     tutorialObject.gameObject.SetActive(visible);
         }
