@@ -38,7 +38,6 @@ namespace GameGUI.Other
             index = Mathf.Clamp(index, 0, pagesCount - 1);
             bool changed = index != page;
             page = index;
-            gameObject.SetActive(pagesCount > 1);
             if (_previous != null) _previous.interactable = page > 0;
             if (_next != null) _next.interactable = page < pagesCount - 1;
             if (_label != null) _label.text = string.Format("{0} / {1}", page + 1, pagesCount);
