@@ -62,7 +62,7 @@ namespace GameGUI.ListView
 
         public void scrollOnStart()
         {
-            if (_scrollRect != null) _scrollRect.normalizedPosition = new Vector2(0, 1);
+            if (_scrollRect != null) _scrollRect.verticalNormalizedPosition = 1;
         }
 
         private void subscribe(IItemsListViewModel model, bool on)
