@@ -1,6 +1,5 @@
 using Core;
 using GameGUI;
-using SimpleFramework;
 using Platform;
 using System;
 using Data;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Core;
-using SimpleFramework;
 using Data.GameObjects;
 using Game.Mission;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Platform;
-using Scene;
 
 namespace Game.Quest
 {

@@ -1,6 +1,5 @@
 using System;
 using Core;
-using SimpleFramework;
 using Game.Battle;
 
 namespace Game.Quest

@@ -1,7 +1,6 @@
 using System;
 using Core;
 using Game.Battle;
-using SimpleFramework;
 
 namespace Game.Quest
 {

@@ -1,5 +1,4 @@
 using Core;
-using SimpleFramework;
 
 namespace Game.Quest
 {

@@ -1,4 +1,3 @@
-using SimpleFramework;
 using Core;
 
 namespace Game.Quest

@@ -1,6 +1,5 @@
 using Core;
 using Game.Battle;
-using SimpleFramework;
 
 namespace Game.Quest
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Data.GameObjects;
-using Data.GameObjects.GameEffects;
 using Core;
 using Game.Stat;
 using Server;

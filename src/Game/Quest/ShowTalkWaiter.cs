@@ -2,7 +2,6 @@ using System;
 using Core;
 using Game.Cameras;
 using GameGUI;
-using SceneObjects;
 
 namespace Game.Quest
 {

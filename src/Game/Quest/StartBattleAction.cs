@@ -1,5 +1,4 @@
 using Core;
-using SimpleFramework;
 using Game.Battle;
 using Data.GameObjects;
 using Game.Mission;

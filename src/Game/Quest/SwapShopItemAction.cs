@@ -3,7 +3,6 @@ using System.Linq;
 using Data;
 using Data.Settings;
 using GameGUI;
-using GameGUI.Dialogs;
 using GameGUI.Windows.PVPBuilding;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Core;
-using SimpleFramework;
 using System;
 using Game.Battle;
 

@@ -1,6 +1,5 @@
 using System;
 using Core;
-using SimpleFramework;
 using System.Collections.Generic;
 using Game.Battle;
 

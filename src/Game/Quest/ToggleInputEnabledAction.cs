@@ -1,7 +1,6 @@
 using Data;
 using Game.Cameras;
 using GameGUI;
-using GameGUI.Dialogs;
 using UnityEngine;
 
 namespace Game.Quest

@@ -1,4 +1,3 @@
-using SimpleFramework;
 using Platform;
 using System.Collections;
 using GameGUI;
