@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using Common;
-using I2.Loc;
 using System.Collections.Generic;
 
 namespace GameGUI
