@@ -53,7 +53,8 @@ namespace Platform
             else if (value is float || value is double)
             {
                 var d = Convert.ToDouble(value);
-                builder.Append(double.IsNaN(d) || double.IsInfinity(d) ? "null" : d.ToString("R", CultureInfo.InvariantCulture));
+                var text = value is float ? ((float)value).ToString("R", CultureInfo.InvariantCulture) : d.ToString("R", CultureInfo.InvariantCulture);
+                builder.Append(double.IsNaN(d) || double.IsInfinity(d) ? "null" : text);
             }
             else if (value is IConvertible && value.GetType().IsPrimitive || value is decimal)
                 builder.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
