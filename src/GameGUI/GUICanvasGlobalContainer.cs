@@ -1,4 +1,3 @@
-using Game.SceneObjects;
 using UnityEngine;
 
 namespace GameGUI {

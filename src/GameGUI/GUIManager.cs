@@ -135,8 +135,7 @@ namespace GameGUI
             dialog.onClosing += removeWindow;
             dialog.onClosed += v => removeWindow(dialog);
             dialog.onReadyOnce += v => _eventDispatcher.executeEvent("dialog_ready", v.name);
-            var guiDialog = dialog as GUIDialog;
-            if (guiDialog != null) guiDialog.onShow += onWindowShow;
+            dialog.onReady += v => onWindowShow(dialog);
             return window;
         }
 
@@ -146,7 +145,10 @@ namespace GameGUI
             return _windows.OfType<T>().ToList();
         }
 
-        private void onWindowShow(GUIDialog dialog)
+        /// <summary>
+        /// A window is ready each time it shows (it loads inactive).
+        /// </summary>
+        private void onWindowShow(IGUIDialog dialog)
         {
             _eventDispatcher.executeEvent("dialog_showed", dialog.name);
             int index = _windows.IndexOf(dialog);

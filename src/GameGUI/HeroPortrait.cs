@@ -2,7 +2,6 @@ using System;
 using Common;
 using Data;
 using Data.GameObjects;
-using Debug;
 using Game;
 using GameGUI.Widgets;
 using GameGUI.Windows.Gear;
