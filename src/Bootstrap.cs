@@ -5,7 +5,6 @@ using Game.Stat;
 using GameGUI;
 using GameGUI.Animations;
 using GameGUI.ScreenManagement;
-using GameGUI.ScreenManagement.ExportedProperties;
 using Platform;
 using UnityEngine.UI;
 using Platform.DebugStuff;
