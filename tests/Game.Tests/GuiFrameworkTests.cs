@@ -6,6 +6,7 @@ using GameGUI;
 using GameGUI.ListView;
 using GameGUI.ScreenManagement;
 using UnityEngine;
+
 using Xunit;
 
 namespace Game.Tests
@@ -42,6 +43,53 @@ namespace Game.Tests
             public void executeEventImmediately(string eventName, object parameter) { executeEvent(eventName, parameter); }
             public IDisposable addEventListener(string eventName, Action<object> handler) { return null; }
             public void removeEventListener(string eventName, Action<object> handler) { }
+        }
+
+        class Storage : IStorage
+        {
+            public string readText(string fileName)
+            {
+                return fileName == Core.Settings.SceneMapPath
+                    ? "{\"map\":{\"BattleScreen\":[{\"logic\":\"BattleScreen\",\"scenes\":[{\"scene\":\"arena_forest\",\"condition\":{\"arena_1\":\"\"}}]}]}}"
+                    : null;
+            }
+            public byte[] readFile(string fileName) { return null; }
+            public bool fileExists(string fileName) { return readText(fileName) != null; }
+        }
+
+        class Coroutines : IHomeThreadHelper
+        {
+            public readonly List<IEnumerator> started = new List<IEnumerator>();
+            public void execute(Action<object> action, object parameter = null) { action(parameter); }
+            public ICoroutineState executeCoroutine(IEnumerator coroutine, Action onDone = null) { started.Add(coroutine); return null; }
+            public void clean() { started.Clear(); }
+        }
+
+        [Fact]
+        public void screensStackAndGoBackPastSkippedScreens()
+        {
+            var settings = new Core.Settings(new Storage(), new Platform.JsonToDictionary(), new Platform.Json.JsonParser());
+            var events = new Events();
+            var mapper = new SceneMapper(settings, events, new Coroutines(), new Platform.Log.UnityLog());
+            var gui = new GUIManager(new Loader(), mapper, events);
+
+            mapper.setScreen("GlobalMapScreen");
+            gui.openScreen("sc_region_1");
+            gui.openScreen("BattleScreen", "arena_1");
+            Assert.Equal("arena_forest", mapper.currentScreen.environmentScene);
+            gui.openScreen("BoosterScreen");
+            Assert.Equal(new[] { "GlobalMapScreen", "sc_region_1", "BattleScreen", "BoosterScreen" }, gui.screenNamesStack);
+
+            gui.openPreviousScreen("BattleScreen");
+            Assert.Equal(2, gui.screenStackSize);
+            Assert.Equal("sc_region_1", mapper.currentScreen.logicScene);
+            Assert.Contains("SceneMapper.OnBeforeReplacingScene:sc_region_1", events.fired);
+
+            gui.openScreen("GlobalMapScreen", string.Empty, false);
+            Assert.Equal(new[] { "GlobalMapScreen", "GlobalMapScreen" }, gui.screenNamesStack);
+            mapper.onCheckSceneOpen += name => name != "GlobalMapScreen";
+            mapper.goBack(1);
+            Assert.Equal(2, gui.screenStackSize);
         }
 
         [Fact]
