@@ -1,11 +1,11 @@
 namespace Data.GameObjects
 {
     /// <summary>
-    /// Kind of quest: daily quests come back each day, achievements once.
+    /// Kind of quest: daily quests come back each day; the others are shown as achievements.
     /// </summary>
     public enum QuestType
     {
-        achievement,
+        main,
         daily
     }
 }
