@@ -64,8 +64,8 @@ namespace GameGUI
         public void registerScreen(GUIScreen screen)
         {
             _currentScreen = screen;
-            screen.onDestroy += s => _eventDispatcher.executeEvent("screen_closed", s.name);
-            screen.ifOrOnReadyOnce(() => _eventDispatcher.executeEvent("screen_ready", screen.name));
+            screen.onDestroy += s => _eventDispatcher.executeEvent(GlobalEventsName.ScreenClosed, s.name);
+            screen.ifOrOnReadyOnce(() => _eventDispatcher.executeEvent(GlobalEventsName.ScreenReady, screen.name));
 
             var callbacks = _screenCallbacks.Where(c => c.Key.IsInstanceOfType(screen)).ToList();
             _screenCallbacks.RemoveAll(callbacks.Contains);
@@ -134,7 +134,7 @@ namespace GameGUI
             _windows.Add(dialog);
             dialog.onClosing += removeWindow;
             dialog.onClosed += v => removeWindow(dialog);
-            dialog.onReadyOnce += v => _eventDispatcher.executeEvent("dialog_ready", v.name);
+            dialog.onReadyOnce += v => _eventDispatcher.executeEvent(GlobalEventsName.DialogReady, v.name);
             dialog.onReady += v => onWindowShow(dialog);
             return window;
         }
@@ -150,7 +150,7 @@ namespace GameGUI
         /// </summary>
         private void onWindowShow(IGUIDialog dialog)
         {
-            _eventDispatcher.executeEvent("dialog_showed", dialog.name);
+            _eventDispatcher.executeEvent(GlobalEventsName.DialogShowed, dialog.name);
             int index = _windows.IndexOf(dialog);
             if (index < 1 || !dialog.hidePrevious) return;
             var previous = _windows[index - 1];
@@ -170,10 +170,10 @@ namespace GameGUI
                 _hiddenBy.Remove(dialog);
                 if (previous.isLoaded() && _windows.Contains(previous)) previous.show();
             }
-            _eventDispatcher.executeEvent("dialog_closed", dialog.name);
+            _eventDispatcher.executeEvent(GlobalEventsName.DialogClosed, dialog.name);
             if (currentWindow == null)
             {
-                _eventDispatcher.executeEvent("no_dialogs_opened", null);
+                _eventDispatcher.executeEvent(GlobalEventsName.NoDialogsOpened, null);
                 tryShowQueued();
             }
         }

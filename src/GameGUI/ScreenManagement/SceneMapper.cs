@@ -17,8 +17,6 @@ namespace GameGUI.ScreenManagement
     public class SceneMapper : IScreenManager
     {
         private const string LogTag = "SceneMapper";
-        public const string ScenesLoaded = "SceneMapper.ScenesLoaded";
-        public const string OnBeforeReplacingScene = "SceneMapper.OnBeforeReplacingScene";
 
         private readonly ISettings _settings;
         private readonly IEventDispatcher _eventDispatcher;
@@ -76,7 +74,7 @@ namespace GameGUI.ScreenManagement
 
         private bool canOpen(string screenName)
         {
-            _eventDispatcher.executeEvent("try_open_screen", screenName);
+            _eventDispatcher.executeEvent(GlobalEventsName.TryOpenScreen, screenName);
             if (onCheckSceneOpen == null) return true;
             foreach (Func<string, bool> check in onCheckSceneOpen.GetInvocationList())
             {
@@ -100,7 +98,7 @@ namespace GameGUI.ScreenManagement
 
         private void load(ScreenInstanceData data)
         {
-            _eventDispatcher.executeEventImmediately(OnBeforeReplacingScene, data.name);
+            _eventDispatcher.executeEventImmediately(GlobalEventsName.OnBeforeReplacingScene, data.name);
             _homeThread.executeCoroutine(loadScenes(null, data.scenes.ToArray(), true, data.name));
         }
 
@@ -116,7 +114,7 @@ namespace GameGUI.ScreenManagement
                 _log.LogFormat(LogTag, "loading scene '{0}' for '{1}'", scenes[i], screenName);
                 yield return SceneManager.LoadSceneAsync(scenes[i], single && i == 0 ? LoadSceneMode.Single : LoadSceneMode.Additive);
             }
-            _eventDispatcher.executeEvent(ScenesLoaded, screenName);
+            _eventDispatcher.executeEvent(GlobalEventsName.ScenesLoaded, screenName);
         }
 
         /// <summary>
