@@ -123,6 +123,7 @@ namespace GameGUI
                 var item = _items[i];
                 _items.RemoveAt(i);
                 item.Clear();
+                if (item.Rect != null) item.Rect.gameObject.SetActive(false);
                 if (_onItemRemoved != null) _onItemRemoved(item);
             }
         }
@@ -131,6 +132,7 @@ namespace GameGUI
         {
             var rect = item.Rect;
             if (rect == null) return;
+            rect.gameObject.SetActive(true);
             var size = rect.rect.size;
             int row = index / _itemsInRow, column = index % _itemsInRow;
             Vector2 position;
