@@ -37,6 +37,7 @@ namespace GameGUI
         protected readonly int _itemsInRow;
         protected readonly CarouselType _type;
         protected readonly List<ICarouselItem<T>> _items = new List<ICarouselItem<T>>();
+        private readonly List<ICarouselItem<T>> _spare = new List<ICarouselItem<T>>();
         protected List<T> _data = new List<T>();
 
         /// <summary>
@@ -104,7 +105,12 @@ namespace GameGUI
         {
             for (int i = 0; i < _data.Count; i++)
             {
-                if (i >= _items.Count)
+                if (i >= _items.Count && _spare.Count > 0)
+                {
+                    _items.Add(_spare[_spare.Count - 1]);
+                    _spare.RemoveAt(_spare.Count - 1);
+                }
+                else if (i >= _items.Count)
                 {
                     var item = _factory.Create(_scroller != null ? _scroller.Content : null);
                     _items.Add(item);
@@ -124,6 +130,7 @@ namespace GameGUI
                 _items.RemoveAt(i);
                 item.Clear();
                 if (item.Rect != null) item.Rect.gameObject.SetActive(false);
+                _spare.Add(item);
                 if (_onItemRemoved != null) _onItemRemoved(item);
             }
         }
