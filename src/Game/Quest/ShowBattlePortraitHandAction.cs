@@ -62,7 +62,7 @@ namespace Game.Quest
 
             var healthPanel = Platform.SceneUtils.objectOfType<HeroesHealthPanel>();
             // Any side other than Hero is treated as Monster.
-            _battlePortraits = healthPanel.getBattlePortraits(data.side == global::Data.GameObjects.HeroSide.Hero ? global::Data.GameObjects.HeroSide.Hero : global::Data.GameObjects.HeroSide.Monster);
+            _battlePortraits = healthPanel.getBattlePortraits(data.side == global::Data.GameObjects.HeroSide.Player ? global::Data.GameObjects.HeroSide.Player : global::Data.GameObjects.HeroSide.Enemy);
 
             _eventDispatcher.addEventListener("hand_remove", onTutorialHandRemove);
             
@@ -98,7 +98,7 @@ namespace Game.Quest
 
                 // On the hero side the portrait must also be active; monster portraits skip this
                 // check.
-                if (data.side == global::Data.GameObjects.HeroSide.Hero && !portrait.isPortraitActive)
+                if (data.side == global::Data.GameObjects.HeroSide.Player && !portrait.isPortraitActive)
                 {
                     continue;
                 }
@@ -126,7 +126,7 @@ namespace Game.Quest
         
         private void  onSetIsPortraitActive(BattlePortrait portrait, bool isActive)
         {
-            if (data.side == global::Data.GameObjects.HeroSide.Hero && isActive == false)
+            if (data.side == global::Data.GameObjects.HeroSide.Player && isActive == false)
                 currentPortraitStateChanged();
         }
         

@@ -120,7 +120,7 @@ namespace Game.Quest
                 {
                     // Portrait objects are found by name prefix "HeroPortrait_" plus the hero id.
                     string heroPortraitPrefix = string.Format("{0}{1}", "HeroPortrait_", availableHeroes[heroIndex].id);
-                    UnityEngine.Transform heroPortrait = SceneUtils.findChild(SceneObjects.SceneObjectInstance<GUICanvasGlobalContainer>.instance.transform, containsString: delegate (UnityEngine.Transform item)
+                    UnityEngine.Transform heroPortrait = SceneUtils.findChild(SceneObjects.SceneObjectInstance<GUICanvasGlobalContainer>.instance.transform, predicate: delegate (UnityEngine.Transform item)
                     {
                         return item.name.StartsWith(heroPortraitPrefix);
                     });
