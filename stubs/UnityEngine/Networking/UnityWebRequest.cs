@@ -27,20 +27,28 @@ namespace UnityEngine.Networking
         public bool isDone { get; internal set; }
         public byte[] data => _data;
         public string text => _data == null ? null : Encoding.UTF8.GetString(_data);
-        internal virtual void received(byte[] body) { _data = body; }
+        internal virtual void received(byte[] body, long code) { _data = body; }
         public void Dispose() { }
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
-    /// <summary>Keeps the downloaded bytes; the bundle made of them is a placeholder bundle named after the URL.</summary>
+    /// <summary>A bundle downloaded with success is a placeholder bundle named after the URL's file; a versioned one is then cached.</summary>
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
     {
         readonly string _url;
+        readonly uint? _version;
+        bool _ok;
         AssetBundle _bundle;
         public DownloadHandlerAssetBundle(string url, uint crc) { _url = url; }
-        public DownloadHandlerAssetBundle(string url, uint version, uint crc) { _url = url; }
-        public AssetBundle assetBundle => _bundle ?? (_bundle = isDone && _data != null ? new AssetBundle(System.IO.Path.GetFileNameWithoutExtension(new Uri(_url).AbsolutePath)) : null);
+        public DownloadHandlerAssetBundle(string url, uint version, uint crc) { _url = url; _version = version; }
+        internal override void received(byte[] body, long code)
+        {
+            base.received(body, code);
+            _ok = code < 400;
+            if (_ok && _version.HasValue) Caching.markCached(_url, (int)_version.Value, body.Length);
+        }
+        public AssetBundle assetBundle => _bundle ?? (_bundle = isDone && _ok ? new AssetBundle(System.IO.Path.GetFileNameWithoutExtension(new Uri(_url).AbsolutePath)) : null);
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -50,11 +58,10 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbHEAD = "HEAD", kHttpVerbDELETE = "DELETE";
+        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST";
         static readonly HttpClient Client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
         readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
-        readonly Dictionary<string, string> _responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         System.Threading.CancellationTokenSource _cancel;
         UnityWebRequestAsyncOperation _op;
         volatile bool _done;
@@ -72,8 +79,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         /// <summary>Seconds; 0 waits for ever.</summary>
         public int timeout { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
         public bool isDone => _done;
         public string error { get; private set; }
         public bool isNetworkError => _done && error != null && responseCode == 0;
@@ -82,7 +87,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public ulong downloadedBytes => (ulong)System.Threading.Interlocked.Read(ref _received);
         public float downloadProgress => _done ? 1f : _expected > 0 ? (float)downloadedBytes / _expected : _expected == 0 ? 0.5f : -1f;
-        public float uploadProgress => uploadHandler == null || _received > 0 || _done ? 1f : 0f;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         public static UnityWebRequest Post(string uri, WWWForm formData)
@@ -97,8 +101,6 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) { _headers[name] = value; }
         public string GetRequestHeader(string name) => _headers.TryGetValue(name, out var v) ? v : null;
-        public string GetResponseHeader(string name) => _responseHeaders.TryGetValue(name, out var v) ? v : null;
-        public Dictionary<string, string> GetResponseHeaders() => _done ? new Dictionary<string, string>(_responseHeaders) : null;
 
         public UnityWebRequestAsyncOperation Send() => SendWebRequest();
 
@@ -132,8 +134,6 @@ namespace UnityEngine.Networking
                             msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                     using (var resp = await Client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead, _cancel.Token))
                     {
-                        foreach (var h in resp.Headers) _responseHeaders[h.Key] = string.Join(", ", h.Value);
-                        foreach (var h in resp.Content.Headers) _responseHeaders[h.Key] = string.Join(", ", h.Value);
                         _expected = resp.Content.Headers.ContentLength ?? -1;
                         var buffer = new System.IO.MemoryStream();
                         using (var stream = await resp.Content.ReadAsStreamAsync(_cancel.Token))
@@ -145,7 +145,7 @@ namespace UnityEngine.Networking
                         }
                         responseCode = (long)resp.StatusCode;
                         if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase;
-                        downloadHandler?.received(buffer.ToArray());
+                        downloadHandler?.received(buffer.ToArray(), responseCode);
                     }
                 }
             }
@@ -160,8 +160,8 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             if (!_done) _cancel?.Cancel();
-            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
-            if (disposeUploadHandlerOnDispose) uploadHandler?.Dispose();
+            downloadHandler?.Dispose();
+            uploadHandler?.Dispose();
         }
     }
 }
