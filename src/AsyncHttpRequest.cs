@@ -114,7 +114,7 @@ public class AsyncHttpRequest
 		return string.Join (separator, strings);
 	}
 
-	public static AsyncHttpRequest makeRequest(string url, Fields fields, bool isGetMethod, System.Action<AsyncHttpRequest, int, string> callback)
+	public static AsyncHttpRequest makeRequest(string url, Fields fields, bool isGetMethod, System.Action<AsyncHttpRequest, int, string> callback = null)
 	{
 		var postMethodName = fields == null ? string.Empty : serializeFields(fields);
 		var method = (isGetMethod ? AsyncHttpRequest.Method.GET : AsyncHttpRequest.Method.POST);

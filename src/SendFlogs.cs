@@ -15,6 +15,13 @@ public static class Flogs
 {
   private const string SenderName = "FlogsSender";
 
+  public enum Type { Error }
+
+  public static void SendToFlog(Type type, string errorType, params string[] additionalData)
+  {
+    SendErrorToFlog(errorType, additionalData);
+  }
+
   public static void SendErrorToFlog(string errorType, params string[] additionalData)
   {
     IPlatformStuff platformStuff = TheGame.ioc.getClass<IPlatformStuff>();

@@ -8,6 +8,7 @@ public class WaitForSignal : ICoroutineInstruction
     }
     
     public bool ready { get; private set; }
+    public bool completed { get { return ready; } }
 }
 
 public class WaitForCondition : ICoroutineInstruction

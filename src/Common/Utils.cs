@@ -68,6 +68,11 @@ namespace Common
 			return DateTime.UtcNow;
 		}
 
+		public static long unixTimestampUTC()
+		{
+			return dateTimeToUnixTimeStamp(DateTime.UtcNow);
+		}
+
 		public static long dateTimeToUnixTimeStamp(this DateTime dateTime)
 		{
 			// Fractions of a second are cut off toward zero.
@@ -277,7 +282,7 @@ namespace Common
 			}
 		}
 
-		public static void copyStreamTo(Stream input, Stream output)
+		public static void copyStreamTo(this Stream input, Stream output)
 		{
 			// Copies until Read returns 0; neither stream is flushed or closed here.
 			byte[] buffer = new byte[16 * 1024]; // Fairly arbitrary size

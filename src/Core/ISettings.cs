@@ -14,6 +14,10 @@ namespace Core
         ServiceSettings serviceSettings { get; }
         PiratesServerSettings serverConfigurations { get; }
         PiratesServerSettings.Configuration serverConfiguration { get; set; }
+        string serverURL { get; set; }
+        string[] additionalServersUrl { get; set; }
+        PiratesServerSettings getServerSettings();
+        PiratesServerSettings.Configuration getFirstConfiguration();
         SceneMap sceneMap { get; }
         Dictionary<string, string> loadingLabels { get; }
 

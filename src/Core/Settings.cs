@@ -4,6 +4,7 @@ using Platform;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Common;
 
 namespace Core
@@ -74,6 +75,18 @@ namespace Core
 		}
 
 		public PiratesServerSettings.Configuration serverConfiguration { get; set; }
+		public string serverURL { get; set; }
+		public string[] additionalServersUrl { get; set; }
+
+		public PiratesServerSettings getServerSettings()
+		{
+			return serverConfigurations;
+		}
+
+		public PiratesServerSettings.Configuration getFirstConfiguration()
+		{
+			return serverConfigurations.configurations.Values.First();
+		}
 
 		public SceneMap sceneMap
 		{

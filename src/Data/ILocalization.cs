@@ -9,6 +9,10 @@ namespace Data
     public interface ILocalization
     {
         event Action onUpdated;
+        /// <summary>
+        /// The current locale, e.g. en_US.
+        /// </summary>
+        string key { get; }
 
         Dictionary<string, string> localesByPath(string keyPath);
         /// <summary>

@@ -32,6 +32,7 @@ namespace Data
         private readonly string _defaultLocale;
 
         public event Action onUpdated;
+        public string key { get { return _currentLocale; } }
 
         /// <summary>
         /// Keyed by locale name. Values stay as parsed objects and are turned into strings only

@@ -510,12 +510,13 @@ namespace Game
 			}
 			else
 				currentConfiguration = _settings.getFirstConfiguration ();
+			_settings.serverConfiguration = currentConfiguration;
 
 			string fileListLink = currentConfiguration.dataServerURL + VersionsFilePath;
 
 			var serverId = currentConfiguration.serverId;
 
-			client.get (currentConfiguration.lobbyServerURL+"config/" + serverId);
+			yield return client.get (currentConfiguration.lobbyServerURL+"config/" + serverId);
 
 			if (!client.waitDone())
 			{
@@ -533,7 +534,7 @@ namespace Game
 			var configPath = client.getResult ()["config"].ToString ();
 			_log.LogErrorFormat (LogTag, "configPath {0}", configPath);
 
-			client.get (configPath);
+			yield return client.get (configPath);
 
 			if (!client.waitDone())
 			{
@@ -562,7 +563,7 @@ namespace Game
 			currentConfiguration.lobbyServerURL = currentConfiguration.lobbyServerURL+"/";
 			_settings.serverURL = currentConfiguration.mainServerUrl;
 			_settings.additionalServersUrl = currentConfiguration.additionalServersUrl;
-			client.get (currentConfiguration.lobbyServerURL+"settings/" + serverId);
+			yield return client.get (currentConfiguration.lobbyServerURL+"settings/" + serverId);
 
 			if (!client.waitDone())
 			{
@@ -660,7 +661,7 @@ namespace Game
 				// downloadDataTask.
 				var bulkDownloaderTask = new Server.Auxiliary.BulkDownloaderTask (fileList, "XXX");
 				var bulkDownloadClient = (IJsonHttpClient)_jsonHttpClientFactory.create ();
-				bulkDownloadClient.get (bulkDownloaderTask.url);
+				yield return bulkDownloadClient.get (bulkDownloaderTask.url);
 
 				var timeout = (IWaitWithTimeout)bulkDownloadClient;
 				if (!timeout.waitDone()) {
@@ -695,7 +696,7 @@ namespace Game
 
 				IResourceVerifier verifier = (IResourceVerifier)TheGame.ioc.create(typeof(IResourceVerifier));
 				verifier.initByJsonString(bulkDownloadClient.textResult, resourceSources, resourceSourceFilePaths, filterPath, resourceSourcesDefaults, defaultFile, resourceSourceHttpHeaders);
-				verifier.onDone = (x) => { downloadDataTask.signal(); };
+				verifier.onDone = (x) => { _filteredFiles = x; downloadDataTask.signal(); };
 				// A verification error shows a fatal dialog but never signals downloadDataTask, so
 				// the wait loop below keeps spinning until the player restarts.
 				verifier.onError = (x) => { Flogs.SendToFlog(Flogs.Type.Error, "ResourceDownload", new []{ "ResourceDownload", x } ); onResourceCheckFailed(); };
@@ -749,7 +750,7 @@ namespace Game
 
 			// Runs before reloadData so that libraries never read dictionary files the server no
 			// longer lists. _filteredFiles must be non-null here.
-			removeObsoleteFiles(defaultDict, abTestPath);
+			removeObsoleteFiles(DataPathOnServer, abTestPath ?? DataPathOnServer);
 
 			if(abTestPath != null)
 			{
@@ -990,7 +991,7 @@ namespace Game
 				if (_effects != null)
 				{
 					var waitFader = new WaitForSignal();
-					_effects.hideFaders(callback: () => { waitFader.signal(); });
+					_effects.hideFaders(onFadeOut: () => { waitFader.signal(); });
 					yield return waitFader;
 				}
 					
@@ -1344,7 +1345,7 @@ namespace Game
 		{
 			// The screen switches behind a closed fader. The splash screen is kept if a bundle
 			// download is still running.
-			_gameEffects.showFader(false, callback: () =>
+			_gameEffects.showFader(false, onFadeIn: () =>
 			{
 				_screenManager.setScreen(regionMissionId, string.Empty);
 				
@@ -1362,7 +1363,7 @@ namespace Game
 			if(_effects == null)
 				return null;
 			var wait = new WaitForSignal();
-			_effects.showFader(true, callback: wait.signal);
+			_effects.showFader(true, onFadeIn: wait.signal);
 			return wait;
 		}
 

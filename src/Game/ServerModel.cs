@@ -30,7 +30,7 @@ namespace Game
     public class ServerModel: IServerModel, IDisposable
     {
         private const string LogTag = "LogTag";
-        protected readonly IServer _server;
+        protected IServer _server;
         protected readonly ServerMessageRouter<ServerMessageHandler> _messageRouter;
         private readonly ServerMessageRouter<UserStateHandlerAttribute> _userStateHandlers;
 
@@ -39,6 +39,27 @@ namespace Game
         private readonly Dictionary<string, List<Action<string, Dictionary<string, object>>>> _beforeUserStateTracking =
                 new Dictionary<string, List<Action<string, Dictionary<string, object>>>>();
         private readonly bool _ignoreMergeCommand;
+
+        /// <summary>
+        /// The names the subclasses send through; all are the one server.
+        /// </summary>
+        protected IServer Server { get { return _server; } }
+        protected IServer server { get { return _server; } }
+        protected IServer bbt { get { return _server; } }
+        protected IServer commandSender { get { return _server; } }
+
+        protected void sendMessage(Data.Server.SMBase message, Action<ServerAnswer> callback = null)
+        {
+            if (callback == null)
+                _server.sendMessage(message);
+            else
+                _server.sendMessage(message, callback);
+        }
+
+        protected void sendImportantMessage(Data.Server.SMBase message)
+        {
+            _server.sendImportantMessage(message);
+        }
 
         public event Action<Dictionary<string, object>> onBeforeStateChanged;
         public event Action<Dictionary<string, object>> onAfterStateChanged;

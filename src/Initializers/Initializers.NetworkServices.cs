@@ -23,6 +23,7 @@ namespace Initializers
             ioc.register<ISmartFactory<IBulkDownload>, SmartFactory<IBulkDownload, BulkDownload>>();
             ioc.register<ISmartFactory<IBulkDownloadTaskDownloader>, SmartFactory<IBulkDownloadTaskDownloader, BulkDownloadTaskDownloader>>();
             ioc.register<ISmartFactory<IJsonHttpClient>, SmartFactory<IJsonHttpClient, JsonHttpClient>>();
+            ioc.register<IResourceVerifier, ResourceVerifier>();
         }
     }
 }

@@ -8,6 +8,7 @@ namespace Platform {
     /// </summary>
     public interface IResourceManager {
         string error { get; }
+        global::AssetBundles.BundlesContext bundleContext { get; set; }
         T getResource<T>(string path) where T : Object;
         ICoroutineResult<object> getResourceAsync(string path);
         bool checkBundle(string bundlePath, int version);

@@ -37,6 +37,7 @@ namespace Platform
 
         public string lastLoadedBundlePath { get; private set; }
         public string error { get; private set; } 
+        public global::AssetBundles.BundlesContext bundleContext { get; set; }
 
         /// <summary>
         /// The component is found lazily on first use and cached. If no instance exists in the

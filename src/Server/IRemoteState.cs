@@ -6,5 +6,9 @@ namespace Server {
         void connect(string hostWithPort);
         void connect(string host, int port);
         void shutdown();
+        /// <summary>
+        /// Tells the tool which user, on which server path, this client plays.
+        /// </summary>
+        void monitor(string userId, string path);
     }
 }

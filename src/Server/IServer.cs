@@ -20,6 +20,17 @@ namespace Server {
         string authToken { get; }
 
         void socialAuthentication(Action<SocialApplication> onDone, Action<string> onError);
+        void socialApplication(Action<SocialApplication> onDone, Action<string> onError);
+        /// <summary>
+        /// The lobby path the servers' addresses are asked under; empty gives the default.
+        /// </summary>
+        void reconnectPath(string path);
+        int connectionTimeout { get; set; }
+        void requestPing();
+        /// <summary>
+        /// Signs every server in with the credentials and connects them.
+        /// </summary>
+        void authenticate(XConnection.CredentialsInfo credentials);
         void connect();
         void close();
         void shutdown();

@@ -7,6 +7,10 @@ namespace Server {
         /// </summary>
         void updateOffsets(TimeSpan serverUTC0TimeOffset, TimeSpan clientUTC0TimeOffset);
         void updateKnownServerTime(long serverTime);
+        /// <summary>
+        /// Starts the clock drift over from one server timestamp.
+        /// </summary>
+        void initServerTimestamp(long serverTime);
         DateTime convertServerToClientTime(long serverTime);
         DateTime now { get; }
         long nowTimestamp { get; }

@@ -11,7 +11,6 @@ using Platform.SocialStuff;
 using Server.Rpc;
 using Thirdparty;
 using UnityEngine;
-using Zenject;
 using Core;
 
 
@@ -282,6 +281,36 @@ namespace Server
             _homeThread.executeCoroutine(socialAuthenticationCoroutine(onDone, onError));
         }
 
+        public void socialApplication(Action<SocialApplication> onDone, Action<string> onError)
+        {
+            socialAuthentication(onDone, onError);
+        }
+
+        /// <summary>
+        /// Milliseconds the sign-in waits for the platform's social provider.
+        /// </summary>
+        public int connectionTimeout { get; set; }
+
+        public void reconnectPath(string path)
+        {
+            allServers(server => { server.reconnectPath = path; });
+        }
+
+        /// <summary>
+        /// Pings the main server when it is connected.
+        /// </summary>
+        public void requestPing()
+        {
+            if (isMainServerActive())
+                sendMessage(new Data.Server.Game.SMPing());
+        }
+
+        public void authenticate(XConnection.CredentialsInfo credentials)
+        {
+            allServers(server => { server.init(credentials.mac); });
+            connect();
+        }
+
         /// <summary>
         /// Gathers device, platform, push and partner details, registers through the RPC context,
         /// then stores the token and server time offsets. Only after that does it pass the token to
@@ -337,6 +366,7 @@ namespace Server
             // This overrides the earlier "IOS" value, so Android is always the value sent.
             environment = "Android";
 
+            yield return _socialAuthentication.waitForAuthentication(connectionTimeout);
             // Without server authentication data, socialId, nickname and the Play Services token
             // stay null.
             if (_socialAuthentication.serverAuthenticationData != null)

@@ -8,12 +8,6 @@ using Data.Settings;
 
 namespace Server
 {
-	public enum ServerType
-	{
-		user = 0,
-		clash,
-	}
-
 	/// <summary>
 	/// Client for one game server of the given ServerType. It resolves the address through the
 	/// lobby, connects, authenticates, and routes replies back to the callbacks of the requests
@@ -73,6 +67,10 @@ namespace Server
 			}
 		}
 
+		/// <summary>
+		/// The lobby path the server's address is asked under; empty gives mcore/server/backend.
+		/// </summary>
+		public string reconnectPath;
 		public readonly ServerType type;
 		public readonly string SubTag;
 		public readonly bool isMainServer;
@@ -468,8 +466,8 @@ namespace Server
 		private AsyncHttpRequest makeConnectToLobbyRequest()
 		{
 			var uid = _userIdentification.getUserId();
-			var getRequest = string.Format("{0}/mcore/server/backend/{2}?uid={1}", _settings.serverConfiguration.lobbyServer,
-			                               uid, type);
+			var getRequest = string.Format("{0}/{3}/{2}?uid={1}", _settings.serverConfiguration.lobbyServer,
+			                               uid, type, string.IsNullOrEmpty(reconnectPath) ? "mcore/server/backend" : reconnectPath);
 			var request = new AsyncHttpRequest(AsyncHttpRequest.Method.GET, getRequest) {
 				callback = lobbyAnswer
 			};
@@ -520,7 +518,7 @@ namespace Server
 			auth.instance = INSTANCE_ID.ToString();
 			auth.mobile = 1;
 			// Only the user server is flagged as main in the authentication extra.
-			auth.main = type == ServerType.user ? 1 : 0;
+			auth.main = isMainServer ? 1 : 0;
 
 			_connection.authenticate(_connectionParameters.id, _authToken, auth);
 		}

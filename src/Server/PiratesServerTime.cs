@@ -1,7 +1,6 @@
 using Core;
 using Common;
 using System;
-using Zenject;
 
 namespace Server
 {
@@ -40,6 +39,12 @@ namespace Server
                 // 15, then a further 30 gives 22.5.
                 _clientServerDiff = (_clientServerDiff + newDiff) / 2;
             }
+        }
+
+        public void initServerTimestamp(long serverTime)
+        {
+            _clientServerDiff = 0;
+            updateKnownServerTime(serverTime);
         }
 
         public DateTime convertServerToClientTime(long serverTime)

@@ -164,6 +164,11 @@ namespace Server
 			_client.send(Encoding.UTF8.GetBytes(data));
 		}
 
+		public void monitor(string userId, string path)
+		{
+			put(new Dictionary<string, object> { {"cmd", "monitor"}, {"userId", userId}, {"path", path} });
+		}
+
 		void sendPing()
 		{
 			var request = new Dictionary<string, object>

@@ -6,8 +6,6 @@ using System;
 using System.Collections.Generic;
 using Common;
 using UnityEngine.SceneManagement;
-using Client.Native.MacOS.Purchase;
-using Game.Native;
 
 namespace Server
 {

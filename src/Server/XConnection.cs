@@ -33,6 +33,26 @@ namespace Server
     public class XConnection : IXConnection, IDisposable
     {
         private const string LogTag = "XConnection";
+
+        /// <summary>
+        /// What the lobby's sign-in gives the game servers; mac is the token sent in SYN.
+        /// </summary>
+        public class CredentialsInfo
+        {
+            public readonly long userId;
+            public readonly string mac, noncestr, timestamp, userType;
+            public readonly bool subscriptionAvailable;
+
+            public CredentialsInfo(long userId, string mac, string noncestr, string timestamp, string userType, bool subscriptionAvailable)
+            {
+                this.userId = userId;
+                this.mac = mac;
+                this.noncestr = noncestr;
+                this.timestamp = timestamp;
+                this.userType = userType;
+                this.subscriptionAvailable = subscriptionAvailable;
+            }
+        }
         /// <summary>
         /// Splits a buffer holding several frames: each match runs from one "digits&gt;" prefix up
         /// to the next one or the end of the input.
@@ -215,7 +235,7 @@ namespace Server
             put(packet);
         }
 
-        public void sendMessage(Data.Server.SMBase message, bool isGroup)
+        public void sendMessage(Data.Server.SMBase message, bool isGroup = false)
         {
             send(message, isGroup);
         }

@@ -73,6 +73,11 @@ namespace Data.Settings
             }
         }
 
+        public void load(System.Collections.Generic.Dictionary<string, object> settings)
+        {
+            remote = Common.MergeObjectUtility.mergeTo(settings, remote);
+        }
+
         public void save()
         {
             save(settings);

@@ -12,5 +12,9 @@ namespace Data.Settings
 
         void save();
         void initRemote(bool profileVisible, bool profileSearchLock);
+        /// <summary>
+        /// Takes the settings the lobby sends onto the remote settings.
+        /// </summary>
+        void load(System.Collections.Generic.Dictionary<string, object> settings);
     }
 }

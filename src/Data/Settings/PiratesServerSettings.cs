@@ -14,6 +14,20 @@ namespace Data.Settings
             public string resourceRevisions;
             public string resourceChecksums;
             public string statProjectName;
+            public string serverId;
+            public string mainServerUrl;
+            public string[] additionalServersUrl;
+            public string lobbyServerURL { get { return lobbyServer; } set { lobbyServer = value; } }
+            public string dataServerURL { get { return fileServer; } set { fileServer = value; } }
+            /// <summary>
+            /// A locally set main server URL overrides the one the lobby's config names.
+            /// </summary>
+            public bool existOverride { get { return !string.IsNullOrEmpty(mainServerUrl); } }
+
+            public Configuration clone()
+            {
+                return (Configuration)MemberwiseClone();
+            }
 
             public override string ToString()
             {
@@ -29,5 +43,7 @@ namespace Data.Settings
         public Dictionary<string, string> resourcesBaseFolders;
         public Dictionary<string, Configuration> configurations;
         public string routerUrl;
+        public string abTestServerURL;
+        public Dictionary<string, Configuration> servers { get { return configurations; } }
     }
 }

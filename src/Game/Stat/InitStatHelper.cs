@@ -25,7 +25,9 @@ namespace Game.Stat
             run_step_client_scene,
             run_step_client_partner_received,
             run_step_client_quit,
-            run_step_client_ban
+            run_step_client_ban,
+            run_step_client_check,
+            run_step_server_time
         }
         private static LazyInjection<IStat> _stat = new LazyInjection<IStat>();
         private static LazyInjection<IApplicationBehaviour> _applicationBehaviour = new LazyInjection<IApplicationBehaviour>();

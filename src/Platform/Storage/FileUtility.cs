@@ -35,6 +35,10 @@ namespace Platform.Storage {
             return left + PathSeparator + right;
         }
 
+        public static string combinePaths(string left, string right) {
+            return combinePath(left, right);
+        }
+
         // removes last extension of path if it exists
         public static string withoutExtension(this string sourcePath) {
             // A dot in a folder name also counts: "a.b/file" gives "a".

@@ -9,9 +9,16 @@ namespace Server.Auxiliary
 		public string serverBaseDirectory;
 		public int fileRevision;
 		public int fileSize;
+		public string url;
 
 		public BulkDownloaderTask()
 		{
+		}
+
+		public BulkDownloaderTask(string url, string fileName)
+		{
+			this.url = url;
+			this.fileName = fileName;
 		}
 
 		public BulkDownloaderTask(BulkDownloaderTask task)

@@ -7,7 +7,7 @@ namespace Server.Auxiliary {
 	/// JSON wrapper over the HTTP client. It exposes the last status and parsed body, and reports
 	/// errors with a server-supplied code when the error body provides one.
 	/// </summary>
-	public class JsonHttpClient : IJsonHttpClient{
+	public class JsonHttpClient : IJsonHttpClient, ICoroutineInstruction {
 		private const string LogTag = "JsonHttpClient";
 
 		public JsonHttpClient(IHomeThreadHelper homeThread, IAsyncHttpClient httpClient, IJsonToDictionary serializer, ILog log) {
@@ -26,12 +26,32 @@ namespace Server.Auxiliary {
 		/// </summary>
 		public bool hasGoodResult { get { return resultCode >= 200 && resultCode < 300 && result != null; } }
 
+		public string textResult { get; private set; }
+		public bool hasResult { get { return !string.IsNullOrEmpty(textResult); } }
+		public string errorDetails { get; private set; }
+		/// <summary>
+		/// The last request ended without a 2xx reply; waitDone gives false then.
+		/// </summary>
+		public bool timeout { get { return resultCode < 200 || resultCode > 299; } }
+		public bool ready { get { return _state == null || _state.ready; } }
+
+		/// <summary>
+		/// No HTTP status came back: the server could not be reached or did not answer in time.
+		/// </summary>
+		public bool isConnectionError() {
+			return resultCode == 0;
+		}
+
+		public Dictionary<string, object> getResult() {
+			return result;
+		}
+
 		public ICoroutineInstruction get(string url, IEnumerable<KeyValuePair<string, string>> fields = null) {
-			return _homeThread.executeCoroutine(send(true, url, fields));
+			return _state = _homeThread.executeCoroutine(send(true, url, fields));
 		}
 
 		public ICoroutineInstruction post(string url, IEnumerable<KeyValuePair<string, string>> fields = null) {
-			return _homeThread.executeCoroutine(send(false, url, fields));
+			return _state = _homeThread.executeCoroutine(send(false, url, fields));
 		}
 
 		public void get(string url, IEnumerable<KeyValuePair<string, string>> fields, Action<Dictionary<string, object>> onDone,
@@ -50,6 +70,8 @@ namespace Server.Auxiliary {
 			_log.LogFormat(LogTag, "URL: {0}\nBody:\n {1}", request.url, request.body);
 			yield return _httpClient.sendAsync(request);
 			resultCode = request.resultStatusCode;
+			textResult = request.resultBody;
+			errorDetails = string.Format("{0} {1}", resultCode, request.resultBody);
 			_log.LogFormat(LogTag, "Result code: {0}\nBody: {1}", request.resultStatusCode, request.resultBody);
 			// For a non-2xx status, a "code" in the error body replaces the HTTP status passed to
 			// onError.
@@ -94,5 +116,6 @@ namespace Server.Auxiliary {
 		private readonly IAsyncHttpClient _httpClient;
 		private readonly IJsonToDictionary _serializer;
 		private readonly ILog _log;
+		private ICoroutineState _state;
 	}
 }

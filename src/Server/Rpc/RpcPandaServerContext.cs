@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using Common;
 using Core;
 using Data.Settings;
-using Game.Bridge;
-using JetBrains.Annotations;
-using SimpleJson;
 
 namespace Server.Rpc
 {	
@@ -37,6 +34,14 @@ namespace Server.Rpc
 		public long banExpireAt = default(long);
 		public bool banIsPermanent = default(bool);
 		public string banReason = default(string);
+		public string activePath, noncestr, timestamp, userType, modelsInfo, layerNames, encryptKey;
+		public string abTestPath { get { return abTestPrefix; } }
+		public string userBanReason { get { return banReason; } }
+		public string mac { get { return auth; } }
+		/// <summary>
+		/// The lobby's "now", in unix seconds.
+		/// </summary>
+		public long time { get { return nowdate == null ? 0 : Convert.ToInt64(nowdate); } }
 	}
 
 	/// <summary>
