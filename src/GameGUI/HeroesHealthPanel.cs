@@ -365,7 +365,7 @@ namespace GameGUI
 			}
 		}
 
-		public void updateHealth(int id, float newValue, Damage damage, bool isDeath, float heal)
+		public void updateHealth(int id, float newValue, Damage damage, bool isDeath, float heal = 0)
 		{
 			// Nothing is shown when there is neither damage nor healing.
 			if ((damage.fullDamage == 0) && heal == 0)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Game;
 using Data.GameObjects;
-using Data.GameObjects.Buffs;
 
 namespace Data.Battle
 {

@@ -25,7 +25,7 @@ namespace Data.Battle
         /// order of buffs changes the result. For example, base 10 with buffs of 0.5 and then 0.2
         /// gives 10 + 5 + 3 = 18.
         /// </summary>
-        public Damage(ILog log, GOHero hero, GOHero target, float? randomDamage = null, bool isShooting = false)
+        public Damage(ILog log, GOHero hero = null, GOHero target = null, float? randomDamage = null, bool isShooting = false)
         {
             _log = log;
             if (hero == null || target == null)

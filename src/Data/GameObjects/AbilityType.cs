@@ -9,6 +9,8 @@ namespace Data.GameObjects
 		Passive,
 		Faction,
 		Attack,
-		FreeAttack
+		FreeAttack,
+		AddMaleAttack,
+		Special
 	}
 }

@@ -58,6 +58,7 @@ namespace Game.Battle
 			}
 		}
 
+		public void setupGesture(ISpecialGesture gesture, params object[] additionalData) { setupGesture(gesture, (object)additionalData); }
 		public virtual void setupGesture(ISpecialGesture gesture, object additionalData = null)
 		{
 		}
@@ -71,7 +72,7 @@ namespace Game.Battle
 		/// Ids are hero list indices; a null stepHeroes means all heroes matching side and
 		/// liveness.
 		/// </summary>
-		protected List<BattleStepHero> getStepHeroes(HeroSide side, HeroRole role, bool isLive, List<int> stepHeroes = null)
+		protected List<BattleStepHero> getStepHeroes(HeroSide side, HeroRole role, bool isLive = true, List<int> stepHeroes = null)
 		{
 			List<BattleStepHero> result = new List<BattleStepHero> ();
 			GOHero[] heroes = _battleModel.getHeroes ();

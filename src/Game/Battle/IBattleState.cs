@@ -13,5 +13,6 @@ namespace Game.Battle
         BattleStateType getNextState();
 
         void setupGesture(ISpecialGesture gesture, object additionalData = null);
+        void setupGesture(ISpecialGesture gesture, params object[] additionalData);
     }
 }

@@ -238,7 +238,7 @@ namespace Game.Battle.Generator
             };
         }
 
-        protected GOHeroBuff createDefaultBuff(BuffType buffType, bool showInInterface)
+        protected GOHeroBuff createDefaultBuff(BuffType buffType, bool showInInterface = true)
         {
             // Rounds default to the ability's duration and the name to buffNames()[0]; callers
             // override as needed.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.Modifications;
 using Game.Battle.Modification;
 
 namespace Game.Battle.Modification {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Game.Data.GameObjects;
-using Game.Modifications;
 using Game.Battle.Modification;
 
 namespace Game.Battle.Modification {
@@ -18,10 +16,10 @@ namespace Game.Battle.Modification {
 		public override void beforeBattle () {
 			base.beforeBattle ();
 			for (int i = 0; i < this._heroes.Count; i++) {
-				Game.Data.GameObjects.GOHeroBuff buff = new Game.Data.GameObjects.GOHeroBuff();
+				Data.GameObjects.GOHeroBuff buff = new Data.GameObjects.GOHeroBuff();
 				buff.IsInfinite = true;
-				buff.BuffType = Game.Data.GameObjects.BuffType.Modifier;
-				buff.BuffAbilityType = Game.Data.GameObjects.AbilityType.Passive;
+				buff.BuffType = Data.GameObjects.BuffType.Modifier;
+				buff.BuffAbilityType = Data.GameObjects.AbilityType.Passive;
 				buff.BuffName = "fog";
 				buff.ShowInInterface = false;
 				buff.BlockChance = this._modificationData.dodge_mod;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using Game.Modifications;
 using Game.Battle.Modification;
 
 namespace Game.Battle.Modification {

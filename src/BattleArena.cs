@@ -1,0 +1,9 @@
+/// <summary>
+/// The battle scene's arena; All marks a sequence that fits every arena.
+/// </summary>
+public enum BattleArena
+{
+    All,
+    Intro,
+    Ship
+}

@@ -1,0 +1,37 @@
+using System;
+
+/// <summary>
+/// Seeded random source with chance rolls.
+/// </summary>
+public class RandomWithChance
+{
+    private readonly Random _random;
+
+    public RandomWithChance(int seed)
+    {
+        _random = new Random(seed);
+    }
+
+    public int Next(int maxValue)
+    {
+        return _random.Next(maxValue);
+    }
+
+    public int Next(int minValue, int maxValue)
+    {
+        return _random.Next(minValue, maxValue);
+    }
+
+    public double NextDouble()
+    {
+        return _random.NextDouble();
+    }
+
+    /// <summary>
+    /// True with the given chance (0..1): 1 always succeeds, 0 never does.
+    /// </summary>
+    public bool isChanceSuccess(float chance)
+    {
+        return _random.NextDouble() < chance;
+    }
+}
