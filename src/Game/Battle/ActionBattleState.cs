@@ -1,4 +1,3 @@
-using ServerClientCommon;
 using Game.Sequences;
 using Data.GameObjects;
 using Data.Battle;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ServerClientCommon;
 using Data.GameObjects;
 using Data.Battle;
 using Game.Battle.Generator;

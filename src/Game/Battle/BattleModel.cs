@@ -1,22 +1,15 @@
 using Data;
 using UnityEngine;
 using System.Collections.Generic;
-using ServerClientCommon;
-using Data.Character;
 using Data.Battle;
 using System;
 using Data.GameObjects;
 using Game.Auxiliary;
-using Game.Character;
 using Game.Quest;
 using Game.Stat;
-using Game.Tactics;
 using Game.Battle.Generator;
-using Zenject;
 using Game.Mission;
-using Game.Battle.Generator.Special;
 using Core;
-using Game.Battle.Generator.Modifier;
 
 namespace Game.Battle
 {

@@ -4,14 +4,8 @@ using Game.Quest;
 using Data.GameObjects;
 using Core;
 using Game.Auxiliary;
-using Game.Character;
 using Game.Mission;
-using Game.Time;
 using Server.Auxiliary;
-using Game.Persistance;
-using Zenject;
-using Data.Context;
-using Data.Character;
 
 namespace Game.Battle
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ServerClientCommon;
 using Game.Sequences;
 using Data.GameObjects;
 using Data.Battle;

@@ -1,5 +1,4 @@
 using System;
-using ServerClientCommon;
 using Game.Sequences;
 using Data.GameObjects;
 using Data.Battle;
