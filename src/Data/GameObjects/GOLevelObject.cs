@@ -67,6 +67,7 @@ namespace Data.GameObjects
       Locked,
       Active,
       Finished,
+      Unknown,
     }
   }
 

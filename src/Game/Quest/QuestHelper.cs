@@ -4,7 +4,7 @@ using Data.GameObjects;
 
 namespace Game.Quest
 {
-    public static class QuestHelper
+    public static partial class QuestHelper
     {
         /// <summary>
         /// The first action data of type T in the quest's nodes, init before exit, that the

@@ -34,7 +34,9 @@ namespace Game.MapObjects.Data
             Available = 1,
             Active = 2,
             Finished = 3,
-            Cooldown = 4
+            Cooldown = 4,
+            Unknown = NotExisting,
+            Inactive = 5
         }
         public string eventId;
         public long remainCooldownDuration;
@@ -59,7 +61,9 @@ namespace Game.MapObjects.Data
             Locked = 0,
             Active = 1,
             Finished = 2,
-            Waited = 3
+            Waited = 3,
+            Inactive = Locked,
+            Available = Active
         }
 
         public State state;
@@ -73,7 +77,10 @@ namespace Game.MapObjects.Data
             Locked = 1,
             OnCooldown = 2,
             Active = 3,
-            Finished = 4
+            Finished = 4,
+            HideCompleted = Invisible,
+            Inactive = Locked,
+            Available = 5
         }
 
         public State state;
@@ -105,7 +112,10 @@ namespace Game.MapObjects.Data
         {
             Locked = 0,
             Active = 1,
-            UserIsOwner = 2
+            UserIsOwner = 2,
+            Owned = UserIsOwner,
+            Enemy = Active,
+            Free = 3
         }
 
         public State state;
@@ -121,7 +131,10 @@ namespace Game.MapObjects.Data
             Locked = 1,
             HasMainQuest = 2,
             HasSideQuest = 3,
-            Finished = 4
+            Finished = 4,
+            MissionInactive = HasMainQuest,
+            MissinoActive = HasSideQuest,
+            Truce = Finished
         }
 
         public State state;
@@ -149,7 +162,10 @@ namespace Game.MapObjects.Data
             Locked = 0,
             Active = 1,
             PreliminaryEnded = 2,
-            Finished = 3
+            Finished = 3,
+            Idle = Locked,
+            BattleActive = Active,
+            BattleFinished = Finished
         }
 
         public State state;
@@ -167,7 +183,8 @@ namespace Game.MapObjects.Data
             Locked = 0,
             Active = 1,
             PreliminaryEnded = 2,
-            Finished = 3
+            Finished = 3,
+            MissionIncative = 4
         }
 
         public string currentDay;

@@ -1,0 +1,8 @@
+namespace Game.Mission
+{
+    public interface IRegionTransporter
+    {
+        bool transportToBoss(string bossId, string region);
+        bool transportToPvpBuilding(string buildingType);
+    }
+}

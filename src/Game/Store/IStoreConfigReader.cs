@@ -1,0 +1,7 @@
+namespace Game.Store
+{
+    public interface IStoreConfigReader
+    {
+        StoreConfig getConfig();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IShipFactory
+{
+    GameObject createShip(GameObject shipControl, string shipName);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IWeaponsFactory
+{
+    Transform[] createWeapons(string weaponRight, string weaponLeft);
+}
