@@ -96,7 +96,7 @@ namespace Game.TechTree
         private void updateUpgradeLockedWindow(GOTechTree techTree, string buff_name)
         {
             var buff_wrap = _techTreeModel.getBuff(techTree, buff_name);
-            _shipUpgradeWindow.setUpgStatus(buff_wrap.playerBuffData.status == GOTechTreeBuff.Status.LOCKED ? UpgradeStatus.Upgradable : UpgradeStatus.Next);
+            _shipUpgradeWindow.setUpgStatus(buff_wrap.playerBuffData.status == GOTechTreeBuff.Status.LOCKED ? UpgradeStatus.Lock : UpgradeStatus.Upgrade);
             // Levels hold fractional values shown as percentages, so 0.15 is displayed as 15;
             // current_lvl + 1 must exist in levels, even at max level.
             float curLvl = buff_wrap.buffData.levels[buff_wrap.playerBuffData.current_lvl] * 100;
@@ -121,15 +121,15 @@ namespace Game.TechTree
             // unmet or met requirements, then this buff in progress, otherwise Next.
             _shipUpgradeWindow.setUpgStatus(
                 buff_wrap.playerBuffData.current_lvl == buff_wrap.playerBuffData.max_level ?
-                    UpgradeStatus.Completed :
+                    UpgradeStatus.Full :
                     !string.IsNullOrEmpty(upgradingBuff) && upgradingBuff != buff_name
-                        ? UpgradeStatus.AnotherInProgress
+                        ? UpgradeStatus.AnotherUpgrade
                         : buff_wrap.playerBuffData.status == GOTechTreeBuff.Status.LOCKED ?
-                            reqs.Count < buff_wrap.template.reqs.Count ? UpgradeStatus.NotAvailable
-                                : UpgradeStatus.Upgradable
+                            reqs.Count < buff_wrap.template.reqs.Count ? UpgradeStatus.RequementsFail
+                                : UpgradeStatus.Lock
                             : upgradingBuff == buff_name
-                              ? UpgradeStatus.InProgress
-                              : UpgradeStatus.Next
+                              ? UpgradeStatus.Progress
+                              : UpgradeStatus.Upgrade
             );
 
             float curLvl = buff_wrap.buffData.levels[buff_wrap.playerBuffData.current_lvl] * 100;
