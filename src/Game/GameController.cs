@@ -18,7 +18,6 @@ using Platform;
 using Platform.AssetBundles;
 using Platform.Storage;
 using Server.Auxiliary;
-using SceneObjects;
 using GameGUI;
 using GameGUI.Other;
 using GameGUI.Widgets;

@@ -4,7 +4,6 @@ using Data;
 using Game;
 using Game.Auxiliary;
 using Game.Inventory;
-using Game.SceneObjects;
 using Game.Store;
 using Platform;
 using UnityEngine;

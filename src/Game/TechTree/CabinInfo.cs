@@ -8,7 +8,7 @@ using Core;
 using Core.PlatformAbstract;
 using Data;
 using GameGUI;
-using SceneObjects;
+using static Game.SceneObjects;
 
 namespace Game.TechTree
 {

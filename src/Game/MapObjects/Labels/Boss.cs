@@ -14,7 +14,6 @@ using GameGUI.GoalWindowHint;
 using GameGUI.Notification;
 using GameGUI.TauntMessage;
 using GameGUI.TutorialPointer;
-using SceneObjects;
 using NotificationType = GameGUI.TauntMessage.NotificationType;
 
 namespace Game.MapObjects.Labels

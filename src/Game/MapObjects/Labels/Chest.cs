@@ -9,7 +9,6 @@ using Game.MapObjects.Data;
 using GameGUI;
 using GameGUI.GoalWindowHint;
 using GameGUI.Notification;
-using SceneObjects;
 
 namespace Game.MapObjects.Labels
 {

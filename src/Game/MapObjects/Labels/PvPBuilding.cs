@@ -10,7 +10,6 @@ using GameGUI;
 using GameGUI.GoalWindowHint;
 using GameGUI.Notification;
 using GameGUI.TauntMessage;
-using SceneObjects;
 using NotificationType = GameGUI.TauntMessage.NotificationType;
 
 namespace Game.MapObjects.Labels
