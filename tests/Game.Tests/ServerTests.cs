@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Common;
+using Core;
+using Data.Server;
+using Platform;
+using Server;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ServerTests
+    {
+        /// <summary>
+        /// The start's stat events go nowhere here.
+        /// </summary>
+        public class NoStat : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                return null;
+            }
+        }
+
+        class Given<T> : IClassFactory<T> where T : class
+        {
+            public T value;
+
+            public object create()
+            {
+                return value;
+            }
+        }
+
+        static ServerTests()
+        {
+            TheGame.ioc.register<Game.Stat.IStat>(new Given<Game.Stat.IStat> { value = DispatchProxy.Create<Game.Stat.IStat, NoStat>() });
+        }
+
+        /// <summary>
+        /// Makes the network clients of one XConnection, on the given home thread.
+        /// </summary>
+        class Clients : ISmartFactory<INetworkClient>
+        {
+            public IHomeThreadHelper home;
+
+            public object create()
+            {
+                return new TcpClientZE(home);
+            }
+        }
+
+        /// <summary>
+        /// The server's end of the socket: NUL-ended text frames in both directions.
+        /// </summary>
+        class Peer
+        {
+            readonly Socket _socket;
+            readonly List<byte> _buffer = new List<byte>();
+
+            public Peer(Socket socket)
+            {
+                _socket = socket;
+                _socket.ReceiveTimeout = 10000;
+            }
+
+            public bool hasFrame()
+            {
+                while (_socket.Available > 0)
+                {
+                    var chunk = new byte[4096];
+                    int n = _socket.Receive(chunk);
+                    for (int i = 0; i < n; i++) _buffer.Add(chunk[i]);
+                }
+                return _buffer.Contains(0);
+            }
+
+            /// <summary>
+            /// Runs frames until the client has sent a whole frame, and gives it.
+            /// </summary>
+            public string read()
+            {
+                runUntil(hasFrame);
+                int end = _buffer.IndexOf(0);
+                var frame = Encoding.UTF8.GetString(_buffer.GetRange(0, end).ToArray());
+                _buffer.RemoveRange(0, end + 1);
+                return frame;
+            }
+
+            public void write(params string[] frames)
+            {
+                _socket.Send(Encoding.UTF8.GetBytes(string.Join("\0", frames) + "\0"));
+            }
+        }
+
+        static IHomeThreadHelper homeThread()
+        {
+            return new UnityEngine.GameObject("home").AddComponent<HomeThreadHelper>();
+        }
+
+        static void runUntil(Func<bool> done)
+        {
+            var end = DateTime.Now.AddSeconds(10);
+            while (!done() && DateTime.Now < end)
+            {
+                EngineLoop.RunFrame(0.02f);
+                Thread.Sleep(5);
+            }
+            Assert.True(done());
+        }
+
+        static string zlibBase64(string json)
+        {
+            var output = new MemoryStream();
+            using (var z = new ZLibStream(output, CompressionLevel.Optimal))
+                z.Write(Encoding.UTF8.GetBytes(json));
+            return Convert.ToBase64String(output.ToArray());
+        }
+
+        [Fact]
+        public void gameServerFramesGoThroughXConnection()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var home = homeThread();
+            var platform = new PlatformStuff();
+            var log = new Platform.Log.UnityLog();
+            var json = new JsonToDictionary();
+            var connection = new XConnection(new Clients { home = home }, log, new EventDispatcher(home, log),
+                new GameTimer(platform), new GameScheduler(platform), json, new Data.IonicArchiver());
+            var received = new List<Dictionary<string, object>>();
+            bool authenticated = false;
+            connection.onConnected += () => connection.authenticate("game-1", "auth-1", new Dictionary<string, object> { { "main", 1 } });
+            connection.onAuthenticated += () => authenticated = true;
+            connection.onData += received.Add;
+
+            connection.connect("127.0.0.1", port, ServerType.Game);
+            var peer = new Peer(listener.AcceptSocket());
+            var syn = peer.read().Split(' ');
+            Assert.Equal(new[] { "SYN", "QUE", "game-1", "auth-1" }, new[] { syn[0], syn[1], syn[2], syn[3] });
+            Assert.Equal(1, json.parse(Encoding.UTF8.GetString(Convert.FromBase64String(syn[4])))["main"]);
+            peer.write("ACK key-1");
+            runUntil(() => authenticated && connection.ready);
+
+            connection.sendMessage(new SMBase("game_start") { cmd_id = 5 });
+            connection.sendMessage(new SMBase("ping") { cmd_id = 6 });
+            Assert.Equal("1>PAS JSN {\"name\":\"game_start\",\"cmd_id\":5}", peer.read());
+            Assert.Equal("2>PAS JSN {\"name\":\"ping\",\"cmd_id\":6}", peer.read());
+
+            peer.write("1>D" + zlibBase64("{\"cmd_id\":5,\"srv_time\":100,\"events\":[{\"name\":\"game_start\",\"users\":{\"1001\":{\"level\":3}}}]}"),
+                "2>{\"cmd_id\":6,\"events\":[]}");
+            runUntil(() => received.Count == 2);
+            Assert.Equal(5, received[0]["cmd_id"]);
+            var user = ((List<object>)received[0]["events"])[0] as Dictionary<string, object>;
+            Assert.Equal(3, user.firstByPath<int>("users.1001.level"));
+            Assert.Equal(6, received[1]["cmd_id"]);
+            connection.closeSync();
+            listener.Stop();
+        }
+    }
+}
