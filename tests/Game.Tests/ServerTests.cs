@@ -20,9 +20,9 @@ namespace Game.Tests
     public class ServerTests
     {
         /// <summary>
-        /// The start's stat events go nowhere here.
+        /// Takes every call and gives nothing back: the start's stat events and the game settings.
         /// </summary>
-        public class NoStat : DispatchProxy
+        public class Nothing : DispatchProxy
         {
             protected override object Invoke(MethodInfo method, object[] args)
             {
@@ -42,7 +42,7 @@ namespace Game.Tests
 
         static ServerTests()
         {
-            TheGame.ioc.register<Game.Stat.IStat>(new Given<Game.Stat.IStat> { value = DispatchProxy.Create<Game.Stat.IStat, NoStat>() });
+            TheGame.ioc.register<Game.Stat.IStat>(new Given<Game.Stat.IStat> { value = DispatchProxy.Create<Game.Stat.IStat, Nothing>() });
         }
 
         /// <summary>
@@ -98,6 +98,16 @@ namespace Game.Tests
             public void write(params string[] frames)
             {
                 _socket.Send(Encoding.UTF8.GetBytes(string.Join("\0", frames) + "\0"));
+            }
+        }
+
+        class HttpClients : ISmartFactory<Server.Auxiliary.IJsonHttpClient>
+        {
+            public IHomeThreadHelper home;
+
+            public object create()
+            {
+                return new Server.Auxiliary.JsonHttpClient(home, new Server.Auxiliary.AsyncHttpClient(home), new JsonToDictionary(), new Platform.Log.UnityLog());
             }
         }
 
@@ -165,6 +175,53 @@ namespace Game.Tests
             Assert.Equal(6, received[1]["cmd_id"]);
             connection.closeSync();
             listener.Stop();
+        }
+
+        [Fact]
+        public void lobbySocialApplicationReplyIsReadIntoSocialApplication()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)probe.LocalEndpoint).Port);
+            probe.Stop();
+            var lobby = new HttpListener();
+            lobby.Prefixes.Add(lobbyUrl);
+            lobby.Start();
+            string path = null, form = null;
+            lobby.BeginGetContext(result => {
+                var context = lobby.EndGetContext(result);
+                path = context.Request.Url.AbsolutePath;
+                form = new StreamReader(context.Request.InputStream).ReadToEnd();
+                var body = Encoding.UTF8.GetBytes("{\"social\":{\"AUTH\":\"auth-7\",\"user\":{\"id\":1001,\"bundle_part\":\"\"}},"
+                    + "\"user\":{\"data_rewrite\":0,\"country\":\"WW\"},\"gmt_offset_server\":10800,\"gmt_offset_client\":0,"
+                    + "\"session_number\":4,\"now\":1700000000,\"subscription_available\":1,\"ab_test\":{\"prefix\":\"b2\"},"
+                    + "\"ban\":{\"expired_at\":1600000000,\"is_permanent\":0,\"reason\":\"cheat\"}}");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }, null);
+            var home = homeThread();
+            var settings = new Settings(null, null, null);
+            settings.serverConfiguration = new Data.Settings.PiratesServerSettings.Configuration { lobbyServer = lobbyUrl };
+            var rpc = new Server.Rpc.RpcPandaServer(new Platform.Log.UnityLog(), new HttpClients { home = home }, new PlatformStuff(),
+                DispatchProxy.Create<Data.Settings.IGameSettings, Nothing>(), settings);
+            Server.Rpc.SocialApplication reply = null;
+
+            rpc.socialAuthentication(new Server.Rpc.PandaRegistrationContext { id = "device-1", environment = "Android" }, x => reply = x, Assert.Fail);
+            runUntil(() => reply != null);
+
+            Assert.Equal("/social/application", path);
+            Assert.StartsWith("md_id=device-1&md_name=&sig=", form);
+            Assert.Contains("&env=Android&", form);
+            Assert.Equal(1001, reply.userId);
+            Assert.Equal("auth-7", reply.mac);
+            Assert.Equal(4, reply.sessionNumber);
+            Assert.Equal(1700000000, reply.time);
+            Assert.Equal(TimeSpan.FromHours(3), reply.gmtOffsetServer);
+            Assert.True(reply.subscriptionAvailable);
+            Assert.Equal("b2", reply.abTestPath);
+            Assert.Equal(1600000000, reply.banExpireAt);
+            Assert.Equal("cheat", reply.userBanReason);
+            lobby.Stop();
         }
     }
 }
