@@ -30,7 +30,7 @@ namespace Game
     public class ServerModel: IServerModel, IDisposable
     {
         private const string LogTag = "LogTag";
-        protected IServer _server;
+        protected readonly IServer _server;
         protected readonly ServerMessageRouter<ServerMessageHandler> _messageRouter;
         private readonly ServerMessageRouter<UserStateHandlerAttribute> _userStateHandlers;
 

@@ -48,7 +48,7 @@ namespace GameGUI.Windows.Tournament
 		{
 			// The error callback is empty, so onDone is called only on success.
 			_server.sendMessage (new SMTournamentClaimRewards (id), (command, message) => {
-				onDone(Server.ServerMessageUtility.rewardFromUser(message));
+				onDone(global::Server.ServerMessageUtility.rewardFromUser(message));
 			}, 
 				(error) => {
 				});
