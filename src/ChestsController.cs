@@ -2,12 +2,10 @@ using System.Collections.Generic;
 using Common;
 using Data;
 using Data.GameObjects;
-using Data.GameObjects.Readonly;
 using Game;
 using Game.MapObjects.Data;
 using Common.Tutorial;
 using Game.MapObjects.Library;
-using Game.MapObjects.Region;
 using Game.Mission;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using Data.GameObjects.Readonly;
 using Game;
 using Game.MapObjects.Data;
 using Game.MapObjects.Library;
-using Game.MapObjects.Region;
 using UnityEngine;
 
 namespace Game.MapObjects.Data

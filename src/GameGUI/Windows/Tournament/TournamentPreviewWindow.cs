@@ -9,6 +9,7 @@ using DG.Tweening;
 using Game;
 using Game.Auxiliary;
 using Game.PvP.Tournaments;
+using Game.Requirements;
 using Platform;
 using StringInject;
 using TMPro;

@@ -1,0 +1,8 @@
+namespace Game.Clan.Event
+{
+    public enum ClanEventType
+    {
+        boss,
+        quest
+    }
+}

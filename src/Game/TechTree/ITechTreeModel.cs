@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+
+namespace Game.TechTree
+{
+    public interface ITechTreeModel
+    {
+        event Action onShipUpdate;
+
+        TechTreeUpgradeSettings _settings { get; }
+
+        List<string> getCurrentBuffs();
+        TechTreeBuffWrapper getBuff(string buffName);
+        string getUpgradingBuff(out long time);
+        List<string> checkBuffRequirements(TechTreeBuffWrapper buffWrapper);
+        bool isSendNotif();
+        void buffLevelUp(string buffName, TechTreeBuffWrapper.BuffLevelUpMethod levelUpMethod);
+        void buffSkipTime();
+    }
+
+    /// <summary>
+    /// The ship upgrade window's presenter; it works from its constructor on.
+    /// </summary>
+    public interface ITechTreePresenter
+    {
+    }
+}
