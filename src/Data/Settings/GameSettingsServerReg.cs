@@ -1,0 +1,12 @@
+using Core;
+
+namespace Data.Settings
+{
+    public class GameSettingsServerReg : IServiceInitializer
+    {
+        public void registerServices(IIoC ioc)
+        {
+            ioc.register<IGameSettingsServer, GameSettingsServerGetter>();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Core;
+
+namespace Game.Mission
+{
+    public class MissionModelReg : IServiceInitializer
+    {
+        public void registerServices(IIoC ioc)
+        {
+            ioc.register<ISmartFactory<IMissionModel>, SmartFactory<IMissionModel, MissionModel>>();
+        }
+    }
+}

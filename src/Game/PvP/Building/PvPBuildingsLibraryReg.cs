@@ -1,0 +1,12 @@
+using Core;
+
+namespace Game.PvP.Building
+{
+    public class PvPBuildingsLibraryReg : IServiceInitializer
+    {
+        public void registerServices(IIoC ioc)
+        {
+            ioc.register<ISimpleLibrary<PvPBuildingTemplate>, PvPBuildingsLibrary>();
+        }
+    }
+}

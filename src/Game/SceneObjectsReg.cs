@@ -1,0 +1,12 @@
+using Core;
+
+namespace Game
+{
+    public class SceneObjectsReg : IServiceInitializer
+    {
+        public void registerServices(IIoC ioc)
+        {
+            ioc.register<ISceneObjects, SceneObjects>();
+        }
+    }
+}
