@@ -1,0 +1,41 @@
+using Common;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Platform.App
+{
+    /// <summary>
+    /// Carried by the first scene: keeps itself, adds the kept parts no scene brings (the scheduler
+    /// ticks, the event system, the bundle holder), runs the [InitOnFirstStartHomeThread] methods and
+    /// turns the player's pause and quit messages into the life-cycle attribute handlers.
+    /// </summary>
+    public class ApplicationRunner : MonoBehaviour
+    {
+        private bool _suspended;
+
+        void Awake()
+        {
+            DontDestroyOnLoad(gameObject);
+            gameObject.AddComponent<GameSchedulerHelper>();
+            gameObject.AddComponent<EventSystem>();
+            gameObject.AddComponent<ResourceManagerGameObject>();
+            ReflectionUtility.executeAllStaticWithAttribute<InitOnFirstStartHomeThreadAttribute>();
+        }
+
+        void OnApplicationPause(bool paused)
+        {
+            // A resume is only sent after a suspend.
+            if (paused == _suspended) return;
+            _suspended = paused;
+            if (paused)
+                ReflectionUtility.executeAllStaticWithAttribute<onApplicationSuspendAttribute>();
+            else
+                ReflectionUtility.executeAllStaticWithAttribute<OnApplicationResumeAttribute>();
+        }
+
+        void OnApplicationQuit()
+        {
+            ReflectionUtility.executeAllStaticWithAttribute<OnQuitAttribute>();
+        }
+    }
+}
