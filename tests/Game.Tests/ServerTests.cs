@@ -17,10 +17,31 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [CollectionDefinition("engine loop", DisableParallelization = true)]
+    public class EngineLoopCollection
+    {
+    }
+
+    [Collection("engine loop")]
     public class ServerTests
     {
         /// <summary>
-        /// Takes every call and gives nothing back: the start's stat events and the game settings.
+        /// The start's stat events are sent through the async HTTP client, which the network
+        /// services register once they build.
+        /// </summary>
+        static ServerTests()
+        {
+            try
+            {
+                TheGame.ioc.register<IAsyncHttpClient, Server.Auxiliary.AsyncHttpClient>();
+            }
+            catch (ArgumentException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Takes every call and gives nothing back: the game settings here.
         /// </summary>
         public class Nothing : DispatchProxy
         {
@@ -28,21 +49,6 @@ namespace Game.Tests
             {
                 return null;
             }
-        }
-
-        class Given<T> : IClassFactory<T> where T : class
-        {
-            public T value;
-
-            public object create()
-            {
-                return value;
-            }
-        }
-
-        static ServerTests()
-        {
-            TheGame.ioc.register<Game.Stat.IStat>(new Given<Game.Stat.IStat> { value = DispatchProxy.Create<Game.Stat.IStat, Nothing>() });
         }
 
         /// <summary>
