@@ -23,7 +23,7 @@ namespace Game.Tests
     }
 
     [Collection("engine loop")]
-    public class ServerTests
+    public partial class ServerTests
     {
         /// <summary>
         /// The start's stat events are sent through the async HTTP client, which the network
@@ -117,6 +117,15 @@ namespace Game.Tests
             }
         }
 
+        static int freePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
         static IHomeThreadHelper homeThread()
         {
             return new UnityEngine.GameObject("home").AddComponent<HomeThreadHelper>();
@@ -186,10 +195,7 @@ namespace Game.Tests
         [Fact]
         public void lobbySocialApplicationReplyIsReadIntoSocialApplication()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)probe.LocalEndpoint).Port);
-            probe.Stop();
+            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", freePort());
             var lobby = new HttpListener();
             lobby.Prefixes.Add(lobbyUrl);
             lobby.Start();
