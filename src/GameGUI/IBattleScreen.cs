@@ -6,10 +6,11 @@ using Data.GameObjects;
 using Game;
 using Game.GUI;
 using Game.Sequences;
+using GameGUI;
 using GameGUI.Animations;
 using Platform;
 
-namespace GameGUI
+namespace Game
 {
     /// <summary>
     /// The hero battle screen as the battle controller drives it.

@@ -35,7 +35,8 @@ namespace GameGUI
 		{
 			if (value == _target)
 				return;
-			value = Mathf.MoveTowards(value, _target, _speed * Time.deltaTime);
+			float step = _speed * Time.deltaTime;
+			value = value < _target ? Mathf.Min(value + step, _target) : Mathf.Max(value - step, _target);
 			if (_fill != null)
 				_fill.fillAmount = maxValue > 0 ? value / maxValue : 0;
 			if (value == _target && onAnimateComplete != null)

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 using Data.GameObjects;
+using Game.Battle;
 using UnityEngine;
 
-namespace Game.Battle
+namespace Game
 {
     /// <summary>
     /// The heroes of the battle scene under this object; a hero's id is its place in the list,

@@ -78,7 +78,7 @@ namespace Game.Sequences
 			{
 				var textAsset = _resourceManager.getResource<TextAsset>(fileName);
 				
-				var modelPool = new NodeEditorModelFile(fileName, _nodeFactory);
+				var modelPool = new NodeEditorModelFile(fileName, _nodeFactory, new Quest.QuestActionsDataFactory());
 				model = modelPool.loadFromString(textAsset.text) as NodeSequenceModel;
 				
 				TheGame.ioc.getClass<INodeModelsCacheManager>().addNodeModel(fileName, model);

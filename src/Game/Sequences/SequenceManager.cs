@@ -151,7 +151,7 @@ namespace Game.Sequences
 				// if any query hero matches.
 				int index = heroesInQuery.FindIndex((HeroQuery x) => isMatchHeroFilter(heroInFilter, x));
 
-				if (heroInFilter.filterType == SequenceFilterHero.FilterType.ShouldHave && index < 0)
+				if (heroInFilter.filterType == SequenceFilterHero.FilterType.OnlyFor && index < 0)
 				{
 					return false;
 				}

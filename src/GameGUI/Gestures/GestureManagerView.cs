@@ -2,6 +2,7 @@ using System;
 using Core;
 using Game;
 using Game.Battle;
+using GameGUI.Animations;
 using Platform;
 using UnityEngine;
 
