@@ -5,5 +5,6 @@ public enum BattleArena
 {
     All,
     Intro,
+    Beach,
     Ship
 }

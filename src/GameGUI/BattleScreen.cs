@@ -3,21 +3,16 @@ using System.Collections;
 using System.Collections.Generic;
 using Common;
 using Data;
-using Data.Asset;
 using Data.Battle;
-using Data.Core;
 using Data.GameObjects;
-using Data.UdpGameObjects;
 using Game;
-using Game.GUI;
-using Game.SceneObjects;
+using static Game.SceneObjects;
 using Game.Sequences;
 using GameGUI.Animations;
 using GameGUI.ScreenManagement;
 using GameGUI.Windows;
 using Platform;
 using TMPro;
-using Tutorial;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -196,7 +191,7 @@ namespace GameGUI
 			this._gameEffects = gameEffects;
 			this._scheduler = scheduler;
 			this.gestureManager.init(scheduler, particlePlayer, guiAnimation, this._eventDispatcher.instance, resourceManager);
-			StatsPanel instance = StatsPanel.instance;
+			StatsPanel instance = SceneObjects.StatsPanel.instance;
 			if (instance != null)
 			{
 				instance.hide();
@@ -239,7 +234,7 @@ namespace GameGUI
 			// events to old subscribers.
 			this.onBattleStart = null;
 			this.onBattleClose = null;
-			StatsPanel instance = StatsPanel.instance;
+			StatsPanel instance = SceneObjects.StatsPanel.instance;
 			if (instance != null)
 			{
 				instance.show();
