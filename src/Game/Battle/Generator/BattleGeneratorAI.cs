@@ -40,11 +40,13 @@ namespace Game.Battle.Generator
 		}
 
 		/// <summary>
-		/// The first ability of the type that has a class; null when the hero has none.
+		/// The first ability of the type that has a class; an active turn takes the Special one
+		/// when the hero has no Active. Null when the hero has none.
 		/// </summary>
 		public GOHeroAbility getHeroAbility(GOHero hero, AbilityType abilityType)
 		{
-			return hero.HeroAbilities.Find(ability => ability.AbilityType == abilityType && _abilityFactory.getAbility(ability.AbilityName) != null);
+			GOHeroAbility result = hero.HeroAbilities.Find(ability => ability.AbilityType == abilityType && _abilityFactory.getAbility(ability.AbilityName) != null);
+			return result == null && abilityType == AbilityType.Active ? getHeroAbility(hero, AbilityType.Special) : result;
 		}
 
 		public void setNextEnemy(GOHero enemy)
