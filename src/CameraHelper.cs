@@ -1,16 +1,17 @@
+using System.Linq;
 using UnityEngine;
 
 public static class CameraHelper
 {
     /// <summary>
-    /// The camera tagged MainCamera, or else the camera the game's camera controller drives.
+    /// The camera that draws the scene: the one tagged MainCamera, or else the first active
+    /// camera that is not an image effects pass.
     /// </summary>
     public static Camera getMainCamera()
     {
-        var camera = Camera.main;
-        if (camera != null)
-            return camera;
-        var controller = Object.FindObjectOfType<CameraController>();
-        return controller != null ? controller.GetComponent<Camera>() : null;
+        var main = Camera.main;
+        if (main != null)
+            return main;
+        return Camera.allCameras.FirstOrDefault(camera => camera.GetComponent<ImageEffects>() == null);
     }
 }

@@ -5,6 +5,12 @@ using UnityEngine;
 /// </summary>
 public static class ShaderCachedProperties
 {
+    /// <summary>
+    /// The Gaussian blur's weights and offsets, one id an element (_gWeight0, _gWeight1...).
+    /// </summary>
+    public static readonly int[] _gWeight = ids("_gWeight", 4);
+    public static readonly int[] _gOffset = ids("_gOffset", 4);
+
     public static readonly int _BloomIntensity = Shader.PropertyToID("_BloomIntensity");
     public static readonly int _BloomTint = Shader.PropertyToID("_BloomTint");
     public static readonly int _BloomTreshold = Shader.PropertyToID("_BloomTreshold");
@@ -51,6 +57,12 @@ public static class ShaderCachedProperties
     public static readonly int _VignetteRadius = Shader.PropertyToID("_VignetteRadius");
     public static readonly int _WhiteBalance = Shader.PropertyToID("_WhiteBalance");
     public static readonly int _ccRamp = Shader.PropertyToID("_ccRamp");
-    public static readonly int _gOffset = Shader.PropertyToID("_gOffset");
-    public static readonly int _gWeight = Shader.PropertyToID("_gWeight");
+
+    private static int[] ids(string name, int count)
+    {
+        var result = new int[count];
+        for (int i = 0; i < count; i++)
+            result[i] = Shader.PropertyToID(name + i);
+        return result;
+    }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,7 +7,7 @@ namespace GameGraphics
     /// <summary>
     /// Joins the lines added since the last Update into one mesh, so they draw in one call.
     /// </summary>
-    public class LineBatcher
+    public class LineBatcher : IDisposable
     {
         private readonly List<LineData> _lines = new List<LineData>();
 
@@ -51,6 +52,12 @@ namespace GameGraphics
             Mesh.colors = colors.ToArray();
             Mesh.uv = uvs.ToArray();
             Mesh.triangles = triangles.ToArray();
+        }
+
+        public void Dispose()
+        {
+            _lines.Clear();
+            UnityEngine.Object.Destroy(Mesh);
         }
     }
 }
