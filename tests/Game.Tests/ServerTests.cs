@@ -42,7 +42,11 @@ namespace Game.Tests
 
         static ServerTests()
         {
-            TheGame.ioc.register<Game.Stat.IStat>(new Given<Game.Stat.IStat> { value = DispatchProxy.Create<Game.Stat.IStat, Nothing>() });
+            // Every service but the stat service, which the quiet one below stands in for.
+            var ioc = new IoC();
+            ReflectionUtility.forAllTypes<IServiceInitializer>(x => { if (!(x is Game.Stat.StatServiceInitializer)) x.registerServices(ioc); });
+            ioc.register<Game.Stat.IStat>(new Given<Game.Stat.IStat> { value = DispatchProxy.Create<Game.Stat.IStat, Nothing>() });
+            TheGame.ioc = ioc;
         }
 
         /// <summary>
