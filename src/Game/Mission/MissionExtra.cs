@@ -1,10 +1,12 @@
+using Data;
+
 namespace Game.Mission
 {
     /// <summary>
-    /// What a region keeps for the player between visits, saved locally: where the camera stood.
+    /// What the player left in a region: where the camera stood.
     /// </summary>
     public class MissionExtra
     {
-        public Data.Position4D cameraPosition;
+        public Position4D cameraPosition;
     }
 }
