@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Data.GameObjects;
 using Game.Quest;
-using Game.Ship;
 using Data.Server.Game.TechTree;
 using Data.Server.Game;
 using Data.Server;

@@ -9,7 +9,6 @@ using Common;
 using Core;
 using Game.Sequences;
 using Game.Stat;
-using Game.Ship;
 using Game.Social;
 using Game.Quest;
 using Game.Chat;

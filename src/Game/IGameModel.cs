@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Common;
 using Core;
 using Game.Mission;
-using Game.Ship;
 using Data.GameObjects;
 using Data.Server;
 using Data.Settings;

@@ -18,6 +18,7 @@ namespace Data.GameObjects
       open,
       run,
       complete,
+      IN_PROGRESS = run,
     }
 
     public class Localization

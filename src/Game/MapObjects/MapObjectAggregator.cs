@@ -7,7 +7,6 @@ using Game.Quest;
 using Game.Requirements;
 using Game.Mission;
 using Game.PvP.Building;
-using Game.Ship;
 using Game.Clan.Event;
 
 using GameGUI.Windows.Clan;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Data.GameObjects;
 
 namespace Game.TechTree
 {
@@ -11,6 +12,10 @@ namespace Game.TechTree
 
         List<string> getCurrentBuffs();
         TechTreeBuffWrapper getBuff(string buffName);
+        TechTreeBuffWrapper getBuff(GOTechTree techTree, string buffName);
+        TechTree getShipById(string shipId);
+        int getRefundPercent();
+        int getRefundCount();
         string getUpgradingBuff(out long time);
         List<string> checkBuffRequirements(TechTreeBuffWrapper buffWrapper);
         bool isSendNotif();

@@ -1,4 +1,4 @@
-namespace Game.Ship
+namespace Game
 {
     /// <summary>
     /// A tier of PvP ships from the dictionary: the ship model it shows and how long a group lasts (seconds).
