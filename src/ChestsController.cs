@@ -4,7 +4,6 @@ using Data;
 using Data.GameObjects;
 using Game;
 using Game.MapObjects.Data;
-using Common.Tutorial;
 using Game.MapObjects.Library;
 using Game.Mission;
 using UnityEngine;

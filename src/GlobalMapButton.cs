@@ -1,4 +1,3 @@
-using Data.Encounter;
 using GameGUI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,6 @@
 using System;
-using Data.MapSearch;
 using UnityEngine;
-using Instances;
 using Core;
-using Game.Chests;
 using UnityEngine.EventSystems;
 using Game.MapObjects.Data;
 using Common;

@@ -18,7 +18,7 @@ using Platform;
 using Platform.AssetBundles;
 using Platform.Storage;
 using Server.Auxiliary;
-using SceneObjects;
+using static Game.SceneObjects;
 using GameGUI;
 using GameGUI.Other;
 using GameGUI.Widgets;

@@ -4,7 +4,7 @@ using Game.Mission;
 using Game.Quest;
 using GameGUI;
 using GameGUI.ScreenManagement;
-using Game.SceneObjects;
+using static Game.SceneObjects;
 using Core;
 
 namespace Game

@@ -1,7 +1,6 @@
 using Core;
 using Platform;
 using UnityEngine;
-using Loading.ResourceLoaders.Shelvings;
 using Game.Cameras;
 
 namespace Game

@@ -10,7 +10,7 @@ using Data.GameObjects;
 using Data.UdpGameObjects;
 using Game;
 using Game.GUI;
-using Game.SceneObjects;
+using static Game.SceneObjects;
 using Game.Sequences;
 using GameGUI.Animations;
 using GameGUI.ScreenManagement;

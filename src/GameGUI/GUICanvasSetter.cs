@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Game.SceneObjects;
+using static Game.SceneObjects;
 using UnityEngine;
 
 namespace GameGUI {

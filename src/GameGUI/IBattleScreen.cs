@@ -4,7 +4,6 @@ using Data;
 using Data.Battle;
 using Data.GameObjects;
 using Game;
-using Game.GUI;
 using Game.Sequences;
 using GameGUI.Animations;
 using Platform;

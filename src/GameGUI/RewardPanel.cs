@@ -4,7 +4,7 @@ using Data;
 using Game;
 using Game.Auxiliary;
 using Game.Inventory;
-using Game.SceneObjects;
+using static Game.SceneObjects;
 using Game.Store;
 using Platform;
 using UnityEngine;

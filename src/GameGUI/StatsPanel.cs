@@ -3,7 +3,7 @@ using Data;
 using Data.GameObjects;
 using Game;
 using Game.Quest;
-using Game.SceneObjects;
+using static Game.SceneObjects;
 using GameGUI.Animations;
 using GameGUI.Notification;
 using GameGUI.Sorting;

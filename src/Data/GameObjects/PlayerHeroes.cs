@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Game;
 using Server;
-using Struct.GUI;
 
 
 namespace Data.GameObjects

@@ -20,7 +20,6 @@ namespace Game.Mission
   using GameGUI.ScreenManagement;
   using GameGUI.Windows;
   using GameGUI.Windows.PVPBuilding;
-  using GameGUI.Windows.WeeklyBattle;
 
   using Server;
   using Server.Auxiliary;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Core;
-using App;
 using GameGUI.ScreenManagement;
 
 namespace Game.Mission

@@ -4,7 +4,6 @@ namespace Game.Notifications {
 	using Data;
 	using Data.GameObjects;
 	using Data.GameObjects.Clan;
-	using Data.GameObjects.Cooldown;
 	using Data.GameObjects.Tournament;
 	using Data.Settings;
 	using GameGUI;
@@ -18,7 +17,6 @@ namespace Game.Notifications {
 	using Game.PvP.Tournaments;
 	using Game.TechTree;
 
-	using GameGUI.Windows.ClanEvents;
 
 	using System;
 	using System.Collections.Generic;

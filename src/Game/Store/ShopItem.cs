@@ -15,7 +15,6 @@ using Platform;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Game.Inventory.Items;
 
 namespace Game.Store {
 	public class ShopItem : GUIView, ILockableView, ICarouselItem<StoreEntry>, IDisposable {

@@ -5,10 +5,9 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Core;
-using Core.PlatformAbstract;
 using Data;
 using GameGUI;
-using SceneObjects;
+using static Game.SceneObjects;
 
 namespace Game.TechTree
 {

@@ -1,7 +1,6 @@
 using Core;
 using Game.Auxiliary;
 using Data.GameObjects;
-using Core.StateMachine;
 using GameGUI;
 using Game.Requirements;
 using Server;

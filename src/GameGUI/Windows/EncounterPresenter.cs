@@ -3,7 +3,7 @@ using Data;
 using Data.GameObjects;
 using Game.Auxiliary;
 using Game.Mission;
-using Game.SceneObjects;
+using static Game.SceneObjects;
 using IoCPlus;
 using Core;
 using Data.Loca;

@@ -4,7 +4,7 @@ using Game;
 using Game.Auxiliary;
 using Game.Mission;
 using Game.Quest;
-using Game.SceneObjects;
+using static Game.SceneObjects;
 using IoCPlus;
 using TMPro;
 using GameGUI.ListView;

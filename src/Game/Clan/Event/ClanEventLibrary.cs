@@ -1,4 +1,3 @@
-using Data.Templates.Reso.Json;
 using Platform;
 using Platform.Storage;
 

@@ -4,12 +4,10 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Data;
 using Game.MapObjects;
-using Common.Tutorial;
 using Game.MapObjects.Data;
 using GameGUI;
-using GameGUI.GoalWindowHint;
 using GameGUI.Notification;
-using SceneObjects;
+using static Game.SceneObjects;
 
 namespace Game.MapObjects.Labels
 {

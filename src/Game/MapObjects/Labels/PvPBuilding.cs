@@ -4,14 +4,11 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Data;
 using Game.MapObjects;
-using Common.Tutorial;
 using Game.MapObjects.Data;
 using GameGUI;
-using GameGUI.GoalWindowHint;
 using GameGUI.Notification;
 using GameGUI.TauntMessage;
-using SceneObjects;
-using NotificationType = GameGUI.TauntMessage.NotificationType;
+using static Game.SceneObjects;
 
 namespace Game.MapObjects.Labels
 {

@@ -1,7 +1,6 @@
 using Core;
 using Data.GameObjects;
 using Game.Battle;
-using Game.PvP.Building.GUI;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using Common.ScriptableObjects;
 using Data;
 using Data.GameObjects;
 using GameGUI.ListView;

@@ -1,6 +1,5 @@
 using System;
 using Common;
-using Common.ScriptableObjects;
 using Data;
 using Data.GameObjects;
 using GameGUI.ListView;

@@ -3,7 +3,6 @@ using Core;
 using Data;
 using Data.GameObjects;
 using Game.Auxiliary;
-using Game.Data;
 using GameGUI.ListView;
 using GameGUI.Notification;
 using Server;

@@ -7,7 +7,7 @@ using Common;
 using Other;
 using StringInject;
 using UnityEngine.Events;
-using Game.SceneObjects;
+using static Game.SceneObjects;
 using Data;
 using Facebook.Data;
 using Game.Auxiliary;

@@ -15,7 +15,7 @@ using Facebook.Data;
 using Game.Avatar;
 using Game.Promotion;
 using Game.Quest;
-using Game.SceneObjects;
+using static Game.SceneObjects;
 using Platform;
 using Game;
 using UnityEngine;

@@ -5,8 +5,6 @@ using Game;
 using Game.Auxiliary;
 using Game.Requirements;
 using GameGUI.Notification;
-using GameGUI.Windows.Components.Requirements;
-using Store;
 using UnityEngine;
 
 namespace GameGUI.Windows.Tournament

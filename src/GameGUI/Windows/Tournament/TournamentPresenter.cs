@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using Common;
-using Common.Unity;
 using Core;
 using Data.GameObjects;
-using Data.GameObjects.PvP;
 using Data.GameObjects.Tournament;
 using Game;
 using Game.Auxiliary;
 using Game.Battle;
-using Game.Matchmaking;
 using Game.PvP.Tournaments;
 using Game.Requirements;
 using GameGUI.Notification;

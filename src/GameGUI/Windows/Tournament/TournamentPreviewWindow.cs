@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Common;
-using Common.Unity;
 using Core;
 using Data.GameObjects;
 using Data.GameObjects.Tournament;
-using DG.Tweening;
 using Game;
 using Game.Auxiliary;
 using Game.PvP.Tournaments;
@@ -13,7 +11,6 @@ using Game.Requirements;
 using Platform;
 using StringInject;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using Common;
 using Core;
 using Platform;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 
