@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Core;
-using Core.PlatformAbstract;
 using Data;
 using GameGUI;
 using static Game.SceneObjects;
