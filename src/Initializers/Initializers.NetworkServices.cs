@@ -1,5 +1,4 @@
 using Core;
-using Game.Gui;
 using Server;
 using Server.Auxiliary;
 

@@ -1,0 +1,118 @@
+// The host's part: plays the Unity player for the game in src/. It sets the engine stand-in's
+// folders, loads the first scene, runs frames, and takes the phone's screen and touch as typed
+// commands: frames N, tree [path], click PATH, type PATH TEXT, quit.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    private const float FrameSeconds = 1f / 30f;
+    private const string FirstScene = "ApplicationRunner";
+
+    public static void Main(string[] args)
+    {
+        string home = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "game-example");
+        EngineLoop.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        EngineLoop.DataPath = AppContext.BaseDirectory;
+        EngineLoop.PersistentDataPath = Path.Combine(home, "persistent");
+        EngineLoop.StreamingAssetsPath = Path.Combine(home, "streaming");
+        Directory.CreateDirectory(EngineLoop.PersistentDataPath);
+        Directory.CreateDirectory(EngineLoop.StreamingAssetsPath);
+
+        var commands = new BlockingCollection<string>();
+        var reader = new Thread(() => { string line; while ((line = Console.ReadLine()) != null) commands.Add(line); commands.CompleteAdding(); });
+        reader.IsBackground = true;
+        reader.Start();
+
+        // As the player does, the game's scripts are loaded before the first scene looks for its behaviour.
+        System.Reflection.Assembly.Load("Game");
+        SceneManager.LoadScene(FirstScene);
+        while (!EngineLoop.QuitRequested)
+        {
+            string line;
+            if (commands.TryTake(out line, (int)(FrameSeconds * 1000)))
+                run(line.Trim());
+            else if (commands.IsCompleted)
+                Application.Quit();
+            else
+                frame();
+        }
+    }
+
+    private static void frame()
+    {
+        try { EngineLoop.RunFrame(FrameSeconds); }
+        catch (Exception e) { Console.WriteLine("frame {0}: {1}", Time.frameCount, e); }
+    }
+
+    private static void run(string line)
+    {
+        string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return;
+        switch (parts[0])
+        {
+            case "frames":
+                int n = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+                for (int i = 0; i < n && !EngineLoop.QuitRequested; i++) frame();
+                break;
+            case "tree":
+                if (parts.Length > 1) { var go = find(parts[1]); if (go != null) tree(go.transform, 0); }
+                else foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) tree(root, 0);
+                break;
+            case "click":
+                if (parts.Length > 1) click(find(parts[1]));
+                break;
+            case "type":
+                var field = parts.Length > 1 ? find(parts[1]) : null;
+                if (click(field))
+                {
+                    var input = field.GetComponent<InputField>();
+                    if (input == null) { Console.WriteLine("no input field on {0}", parts[1]); break; }
+                    input.text = parts.Length > 2 ? parts[2] : string.Empty;
+                    input.DeactivateInputField();
+                }
+                break;
+            case "quit":
+                Application.Quit();
+                break;
+            default:
+                Console.WriteLine("commands: frames N | tree [path] | click PATH | type PATH TEXT | quit");
+                break;
+        }
+    }
+
+    private static GameObject find(string path)
+    {
+        var go = GameObject.Find(path);
+        if (go == null) Console.WriteLine("not found: {0}", path);
+        return go;
+    }
+
+    /// <summary>
+    /// Prints the active objects under t, one a line, with the text they show.
+    /// </summary>
+    private static void tree(Transform t, int depth)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        string text = t.GetComponent<Text>()?.text ?? t.GetComponent<TMPro.TextMeshProUGUI>()?.text ?? t.GetComponent<InputField>()?.text;
+        Console.WriteLine("{0}{1}{2}", new string(' ', depth * 2), t.name, text == null ? string.Empty : " \"" + text + "\"");
+        for (int i = 0; i < t.childCount; i++) tree(t.GetChild(i), depth + 1);
+    }
+
+    private static bool click(GameObject go)
+    {
+        if (go == null) return false;
+        var d = new PointerEventData(EventSystem.current);
+        d.pointerPress = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerUpHandler);
+        ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerClickHandler);
+        return true;
+    }
+}
