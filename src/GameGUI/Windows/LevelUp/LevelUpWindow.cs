@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Data;
+using GameGUI.Windows.LevelUp;
 using Server.Auxiliary;
 using UnityEngine;
 using UnityEngine.UI;
@@ -6,14 +8,19 @@ using UnityEngine.UI;
 namespace GameGUI.Windows
 {
 	/// <summary>
-	/// Shows each level the player reached with its reward, one after another; closes after the
-	/// last one.
+	/// Shows each level the player reached with its reward and what it unlocks, one after another;
+	/// closes after the last one.
 	/// </summary>
 	public class LevelUpWindow : GUIDialog
 	{
 		[SerializeField] private Text _level;
 		[SerializeField] private RewardPanel _rewards;
 		[SerializeField] private Button _continueButton;
+		[SerializeField] private Transform _unlocks;
+		[SerializeField] private Text _unlockPrefab;
+
+		private readonly LazyInjection<ILevelUpModel> _levelUpModel = new LazyInjection<ILevelUpModel>();
+		private readonly LazyInjection<ILocalization> _localization = new LazyInjection<ILocalization>();
 
 		private Queue<LevelUpHandle> _handlers;
 		private LevelUpHandle _current;
@@ -21,6 +28,7 @@ namespace GameGUI.Windows
 		protected override void Awake()
 		{
 			base.Awake();
+			_unlockPrefab.gameObject.SetActive(false);
 			_continueButton.onClick.AddListener(showNext);
 		}
 
@@ -51,6 +59,26 @@ namespace GameGUI.Windows
 			_level.text = _current.playerLevelReceived.ToString();
 			_rewards.clear();
 			_rewards.setRewards(_current.recompense);
+			Platform.SceneUtils.destroyChildren(_unlocks, true, go => go != _unlockPrefab.gameObject);
+			foreach (var unlock in _levelUpModel.instance.unlockNames(_current.playerLevelReceived))
+			{
+				var text = Instantiate(_unlockPrefab, _unlocks);
+				text.gameObject.SetActive(true);
+				text.text = unlockName(unlock);
+			}
+		}
+
+		private string unlockName(UnlockItemInfo unlock)
+		{
+			switch (unlock.type)
+			{
+				case UnlockItemInfo.Type.pvp_building:
+					return _localization.instance.localizedOrKey(LocPath.RegionObjects.PvpBuildingName(unlock.id));
+				case UnlockItemInfo.Type.tech_tree_buff:
+					return _localization.instance.localizedOrKey(string.Format("player_tech_tree/cabin/{0}/name", unlock.id));
+				default:
+					return _localization.instance.localizedOrKey("dialog/level_up/unlock", unlock.type.ToString());
+			}
 		}
 
 		private void disposeCurrent()
