@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using StringInject;
 using Common;
-using Common.Plugins.SocialGateway;
-using Chat;
 using System.Linq;
 using Platform;
 

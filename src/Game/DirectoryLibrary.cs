@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Game.Perks;
 using Game.Sequences;
 using Platform.Storage;
 using System.Linq;

@@ -10,8 +10,6 @@ using Data;
 using Server;
 using Core;
 using Common;
-using AB;
-using AB.Collection;
 using Data.GameObjects;
 using Game.Stat;
 using Platform;

@@ -9,7 +9,6 @@ using Common;
 using Core;
 using Game.Sequences;
 using Game.Stat;
-using Game.Social;
 using Game.Quest;
 using Game.Chat;
 using Game.Requirements;
@@ -23,9 +22,7 @@ using Server;
 using Server.Auxiliary;
 using Platform.Notifications;
 using GameGUI.Windows.Clan;
-using Handlers;
 using GameGUI.Windows.HeroTask;
-using Storage;
 using GameGUI.Notification;
 
 namespace Game

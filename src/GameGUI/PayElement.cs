@@ -7,7 +7,6 @@ using Game;
 using Game.Auxiliary;
 using Game.Battle;
 using Platform;
-using Platform.Services;
 using Server.Auxiliary;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Common;
 using Data.GameObjects;
-using Game.GUIAction;
 using GameGUI.Windows.Profile;
 using UnityEngine;
 using UnityEngine.UI;

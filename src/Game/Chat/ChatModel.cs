@@ -14,7 +14,6 @@ using GameGUI.Windows.Chat;
 using Server;
 using Platform;
 using GameGUI.Windows.Clan;
-using GameGUI.Windows.Hero;
 using GameGUI.Windows.Profile;
 
 

@@ -4,7 +4,6 @@ using Common;
 
 using Platform.Storage;
 
-using IGear = Data.GameObjects.Gear;
 
 namespace Game.Gear
 {

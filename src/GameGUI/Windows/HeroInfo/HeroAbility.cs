@@ -1,7 +1,6 @@
 using Common;
 using Data;
 using Data.GameObjects;
-using Data.Interfaces;
 using GameGUI.Windows;
 using Platform;
 using StringInject;
