@@ -1,7 +1,7 @@
 namespace Game
 {
     /// <summary>
-    /// Keeps the state of the map's pooled objects (ships, chests) between region visits.
+    /// Keeps pooled objects across screen changes; GameController takes it and calls nothing on it.
     /// </summary>
     public interface IPoolObjectsSaver
     {

@@ -1,7 +1,7 @@
 namespace Game.Requirements
 {
     /// <summary>
-    /// A dictionary object that opens by requirements, such as a quest template.
+    /// A dictionary object that carries requirements (a quest template, for one).
     /// </summary>
     public interface IRequirementsObject
     {
