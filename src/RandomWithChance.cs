@@ -17,16 +17,6 @@ public class RandomWithChance
         return _random.Next(maxValue);
     }
 
-    public int Next(int minValue, int maxValue)
-    {
-        return _random.Next(minValue, maxValue);
-    }
-
-    public double NextDouble()
-    {
-        return _random.NextDouble();
-    }
-
     /// <summary>
     /// True with the given chance (0..1): 1 always succeeds, 0 never does.
     /// </summary>
