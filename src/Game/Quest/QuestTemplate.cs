@@ -20,7 +20,7 @@ namespace Game.Quest
     /// A quest from the quests dictionary: its nodes with their actions, rewards, requirements and
     /// display data. id is the dictionary key.
     /// </summary>
-    public class QuestTemplate
+    public class QuestTemplate : IRequirementsObject
     {
         public string id;
         public QuestType type;
