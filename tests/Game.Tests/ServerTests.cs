@@ -25,23 +25,27 @@ namespace Game.Tests
     [Collection("engine loop")]
     public partial class ServerTests
     {
-        /// <summary>
-        /// The start's stat events are sent through the async HTTP client, which the network
-        /// services register once they build.
-        /// </summary>
         static ServerTests()
         {
-            try
+            // Every service but the stat service, which the quiet one below stands in for.
+            var ioc = new IoC();
+            ReflectionUtility.forAllTypes<IServiceInitializer>(x => { if (!(x is Game.Stat.StatServiceInitializer)) x.registerServices(ioc); });
+            ioc.register<Game.Stat.IStat>(new Given<Game.Stat.IStat> { value = DispatchProxy.Create<Game.Stat.IStat, Nothing>() });
+            TheGame.ioc = ioc;
+        }
+
+        class Given<T> : IClassFactory<T> where T : class
+        {
+            public T value;
+
+            public object create()
             {
-                TheGame.ioc.register<IAsyncHttpClient, Server.Auxiliary.AsyncHttpClient>();
-            }
-            catch (ArgumentException)
-            {
+                return value;
             }
         }
 
         /// <summary>
-        /// Takes every call and gives nothing back: the game settings here.
+        /// Takes every call and gives nothing back: the start's stat events and the game settings.
         /// </summary>
         public class Nothing : DispatchProxy
         {
