@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Common;
 using Core;
-using Core.Entities;
 using Data;
 using Data.GameObjects;
 using Data.Server.Game;
@@ -19,7 +18,7 @@ namespace GameGUI.Windows.DailyReward {
   }
 
   public struct DailyRewardWrapper {
-    public DailyReward data;
+    public Data.GameObjects.DailyReward data;
     public DailyRewardTemplate template;
     public QuestWrapper quest;
 
