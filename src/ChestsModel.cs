@@ -1,12 +1,9 @@
 using UnityEngine;
 using Common;
-using Common.Model.InnerState;
-using IJason;
 using System.Collections.Generic;
 using Data.GameObjects;
 using Game.Auxiliary;
 using Data.Server;
-using Game.Quests;
 
 /// <summary>
 /// Chest settings: period length, chests per period and a per-region cap.

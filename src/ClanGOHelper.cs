@@ -9,13 +9,10 @@ using Game;
 using Server;
 using Data.GameObjects;
 using Data.GameObjects.Clan;
-using Data.GameObjects.ClanSettings;
 using Data.GameObjects.League;
 using GameGUI.Windows.Clan;
-using GameGUI.Windows.Gift;
 using Game.Auxiliary;
 using UnityEngine;
-using Script = Data.GameObjects.Script;
 using Object = UnityEngine.Object;
 
 /// <summary>

@@ -7,11 +7,9 @@ using Game;
 using Server;
 using Data.GameObjects;
 using Data.GameObjects.Clan;
-using Data.GameObjects.ClanSettings;
 using Game.Auxiliary;
 using GameGUI.Windows.Clan;
 using UnityEngine;
-using Script = Data.GameObjects.Script;
 using Object = UnityEngine.Object;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Data;
 using Data.GameObjects.Clan;
-using Data.Market;
-using Data.Players;
 using Facebook.MiniJSON;
 using Game;
 using GameGUI.Windows.Profile;

@@ -7,8 +7,6 @@ using Controls;
 using Data;
 using GameGUI.Other;
 using GameGUI;
-using Game.Events;
-using GameGUI.Windows.Location.RBM.Model.Data.Part;
 using Common;
 using Game.Notifications;
 using Data.GameObjects.League;

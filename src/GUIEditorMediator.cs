@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Data.GameObjects;
 using Game;
 using Game.Battle;
-using Game.Battle.TestBattle;
+using static Game.Battle.TestBattle;
 using Game.Mission;
 using Game.Quest;
 

@@ -15,9 +15,6 @@ using GameGUI.Windows.Encounter;
 using Server.Auxiliary;
 using UnityEngine;
 
-using EncounterData = Game.PvP.Data.EncounterData;
-using HeroData = Data.GameObjects.HeroData;
-using SMSendCancelableBattlResultParams = Data.Server.Battle.SMSendCancelableBattlResultParams;
 
 /// <summary>
 /// Mediator for story encounter battles, also used for extra encounters, which allow autobattle and

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Core;
 using Data;
 using Data.GameObjects;
-using Data.GameObjects.Ship;
 using Data.Server.Battle;
 using Game;
 using Game.Battle;
@@ -13,7 +12,6 @@ using Server;
 using Server.Auxiliary;
 using UnityEngine;
 
-using PlayerInfo = Data.GameObjects.PlayerInfo;
 
 /// <summary>
 /// Mediator for player-versus-player ship raids against another user's ship team.

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Core;
 using Data;
 using Data.GameObjects;
-using Data.GameObjects.Ship;
 using Data.Server.Battle;
 using Game;
 using Game.Battle;
@@ -12,7 +11,6 @@ using GameGUI.Windows;
 using Server.Auxiliary;
 using UnityEngine;
 
-using PlayerInfo = Data.GameObjects.PlayerInfo;
 
 /// <summary>
 /// Mediator for ship encounters inside a mission; the server type is "pve" while the battle type is

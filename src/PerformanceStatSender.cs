@@ -2,16 +2,13 @@ using System;
 using System.Collections.Generic;
 using Common;
 using Data;
-using Data.OtherPlayer;
 using Data.Server;
 using Data.Server.Game;
 using Data.Settings;
 using Game;
-using Game.Component;
 using Game.Stat;
 using JetBrains.Annotations;
 using Server;
-using Settings;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Game;
 using Game.Stat;
-using Platform.Services;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using Game.Sequences;
 using System.Linq;
-using Common.Caches;
 
 [ExecuteInEditMode]
 public class SequnceChecker : MonoBehaviour

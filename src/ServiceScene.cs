@@ -1,13 +1,9 @@
 using UnityEngine;
-using Json;
 using UnityEngine.UI;
 using GameGUI;
 using Game;
 using Core;
 using Game.Mission;
-using Game.Quests;
-using GameGUI.Panels.Clan;
-using Data.Client;
 using Platform;
 
 /// <summary>

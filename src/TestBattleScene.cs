@@ -6,8 +6,7 @@ using UnityEngine.UI;
 using Core;
 using Game.Battle;
 using Game.Battle.Modification;
-using Game.Battle.TestBattle;
-using HeroParameters;
+using static Game.Battle.TestBattle;
 using GameGUI;
 using Game;
 

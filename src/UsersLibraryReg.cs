@@ -5,9 +5,7 @@ using Core;
 using Data.GameObjects;
 using Data.Server;
 using Data.Server.Clan;
-using Game.Windows.ProfileWindow;
 using Server;
-using ServerClientCommon;
 using UnityEngine;
 
 public interface IUsersLibrary

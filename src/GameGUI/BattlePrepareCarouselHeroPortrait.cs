@@ -3,8 +3,6 @@ using Common;
 using Data;
 using Data.GameObjects;
 using Game;
-using Game.GameActions;
-using Game.Paths;
 using GameGUI.Animations;
 using GameGUI.ListView;
 using GameGUI.Widgets;

@@ -1,7 +1,6 @@
 using Common;
 using Data;
 using Data.GameObjects;
-using GameGUI.Tavern;
 using Platform;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Animations;
 using Platform;
 using GameGUI.Animations;
 using Data;

@@ -10,7 +10,6 @@ using GameGUI.Sorting;
 using GameGUI.Windows;
 using GameGUI.Windows.Profile;
 using Platform;
-using Platform.Library;
 using Server;
 using Server.Auxiliary;
 using UnityEngine;

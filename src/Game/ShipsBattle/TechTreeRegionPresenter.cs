@@ -9,10 +9,7 @@ using GameGUI.Screens;
 using Platform;
 using Core;
 using UnityEngine.UI;
-using GameGUI.Windows.PiratesMover;
 using Data.GameObjects;
-using Platform.UI.uGUI.Handlers;
-using GameGUI.BattleReport;
 using System;
 
 namespace Game.ShipsBattle

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameGUI.Basic;
 
 namespace GameGUI.Animations
 {

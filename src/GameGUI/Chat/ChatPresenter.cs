@@ -1,15 +1,10 @@
 using Core;
 using Data.GameObjects.Chat;
 using Data.GameObjects.Clan;
-using DownloadQueue;
 using Game;
 using Game.Auxiliary;
-using Game.BattlePreparation;
 using Game.Chat;
-using Game.Heroes;
-using Game.Missions;
 using Game.Stat;
-using GameGUI.Chat.UI;
 using GameGUI.Notification;
 using GameGUI.Windows;
 using GameGUI.Windows.Chat;

@@ -18,7 +18,6 @@ namespace GameGUI.Notification
   using Windows.HeroTask;
   using Windows.Quests;
   using Windows.Tournament;
-  using Battle;
   using UnityEngine.EventSystems;
 
   /// <summary>

@@ -6,13 +6,11 @@ using System;
 using Data;
 using System.Collections;
 using System.Collections.Generic;
-using Data.Currency;
 using Data.GameObjects;
 using Game;
 using Game.Auxiliary;
 using Game.Inventory;
 using Game.Quest;
-using GameGUI.ListView.ContentProviders;
 using GameGUI.Windows;
 using GameGUI.Windows.HeroCollection;
 

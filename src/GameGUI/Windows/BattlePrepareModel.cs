@@ -11,7 +11,6 @@ using Game.Battle;
 using Game.Quest;
 using GameGUI.ListView;
 using Server;
-using Server.Logic;
 
 namespace GameGUI.Windows
 {

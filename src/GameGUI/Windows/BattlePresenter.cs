@@ -9,7 +9,6 @@ using Game;
 using Game.Battle;
 using Game.Auxiliary;
 using Game.Quest;
-using Game.ShipCombat;
 using GameGUI.Other;
 
 namespace GameGUI.Windows

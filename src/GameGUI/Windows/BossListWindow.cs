@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Core;
 using Game.Clan.Event;
 using System;
-using GameDataEditor;
 
 namespace GameGUI.Windows
 {

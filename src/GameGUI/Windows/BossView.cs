@@ -4,7 +4,6 @@ using Data;
 using Data.GameObjects;
 using Data.GameObjects.Clan;
 using GameGUI.ListView;
-using GameGUI.Misc;
 using GameGUI.Other;
 using GameGUI.Widgets;
 using UnityEngine;

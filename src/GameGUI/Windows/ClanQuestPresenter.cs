@@ -8,7 +8,6 @@ using Game;
 using Game.Auxiliary;
 using Game.Clan.Event;
 using GameGUI.ListView;
-using GameGUI.Misc;
 using GameGUI.Windows.Clan;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using TMPro;
 using Common;
 using Core;
 using Data;
-using Extensions;
 using GameGUI.ListView;
 using GameGUI.Windows.Clan;
 using Game;

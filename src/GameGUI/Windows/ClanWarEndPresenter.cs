@@ -1,4 +1,3 @@
-using Core.ViewModel.Attributes;
 using Data;
 using Data.GameObjects.Clan;
 using GameGUI.Windows.Clan;

@@ -4,12 +4,10 @@ using Game;
 using Game.Auxiliary;
 using Game.Mission;
 using Game.Quest;
-using IoCPlus;
 using TMPro;
 using GameGUI.ListView;
 using GameGUI.Other;
 using GameGUI.Widgets;
-using Data.GameObjects.Invalidation;
 using UnityEngine;
 using UnityEngine.UI;
 

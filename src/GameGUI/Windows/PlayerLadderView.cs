@@ -1,9 +1,7 @@
 using Data.GameObjects;
 using Data.GameObjects.Clan;
 using GameGUI.Windows.Clan;
-using Quests;
 using System;
-using Utils;
 
 namespace GameGUI.Windows
 {

@@ -14,11 +14,6 @@ using Game.Notifications;
 using Game.Store;
 using Game.Mission;
 using Data.GameObjects;
-using GameGUI.Ads;
-using Platform.Ads;
-using Game.Quests;
-using Data.Server.Region;
-using Data.Server.Helpers;
 using Game.Auxiliary;
 
 namespace GameGUI.Windows

@@ -1,20 +1,15 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Common;
-using Spine.Unity;
 using UnityEngine.EventSystems;
-using Common.Tutorial;
 using Game;
 using Data;
 using Game.MapObjects;
 using Game.Mission;
 using Game.MapObjects.Data;
 using GameGUI;
-using GameGUI.GoalWindowHint;
 using GameGUI.Notification;
 using GameGUI.TauntMessage;
-using GameGUI.TutorialPointer;
-using NotificationType = GameGUI.TauntMessage.NotificationType;
 
 namespace Game.MapObjects.Labels
 {

@@ -4,10 +4,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Data;
 using Game.MapObjects;
-using Common.Tutorial;
 using Game.MapObjects.Data;
 using GameGUI;
-using GameGUI.GoalWindowHint;
 using GameGUI.Notification;
 
 namespace Game.MapObjects.Labels

@@ -4,13 +4,10 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Data;
 using Game.MapObjects;
-using Common.Tutorial;
 using Game.MapObjects.Data;
 using GameGUI;
-using GameGUI.GoalWindowHint;
 using GameGUI.Notification;
 using GameGUI.TauntMessage;
-using NotificationType = GameGUI.TauntMessage.NotificationType;
 
 namespace Game.MapObjects.Labels
 {

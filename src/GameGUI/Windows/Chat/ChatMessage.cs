@@ -6,11 +6,8 @@ namespace GameGUI.Windows.Chat
     using Data;
     using Data.GameObjects;
     using Data.GameObjects.Chat;
-    using Data.Localization;
-    using Data.Statistics;
+    using static Data.Localization;
     using Game.Auxiliary;
-    using Game.Controllers;
-    using Game.Utils;
     using System;
     using System.Collections.Generic;
     using TMPro;

@@ -5,12 +5,10 @@ using Facebook.Unity;
 using Game;
 using Game.Auxiliary;
 using GameGUI.Carousel;
-using GameGUI.RichText;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using VelbeTia;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using Data;
 using Data.GameObjects.Chat;
 using Game;
 using Game.Auxiliary;
-using GameGUI.Rank;
 using GameGUI.Widgets;
 using Server;
 using TMPro;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Core;
-using Core.Reactions;
 using Data;
-using Services;
 
 namespace GameGUI.Windows.Chat
 {

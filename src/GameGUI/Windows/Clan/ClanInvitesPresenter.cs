@@ -8,7 +8,6 @@ using Data.GameObjects.Clan;
 using Data.GameObjects;
 using GameGUI;
 using GameGUI.Windows.Clan;
-using GameGUI.Notifications;
 
 namespace GameGUI.Windows.Clan
 {

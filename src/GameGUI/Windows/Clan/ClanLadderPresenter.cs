@@ -1,4 +1,3 @@
-using Code;
 using Core;
 using Data;
 using Data.GameObjects;
@@ -8,7 +7,6 @@ using Game;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 namespace GameGUI.Windows.Clan
 {

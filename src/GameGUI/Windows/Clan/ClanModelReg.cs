@@ -6,7 +6,6 @@ using Data.GameObjects;
 using Data.GameObjects.Clan;
 using Data.Server;
 using Data.Server.Clan;
-using Data.Server.Profile;
 using Game;
 using Platform;
 using Game.Clan;

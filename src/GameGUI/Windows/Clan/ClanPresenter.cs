@@ -1,7 +1,6 @@
 using Core;
 using Data;
 using Game;
-using GameGUI.Activity;
 using GameGUI.Notification;
 using Helpers;
 using Server;
@@ -9,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Data.GameObjects.Clan;
-using Game.Logger;
 using UnityEngine;
 
 namespace GameGUI.Windows.Clan

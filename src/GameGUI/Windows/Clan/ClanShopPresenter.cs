@@ -5,7 +5,6 @@ using Data.GameObjects.Clan;
 using Game;
 using Game.Auxiliary;
 using Game.Store;
-using GameGUI.MoreAndLess.Table;
 using Server;
 using UnityEngine;
 

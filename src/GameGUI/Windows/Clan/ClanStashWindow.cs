@@ -1,7 +1,6 @@
 using Common;
 using Core;
 using Game;
-using GameGUI.Timer;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using Common;
-using Core.ViewModel.Attributes;
 using Data;
 using Data.GameObjects;
 using Data.GameObjects.Clan;

@@ -2,7 +2,6 @@ using Common;
 using Data;
 using Data.GameObjects.Clan;
 using Data.GameObjects.League;
-using Extensions;
 using Game.Auxiliary;
 using System;
 using UnityEngine;

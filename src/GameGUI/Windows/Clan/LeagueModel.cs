@@ -1,10 +1,8 @@
-using Common.Model.InnerState;
 using Data.GameObjects;
 using Data.GameObjects.Clan;
 using Data.GameObjects.League;
 using Data.Server;
 using Data.Server.Clan;
-using GameGUI.Social.Outer;
 using GameGUI.Windows;
 using GameGUI.Windows.HeroCollection;
 using System;

@@ -5,7 +5,6 @@ using Data.GameObjects;
 using Data.Server.Game;
 using Game;
 using Game.Auxiliary;
-using Game.Config;
 using Game.Gear;
 using Game.Inventory;
 using Server;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using BestHTTP.JSON;
 
 using Data.Server.Game;
 using Data.Server;

@@ -1,7 +1,7 @@
 using Common;
 using Data.GameObjects;
-using Data.GameObjects.ProfilePvE;
-using Data.GameObjects.ProfilePvP;
+using static Data.GameObjects.ProfilePvE;
+using static Data.GameObjects.ProfilePvP;
 using GameGUI;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using Game;
 using Game.Mission;
 
 using GameGUI.Notification;
-using GameGUI.Windows.Clans;
 
 namespace GameGUI.Windows.Sites
 {

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using GameGUI.Windows.Chat;
 using Game.Store;
 using GameGUI.Notification;
-using Game.Quests;
 
 namespace GameGUI.Windows.TechTree
 {

@@ -2,13 +2,9 @@ using UnityEngine;
 using Core;
 using Game;
 using Server;
-using GameGUI.Timer;
 using GameGUI.Notification;
-using GameGUI.QuestList;
-using GameGUI.Drag;
 using TMPro;
 using Common;
-using GameGUI.MoreAndLess.Table;
 using Game.Store;
 
 namespace GameGUI.Windows.Clan.Shop
