@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Data.GameObjects;
 using Game;
 using Game.Battle;
-using static Game.Battle.TestBattle;
+using BattleSettings = Game.Battle.TestBattle.BattleSettings;
 using Game.Mission;
 using Game.Quest;
 

@@ -15,6 +15,7 @@ namespace GameGUI.Windows {
     /// back only through the four events.
     /// </summary>
     public interface IBossView : ILockableView {
+		MonoBehaviour monoBehaviour { get; }
 
 		event Action onAttack;
 		event Action onActivate;

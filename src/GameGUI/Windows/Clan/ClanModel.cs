@@ -12,7 +12,7 @@ using Server;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static GameGUI.Windows.Clan.ClanImages;
+using static ClanImages;
 
 namespace GameGUI.Windows.Clan
 {
