@@ -88,7 +88,7 @@ namespace GraphEditor
         public int version;
         public bool isShowed;
         public List<Loot> rewards = new List<Loot>();
-        public List<Data.GameObjects.QuestRequirements> reqs = new List<Data.GameObjects.QuestRequirements>();
+        public List<QuestRequirements> reqs = new List<QuestRequirements>();
         public string regionName;
         public string picture;
         public string series;

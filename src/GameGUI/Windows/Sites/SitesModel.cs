@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using GameGUI.Notification;
 
 using Game;
+using Game.Auxiliary;
 using Game.PvP.Building;
 
 using Core;
