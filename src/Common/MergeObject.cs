@@ -53,7 +53,7 @@ namespace Common
             }
         }
 
-        public static void mergeObject(object target, Dictionary<string, object> diff, MergeCommand command)
+        public static void mergeObject(this object target, Dictionary<string, object> diff, MergeCommand command = MergeCommand.Merge)
         {
             if (target == null || diff == null)
                 return;

@@ -49,7 +49,7 @@ namespace Game.Battle
             var rEnv = (new Random(DateTime.Now.Millisecond).Next(-(maxRange), maxRange)) / 100.0;
             var battleDifficulty = getBattleDifficulty(ratio, bw.opponent.basew > float.Epsilon);
             var environmentDifficulty = getEnvironmentDifficulty(ratio + rEnv);
-            var log = TheGame.ioc.getClass<ILog>(onlyInterface: false);
+            var log = TheGame.ioc.getClass<ILog>(false);
             if (log != null)
             {
                 log.LogFormat(

@@ -404,7 +404,7 @@ namespace Game.Chat
                 {
                     // Only open requests to join the clan are shown.
                     IEnumerable<KeyValuePair<string, Data.GameObjects.Clan.GOClanRequestInfo>> requestsToClan = requests
-                        .Where(x => x.Value.type == Data.GameObjects.Clan.RequestType.clan && x.Value.status == Data.GameObjects.Clan.RequestStatus.open);
+                        .Where(x => x.Value.type == Data.GameObjects.Clan.RequestType.clan_join && x.Value.status == Data.GameObjects.Clan.RequestStatus.open);
                     if (requestsToClan != null)
                     {
                         foreach (var request in requestsToClan)

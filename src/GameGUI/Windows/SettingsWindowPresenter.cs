@@ -143,7 +143,7 @@ namespace GameGUI.Windows
                 action:() =>
                 {
                     _view.close();
-                    IAuthenticationProvider authProvider = TheGame.ioc.getClass<IAuthenticationProvider>(throwException: false);
+                    IAuthenticationProvider authProvider = TheGame.ioc.getClass<IAuthenticationProvider>(false);
                     if (GooglePlayGames.PlayGamesPlatform.Instance.IsAuthenticated())
                     {
                         authProvider.logout(()=>
@@ -160,7 +160,7 @@ namespace GameGUI.Windows
                             #if DEBUG
                             UnityEngine.PlayerPrefs.DeleteAll();
                             #endif
-                            TheGame.ioc.getClass<IGameController>(throwException: false).restartTheGame(true, "User changed", 0);
+                            TheGame.ioc.getClass<IGameController>(false).restartTheGame(true, "User changed", 0);
                         }); 
                     }
                 }));

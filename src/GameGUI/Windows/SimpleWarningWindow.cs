@@ -81,7 +81,7 @@ namespace GameGUI.Windows
             // built is already rejected.
             _messageStack.Push(errorType);
 
-            IGUIManager guiManager = TheGame.ioc.getClass<IGUIManager>(throwException: false);
+            IGUIManager guiManager = TheGame.ioc.getClass<IGUIManager>(false);
             SimpleWarningWindow messageBox = guiManager.loadWindow<SimpleWarningWindow>();
             Action onOk = null;
 
@@ -179,7 +179,7 @@ namespace GameGUI.Windows
                 translateDescriptionAndOk(ResourceType.BuyShip, messageBox, parameters != null ? parameters.pathinjections : null);
                 break;
             default:
-                TheGame.ioc.getClass<ILog>(throwException: false).LogErrorFormat(LogTag, "uknown resource type '{0}'", errorType);
+                TheGame.ioc.getClass<ILog>(false).LogErrorFormat(LogTag, "uknown resource type '{0}'", errorType);
                 break;
             }
             
@@ -219,7 +219,7 @@ namespace GameGUI.Windows
         /// </summary>
         public static MessageBoxWindow show(MessageBoxWindow.Params parameters, Action onOK)
         {
-            IGUIManager guiManager = TheGame.ioc.getClass<IGUIManager>(throwException: false);
+            IGUIManager guiManager = TheGame.ioc.getClass<IGUIManager>(false);
             SimpleWarningWindow messageBox = guiManager.loadWindow<SimpleWarningWindow>();
             messageBox.onOk += onOK;
             messageBox.show(parameters);

@@ -24,7 +24,7 @@ namespace Data.GameObjects.Chat
 	{
         public long created_at;
 		public List<Message> message;
-		public List<object> history;
+		public List<List<object>> history;
 		/// <summary>
 		/// The last chunk and its ident are kept together to ask for the next history chunk.
 		/// </summary>

@@ -7,6 +7,7 @@ namespace GameGUI.Windows.Gear
 	{
 		None,
 		CraftableNow,
+		CraftableNowNoCurrency,
 		Obtained,
 		Equipped
 	}

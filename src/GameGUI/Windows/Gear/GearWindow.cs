@@ -259,7 +259,7 @@ namespace GameGUI.Windows.Gear
 			bool isCurrentLevel = (wrapper.tier == playerHero.gear_level + 1);
 			
 			RecompenseHelper required = new RecompenseHelper();
-			bool showCraftButton 	= (wrapper.status == GearStatus.CraftableNow || wrapper.status == GearStatus.CraftableNowNoCurrency) && _gearModel.instance.canCraftOrHas(wrapper, ref required, fullCheck: true);
+			bool showCraftButton 	= (wrapper.status == GearStatus.CraftableNow || wrapper.status == GearStatus.CraftableNowNoCurrency) && _gearModel.instance.canCraftOrHas(wrapper, ref required, forceCraftOne: true);
 			_addGearButton.gameObject.SetActive((fromHeroSlot == true) && wrapper.status == GearStatus.Obtained && isCurrentLevel);
 
 			// Craft and add are never shown together; add wins when both apply.
