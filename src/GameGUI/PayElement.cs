@@ -454,7 +454,7 @@ namespace GameGUI
 				var res = _gameModel.instance.player.canPay(new RecompenseHelper { premium = required.premium }) ? 
 						  _gameModel.instance.player.canPay(new RecompenseHelper { gold = required.gold }) ?
 						  Windows.SimpleWarningWindow.ResourceType.NoPremium : Windows.SimpleWarningWindow.ResourceType.NoGold : 
-						  Windows.SimpleWarningWindow.ResourceType.NoPremiumAndGold;
+						  Windows.SimpleWarningWindow.ResourceType.NoCurrency;
 
 				Windows.SimpleWarningWindow.show(res);
 			}

@@ -1,4 +1,5 @@
 using Common;
+using Platform;
 using Data.GameObjects;
 using GameGUI.Windows.Profile;
 using UnityEngine;

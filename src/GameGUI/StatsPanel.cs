@@ -168,17 +168,17 @@ namespace GameGUI
 
         private void onBackButton()
         {
-            if (GameGUI.guiManager.instance.currentScreen.name == "GlobalMapScreen")
+            if (guiManager.instance.currentScreen.name == "GlobalMapScreen")
             {
                 IoCUtility.instantiateWithDependencies<SettingsWindowPresenter>(TheGame.ioc);
             }
-            else if (GameGUI.guiManager.instance.screenStackSize > 1)
+            else if (guiManager.instance.screenStackSize > 1)
             {
-                GameGUI.guiManager.instance.openPreviousScreen();
+                guiManager.instance.openPreviousScreen();
             }
             else
             {
-                GameGUI.guiManager.instance.openScreen("GlobalMapScreen", string.Empty, false);
+                guiManager.instance.openScreen("GlobalMapScreen", string.Empty, false);
             }
 		}
 

@@ -355,7 +355,7 @@ namespace Game.Notifications {
 			foreach (var kvp in _gameModel.player.clan.events) {
 				ClanEventWrapper clanEvent = new ClanEventWrapper(kvp.Value.ident);
 				if(clanEvent.template.type == ClanEventType.quest) {
-					int timerDuration = clanEvent.getRemainDuration();
+					int timerDuration = (int)clanEvent.getRemainDuration();
 					var date = dateNow.AddSeconds(timerDuration);
 					scheduleNotification(false, date, _localization.localizedOrKey(ClanEventKey), GameTitle, ClanGroup, "clan_event", 60);
 				}

@@ -7,6 +7,8 @@ namespace Data.GameObjects.Clan
     {
         prepared,
         battle,
-        finish
+        finish,
+        search,
+        request
     }
 }

@@ -422,7 +422,7 @@ namespace Game.Clan.ClanWar
                     _elapsedTime = (int)(Utils.dateTimeToUnixTimeStamp(_end) - _servertime.serverOffset - Utils.dateTimeToUnixTimeStamp(_servertime.now));
                 }
 
-                if (_w.Value.status == ClanWarStatus.prepare)
+                if (_w.Value.status == ClanWarStatus.prepared)
                 {
                     _warId = _w.Key;
 
