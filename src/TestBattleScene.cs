@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Core;
 using Game.Battle;
 using Game.Battle.Modification;
-using static Game.Battle.TestBattle;
+using HeroData = Game.Battle.TestBattle.HeroData;
 using GameGUI;
 using Game;
 

@@ -191,7 +191,7 @@ namespace GameGUI
 			this._gameEffects = gameEffects;
 			this._scheduler = scheduler;
 			this.gestureManager.init(scheduler, particlePlayer, guiAnimation, this._eventDispatcher.instance, resourceManager);
-			StatsPanel instance = StatsPanel.instance;
+			StatsPanel instance = SceneObjects.StatsPanel.instance;
 			if (instance != null)
 			{
 				instance.hide();
@@ -234,7 +234,7 @@ namespace GameGUI
 			// events to old subscribers.
 			this.onBattleStart = null;
 			this.onBattleClose = null;
-			StatsPanel instance = StatsPanel.instance;
+			StatsPanel instance = SceneObjects.StatsPanel.instance;
 			if (instance != null)
 			{
 				instance.show();

@@ -17,10 +17,31 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class ServerTests
+    [CollectionDefinition("engine loop", DisableParallelization = true)]
+    public class EngineLoopCollection
+    {
+    }
+
+    [Collection("engine loop")]
+    public partial class ServerTests
     {
         /// <summary>
-        /// Takes every call and gives nothing back: the start's stat events and the game settings.
+        /// The start's stat events are sent through the async HTTP client, which the network
+        /// services register once they build.
+        /// </summary>
+        static ServerTests()
+        {
+            try
+            {
+                TheGame.ioc.register<IAsyncHttpClient, Server.Auxiliary.AsyncHttpClient>();
+            }
+            catch (ArgumentException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Takes every call and gives nothing back: the game settings here.
         /// </summary>
         public class Nothing : DispatchProxy
         {
@@ -28,21 +49,6 @@ namespace Game.Tests
             {
                 return null;
             }
-        }
-
-        class Given<T> : IClassFactory<T> where T : class
-        {
-            public T value;
-
-            public object create()
-            {
-                return value;
-            }
-        }
-
-        static ServerTests()
-        {
-            TheGame.ioc.register<Game.Stat.IStat>(new Given<Game.Stat.IStat> { value = DispatchProxy.Create<Game.Stat.IStat, Nothing>() });
         }
 
         /// <summary>
@@ -109,6 +115,15 @@ namespace Game.Tests
             {
                 return new Server.Auxiliary.JsonHttpClient(home, new Server.Auxiliary.AsyncHttpClient(home), new JsonToDictionary(), new Platform.Log.UnityLog());
             }
+        }
+
+        static int freePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         static IHomeThreadHelper homeThread()
@@ -180,10 +195,7 @@ namespace Game.Tests
         [Fact]
         public void lobbySocialApplicationReplyIsReadIntoSocialApplication()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)probe.LocalEndpoint).Port);
-            probe.Stop();
+            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", freePort());
             var lobby = new HttpListener();
             lobby.Prefixes.Add(lobbyUrl);
             lobby.Start();
