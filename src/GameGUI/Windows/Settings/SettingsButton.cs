@@ -26,7 +26,7 @@ namespace GameGUI.Windows
 			}
 		}
 
-		[SerializeField] private Image _icon;
+		[SerializeField] private Text _icon;
 		[SerializeField] private Button _button;
 		[SerializeField] private Text _buttonText;
 
@@ -34,8 +34,9 @@ namespace GameGUI.Windows
 		{
 			base.init(parameters);
 			var p = (ButtonParameters)parameters;
-			_icon.sprite = Resources.Load<Sprite>(localized(p.locKeyIcon));
-			_button.image.sprite = p.typeColor;
+			_icon.text = localized(p.locKeyIcon);
+			if (_button.image != null)
+				_button.image.sprite = p.typeColor;
 			_buttonText.text = localized(p.locTextOnButton);
 			_button.onClick.AddListener(() => { if (p.action != null) p.action(); });
 		}
