@@ -553,7 +553,7 @@ namespace GameGUI
             }));
         }
 
-        public static void fixDiagramOverlap(Transform target)
+        public static void fixDiagramOverlap(this Transform target)
         {
             Vector3 localPosition = target.transform.localPosition;
             target.transform.localPosition = new Vector3(localPosition.x, localPosition.y, -10f);

@@ -1,34 +1,22 @@
 using System;
-using System.Runtime.Remoting.Messaging;
-using Data.GameObjects.Shared.FriendsState;
 using Common;
-using ClansShared;
 using Data.GameObjects;
 using Facebook.Unity;
 using UnityEngine.Events;
-using GUITools;
-using RSG;
 using StringInject;
 using Core;
 using Data;
 using Facebook.Data;
 using Game.Avatar;
-using Game.Promotion;
 using Game.Quest;
 using Platform;
 using Game;
 using UnityEngine;
 using UnityEngine.UI;
 using GameGUI.ListView;
-using GameGUI.Scene.Shared;
-using GameGUI.Tournament.Utils;
-using GameGUI.Utils;
 using GameGUI.Widgets;
-using MovementEffects;
 using TMPro;
-using Data.GameObjects.Relay;
 
-using UnityRpcService;
 
 namespace GameGUI.Windows.Profile {
     /// <summary>
