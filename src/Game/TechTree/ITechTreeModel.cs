@@ -21,6 +21,7 @@ namespace Game.TechTree
         bool isSendNotif();
         void buffLevelUp(string buffName, TechTreeBuffWrapper.BuffLevelUpMethod levelUpMethod);
         void buffSkipTime();
+        void changeShipName(string shipName);
     }
 
     /// <summary>
