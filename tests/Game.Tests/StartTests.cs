@@ -11,10 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    [CollectionDefinition("Engine", DisableParallelization = true)]
-    public class EngineCollection { }
-
-    [Collection("Engine")]
+    [Collection("engine loop")]
     public class StartTests
     {
         static int freePort()
