@@ -28,7 +28,7 @@ namespace Game.Tests
         /// dictionaries and game server on the server stand-in, then the region screen of the
         /// player's current mission.
         /// </summary>
-        [Fact(Skip = "The start path does not build yet: Bootstrap, GameController, GameModel and the services they take are out of the build")]
+        [Fact(Skip = "The start path is not in the build yet: Bootstrap, GameController, GameModel, MultiServer/PiratesServer and the services they take")]
         public void startReachesTheRegionScreenAfterGameStart()
         {
             int lobbyPort = freePort(), gamePort = freePort(), chatPort = freePort();
