@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using Core;
 using Data;
 using Data.GameObjects;
-using Data.GameObjects.Ship;
 using Data.Server.Battle;
 using Game;
+using Game.Auxiliary;
 using Game.Battle;
 using Game.Stat;
 using GameGUI;
@@ -13,7 +13,6 @@ using Server;
 using Server.Auxiliary;
 using UnityEngine;
 
-using PlayerInfo = Data.GameObjects.PlayerInfo;
 
 /// <summary>
 /// Mediator for player-versus-player ship raids against another user's ship team.

@@ -14,11 +14,6 @@ using Game.Notifications;
 using Game.Store;
 using Game.Mission;
 using Data.GameObjects;
-using GameGUI.Ads;
-using Platform.Ads;
-using Game.Quests;
-using Data.Server.Region;
-using Data.Server.Helpers;
 using Game.Auxiliary;
 
 namespace GameGUI.Windows
@@ -148,7 +143,7 @@ namespace GameGUI.Windows
                 action:() =>
                 {
                     _view.close();
-                    IAuthenticationProvider authProvider = TheGame.ioc.getClass<IAuthenticationProvider>(throwException: false);
+                    IAuthenticationProvider authProvider = TheGame.ioc.getClass<IAuthenticationProvider>(false);
                     if (GooglePlayGames.PlayGamesPlatform.Instance.IsAuthenticated())
                     {
                         authProvider.logout(()=>
@@ -165,7 +160,7 @@ namespace GameGUI.Windows
                             #if DEBUG
                             UnityEngine.PlayerPrefs.DeleteAll();
                             #endif
-                            TheGame.ioc.getClass<IGameController>(throwException: false).restartTheGame(true, "User changed", 0);
+                            TheGame.ioc.getClass<IGameController>(false).restartTheGame(true, "User changed", 0);
                         }); 
                     }
                 }));
