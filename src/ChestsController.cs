@@ -6,6 +6,7 @@ using Game;
 using Game.MapObjects.Data;
 using Game.MapObjects.Library;
 using Game.Mission;
+using Game.Quest;
 using UnityEngine;
 
 public class ChestsController : IChestsController

@@ -12,7 +12,7 @@ public interface IGameEffects
     void hideFaders(float? duration = null, Action onFadeOut = null);
     void letterboxing(float time = 0.5f, bool showText = true, Action onComplete = null);
     void unLetterboxing(float time = 0.5f, Action onComplete = null);
-    void blockInput(bool silent = false, bool? activityIcon = null, BlockSender? sender = null);
+    void blockInput(bool silent = false, bool? isBlocked = null, BlockSender? sender = null);
     void unblockInput(BlockSender? sender = null);
     void badConnection(bool show, string sender = null);
 }

@@ -376,7 +376,7 @@ namespace Data.GameObjects
       // Rewards already granted but not yet applied are taken off first, so the player cannot
       // spend the same resources twice.
       if (recompense == null || Game.Auxiliary.RecompenseHelperInfo.getInfo(recompense).isEmpty) return true;
-      var pending = TheGame.ioc.getClass<Server.Auxiliary.IRecompenseAccruer>(mayBeNull: false).totalPending;
+      var pending = TheGame.ioc.getClass<global::Server.Auxiliary.IRecompenseAccruer>(false).totalPending;
       var currentWealth = player.wealth.minus(pending);
       // minus never returns null, so this return is never reached.
       if (currentWealth == null) return false;
@@ -411,7 +411,7 @@ namespace Data.GameObjects
     {
       if (recompense == null) return true;
 
-      var pending = TheGame.ioc.getClass<Server.Auxiliary.IRecompenseAccruer>(mayBeNull: false).totalPending;
+      var pending = TheGame.ioc.getClass<global::Server.Auxiliary.IRecompenseAccruer>(false).totalPending;
       var totalWealth = player.wealth.minus(pending);
 
       if (!canPay(totalWealth.gold, recompense.gold))

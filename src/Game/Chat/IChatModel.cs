@@ -28,6 +28,7 @@ namespace Game.Chat
         void subscribe(string room_id, Action<List<Message>, int> onMessages);
         void remove(string room_id, Action<List<Message>, int> onMessages);
         List<string> getChatRooms();
+        bool isAnyRooms();
         RoomInfo getRoomInfoByKey(string id);
         List<Message> getClanRequests();
         void clearNotifOnRoom(string roomID);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Core;
+using static Data.GameObjects.GOPlayerExtension;
 using Game.MapObjects;
 using GameGUI;
 using GameGUI.Notification;
@@ -573,7 +574,7 @@ namespace Game.Mission
             public Label label;
             protected Action _onRemove;
 
-            public Position4D position { get { return sceneObject.transform.position; } }
+            public Position4D position { get { return (Position4D)sceneObject.transform.position; } }
 
             public virtual void update(MapObject data)
             {

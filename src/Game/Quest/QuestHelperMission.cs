@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Data.GameObjects;
 using Game.Mission;
 
 namespace Game.Quest
@@ -10,23 +12,46 @@ namespace Game.Quest
         public static bool hasPreliminaryEnd(MissionWrapper mission, out int countdown)
         {
             countdown = 0;
-            var questId = mission == null ? null : mission.missionTemplate.initial_quest;
-            if (string.IsNullOrEmpty(questId))
+            if (mission == null || questDuration(mission.missionTemplate) <= 0)
             {
                 return false;
             }
 
-            var quest = TheGame.ioc.getClass<IQuestLibrary>().getQuest(questId);
-            Data.GameObjects.GOPlayerQuest state;
-            if (quest == null || quest.duration <= 0
-                || !TheGame.ioc.getClass<IPlayerState>().state.quests.current.TryGetValue(questId, out state))
+            countdown = questMissionRemainTime(mission.missionTemplate, TheGame.ioc.getClass<IPlayerState>().state.quests.current);
+            return true;
+        }
+
+        /// <summary>
+        /// Seconds left of the mission's timed initial quest: 0 once the quest is no longer current, int.MaxValue when
+        /// the mission has no timed quest.
+        /// </summary>
+        public static int questMissionRemainTime(GOMissionTemplate mission, Dictionary<string, GOPlayerQuest> currentQuests)
+        {
+            var duration = questDuration(mission);
+            if (duration <= 0)
             {
-                return false;
+                return int.MaxValue;
+            }
+
+            GOPlayerQuest state;
+            if (currentQuests == null || !currentQuests.TryGetValue(mission.initial_quest, out state))
+            {
+                return 0;
             }
 
             var now = TheGame.ioc.getClass<Server.IServerTime>().nowTimestamp;
-            countdown = (int)(state.start_quest + quest.duration - now);
-            return true;
+            return (int)(state.start_quest + duration - now);
+        }
+
+        private static int questDuration(GOMissionTemplate mission)
+        {
+            if (mission == null || string.IsNullOrEmpty(mission.initial_quest))
+            {
+                return 0;
+            }
+
+            var quest = TheGame.ioc.getClass<IQuestLibrary>().getQuest(mission.initial_quest);
+            return quest == null ? 0 : quest.duration;
         }
     }
 }

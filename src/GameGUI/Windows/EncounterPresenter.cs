@@ -4,9 +4,7 @@ using Data.GameObjects;
 using Game.Auxiliary;
 using Game.Mission;
 using static Game.SceneObjects;
-using IoCPlus;
 using Core;
-using Data.Loca;
 using Game.MapObjects;
 using Game.MapObjects.Data;
 using GameGUI.Windows.Encounter;
@@ -113,7 +111,7 @@ namespace GameGUI.Windows {
             }
             
             _view.close(true);
-            RegionPresenter.instance.interact(_encounterId);
+            Game.SceneObjects.RegionPresenter.instance.interact(_encounterId);
         }
     }
 }

@@ -5,12 +5,11 @@ using Game.Auxiliary;
 using Game.Mission;
 using Game.Quest;
 using static Game.SceneObjects;
-using IoCPlus;
 using TMPro;
 using GameGUI.ListView;
 using GameGUI.Other;
 using GameGUI.Widgets;
-using Data.GameObjects.Invalidation;
+using GameGUI.Windows.Encounter;
 using UnityEngine;
 using UnityEngine.UI;
 

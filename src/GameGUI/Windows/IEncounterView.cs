@@ -1,4 +1,5 @@
 using System;
+using GameGUI.Windows.Encounter;
 using Data.GameObjects;
 using Game.Auxiliary;
 using Game.Mission;

@@ -9,6 +9,7 @@ namespace Data.GameObjects.Tournament
         Available,
         Active,
         Finished,
-        PreliminaryEnd = 100
+        PreliminaryEnd = 100,
+        FINISHED = Finished
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Data.GameObjects;
 using Data.GameObjects.Clan;
 using GameGUI.Windows.Clan;
 
@@ -79,6 +80,25 @@ namespace Game.Clan.Event
                 var finished = playerState.clan.events_finished != null && playerState.clan.events_finished.ContainsValue(eventData);
                 return finished || getRemainDuration() <= 0 ? ClanEventState.finished : ClanEventState.activated;
             }
+        }
+
+        /// <summary>
+        /// The id of the clan's run of the event, which the server takes as event_id; the ident while none runs.
+        /// </summary>
+        public string id
+        {
+            get { return eventData != null && !string.IsNullOrEmpty(eventData.id) ? eventData.id : ident; }
+        }
+
+        /// <summary>
+        /// The points the battle brings for the boss's troop sets beaten: the progress points of each stage passed.
+        /// </summary>
+        public int getProgressPointsBySet(int setsKilled)
+        {
+            var sum = 0;
+            if (template == null || template.stages == null) return sum;
+            for (var i = 0; i < setsKilled && i < template.stages.Count; i++) sum += template.stages[i].progress_points;
+            return sum;
         }
 
         public int getDuration()

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Common;
+using Data.GameObjects;
 using System.Collections.Generic;
 using System.Linq;
 using Data;

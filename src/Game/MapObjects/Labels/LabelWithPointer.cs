@@ -10,6 +10,8 @@ namespace Game.MapObjects.Labels
     {
         [SerializeField]
         protected Image _pointerBackground;
+        [SerializeField]
+        protected RectTransform _labelArrowContainer;
 
         private ClampArea _clampArea;
 

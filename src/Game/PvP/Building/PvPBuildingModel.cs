@@ -30,7 +30,7 @@ namespace Game.PvP.Building
             _log = log;
             _playerState = playerState;
             _library = library;
-            stateChangeTrack(BuildingsPath, null, onBuildingsChanged);
+            stateChangeTrack(BuildingsPath, onBuildingsChanged);
         }
 
         public override void Dispose()

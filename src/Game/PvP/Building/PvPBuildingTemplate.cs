@@ -15,6 +15,7 @@ namespace Game.PvP.Building
         public string battle_arena;
         public string inheritor;
         public RecompenseHelper rewards;
+        public RecompenseHelper battle_price;
         public int rewards_duration;
         public int skip_time;
         public List<Requirement> requirements;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Data.GameObjects.Tournament;
 using Game.Auxiliary;
 using Game.Requirements;
 
@@ -10,6 +9,7 @@ namespace Game.PvP.Tournaments
     /// </summary>
     public class TournamentTemplate
     {
+        public string ident;
         public string type;
         public string title_loc;
         public string description_loc;
@@ -17,13 +17,5 @@ namespace Game.PvP.Tournaments
         public int duration;
         public RecompenseHelper join_price;
         public List<Requirement> requirements;
-    }
-
-    public static class TournamentDataExtension
-    {
-        public static TournamentStatus statused(this GOTournamentData data)
-        {
-            return (TournamentStatus)data.status;
-        }
     }
 }

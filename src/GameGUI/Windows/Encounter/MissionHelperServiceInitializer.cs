@@ -1,9 +1,5 @@
 using Core;
 using Data.GameObjects;
-using Data.Library;
-using Data.Loca;
-using Data.Repository;
-using Data.Repository.Hashtable;
 using Game.Mission;
 
 namespace GameGUI.Windows.Encounter {

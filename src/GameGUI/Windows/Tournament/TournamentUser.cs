@@ -37,7 +37,7 @@ namespace GameGUI.Windows.Tournament
             _profile.update(data.userId);
             _reward.setRewards(data.reward ?? new RecompenseHelper());
             _placeChange.SetActive(data.placeChange.HasValue && data.placeChange.Value != 0);
-            _attackButton.gameObject.SetActive(!data.isSelf && data.isNext);
+            _attackButton.gameObject.SetActive(data.isAttackable);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace GameGUI.Windows.Tournament
         {
             _score.gameObject.SetActive(tab == TournamentInfoWindow.Tab.Players);
             _reward.gameObject.SetActive(tab == TournamentInfoWindow.Tab.Rewards);
-            _attackButton.gameObject.SetActive(tab == TournamentInfoWindow.Tab.Players && _data != null && !_data.isSelf && _data.isNext);
+            _attackButton.gameObject.SetActive(tab == TournamentInfoWindow.Tab.Players && _data != null && _data.isAttackable);
         }
     }
 }

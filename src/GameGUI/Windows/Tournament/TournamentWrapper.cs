@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Data.GameObjects.Tournament;
 using Game.Auxiliary;
+using Data.GameObjects;
 using Game.PvP.Tournaments;
 
 namespace GameGUI.Windows.Tournament
@@ -53,6 +54,14 @@ namespace GameGUI.Windows.Tournament
             this.isNext = isNext;
             this.user = user;
             this.reward = reward;
+        }
+
+        /// <summary>
+        /// Only the player one place above may be attacked, and not while in another battle.
+        /// </summary>
+        public bool isAttackable
+        {
+            get { return !isSelf && isNext && (user == null || user.on_battle == 0); }
         }
 
         public int place
