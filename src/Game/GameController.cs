@@ -16,7 +16,6 @@ using Platform;
 using Platform.AssetBundles;
 using Platform.Storage;
 using Server.Auxiliary;
-using static Game.SceneObjects;
 using GameGUI;
 using GameGUI.Other;
 using GameGUI.Widgets;

@@ -5,10 +5,11 @@ using Data.Battle;
 using Data.GameObjects;
 using Game;
 using Game.Sequences;
+using GameGUI;
 using GameGUI.Animations;
 using Platform;
 
-namespace GameGUI
+namespace Game
 {
     /// <summary>
     /// The hero battle screen as the battle controller drives it.

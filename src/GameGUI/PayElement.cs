@@ -7,7 +7,6 @@ using Game;
 using Game.Auxiliary;
 using Game.Battle;
 using Platform;
-using Platform.Services;
 using Server.Auxiliary;
 using UnityEngine;
 using UnityEngine.UI;
@@ -455,7 +454,7 @@ namespace GameGUI
 				var res = _gameModel.instance.player.canPay(new RecompenseHelper { premium = required.premium }) ? 
 						  _gameModel.instance.player.canPay(new RecompenseHelper { gold = required.gold }) ?
 						  Windows.SimpleWarningWindow.ResourceType.NoPremium : Windows.SimpleWarningWindow.ResourceType.NoGold : 
-						  Windows.SimpleWarningWindow.ResourceType.NoPremiumAndGold;
+						  Windows.SimpleWarningWindow.ResourceType.NoCurrency;
 
 				Windows.SimpleWarningWindow.show(res);
 			}

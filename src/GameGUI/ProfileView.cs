@@ -1,6 +1,6 @@
 using Common;
+using Platform;
 using Data.GameObjects;
-using Game.GUIAction;
 using GameGUI.Windows.Profile;
 using UnityEngine;
 using UnityEngine.UI;

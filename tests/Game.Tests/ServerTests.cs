@@ -17,17 +17,21 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class ServerTests
+    [CollectionDefinition("engine loop", DisableParallelization = true)]
+    public class EngineLoopCollection
     {
-        /// <summary>
-        /// Takes every call and gives nothing back: the start's stat events and the game settings.
-        /// </summary>
-        public class Nothing : DispatchProxy
+    }
+
+    [Collection("engine loop")]
+    public partial class ServerTests
+    {
+        static ServerTests()
         {
-            protected override object Invoke(MethodInfo method, object[] args)
-            {
-                return null;
-            }
+            // Every service but the stat service, which the quiet one below stands in for.
+            var ioc = new IoC();
+            ReflectionUtility.forAllTypes<IServiceInitializer>(x => { if (!(x is Game.Stat.StatServiceInitializer)) x.registerServices(ioc); });
+            ioc.register<Game.Stat.IStat>(new Given<Game.Stat.IStat> { value = DispatchProxy.Create<Game.Stat.IStat, Nothing>() });
+            TheGame.ioc = ioc;
         }
 
         class Given<T> : IClassFactory<T> where T : class
@@ -40,9 +44,15 @@ namespace Game.Tests
             }
         }
 
-        static ServerTests()
+        /// <summary>
+        /// Takes every call and gives nothing back: the start's stat events and the game settings.
+        /// </summary>
+        public class Nothing : DispatchProxy
         {
-            TheGame.ioc.register<Game.Stat.IStat>(new Given<Game.Stat.IStat> { value = DispatchProxy.Create<Game.Stat.IStat, Nothing>() });
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                return null;
+            }
         }
 
         /// <summary>
@@ -109,6 +119,15 @@ namespace Game.Tests
             {
                 return new Server.Auxiliary.JsonHttpClient(home, new Server.Auxiliary.AsyncHttpClient(home), new JsonToDictionary(), new Platform.Log.UnityLog());
             }
+        }
+
+        static int freePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         static IHomeThreadHelper homeThread()
@@ -180,10 +199,7 @@ namespace Game.Tests
         [Fact]
         public void lobbySocialApplicationReplyIsReadIntoSocialApplication()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)probe.LocalEndpoint).Port);
-            probe.Stop();
+            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", freePort());
             var lobby = new HttpListener();
             lobby.Prefixes.Add(lobbyUrl);
             lobby.Start();

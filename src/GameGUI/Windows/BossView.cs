@@ -4,7 +4,6 @@ using Data;
 using Data.GameObjects;
 using Data.GameObjects.Clan;
 using GameGUI.ListView;
-using GameGUI.Misc;
 using GameGUI.Other;
 using GameGUI.Widgets;
 using UnityEngine;
@@ -16,6 +15,7 @@ namespace GameGUI.Windows {
     /// back only through the four events.
     /// </summary>
     public interface IBossView : ILockableView {
+		MonoBehaviour monoBehaviour { get; }
 
 		event Action onAttack;
 		event Action onActivate;

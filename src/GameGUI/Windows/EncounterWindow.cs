@@ -4,7 +4,6 @@ using Game;
 using Game.Auxiliary;
 using Game.Mission;
 using Game.Quest;
-using static Game.SceneObjects;
 using TMPro;
 using GameGUI.ListView;
 using GameGUI.Other;

@@ -5,11 +5,6 @@ using UnityEngine;
 using TMPro;
 using Core;
 using Game.Mission;
-using GameGUI.Core;
-using GameGUI.Clan;
-using Data.Localizations;
-using GameGUI.Ads;
-using Platform.Ads;
 using Game.Store;
 using GameGUI.Windows;
 using Game;
@@ -86,7 +81,7 @@ namespace GameGUI.Windows
             // built is already rejected.
             _messageStack.Push(errorType);
 
-            IGUIManager guiManager = TheGame.ioc.getClass<IGUIManager>(throwException: false);
+            IGUIManager guiManager = TheGame.ioc.getClass<IGUIManager>(false);
             SimpleWarningWindow messageBox = guiManager.loadWindow<SimpleWarningWindow>();
             Action onOk = null;
 
@@ -184,7 +179,7 @@ namespace GameGUI.Windows
                 translateDescriptionAndOk(ResourceType.BuyShip, messageBox, parameters != null ? parameters.pathinjections : null);
                 break;
             default:
-                TheGame.ioc.getClass<ILog>(throwException: false).LogErrorFormat(LogTag, "uknown resource type '{0}'", errorType);
+                TheGame.ioc.getClass<ILog>(false).LogErrorFormat(LogTag, "uknown resource type '{0}'", errorType);
                 break;
             }
             
@@ -224,7 +219,7 @@ namespace GameGUI.Windows
         /// </summary>
         public static MessageBoxWindow show(MessageBoxWindow.Params parameters, Action onOK)
         {
-            IGUIManager guiManager = TheGame.ioc.getClass<IGUIManager>(throwException: false);
+            IGUIManager guiManager = TheGame.ioc.getClass<IGUIManager>(false);
             SimpleWarningWindow messageBox = guiManager.loadWindow<SimpleWarningWindow>();
             messageBox.onOk += onOK;
             messageBox.show(parameters);

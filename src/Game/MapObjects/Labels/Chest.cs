@@ -7,7 +7,6 @@ using Game.MapObjects;
 using Game.MapObjects.Data;
 using GameGUI;
 using GameGUI.Notification;
-using static Game.SceneObjects;
 
 namespace Game.MapObjects.Labels
 {

@@ -8,7 +8,6 @@ using Game.MapObjects.Data;
 using GameGUI;
 using GameGUI.Notification;
 using GameGUI.TauntMessage;
-using static Game.SceneObjects;
 
 namespace Game.MapObjects.Labels
 {
