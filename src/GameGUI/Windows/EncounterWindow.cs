@@ -8,7 +8,6 @@ using TMPro;
 using GameGUI.ListView;
 using GameGUI.Other;
 using GameGUI.Widgets;
-using GameGUI.Windows.Encounter;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System;
-using GameGUI.Windows.Encounter;
 using Data.GameObjects;
 using Game.Auxiliary;
 using Game.Mission;

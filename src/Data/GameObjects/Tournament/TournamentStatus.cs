@@ -9,7 +9,6 @@ namespace Data.GameObjects.Tournament
         Available,
         Active,
         Finished,
-        PreliminaryEnd = 100,
-        FINISHED = Finished
+        PreliminaryEnd = 100
     }
 }
