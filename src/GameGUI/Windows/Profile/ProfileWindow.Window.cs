@@ -29,7 +29,7 @@ namespace GameGUI.Windows.Profile
 		[SerializeField] private Text _inviteReason;
 		[SerializeField] private GameObject _inputBlocker;
 		[SerializeField] private TabPanel _tabPanel;
-		[SerializeField] private Transform[] _tabContents;
+		[SerializeField] private Transform _tabContent;
 		[SerializeField] private Transform _statsPanelPrefab;
 		[SerializeField] private Stat _statPrefab;
 		[SerializeField] private Stat[] _statTemplates;
@@ -48,6 +48,7 @@ namespace GameGUI.Windows.Profile
 
 		private readonly LazyInjection<Data.ILocalization> _localization = new LazyInjection<Data.ILocalization>();
 		private readonly LazyInjection<Server.IServerTime> _serverTime = new LazyInjection<Server.IServerTime>();
+		private readonly Dictionary<Tab, Transform> _tabContents = new Dictionary<Tab, Transform>();
 		private readonly HashSet<Tab> _disabledTabs = new HashSet<Tab>();
 		private readonly Tab[] _tabs = Utils.getEnumValues<Tab>();
 
@@ -74,6 +75,14 @@ namespace GameGUI.Windows.Profile
 		{
 			base.Awake();
 			_statsPanelPrefab.gameObject.SetActive(false);
+			// One stats container a tab, copied from the template.
+			foreach (var tab in _tabs)
+			{
+				var content = Instantiate(_tabContent, _tabContent.parent);
+				content.name = tab.ToString();
+				_tabContents[tab] = content;
+			}
+			_tabContent.gameObject.SetActive(false);
 			_statPrefab.gameObject.SetActive(false);
 			_editButton.onClick.AddListener(() => onOpenPortraits?.Invoke());
 			_leaveButton.onClick.AddListener(() => onClanLeave?.Invoke());
@@ -87,8 +96,8 @@ namespace GameGUI.Windows.Profile
 
 		public void showTab(Tab tab)
 		{
-			for (int i = 0; i < _tabContents.Length; i++)
-				_tabContents[i].gameObject.SetActive(i == (int)tab);
+			foreach (var pair in _tabContents)
+				pair.Value.gameObject.SetActive(pair.Key == tab);
 		}
 
 		public void showChart(List<Chart> parts)
@@ -140,7 +149,7 @@ namespace GameGUI.Windows.Profile
 
 		public Transform createStatsPanel(Tab tab)
 		{
-			var panel = Instantiate(_statsPanelPrefab, _tabContents[(int)tab]);
+			var panel = Instantiate(_statsPanelPrefab, _tabContents[tab]);
 			panel.gameObject.SetActive(true);
 			return panel;
 		}
