@@ -14,7 +14,7 @@ namespace GameGUI.TauntMessage
 		[SerializeField] private Button _messagePrefab;
 		[SerializeField] private Button _hideButton;
 
-		private readonly LazyInjection<ITauntMessageModel> _model = new LazyInjection<ITauntMessageModel>();
+		private ITauntMessageModel _model;
 		private readonly LazyInjection<ILocalization> _localization = new LazyInjection<ILocalization>();
 		private string _buildingId;
 		private string _messageId;
@@ -30,13 +30,17 @@ namespace GameGUI.TauntMessage
 		}
 
 		/// <summary>
-		/// Lists the messages for sites; the one set now (messageId) cannot be picked again.
+		/// Lists the messages for sites (none without a taunt model); the one set now (messageId)
+		/// cannot be picked again.
 		/// </summary>
 		public void initBuilding(string buildingId, string messageId)
 		{
 			_buildingId = buildingId;
 			_messageId = messageId;
-			foreach (var template in _model.instance.getSettableMessages(Category.pvp_site))
+			_model = TheGame.ioc.getClass<ITauntMessageModel>(true);
+			if (_model == null)
+				return;
+			foreach (var template in _model.getSettableMessages(Category.pvp_site))
 			{
 				var id = template.id;
 				var button = Instantiate(_messagePrefab, _content);
@@ -51,7 +55,7 @@ namespace GameGUI.TauntMessage
 		private void select(string messageId)
 		{
 			_messageId = messageId;
-			_model.instance.setBuildingMessage(_buildingId, messageId);
+			_model.setBuildingMessage(_buildingId, messageId);
 			onSelected?.Invoke();
 			onHide?.Invoke();
 		}

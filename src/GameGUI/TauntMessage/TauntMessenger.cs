@@ -7,7 +7,8 @@ namespace GameGUI.TauntMessage
 {
 	/// <summary>
 	/// Speech bubble over a map object: while it may show, it asks the model for the source's next
-	/// message, waits the given delay, shows it for the model's show time, and asks again.
+	/// message, waits the given delay, shows it for the model's show time, and asks again. Without a
+	/// taunt model registered it stays hidden.
 	/// </summary>
 	public class TauntMessenger : MonoBehaviour
 	{
@@ -15,7 +16,7 @@ namespace GameGUI.TauntMessage
 		[SerializeField] private Text _text;
 		[SerializeField] private Text _userName;
 
-		private readonly LazyInjection<ITauntMessageModel> _model = new LazyInjection<ITauntMessageModel>();
+		private ITauntMessageModel _model;
 		private readonly LazyInjection<ILocalization> _localization = new LazyInjection<ILocalization>();
 		private MessageSource _type;
 		private string _sourceId;
@@ -44,18 +45,15 @@ namespace GameGUI.TauntMessage
 		private void Awake()
 		{
 			_bubble.SetActive(false);
-			_model.instance.onMessagesUpdated += onMessagesUpdated;
-			var group = TheGame.ioc.getClass<ITauntMessagerGroup>(true);
-			if (group != null)
-				group.add(this);
+			_model = TheGame.ioc.getClass<ITauntMessageModel>(true);
+			if (_model != null)
+				_model.onMessagesUpdated += onMessagesUpdated;
 		}
 
 		private void OnDestroy()
 		{
-			_model.instance.onMessagesUpdated -= onMessagesUpdated;
-			var group = TheGame.ioc.getClass<ITauntMessagerGroup>(true);
-			if (group != null)
-				group.remove(this);
+			if (_model != null)
+				_model.onMessagesUpdated -= onMessagesUpdated;
 		}
 
 		public void changeSourceId(string sourceId)
@@ -78,7 +76,7 @@ namespace GameGUI.TauntMessage
 				StopCoroutine(_cycle);
 			_cycle = null;
 			_bubble.SetActive(false);
-			if (_canShow && isActiveAndEnabled)
+			if (_canShow && _model != null && isActiveAndEnabled)
 				_cycle = StartCoroutine(showMessages());
 		}
 
@@ -87,17 +85,17 @@ namespace GameGUI.TauntMessage
 			while (true)
 			{
 				int showDelay;
-				var message = _model.instance.nextMessage(_type, _sourceId, out showDelay);
+				var message = _model.nextMessage(_type, _sourceId, out showDelay);
 				if (message == null)
 				{
-					yield return new WaitForSeconds(_model.instance.typeTimeout(_type));
+					yield return new WaitForSeconds(_model.typeTimeout(_type));
 					continue;
 				}
 				yield return new WaitForSeconds(showDelay);
 				_text.text = _localization.instance.localizedOrKey(message.text);
 				_userName.text = message.userName;
 				_bubble.SetActive(true);
-				yield return new WaitForSeconds(_model.instance.showTime);
+				yield return new WaitForSeconds(_model.showTime);
 				_bubble.SetActive(false);
 			}
 		}
