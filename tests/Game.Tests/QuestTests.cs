@@ -5,6 +5,7 @@ using Core;
 using Data.GameObjects;
 using Game.Quest;
 using Platform;
+using Platform.Log;
 using Platform.Storage;
 using Xunit;
 
