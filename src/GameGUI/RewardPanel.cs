@@ -353,8 +353,8 @@ namespace GameGUI
                 itemId = type.ToString();
             }
 
-            RewardItem.Visual visual = _preserveItemVisuals ? RewardItem.Visual.DontTouch : (_primary.Contains(type) ? RewardItem.Visual.Primary : (_secondary.Contains(type) ? RewardItem.Visual.Secondary : RewardItem.Visual.Additional));
-            RewardItem.Background background = _backgrounds ? (type == Recompense.inventory ? RewardItem.Background.Lootbox : RewardItem.Background.Common) : RewardItem.Background.None;
+            RewardItem.Visual visual = _preserveItemVisuals ? RewardItem.Visual.DontTouch : (_primary.Contains(type) ? RewardItem.Visual.Primary : (_secondary.Contains(type) ? RewardItem.Visual.Secondary : RewardItem.Visual.Normal));
+            RewardItem.Background background = _backgrounds ? (type == Recompense.inventory ? RewardItem.Background.Large : RewardItem.Background.Small) : RewardItem.Background.None;
 
             // Position is the index of the first child whose type sorts after this one. The item
             // is inserted there to keep _order.

@@ -10,7 +10,7 @@ namespace Game.Chat
         event Action onReceiveEmptyHistory;
         event Action<List<string>> onRoomsUpdate;
 
-        RemoteChatStorage remoteChatStorage { get; }
+        RemoteChatStorage remoteChatStorage { get; set; }
         GOChat chat { get; }
 
         void saveStorage();
@@ -31,5 +31,6 @@ namespace Game.Chat
         RoomInfo getRoomInfoByKey(string id);
         List<Message> getClanRequests();
         void clearNotifOnRoom(string roomID);
+        bool isAnyRooms();
     }
 }

@@ -7,6 +7,7 @@ using GameGUI.Notification;
 using GameGUI.ScreenManagement;
 using UnityEngine;
 using Data;
+using Data.GameObjects;
 using Game.MapObjects.Data;
 using Game.MapObjects.Labels;
 using Common;
@@ -573,7 +574,7 @@ namespace Game.Mission
             public Label label;
             protected Action _onRemove;
 
-            public Position4D position { get { return sceneObject.transform.position; } }
+            public Position4D position { get { return (Position4D)sceneObject.transform.position; } }
 
             public virtual void update(MapObject data)
             {

@@ -12,6 +12,7 @@ namespace Game.Clan.ClanWar
         event Action onPlayerInBattle;
         event Action<int, int> onPlayersChange;
         event Action<string> onClanWarEnd;
+        event Action onClanDataReceived;
 
         int additionalTime { get; }
         int timeLeft { get; }
@@ -26,5 +27,6 @@ namespace Game.Clan.ClanWar
         Dictionary<string, bool> getPlayers(string clanId);
         Dictionary<string, GOClanWarUser> getPlayersData();
         void updateBattles();
+        void getClanData();
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Data.GameObjects;
 using Data.GameObjects.Clan;
 using GameGUI.Windows.Clan;
 
