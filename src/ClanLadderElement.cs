@@ -96,7 +96,7 @@ public class ClanLadderElement : ClanElement
             }
         });
         // Open guilds can be joined directly; other types need a request.
-        string text = (data.type != ClanType.open) ? "request" : "join";
+        string text = (data.type != ClanType.tpublic) ? "request" : "join";
         this.guiLocalized.translate(text, this.buttonText, new object[0]);
     }
 

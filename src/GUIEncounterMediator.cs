@@ -46,7 +46,7 @@ public class GUIEncounterMediator : GUIBaseBattleMediator
 
     protected override BattleType battleType
     {
-        get { return _encounterModel.isExtraEncounter ? BattleType.Extra : BattleType.Encounter; }
+        get { return _encounterModel.isExtraEncounter ? BattleType.SideEncounter : BattleType.MainEncounter; }
     }
 
     protected override string getArena()

@@ -57,7 +57,7 @@ namespace GameGUI
 
             // Free heroes are tinted white by level progress and heroes on duty are frozen at full
             // fill. Any other status keeps whatever colour it had before.
-            if (Data.status == GOHeroStatus.free)
+            if (Data.status == GOHeroStatus.open)
                 colorize(Color.white, Data.levelProgressNormalized());
             else if (Data.status == GOHeroStatus.on_duty)
                 colorize(GUIConstant.ColorFreeze, 1f);

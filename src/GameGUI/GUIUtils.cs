@@ -627,7 +627,7 @@ namespace GameGUI
         /// Builds numerals from digit tables for ones and tens only; e.g. 47 gives "XL" + "VII" =
         /// "XLVII". Three or more digits, or a negative number, index past the tables.
         /// </summary>
-        public static string ToRoman(int number)
+        public static string ToRoman(this int number)
         {
             string text = number.ToString();
             int num = text.Length;

@@ -90,7 +90,7 @@ namespace GameGUI
 			this.initFrom(Data);
 
 			// Heroes in other states keep the colour left by clearPortraitMaterial.
-			if (Data.status == GOHeroStatus.ready)
+			if (Data.status == GOHeroStatus.open)
 			{
 				colorize(Color.white, Data.levelProgressNormalized());
 			}

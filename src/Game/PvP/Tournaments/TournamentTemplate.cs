@@ -18,12 +18,4 @@ namespace Game.PvP.Tournaments
         public RecompenseHelper join_price;
         public List<Requirement> requirements;
     }
-
-    public static class TournamentDataExtension
-    {
-        public static TournamentStatus statused(this GOTournamentData data)
-        {
-            return (TournamentStatus)data.status;
-        }
-    }
 }

@@ -466,7 +466,7 @@ namespace GameGUI.Windows.Chat
                 _tooltip.hide();
             }
             currentDonateStatus = data.donateStatus;
-            _donateSprite.sprite = currentDonateStatus == DonateStatus.ok ? GUIConstant.ButtonAction : GUIConstant.ButtonLocked;
+            _donateSprite.sprite = currentDonateStatus == DonateStatus.possible ? GUIConstant.ButtonAction : GUIConstant.ButtonLocked;
         }
 
         private void getToolTipInfo(RequestMessage data)
@@ -503,7 +503,7 @@ namespace GameGUI.Windows.Chat
         {
             if (_selfUserId != data.user_id)
             {
-                if (data.requestMessage.donateStatus == DonateStatus.ok)
+                if (data.requestMessage.donateStatus == DonateStatus.possible)
                 {
                     if (_onDonateHero != null)
                     {
