@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Core;
+using static Data.GameObjects.GOPlayerExtension;
 using Game.MapObjects;
 using GameGUI;
 using GameGUI.Notification;
