@@ -12,7 +12,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Out of the test build until Server/PiratesServer.cs builds (it waits on Game/Auxiliary/Recompense.cs).
+    /// Replies matched by cmd_id through PiratesServer, which owns its XConnection.
     /// </summary>
     public partial class ServerTests
     {
