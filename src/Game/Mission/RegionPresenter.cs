@@ -8,6 +8,7 @@ using GameGUI.Notification;
 using GameGUI.ScreenManagement;
 using UnityEngine;
 using Data;
+using Data.GameObjects;
 using Game.MapObjects.Data;
 using Game.MapObjects.Labels;
 using Common;
