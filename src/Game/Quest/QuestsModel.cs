@@ -32,13 +32,16 @@ namespace Game.Quest
             base.Dispose();
         }
 
+        /// <summary>
+        /// Only the claim's own answer event reaches onDone, with the rewards in its user state.
+        /// </summary>
         public void onClaim(string questId, Action<RecompenseHelper> onDone, Action<string> onError)
         {
-            _server.sendMessage(new SMQuestClaimRewards(questId), (command, message) =>
+            _server.sendMessage(new SMQuestClaimRewards(questId), (command, user) =>
             {
                 if (onDone != null)
                 {
-                    onDone(message.rewardFromUser());
+                    onDone(user.rewardFromUser());
                 }
             }, error =>
             {
@@ -46,7 +49,7 @@ namespace Game.Quest
                 {
                     onError(error);
                 }
-            });
+            }, true);
         }
 
         public QuestWrapper wrapQuest(string questId)
