@@ -20,7 +20,7 @@ public class ShipMovement : MonoBehaviour
 
     private void Update()
     {
-        transform.Rotate(0f, _angularSpeed * Time.deltaTime, 0f);
+        transform.rotation = transform.rotation * Quaternion.Euler(0f, _angularSpeed * Time.deltaTime, 0f);
         transform.position += transform.forward * _linearSpeed * Time.deltaTime;
     }
 }

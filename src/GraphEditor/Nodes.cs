@@ -149,9 +149,9 @@ namespace GraphEditor
             rewards = new List<Loot>();
             foreach (Loot loot in node.rewards)
                 rewards.Add(new Loot(loot));
-            reqs = new List<Data.GameObjects.QuestRequirements>();
+            reqs = new List<QuestRequirements>();
             foreach (var req in node.reqs)
-                reqs.Add(new Data.GameObjects.QuestRequirements(req));
+                reqs.Add(new QuestRequirements(req));
             isAutoStart = node.isAutoStart;
             isAutoComplete = node.isAutoComplete;
             start = new List<QuestStartDateTime>();

@@ -20,6 +20,7 @@ using GameGUI.Windows.Chat;
 using Platform;
 using Platform.App;
 using Label = Game.MapObjects.Labels.Label;
+using PvPShip = Game.MapObjects.Labels.PvPShip;
 
 namespace Game.Mission
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Data.GameObjects;
 using Data.GameObjects.Tournament;
 using Game.Auxiliary;
 using Game.PvP.Tournaments;
