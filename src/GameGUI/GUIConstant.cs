@@ -132,6 +132,9 @@ namespace GameGUI {
             RegionCanvas = 20,
             GlobalCanvas = 30,
             CurrencyDiff = 35,
+            hero_portraitInfoContextMenuTargeObject = 40,
+            hero_portaitInfoContextMenu = 41,
+            hero_portrait_info_button = 42,
             TutorialArrow = 50,
             Tooltip = 60,
             BlockingObjects = 70,
@@ -346,7 +349,7 @@ namespace GameGUI {
             return colorBlock(GUIUtils.alphaTo(Color.black, normalAlpha), GUIUtils.alphaTo(Color.white, pressedAlpha));
         }
 
-        public static ColorBlock colorBlockContent(float normalAlpha, float pressedAlpha) {
+        public static ColorBlock colorBlockContent(float normalAlpha = 1f, float pressedAlpha = 1f) {
             return colorBlock(GUIUtils.alphaTo(Color.white, normalAlpha), GUIUtils.alphaTo(Color.black, pressedAlpha));
         }
 

@@ -41,7 +41,7 @@ namespace GameGUI
             /// Timer: seconds left, or the end time stamp, or counting up from startDuration.
             /// </summary>
             public int duration;
-            public long timeEnd;
+            public long? timeEnd;
             public long durationIncrement;
             public DateTime startDuration;
             public string preTimerInjection;
@@ -136,7 +136,7 @@ namespace GameGUI
         {
             if (_timer == null) return;
             GUITimerSettings timer = null;
-            if (settings.timeEnd > 0) timer = GUITimerSettings.fromStop(_timer, settings.timeEnd);
+            if (settings.timeEnd > 0) timer = GUITimerSettings.fromStop(_timer, settings.timeEnd.Value);
             else if (settings.duration > 0) timer = GUITimerSettings.fromDuration(_timer, settings.duration);
             else if (settings.durationIncrement > 0) timer = GUITimerSettings.timeFromStartInfinite(_timer, settings.startDuration);
             _timer.gameObject.SetActive(timer != null);

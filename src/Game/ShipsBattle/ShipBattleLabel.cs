@@ -177,7 +177,7 @@ namespace Game.ShipsBattle
 
     public void setTimer(int timeLeft, int timeDuration)
     {
-      this._timerRound.showRemaining(timeLeft, timeDuration, (Action) null);
+      this._timerRound.showRemaining(timeLeft, timeDuration, (Action<TimeSpan>) null);
     }
 
     private void showOtherMatchInfo()

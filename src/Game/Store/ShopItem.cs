@@ -478,7 +478,7 @@ namespace Game.Store {
 
 						if (playerHero.status == GOHeroStatus.on_duty ||
 								playerHero.status == GOHeroStatus.recovery)
-							_heroPortrait.colorize(Color.white);
+							_heroPortrait.colorize(Color.white, 0f);
 
 						name = _localization.instance.localizedOrKey(LocPath.Hero.Name(playerHero.id));
 						_heroExpText.text = value.ToString();

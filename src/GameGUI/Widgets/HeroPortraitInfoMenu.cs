@@ -75,7 +75,7 @@ namespace GameGUI.Widgets
                     var playerHeroes = TheGame.ioc.getClass<IHeroCollectionModel>(false).heroes;
                     // Prefers the target hero when the portrait shows a transition, matching the
                     // hero passed in the other branch.
-                    string selectedHeroId = (cachedPortraitTo.heroTo ?? cachedPortraitTo.hero).HeroName;
+                    string selectedHeroId = ((GOHero)(cachedPortraitTo.heroTo ?? cachedPortraitTo.hero)).HeroName;
                     PlayerHero selectedItemPlayerHero = playerHeroes.Find(playerHero => playerHero.id == selectedHeroId);
                     List<GOHero> goHeroList = itemsListView.viewModel.currentList as List<GOHero>;
                     if(selectedItemPlayerHero == null || goHeroList == null)

@@ -394,7 +394,7 @@ namespace Game.Clan.ClanWar
 
             if (_playerState.state.clan.wars == null)
             {
-                _eventDispatcher.executeEvent("clan_war_state_change", _isClanInWar);
+                _eventDispatcher.executeEvent("clan_war_state_change", new object[] { _isClanInWar });
                 return;
             }
 
@@ -471,7 +471,7 @@ namespace Game.Clan.ClanWar
             }
 
             // Broadcasts the whole summary. With no wars at all, only the in-war flag is sent.
-            _eventDispatcher.executeEvent("clan_war_state_change", _isClanInWar, _isItBattle, _elapsedTime, _periodTime, _isOurClanAttack, _clanWarEnemy);
+            _eventDispatcher.executeEvent("clan_war_state_change", new object[] { _isClanInWar, _isItBattle, _elapsedTime, _periodTime, _isOurClanAttack, _clanWarEnemy });
         }
 
         public enum ClanWarSide

@@ -291,7 +291,7 @@ namespace GameGUI.Windows.Clan
         void openClanSettings()
         {
             var crateClanPresenter = IoCHelper.instantiate<CreateClanPresenter>();
-            crateClanPresenter.ChangeWindowMode(isEditMode: false);
+            crateClanPresenter.ChangeWindowMode(isCreate: false);
             _clanWindow.memberView.deactivateLastContext();
         }
 
