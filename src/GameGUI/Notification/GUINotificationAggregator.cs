@@ -639,7 +639,7 @@ namespace GameGUI.Notification
 					notificationsComplete = notificationsComplete ?? new List<string>();
 					notificationsComplete.Add(taskId);
 				}
-				else if (task.status == HeroTaskData.Status.ready)
+				else if (task.status == HeroTaskData.Status.open)
 				{
 					notificationsNew = notificationsNew ?? new List<string>();
 					notificationsNew.Add(taskId);
@@ -671,7 +671,7 @@ namespace GameGUI.Notification
 				var notifications = new List<string>();
 				foreach (var contractor in _playerState.state.clan.requests)
 				{
-					if (contractor.Value.type == RequestType.clan_join && contractor.Value.status == ContractorStatus.request)
+					if (contractor.Value.type == RequestType.clan_join && contractor.Value.status == RequestStatus.open)
 					{
 						notifications.Add(contractor.Key);
 					}

@@ -12,5 +12,6 @@ namespace Data.GameObjects.Clan
         war_finish,
         war_start,
         salary,
+        none,
     }
 }

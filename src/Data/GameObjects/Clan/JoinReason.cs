@@ -12,6 +12,7 @@ namespace Data.GameObjects.Clan
         powerfailed = 4,
         ratingpowerfailed = 5,
         reject = 6,
-        clanInWar = 7
+        clanInWar = 7,
+        requested = 8
     }
 }

@@ -11,5 +11,7 @@ namespace Data.GameObjects.Clan
         candidate = 1,
         fail = 4,
         expired = 5,
+        none = -1,
+        requested = 6,
     }
 }

@@ -432,7 +432,7 @@ namespace GameGUI.Windows.Clan
 
                             // History only changes the state of private clans; for other types a
                             // past request leaves canjoin.
-                            if (history.ContainsKey((m.id.ToString())) && m.type == ClanType.tprivate)
+                            if (history.ContainsKey((m.id.ToString())) && m.type == Data.GameObjects.Clan.ClanType.tprivate)
                             {
                                 RequestLogInfo log = history[m.id.ToString()];
                                 m.joinState = log.status == RequestStatus.reject ? JoinReason.reject : JoinReason.requested;

@@ -169,7 +169,7 @@ namespace GameGUI.Windows.Clan
 
             // Every rank except none and minor_member opens the request and candidate tabs;
             // nothing here hides them again.
-            if (userRank != ClanMemberRank.none && userRank != ClanMemberRank.minor_member)
+            if (userRank != ClanMemberRank.none && userRank != ClanMemberRank.clan_member)
             {
                 showLeaderTabs();
             }

@@ -74,7 +74,7 @@ namespace GameGUI.Windows.Clan
 
                 // A request that is no longer pending loses its click listeners and its line, so
                 // it cannot be acted on again.
-                if (data.requestInfo.status != ClanRequestStatuses.pending)
+                if (data.requestInfo.status != RequestStatus.open)
                 {
                     clickElement.onClick.RemoveAllListeners();
                     line.gameObject.SetActive(false);
