@@ -4,6 +4,7 @@ using Data;
 using Data.GameObjects;
 using Data.Server.Battle;
 using Game;
+using Game.Auxiliary;
 using Game.Battle;
 using Game.Mission;
 using GameGUI;

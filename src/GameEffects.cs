@@ -91,8 +91,8 @@ public class GameEffects : IGameEffects
 			return;
 		}
 
-		fader.faderScreen.fadeIn(mode: simple ? FadeMode.Simple : FadeMode.Default,
-			duration: duration ?? FaderDuration, onComplete: onFadeIn);
+		fader.faderScreen.fadeIn(mode: simple ? FadeMode.Simple : FadeMode.Vignette,
+			time: duration ?? FaderDuration, onComplete: onFadeIn);
 	}
 
 	public void hideFaders(float? duration = null, Action onFadeOut = null)
@@ -107,7 +107,7 @@ public class GameEffects : IGameEffects
 			return;
 		}
 
-		fader.faderScreen.fadeOut(duration: duration ?? FaderDuration, onComplete: onFadeOut);
+		fader.faderScreen.fadeOut(time: duration ?? FaderDuration, onComplete: onFadeOut);
 	}
 
 	public void setFaderValue(float value)
@@ -121,7 +121,7 @@ public class GameEffects : IGameEffects
 			return;
 
 		fader.faderScreen.fadeMode = FadeMode.Simple;
-		fader.faderScreen.setFade(value);
+		fader.faderScreen.setFade(value, false);
 	}
 
 	public void letterboxing(float time = 0.5f, bool showText = true, Action onComplete = null)

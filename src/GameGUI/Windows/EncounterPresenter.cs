@@ -111,7 +111,7 @@ namespace GameGUI.Windows {
             }
             
             _view.close(true);
-            RegionPresenter.instance.interact(_encounterId);
+            Game.SceneObjects.RegionPresenter.instance.interact(_encounterId);
         }
     }
 }
