@@ -182,7 +182,7 @@ public abstract class GUIBaseBattleMediator : GUIMediator
         for (int i = 0; i < buffs.Count; i++)
         {
             TechTreeBuffWrapper buff = TheGame.ioc.getClass<ITechTreeModel>().getBuff(buffs[i]);
-            if (buff.playerBuffData.status == BuffStatus.non_active)
+            if (buff.playerBuffData.status == TechTreeBuffStatus.locked)
             {
                 continue;
             }

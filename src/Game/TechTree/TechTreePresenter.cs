@@ -96,7 +96,7 @@ namespace Game.TechTree
         private void updateUpgradeLockedWindow(GOTechTree techTree, string buff_name)
         {
             var buff_wrap = _techTreeModel.getBuff(techTree, buff_name);
-            _shipUpgradeWindow.setUpgStatus(buff_wrap.playerBuffData.status == GOTechTreeBuff.Status.LOCKED ? UpgradeStatus.Lock : UpgradeStatus.Upgrade);
+            _shipUpgradeWindow.setUpgStatus(buff_wrap.playerBuffData.status == TechTreeBuffStatus.locked ? UpgradeStatus.Lock : UpgradeStatus.Upgrade);
             // Levels hold fractional values shown as percentages, so 0.15 is displayed as 15;
             // current_lvl + 1 must exist in levels, even at max level.
             float curLvl = buff_wrap.buffData.levels[buff_wrap.playerBuffData.current_lvl] * 100;
@@ -124,7 +124,7 @@ namespace Game.TechTree
                     UpgradeStatus.Full :
                     !string.IsNullOrEmpty(upgradingBuff) && upgradingBuff != buff_name
                         ? UpgradeStatus.AnotherUpgrade
-                        : buff_wrap.playerBuffData.status == GOTechTreeBuff.Status.LOCKED ?
+                        : buff_wrap.playerBuffData.status == TechTreeBuffStatus.locked ?
                             reqs.Count < buff_wrap.template.reqs.Count ? UpgradeStatus.RequementsFail
                                 : UpgradeStatus.Lock
                             : upgradingBuff == buff_name
@@ -138,7 +138,7 @@ namespace Game.TechTree
 
             // A locked buff shows the price of level 0, which is the unlock; otherwise the price
             // of the next level.
-            int lvl = buff_wrap.playerBuffData.status == GOTechTreeBuff.Status.LOCKED ? 0 : buff_wrap.playerBuffData.current_lvl + 1;
+            int lvl = buff_wrap.playerBuffData.status == TechTreeBuffStatus.locked ? 0 : buff_wrap.playerBuffData.current_lvl + 1;
             _shipUpgradeWindow.setUpgradePrice(recompenseParser.parse(buff_wrap.template.levels[lvl][1]) as RecompenseHelper);
 
             if (upgradingBuff == buff_name)
@@ -153,7 +153,7 @@ namespace Game.TechTree
                });
             }
 
-            if (buff_wrap.playerBuffData.status == GOTechTreeBuff.Status.LOCKED)
+            if (buff_wrap.playerBuffData.status == TechTreeBuffStatus.locked)
             {
                 // A hide_reqs value of 1 hides the requirements list entirely.
                 if (buff_wrap.template.hide_reqs == 1)

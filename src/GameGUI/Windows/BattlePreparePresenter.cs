@@ -102,7 +102,7 @@ namespace GameGUI.Windows
             for(var i = 0; i < buffsNames.Count; i++)
             {
                 TechTreeBuffWrapper buff = _techTreeModel.getBuff(buffsNames[i]);
-                if (buff.playerBuffData.status == PlayerBuffData.Status.inactive) continue;
+                if (buff.playerBuffData.status == TechTreeBuffStatus.locked) continue;
                 enemyBuffsForView.Add(buff.buffData.type, buff.buffData.levels[buff.playerBuffData.current_lvl]);
             }
 
