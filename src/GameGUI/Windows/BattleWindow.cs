@@ -9,6 +9,7 @@ using Data.GameObjects;
 
 using Game;
 using Game.Auxiliary;
+using Game.Quest;
 
 using GameGUI.Animations;
 using GameGUI.ListView;

@@ -2,6 +2,7 @@ using Core;
 using Data;
 using Data.GameObjects;
 using Data.GameObjects.Chat;
+using Game;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Common;
 using Data;
+using Data.GameObjects;
 using Data.GameObjects.Clan;
 using Data.Server.Clan;
 using Core;

@@ -150,7 +150,7 @@ namespace GameGUI.Windows.Clan
 			{
 				clan_rating = num2
 			});
-			startPrice.show(Data.Currency.Type.clan_points);
+			startPrice.show(Currency.Type.clan_points);
 			// Setting value may already fire onValueChanged, but the explicit call makes sure the
 			// time and cost are shown even when the slider was already at 0.5.
 			startSlider.value = 0.5f;

@@ -184,7 +184,7 @@ namespace GameGUI.Windows.Gear
                     }
                     else
                     {
-                        hero = _goHeroesFactory.getHero(id);
+                        hero = _goHeroesFactory.getHero(id, 1, 0);
                     }
                     heroes.Add(hero);
                 }
