@@ -266,7 +266,7 @@ public abstract class GUIBaseBattleMediator : GUIMediator
         battlePrepared();
     }
 
-    protected void requestBattle(SMBattlePreviewParams parameters, Action<Dictionary<string, object>> onDone, Action<string> onError)
+    protected void requestBattle(SMBattlePreviewParams parameters, Action<Dictionary<string, object>> onDone, Action<string> onError = null)
     {
         _battleServer.requestBattle(serverBattleType, parameters, serverAnswer =>
 		{

@@ -79,7 +79,7 @@ namespace Common
 			return (long)(dateTime - UnixEpochTime).TotalSeconds;
 		}
 
-		public static bool tryParseEnum<T>(string stringValue, out T enumValue) where T : struct, IConvertible
+		public static bool tryParseEnum<T>(this string stringValue, out T enumValue) where T : struct, IConvertible
 		{
 			enumValue = default(T);
 			// Lowering the case changes nothing here since parsing ignores case anyway; a null

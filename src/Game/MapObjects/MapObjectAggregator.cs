@@ -867,7 +867,7 @@ namespace Game.MapObjects
 
 		private void onBuildingStateChangedHandler(string command, Dictionary<string, object> pvpBuildingMessage)
 		{
-			_log.Log(LogTag, "PvPBuilding state has changed", is_info: false);
+			_log.Log(LogTag, "PvPBuilding state has changed");
 
 			foreach (var pair in pvpBuildingMessage)
 			{
@@ -890,7 +890,7 @@ namespace Game.MapObjects
 
 		private void onRegionStateChangedHandler(string command, Dictionary<string, object> openedRegionMessage)
 		{
-			_log.Log(LogTag, "Changes in regions", is_info: false);
+			_log.Log(LogTag, "Changes in regions");
 			foreach (var pair in openedRegionMessage)
 			{
 				invokeOnObjectUpdated(pair.Key);
@@ -927,7 +927,7 @@ namespace Game.MapObjects
 					}
 				}
 			}
-			_log.Log(LogTag, "Changes in missions: " + updateObjectNames.toString(), is_info: false);
+			_log.Log(LogTag, "Changes in missions: " + updateObjectNames.toString());
 			foreach(var item in updateObjectNames)
 			{
 				invokeOnObjectUpdated(item);

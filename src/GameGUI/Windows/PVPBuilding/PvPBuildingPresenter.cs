@@ -92,7 +92,7 @@ namespace GameGUI.Windows.PVPBuilding {
             }, PvPBuildingHelper.onError);
         }
 
-        public void updatePreviewPage(string command) {
+        public void updatePreviewPage(string command = null) {
             var state = _model.lastState;
             var userIsOwner = state.userIsOwner;
             var buildingData = state.building.building_data;
