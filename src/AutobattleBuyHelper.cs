@@ -1,5 +1,6 @@
 using Data;
 using Game;
+using GameGUI;
 using GameGUI.Windows;
 using Game.Store;
 using Core;

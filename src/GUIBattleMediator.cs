@@ -8,6 +8,7 @@ using Game.Battle;
 using Game.Mission;
 using Game.Auxiliary;
 using Game.Stat;
+using Data.Server.Battle;
 
 using GameGUI;
 using GameGUI.Windows;

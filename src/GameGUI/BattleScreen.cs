@@ -584,7 +584,7 @@ namespace GameGUI
 			bp.setRarity(hero.Rarity);
 			// Only player portraits trigger abilities. heroNum is captured per portrait, so each
 			// button reports its own hero.
-			if (bp != null && hero.Side == OwnerType.Player)
+			if (bp != null && hero.Side == HeroSide.Player)
 			{
 				bp.onButtonClick += delegate()
 				{

@@ -62,7 +62,7 @@ namespace GameGUI {
         new SMDirectMessageRead(_messageId),
         recompense => {
           _view.animateRecompence(recompense);
-        });
+        }, null);
       _view.changeButtonState(false);
     }
   }

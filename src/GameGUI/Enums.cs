@@ -30,6 +30,9 @@ namespace GameGUI
 		Chat_Button = 0x800,
 		ShipBattle_Panel = 0x1000,
 		Not_Pause_On_Screen = 0x2000,
+		Modal = 0x4000,
+		Dialog = 0x8000,
+		Immortal = 0x10000,
 		/// <summary>
 		/// 0x3E0 is 0x20 | 0x40 | 0x80 | 0x100 | 0x200: labels, experience, global map, currency
 		/// and bottom transition.

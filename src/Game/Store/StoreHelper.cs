@@ -102,7 +102,7 @@ namespace Game.Store {
                                          () => {
                                              // On failure the shop closes at once before the
                                              // message box appears.
-                                             currentWindow.close(force: true, instant: true);
+                                             currentWindow.close(force: true, withAnimation: false);
 
                                              MessageBoxWindow.showMessage("error/google_play_unavailable",
                                                                           "dialog/button/more_info",

@@ -187,7 +187,7 @@ namespace GameGUI.Windows
 
 		public void setButtons(BattleEndMode battleEndMode)
 		{
-			_closeButton.gameObject.SetActive (battleEndMode == BattleEndMode.Close || battleEndMode == BattleEndMode.Retry || battleEndMode == BattleEndMode.NextBattle);
+			_closeButton.gameObject.SetActive (battleEndMode == BattleEndMode.Continue || battleEndMode == BattleEndMode.Retry || battleEndMode == BattleEndMode.NextBattle);
 			_claimButton.gameObject.SetActive (battleEndMode == BattleEndMode.Claim);
 			// With next or retry on offer, closing means leaving, so it reads "exit"; otherwise
 			// "continue".

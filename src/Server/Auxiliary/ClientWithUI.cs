@@ -56,7 +56,7 @@ namespace Server.Auxiliary {
 		}
 
 		public void sendWithUIBlock(SMBase message, Action<string, Dictionary<string, object>> onDone,
-				Action<string> onError, bool filterResponse = false) {
+				Action<string> onError = null, bool filterResponse = false) {
 			// Simple block: it is released by the response unless a complex block is already held.
 			beginUIBlock(false);
 			_connection.sendMessage(message, (command, userMessage) => {

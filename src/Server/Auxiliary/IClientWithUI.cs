@@ -12,6 +12,6 @@ namespace Server.Auxiliary{
         /// filterResponse defaults to false here, unlike IRecompenseAccruer where it defaults to
         /// true.
         /// </summary>
-        void sendWithUIBlock(SMBase message, System.Action<string, Dictionary<string, object>> onDone, System.Action<string> onError, bool filterResponse = false);
+        void sendWithUIBlock(SMBase message, System.Action<string, Dictionary<string, object>> onDone, System.Action<string> onError = null, bool filterResponse = false);
     }
 }

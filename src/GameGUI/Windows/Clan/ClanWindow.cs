@@ -130,7 +130,7 @@ namespace GameGUI.Windows.Clan
         public void setClanData(string clanId, GOInnerClanInfo clanDataInfo, int clanMembers, int online=-1, bool isMyClan = true)
         {
             _clanId = clanId;
-            _clanInfo.update(clanId, clanDataInfo.name, clanDataInfo.avatar,level:-1);
+            _clanInfo.update(clanId, clanDataInfo.name, clanDataInfo.avatar);
             _clanInfo.updateMembersCount(clanMembers, online);
             _clanInfo.setLeagueInfo(clanDataInfo.league);
             _clanActivity.setExtraClanData(clanDataInfo);

@@ -124,7 +124,7 @@ namespace GameGUI.Windows.HeroCollection
 		    var heroExpBeforeUpgrade = player.heroes.by_id[heroId].exp;
 
 		    _clientWithUI.sendWithUIBlock(
-				new SMHeroUpgrade(heroId),
+				new SMHeroUpgrade(heroId, false),
 				(command, userMessage) =>
 				{
 				    var go = _heroesLibrary.heroById(heroId);
