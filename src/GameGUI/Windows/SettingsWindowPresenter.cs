@@ -219,7 +219,7 @@ namespace GameGUI.Windows
 
             if (needReboot)
             {
-                _gameController.restartTheGame(isOnGoogle: false, reason:"save_settings");
+                _gameController.restartTheGame(false, "save_settings");
             }
         }
 

@@ -106,7 +106,7 @@ namespace GameGUI.Windows.HeroTask
 
 			_prepareView.onAttack += () =>
 			{
-				TheGame.ioc.getClass<IGameEffects>(false).blockInput(false, isBlocked: true, sender: BlockSender.Task);
+				TheGame.ioc.getClass<IGameEffects>(false).blockInput(false, activityIcon: true, sender: BlockSender.Task);
 				_model.start(wrapper.id, _prepareModel.teamHeroesModel.current.ConvertAll(hero => hero.id));
 			};
 			_prepareView.onHeroAdd += id => _prepareModel.swapHeroes(null, id);
@@ -121,7 +121,7 @@ namespace GameGUI.Windows.HeroTask
 		/// </summary>
 		public static bool meetsTabAndRequirement(BattlePrepareWindow.Tabs tab, PlayerHero playerHero, HeroTaskData taskData)
 		{
-			var query = tab == BattlePrepareWindow.Tabs.Available
+			var query = tab == BattlePrepareWindow.Tabs.Effective
 				? playerHero.isEffective()
 				: !playerHero.isEffective();
 

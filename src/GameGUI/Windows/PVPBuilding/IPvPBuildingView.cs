@@ -10,6 +10,7 @@ namespace GameGUI.Windows.PVPBuilding
 	public interface IPvPBuildingView : ILockableView, IGUIDialog, IGUIView
 	{
 		string buildingObjectId { get; set; }
+		System.Action<GUIDialog> onShow { get; set; }
 		string buildingId { set; }
 		/// <summary>
 		/// progressMax is the limit for progressValue.
@@ -31,7 +32,7 @@ namespace GameGUI.Windows.PVPBuilding
 		/// The owner block shows the message by its id and the profile.
 		/// </summary>
 		void setOwnerProfile(bool isOwner, bool hasReward, string messageId, ProfileId profile);
-		void setRewards(RecompenseHelper rewards, RecompenseHelper rewardsAdditional);
+		void setRewards(RecompenseHelper rewards, RecompenseHelper rewardsAdditional = null);
 		void setTroopList(IList<GOHero> heroes);
 		void setTopList(IList<ProfileBase> top);
 		/// <summary>

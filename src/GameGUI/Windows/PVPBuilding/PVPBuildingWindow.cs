@@ -462,7 +462,7 @@ namespace GameGUI.Windows.PVPBuilding {
 
         public void updateCurrencyVisible() {
             if(_infoSubWindow != null) {
-                StatsPanel.instance.currencyVisible = !_infoSubWindow.activeSelf;
+                Game.SceneObjects.StatsPanel.instance.currencyVisible = !_infoSubWindow.activeSelf;
             }
         }
 

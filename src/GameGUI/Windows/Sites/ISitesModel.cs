@@ -30,6 +30,6 @@ namespace GameGUI.Windows.Sites
     /// </summary>
     public interface ISiteView
     {
-        void setData(SiteWrapper data);
+        void setData(object data);
     }
 }

@@ -9,6 +9,7 @@ namespace GameGUI.Windows.Tournament
     public interface ITournamentInfoWindow : IGUIDialog
     {
         event Action<string> onAttack;
+        Action<GUIDialog> onShow { get; set; }
 
         void update(TournamentWrapper wrapper);
     }
@@ -20,6 +21,7 @@ namespace GameGUI.Windows.Tournament
     {
         event Action<string> onEnter;
         event Action<string> onClaim;
+        Action<GUIDialog> onShow { get; set; }
 
         Vector3 claimButtonPosition { get; }
 
