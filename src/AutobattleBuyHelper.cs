@@ -59,6 +59,6 @@ public static class AutobattleBuyHelper
                 // Without enough currency the plain warning appears instead, with no buy option.
                 SimpleWarningWindow.show(SimpleWarningWindow.ResourceType.NoAutoBattlePoints);
             }
-        });
+        }, null);
     }
 }

@@ -268,7 +268,7 @@ public class GUIPVPMediator : GUIBaseBattleMediator
     {
         // Acts only while a battle screen is set, i.e. after startBattle.
         if (_playerState.state.tournaments.available.ContainsKey(_tourId) &&
-            _playerState.state.tournaments.available[_tourId].status == TournamentStatus.Finished &&
+            (TournamentStatus)_playerState.state.tournaments.available[_tourId].status == TournamentStatus.Finished &&
             _currentBattleScreen != null)
         {
             _tournamentModel.onTournamentChange -= checkTournamentFinished;

@@ -21,12 +21,12 @@ namespace GraphEditor
 					var list = new List<string>();
 					foreach (var type in types)
 					{
-						var field = type.GetField("CommandName", BindingFlags.Public | BindingFlags.Static);
-						if (field != null)
+						var @field = type.GetField("CommandName", BindingFlags.Public | BindingFlags.Static);
+						if (@field != null)
 						{
 							// GetRawConstantValue needs CommandName to be a const. A static
 							// readonly field makes it throw InvalidOperationException.
-							list.Add(field.GetRawConstantValue().ToString());
+							list.Add(@field.GetRawConstantValue().ToString());
 						}
 					}
 					_serverMessageCommandNames = list.ToArray();

@@ -14,7 +14,7 @@ namespace Game.Clan.ClanWar
         event Action<string> onClanWarEnd;
         event Action onClanDataReceived;
 
-        int additionalTime { get; }
+        int additionalTime { get; set; }
         int timeLeft { get; }
         string attackerClan { get; }
         string defenderClan { get; }
