@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Common;
+using Controls;
 using Core;
 using Data;
 using Data.GameObjects.Clan;

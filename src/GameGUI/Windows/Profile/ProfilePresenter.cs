@@ -117,7 +117,7 @@ namespace GameGUI.Windows.Profile
             // any field is read; the owner still sees a locked profile.
             if (profile == null || (profile.locked && !isMe))
             {
-                _profileView.close(animated: true, playSound: false);
+                _profileView.close(false, withAnimation: true);
 				MessageBoxWindow.showError("dialog/message/description/game_profile_unavailable");
                 return;
             }
@@ -363,11 +363,11 @@ namespace GameGUI.Windows.Profile
 	    void onOpenPrivateChat()
 	    {
             if (!_profileView.checkActiveDialog()) return;
-            _profileView.close(animated: true, playSound: true);
+            _profileView.close(false, withAnimation: true);
             // Donators and chat windows are closed so the private room opens in a fresh
             // ChatPresenter.
-            _guiManager.getAllWindows<DonatorsWindow>().ForEach(w => w.close(animated: true, playSound: true));
-            _guiManager.getAllWindows<ChatWindow>().ForEach(w => w.close(animated: true, playSound: true));
+            _guiManager.getAllWindows<DonatorsWindow>().ForEach(w => w.close(false, withAnimation: true));
+            _guiManager.getAllWindows<ChatWindow>().ForEach(w => w.close(false, withAnimation: true));
             var chatPresenter = IoCHelper.instantiate<ChatPresenter>();
             chatPresenter.showPrivateRoom(_showingProfile.id.ToString());
 	    }
