@@ -42,10 +42,10 @@ namespace GameGUI.Windows.Tournament
 		{
 			gameObject.SetActive(true);
 
-			_battleTypeImage.sprite = data.type == TournamentBattleInfo.Type.Attack ? _attackSprite : _defendSprite;
+			_battleTypeImage.sprite = data.type == TournamentBattleInfo.Type.attack ? _attackSprite : _defendSprite;
 			// A defence turns the shared background parent by 180 degrees, so the left and right
 			// halves swap visually.
-			this._backgroundLeft.transform.parent.localEulerAngles = data.type == TournamentBattleInfo.Type.Attack ? Vector3.zero : new Vector3(0f, 0f, 180f);
+			this._backgroundLeft.transform.parent.localEulerAngles = data.type == TournamentBattleInfo.Type.attack ? Vector3.zero : new Vector3(0f, 0f, 180f);
 
 			updateColors(data.result);
 			updateProfiles(self, other);
@@ -58,7 +58,7 @@ namespace GameGUI.Windows.Tournament
 		{
 			var elements = new Graphic[] { _battleResultText, _battleTypeImage };
 			// A loss tints the text and icon with the Hard difficulty colour.
-			var color = result ? Color.white : GUIConstant.DifficultyColors[(int)GameplayObjects.Level.LevelDifficulty.Hard];
+			var color = result ? Color.white : GUIConstant.DifficultyColors[(int)Game.Battle.BattleDifficulty.Hard];
 			foreach (var element in elements)
 				element.color = color;
 
@@ -85,11 +85,11 @@ namespace GameGUI.Windows.Tournament
 			// Index 1 places the self profile just after the first child. The opponent goes last,
 			// which sets left and right.
 			_profileLeft.transform.SetSiblingIndex(1);
-			_profileLeft.init(profileSizeDelta: 100f);
+			_profileLeft.init(100f);
 
 			_profileRight = ProfileView.load(transform);
 			_profileRight.transform.SetAsLastSibling();
-			_profileRight.init(profileSizeDelta: 100f);
+			_profileRight.init(100f);
 		}
 		#endregion
 	}
