@@ -159,7 +159,7 @@ namespace Game.MapObjects
 			if (!_playerState.state.regions.regionOpened(regionId))
 			{
 				GlobalFlags f;
-				bool hasQuest = ("open_" + regionId).tryParseEnum(out f);
+				bool hasQuest = Utils.tryParseEnum("open_" + regionId, out f);
 				List<QuestTemplate> questTemplates = null;
 				if (hasQuest)
 				{

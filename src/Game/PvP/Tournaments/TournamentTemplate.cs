@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Data.GameObjects.Tournament;
 using Game.Auxiliary;
 using Game.Requirements;
 
@@ -10,6 +9,7 @@ namespace Game.PvP.Tournaments
     /// </summary>
     public class TournamentTemplate
     {
+        public string ident;
         public string type;
         public string title_loc;
         public string description_loc;
