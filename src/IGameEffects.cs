@@ -14,5 +14,6 @@ public interface IGameEffects
     void unLetterboxing(float time = 0.5f, Action onComplete = null);
     void blockInput(bool silent = false, bool? activityIcon = null, BlockSender? sender = null);
     void unblockInput(BlockSender? sender = null);
+    void unblockInputFromAll();
     void badConnection(bool show, string sender = null);
 }
