@@ -130,7 +130,7 @@ namespace GameGUI.Windows.Clan
         public void setClanData(string clanId, GOInnerClanInfo clanDataInfo, int clanMembers, int online=-1, bool isMyClan = true)
         {
             _clanId = clanId;
-            _clanInfo.update(clanId, clanDataInfo.name, clanDataInfo.avatar,level:-1);
+            _clanInfo.update(clanId, clanDataInfo.name, clanDataInfo.avatar);
             _clanInfo.updateMembersCount(clanMembers, online);
             _clanInfo.setLeagueInfo(clanDataInfo.league);
             _clanActivity.setExtraClanData(clanDataInfo);
@@ -169,7 +169,7 @@ namespace GameGUI.Windows.Clan
 
             // Every rank except none and minor_member opens the request and candidate tabs;
             // nothing here hides them again.
-            if (userRank != ClanMemberRank.none && userRank != ClanMemberRank.minor_member)
+            if (userRank != ClanMemberRank.none && userRank != ClanMemberRank.clan_member)
             {
                 showLeaderTabs();
             }
