@@ -32,6 +32,5 @@ namespace Game.Chat
         RoomInfo getRoomInfoByKey(string id);
         List<Message> getClanRequests();
         void clearNotifOnRoom(string roomID);
-        bool isAnyRooms();
     }
 }
