@@ -106,7 +106,7 @@ namespace GameGUI.Windows.HeroTask
 
 			_prepareView.onAttack += () =>
 			{
-				TheGame.ioc.getClass<IGameEffects>(false).blockInput(false, activityIcon: true, sender: BlockSender.Task);
+				TheGame.ioc.getClass<IGameEffects>(false).blockInput(false, isBlocked: true, sender: BlockSender.Task);
 				_model.start(wrapper.id, _prepareModel.teamHeroesModel.current.ConvertAll(hero => hero.id));
 			};
 			_prepareView.onHeroAdd += id => _prepareModel.swapHeroes(null, id);
