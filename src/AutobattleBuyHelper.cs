@@ -1,5 +1,6 @@
 using Data;
 using Game;
+using GameGUI;
 using GameGUI.Windows;
 using Game.Store;
 using Core;
@@ -58,6 +59,6 @@ public static class AutobattleBuyHelper
                 // Without enough currency the plain warning appears instead, with no buy option.
                 SimpleWarningWindow.show(SimpleWarningWindow.ResourceType.NoAutoBattlePoints);
             }
-        });
+        }, null);
     }
 }

@@ -182,7 +182,7 @@ public abstract class GUIBaseBattleMediator : GUIMediator
         for (int i = 0; i < buffs.Count; i++)
         {
             TechTreeBuffWrapper buff = TheGame.ioc.getClass<ITechTreeModel>().getBuff(buffs[i]);
-            if (buff.playerBuffData.status == BuffStatus.non_active)
+            if (buff.playerBuffData.status == TechTreeBuffStatus.locked)
             {
                 continue;
             }
@@ -266,7 +266,7 @@ public abstract class GUIBaseBattleMediator : GUIMediator
         battlePrepared();
     }
 
-    protected void requestBattle(SMBattlePreviewParams parameters, Action<Dictionary<string, object>> onDone, Action<string> onError)
+    protected void requestBattle(SMBattlePreviewParams parameters, Action<Dictionary<string, object>> onDone, Action<string> onError = null)
     {
         _battleServer.requestBattle(serverBattleType, parameters, serverAnswer =>
 		{

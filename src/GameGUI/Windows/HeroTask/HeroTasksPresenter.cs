@@ -121,7 +121,7 @@ namespace GameGUI.Windows.HeroTask
 		/// </summary>
 		public static bool meetsTabAndRequirement(BattlePrepareWindow.Tabs tab, PlayerHero playerHero, HeroTaskData taskData)
 		{
-			var query = tab == BattlePrepareWindow.Tabs.Available
+			var query = tab == BattlePrepareWindow.Tabs.Effective
 				? playerHero.isEffective()
 				: !playerHero.isEffective();
 
