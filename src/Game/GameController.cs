@@ -764,7 +764,7 @@ namespace Game
 				_serverTime.instance.initServerTimestamp(socialApplication.time);
 				InitStatHelper.sendEvent(InitStatHelper.InitStep.run_step_server_time);
 
-				ServerJSONExchange.init();
+				//ServerJSONExchange.init(); // stands nowhere; nothing in the code shows what it set up
 				_server.requestPing();
                
                 _server.reconnectPath(socialApplication.activePath);
