@@ -4,6 +4,7 @@ using System.IO;
 using GraphEditor;
 using GraphEditor.Auxiliary;
 using Platform;
+using Platform.Storage;
 using Platform.NodeEditor;
 using UnityEngine;
 
