@@ -917,6 +917,7 @@ namespace Game
 				library.update();
 			});
 
+			_assetsCatalogue.read();
 			_localization.update(false);
 			_gameModel.loadGameData();
 		}
