@@ -754,6 +754,7 @@ namespace Game
 				cleanDicts();
 			}
 
+			_bundlesDownloader.init(_filteredFiles.ToDictionary(x => x.fileName.TrimStart('/'), x => x.fileRevision));
 			reloadData();
 
 			// Server time, ping and authentication happen only after the "base" bundles are ready.
