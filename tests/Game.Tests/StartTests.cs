@@ -28,7 +28,7 @@ namespace Game.Tests
         /// dictionaries and game server on the server stand-in, then the region screen of the
         /// player's current mission.
         /// </summary>
-        [Fact(Skip = "The start path is not in the build yet: Bootstrap, GameController, GameModel, MultiServer/PiratesServer and the services they take")]
+        [Fact(Skip = "The start stops in GameController.reloadData: IBoosterScreenModel has no implementation, so the IoC holds null for it")]
         public void startReachesTheRegionScreenAfterGameStart()
         {
             int lobbyPort = freePort(), gamePort = freePort(), chatPort = freePort();

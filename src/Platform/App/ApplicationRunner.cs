@@ -6,7 +6,7 @@ namespace Platform.App
 {
     /// <summary>
     /// Carried by the first scene: keeps itself, adds the kept parts no scene brings (the scheduler
-    /// ticks, the event system, the bundle holder), runs the [InitOnFirstStartHomeThread] methods and
+    /// ticks, the event system, the bundle holder, the global canvas), runs the [InitOnFirstStartHomeThread] methods and
     /// turns the player's pause and quit messages into the life-cycle attribute handlers.
     /// </summary>
     public class ApplicationRunner : MonoBehaviour
@@ -19,6 +19,11 @@ namespace Platform.App
             gameObject.AddComponent<GameSchedulerHelper>();
             gameObject.AddComponent<EventSystem>();
             gameObject.AddComponent<ResourceManagerGameObject>();
+            // The global canvas stands in no scene here: it is made from its container's prefab.
+            var canvas = Instantiate(Resources.Load<GameObject>(nameof(GameGUI.GUICanvasGlobalContainer)));
+            canvas.name = "GlobalCanvas";
+            canvas.AddComponent<Canvas>();
+            DontDestroyOnLoad(canvas);
             ReflectionUtility.executeAllStaticWithAttribute<InitOnFirstStartHomeThreadAttribute>();
         }
 
