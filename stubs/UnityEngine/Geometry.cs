@@ -8,6 +8,7 @@ namespace UnityEngine
         float _x, _y, _w, _h;
         public Rect(float x, float y, float width, float height) { _x = x; _y = y; _w = width; _h = height; }
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
+        public void Set(float x, float y, float width, float height) { _x = x; _y = y; _w = width; _h = height; }
         public static Rect zero => new Rect();
         public float x { get => _x; set => _x = value; }
         public float y { get => _y; set => _y = value; }
