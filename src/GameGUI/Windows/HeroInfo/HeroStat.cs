@@ -39,7 +39,7 @@ namespace GameGUI.Windows.HeroInfo {
 				_current.minValue = _additional.minValue = 0;
 		}
 
-		public void init(Color baseColor, Color additionalColor, Color imageColor, Sprite sprite, bool isPercent = false) {
+		public void init(Color baseColor, Color additionalColor, Color imageColor, Sprite sprite = null, bool isPercent = false) {
 			_value.color = baseColor;
 			_valueAdditional.color = additionalColor;
 			_icon.color = imageColor;
