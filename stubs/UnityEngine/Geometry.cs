@@ -23,7 +23,6 @@ namespace UnityEngine
         public float yMin { get => Math.Min(_y, _y + _h); set { var m = yMax; _y = value; _h = m - _y; } }
         public float xMax { get => Math.Max(_x, _x + _w); set => _w = value - _x; }
         public float yMax { get => Math.Max(_y, _y + _h); set => _h = value - _y; }
-        public void Set(float x, float y, float width, float height) { _x = x; _y = y; _w = width; _h = height; }
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
         public bool Contains(Vector3 p) => Contains((Vector2)p);
         public static bool operator ==(Rect a, Rect b) => a.Equals(b);
