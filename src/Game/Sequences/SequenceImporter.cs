@@ -5,6 +5,7 @@ using GraphEditor;
 using GraphEditor.Auxiliary;
 using Platform;
 using Platform.NodeEditor;
+using Platform.Storage;
 using UnityEngine;
 
 namespace Game.Sequences
