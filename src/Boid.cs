@@ -1,6 +1,9 @@
 using UnityEngine;
 
-/// <summary>One member of a <see cref="Flock"/>: keeps near the flock, away from its neighbours and follows its heading.</summary>
+/// <summary>
+/// One member of a Flock: follows the flock, keeps apart from the other boids and is pulled back
+/// towards the flock when it strays past ToOriginRange.
+/// </summary>
 public class Boid : MonoBehaviour
 {
 	public Flock Flock;
@@ -15,25 +18,24 @@ public class Boid : MonoBehaviour
 		if (Flock == null)
 			return;
 		var position = transform.position;
+		var toFlock = Flock.transform.position - position;
 		var steer = Vector3.zero;
+		if (toFlock.magnitude > Cohesion.FollowRadius)
+			steer += toFlock.normalized * Cohesion.FollowVelocity;
+		if (toFlock.magnitude > Alighnment.ToOriginRange)
+			steer += toFlock.normalized * Alighnment.ToOriginForce;
 		foreach (var other in Flock.Boids)
 		{
 			if (other == null || other == this)
 				continue;
-			var offset = position - other.transform.position;
-			var dist = offset.magnitude;
-			if (dist < Cohesion.FollowRadius)
-				steer += (other._velocity - _velocity) * (Cohesion.FollowVelocity / Cohesion.FollowRadius);
-			if (dist > 0f && dist < Separation.AvoidanceRadius)
-				steer += offset.normalized * Separation.AvoidanveForce * (1f - dist / Separation.AvoidanceRadius);
+			var away = position - other.transform.position;
+			if (away.magnitude < Separation.AvoidanceRadius && away.magnitude > 0f)
+				steer += away.normalized * Separation.AvoidanveForce * (1f - away.magnitude / Separation.AvoidanceRadius);
 		}
-		var toOrigin = Flock.transform.position - position;
-		if (toOrigin.magnitude > Alighnment.ToOriginRange)
-			steer += toOrigin.normalized * Alighnment.ToOriginForce;
 		steer += Vector3.down * Alighnment.Gravity;
-		_velocity += steer * Time.deltaTime;
-		if (_velocity.magnitude > Flock.Speed)
-			_velocity = _velocity.normalized * Flock.Speed;
+		_velocity = Vector3.Lerp(_velocity, steer, Time.deltaTime);
 		transform.position = position + _velocity * Time.deltaTime;
+		if (_velocity != Vector3.zero)
+			transform.rotation = Quaternion.LookRotation(_velocity);
 	}
 }

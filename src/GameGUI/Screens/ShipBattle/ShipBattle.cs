@@ -1,32 +1,34 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 namespace GameGUI
 {
     /// <summary>
     /// Screen of the clan war sea battle; the ship region presenter of its scene runs it.
-    /// Its action button reports clicks; the player's war state is shown through the state animator.
     /// </summary>
-    public class ShipBattle : GUIScreen
+    public class ShipBattle : GUIScreen, IPointerClickHandler
     {
-        [SerializeField] private Button _actionButton;
         [SerializeField] private Animator _stateAnimator;
 
+        /// <summary>
+        /// A tap anywhere on the battle screen.
+        /// </summary>
         public event Action onClick;
 
-        protected override void Awake()
-        {
-            base.Awake();
-            if (_actionButton != null)
-                _actionButton.onClick.AddListener(() => { if (onClick != null) onClick(); });
-        }
-
-        /// <summary>state is a ClanWarPlayerState name, sent to the state animator as a trigger.</summary>
+        /// <summary>
+        /// Plays the player's clan war state (a ClanWarPlayerState name) on the screen's state animator.
+        /// </summary>
         public void changeCurrentState(string state)
         {
             if (_stateAnimator != null)
-                _stateAnimator.SetTrigger(state);
+                _stateAnimator.Play(state);
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (onClick != null)
+                onClick();
         }
     }
 }
