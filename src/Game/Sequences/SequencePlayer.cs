@@ -1,27 +1,29 @@
-using Game.Sequences;
 using UnityEngine;
 
-/// <summary>Plays a cutscene sequence on its own, outside a battle (used to check sequences).</summary>
-public class SequencePlayer : MonoBehaviour
+namespace Game.Sequences
 {
-	public SequenceLoader sequenceLoader;
-
-	private readonly LazyInjection<ILog> _log = new LazyInjection<ILog>();
-	private SequenceController _controller;
-
-	public void playSequence(CutsceneSequence sequence)
+	/// <summary>Plays a cutscene sequence on its own, outside a battle (the sequence checker uses it).</summary>
+	public class SequencePlayer : MonoBehaviour
 	{
-		if (_controller == null)
+		public SequenceLoader sequenceLoader;
+
+		private readonly LazyInjection<ILog> _log = new LazyInjection<ILog>();
+		private SequenceController _controller;
+
+		public void playSequence(CutsceneSequence sequence)
 		{
-			_controller = new SequenceController(_log.instance, sequenceLoader, new RandomWithChance(Random.Range(0, int.MaxValue)));
-			_controller.init(true, 1f);
+			if (_controller == null)
+			{
+				_controller = new SequenceController(_log.instance, sequenceLoader, new RandomWithChance(Random.Range(0, int.MaxValue)));
+				_controller.init(true, 1f);
+			}
+			_controller.playSequence(sequence);
 		}
-		_controller.playSequence(sequence);
-	}
 
-	void OnDestroy()
-	{
-		if (_controller != null)
-			_controller.shutdown();
+		void OnDestroy()
+		{
+			if (_controller != null)
+				_controller.shutdown();
+		}
 	}
 }
