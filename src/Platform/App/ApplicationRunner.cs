@@ -6,7 +6,7 @@ namespace Platform.App
 {
     /// <summary>
     /// Carried by the first scene: keeps itself, adds the kept parts no scene brings (the scheduler
-    /// ticks, the event system, the bundle holder), runs the [InitOnFirstStartHomeThread] methods and
+    /// ticks, the event system, the bundle holder, the global canvas), runs the [InitOnFirstStartHomeThread] methods and
     /// turns the player's pause and quit messages into the life-cycle attribute handlers.
     /// </summary>
     public class ApplicationRunner : MonoBehaviour
@@ -19,6 +19,12 @@ namespace Platform.App
             gameObject.AddComponent<GameSchedulerHelper>();
             gameObject.AddComponent<EventSystem>();
             gameObject.AddComponent<ResourceManagerGameObject>();
+            // The first scene's global canvas (the GUI root), kept across scenes; its stats panel shows later.
+            var canvas = Instantiate(Resources.Load<GameGUI.GUICanvasGlobalContainer>("GlobalCanvas"));
+            canvas.name = "GlobalCanvas";
+            canvas.gameObject.AddComponent<Canvas>();
+            canvas.statsPanel.gameObject.SetActive(false);
+            DontDestroyOnLoad(canvas.gameObject);
             ReflectionUtility.executeAllStaticWithAttribute<InitOnFirstStartHomeThreadAttribute>();
         }
 
