@@ -44,6 +44,8 @@ namespace GameServer
 			{
 				var locale = Path.GetFileNameWithoutExtension(file);
 				add(string.Format("/l10n/{0}/l.lng", locale), string.Format("localization/{0}/l.lng", locale), zlib(File.ReadAllBytes(file)));
+				// The partner texts the client merges under its own: none here.
+				add(string.Format("/meia/{0}/l.lng", locale), string.Format("localization-meia/{0}/l.lng", locale), zlib(utf8("{}")));
 			}
 
 			// Revision list: a header line, then "/path revision size" lines; the bundles that
