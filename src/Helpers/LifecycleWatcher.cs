@@ -2,8 +2,10 @@ using UnityEngine;
 
 namespace Helpers
 {
-	/// <summary>Marks a slot object whose life cycle is watched; the hero window adds it disabled.</summary>
-	public class LifecycleWatcher : MonoBehaviour
-	{
-	}
+    /// <summary>
+    /// Marks a gear slot of the hero info window; the window adds it disabled and calls nothing on it.
+    /// </summary>
+    public class LifecycleWatcher : MonoBehaviour
+    {
+    }
 }

@@ -6,6 +6,7 @@ using GraphEditor.Auxiliary;
 using Platform;
 using Platform.Storage;
 using Platform.NodeEditor;
+using Platform.Storage;
 using UnityEngine;
 
 namespace Game.Sequences

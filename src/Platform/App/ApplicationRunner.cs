@@ -19,11 +19,12 @@ namespace Platform.App
             gameObject.AddComponent<GameSchedulerHelper>();
             gameObject.AddComponent<EventSystem>();
             gameObject.AddComponent<ResourceManagerGameObject>();
-            // The global canvas stands in no scene here: it is made from its container's prefab.
-            var canvas = Instantiate(Resources.Load<GameObject>(nameof(GameGUI.GUICanvasGlobalContainer)));
+            // The first scene's global canvas (the GUI root), kept across scenes; its stats panel shows later.
+            var canvas = Instantiate(Resources.Load<GameGUI.GUICanvasGlobalContainer>("GlobalCanvas"));
             canvas.name = "GlobalCanvas";
-            canvas.AddComponent<Canvas>();
-            DontDestroyOnLoad(canvas);
+            canvas.gameObject.AddComponent<Canvas>();
+            canvas.statsPanel.gameObject.SetActive(false);
+            DontDestroyOnLoad(canvas.gameObject);
             ReflectionUtility.executeAllStaticWithAttribute<InitOnFirstStartHomeThreadAttribute>();
         }
 

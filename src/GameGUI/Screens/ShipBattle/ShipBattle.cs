@@ -11,10 +11,14 @@ namespace GameGUI
     {
         [SerializeField] private Animator _stateAnimator;
 
-        /// <summary>A tap anywhere on the screen.</summary>
+        /// <summary>
+        /// A tap anywhere on the battle screen.
+        /// </summary>
         public event Action onClick;
 
-        /// <summary>Shows the player's clan war state (the name of a ClanWarPlayerState) on the screen.</summary>
+        /// <summary>
+        /// Plays the player's clan war state (a ClanWarPlayerState name) on the screen's state animator.
+        /// </summary>
         public void changeCurrentState(string state)
         {
             if (_stateAnimator != null)
@@ -23,7 +27,8 @@ namespace GameGUI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            onClick?.Invoke();
+            if (onClick != null)
+                onClick();
         }
     }
 }
