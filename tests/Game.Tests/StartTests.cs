@@ -28,7 +28,7 @@ namespace Game.Tests
         /// dictionaries and game server on the server stand-in, then the region screen of the
         /// player's current mission.
         /// </summary>
-        [Fact(Skip = "The start stops in GameController.reloadData: IBoosterScreenModel has no implementation, so the IoC holds null for it")]
+        [Fact]
         public void startReachesTheRegionScreenAfterGameStart()
         {
             int lobbyPort = freePort(), gamePort = freePort(), chatPort = freePort();
@@ -52,7 +52,7 @@ namespace Game.Tests
             SceneManager.LoadScene("ApplicationRunner");
             var screenManager = TheGame.ioc.getClass<IScreenManager>();
             var until = DateTime.Now.AddSeconds(60);
-            while (DateTime.Now < until && GameObject.Find("RegionScreen") == null)
+            while (DateTime.Now < until && (GameObject.Find("RegionScreen") == null || GameObject.Find("region_1") == null))
             {
                 EngineLoop.RunFrame(1f / 30f);
                 Thread.Sleep(5);
