@@ -13,6 +13,7 @@ using TMPro;
 
 namespace GameGUI.Other {
 
+	[RequireComponent(typeof(Canvas))]
 	public class SplashScreen : MonoBehaviour {
 
 		private const string HintLocalizationsKey = "dialog/loading_hint";
