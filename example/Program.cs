@@ -1,10 +1,13 @@
 // The host's part: plays the Unity player for the game in src/. It sets the engine stand-in's
 // folders, loads the first scene, runs frames, and takes the phone's screen and touch as typed
-// commands: frames N, tree [path], click PATH, type PATH TEXT, quit.
+// commands: frames N, tree [path], click PATH, type PATH TEXT, send PATH METHOD [ARG], pause, resume, quit.
+// What the game's scenes hold at their roots is in SceneRoots.cs.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -15,6 +18,7 @@ public static class Program
 {
     private const float FrameSeconds = 1f / 30f;
     private const string FirstScene = "ApplicationRunner";
+    private static bool _releaseMouse;
 
     public static void Main(string[] args)
     {
@@ -25,6 +29,7 @@ public static class Program
         EngineLoop.StreamingAssetsPath = Path.Combine(home, "streaming");
         Directory.CreateDirectory(EngineLoop.PersistentDataPath);
         Directory.CreateDirectory(EngineLoop.StreamingAssetsPath);
+        SceneManager.Roots = SceneRoots.table;
 
         var commands = new BlockingCollection<string>();
         var reader = new Thread(() => { string line; while ((line = Console.ReadLine()) != null) commands.Add(line); commands.CompleteAdding(); });
@@ -50,11 +55,13 @@ public static class Program
     {
         try { EngineLoop.RunFrame(FrameSeconds); }
         catch (Exception e) { Console.WriteLine("frame {0}: {1}", Time.frameCount, e); }
+        // A click's press is seen for one frame, then the finger lifts.
+        if (_releaseMouse) { _releaseMouse = false; EngineLoop.ReleaseMouse(0); }
     }
 
     private static void run(string line)
     {
-        string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        string[] parts = line.Split(new[] { ' ' }, line.StartsWith("send ") ? 4 : 3, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length == 0) return;
         switch (parts[0])
         {
@@ -64,7 +71,11 @@ public static class Program
                 break;
             case "tree":
                 if (parts.Length > 1) { var go = find(parts[1]); if (go != null) tree(go.transform, 0); }
-                else foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) tree(root, 0);
+                else foreach (var scene in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).GroupBy(t => t.gameObject.scene.name))
+                {
+                    Console.WriteLine("scene {0}", scene.Key);
+                    foreach (var root in scene) tree(root, 1);
+                }
                 break;
             case "click":
                 if (parts.Length > 1) click(find(parts[1]));
@@ -79,11 +90,18 @@ public static class Program
                     input.DeactivateInputField();
                 }
                 break;
+            case "send":
+                if (parts.Length > 2) send(find(parts[1]), parts[2], parts.Length > 3 ? parts[3] : null);
+                break;
+            case "pause":
+            case "resume":
+                EngineLoop.SetPaused(parts[0] == "pause");
+                break;
             case "quit":
                 Application.Quit();
                 break;
             default:
-                Console.WriteLine("commands: frames N | tree [path] | click PATH | type PATH TEXT | quit");
+                Console.WriteLine("commands: frames N | tree [path] | click PATH | type PATH TEXT | send PATH METHOD [ARG] | pause | resume | quit");
                 break;
         }
     }
@@ -109,10 +127,31 @@ public static class Program
     private static bool click(GameObject go)
     {
         if (go == null) return false;
+        EngineLoop.PressMouse(0);
+        _releaseMouse = true;
         var d = new PointerEventData(EventSystem.current);
         d.pointerPress = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerDownHandler);
         ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerUpHandler);
         ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerClickHandler);
         return true;
+    }
+
+    /// <summary>
+    /// Calls a public method of the object's behaviours, as a scene's event wired in the Inspector would;
+    /// arg is read as the method's parameter type.
+    /// </summary>
+    private static void send(GameObject go, string method, string arg)
+    {
+        if (go == null) return;
+        int sent = 0;
+        foreach (var behaviour in go.GetComponents<MonoBehaviour>())
+        {
+            var m = behaviour.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+            if (m == null) continue;
+            var args = arg == null ? null : new[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+            try { m.Invoke(behaviour, args); } catch (TargetInvocationException e) { Console.WriteLine("send {0}: {1}", method, e.InnerException); }
+            sent++;
+        }
+        if (sent == 0) Console.WriteLine("no public {0} on {1}", method, go.name);
     }
 }

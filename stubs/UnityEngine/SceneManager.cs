@@ -1,7 +1,11 @@
-// Part of the engine stand-in (stubs/UnityEngine): scenes; a scene named N holds the placeholder prefab named N.
+// Part of the engine stand-in (stubs/UnityEngine): scenes; a scene named N holds the roots the host names for it
+// (SceneManager.Roots), or else the placeholder prefab named N.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -40,6 +44,12 @@ namespace UnityEngine.SceneManagement
         static readonly List<Data> _scenes = new List<Data>();
         static Data _dontDestroy;
         static int _active, _nextHandle;
+
+        /// Stand-in only: what each scene holds at its root, as the host says it (the game's scenes are not written).
+        /// Scene name to entries "Type [name] [#tag] [@x,y,z]": a blank placeholder object carrying the project's
+        /// behaviour (or the engine's component) named Type. Its fields of the other roots' types, and its empty lists
+        /// and arrays of them, refer to those roots, as the scene's Inspector would wire them.
+        public static IDictionary<string, string[]> Roots { get; set; }
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
@@ -98,11 +108,58 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
                 foreach (Data old in _scenes.ToArray()) unload(old);
             Data d = create(sceneName);
-            GameObject root = Placeholders.prefab(sceneName, null);
-            root.enterWorld(d.handle);
+            foreach (GameObject root in roots(sceneName)) root.enterWorld(d.handle);
             d.loaded = true;
             if (mode == LoadSceneMode.Single || find(_active) == null) _active = d.handle;
             sceneLoaded?.Invoke(new Scene(d.handle), mode);
+        }
+
+        static IEnumerable<GameObject> roots(string sceneName)
+        {
+            string[] entries;
+            if (Roots == null || !Roots.TryGetValue(sceneName, out entries)) return new[] { Placeholders.prefab(sceneName, null) };
+            List<Component> made = entries.Select(root).ToList();
+            foreach (Component c in made) wire(c, made);
+            return made.Select(c => c.gameObject);
+        }
+
+        static Component root(string entry)
+        {
+            string[] parts = entry.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            Type engine = typeof(Component).Assembly.GetType("UnityEngine." + parts[0]);
+            GameObject go = engine != null ? new GameObject(parts[0], false, engine == typeof(RectTransform)) : Placeholders.prefab(parts[0], null);
+            Component main = engine == null ? go._components.OfType<MonoBehaviour>().FirstOrDefault() : engine == typeof(RectTransform) ? go.transform : go.AddComponent(engine);
+            if (main == null) throw new ArgumentException("no behaviour named " + parts[0]);
+            foreach (string p in parts.Skip(1))
+            {
+                if (p.StartsWith("#")) go.tag = p.Substring(1);
+                else if (p.StartsWith("@")) { float[] v = p.Substring(1).Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray(); go.transform.position = new Vector3(v[0], v[1], v[2]); }
+                else go.name = p;
+            }
+            return main;
+        }
+
+        static void wire(Component owner, List<Component> made)
+        {
+            foreach (MonoBehaviour mb in owner.gameObject._components.OfType<MonoBehaviour>())
+                for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+                        Type wanted = et ?? ft;
+                        if (!Cloner.serialized(f) || !typeof(Component).IsAssignableFrom(wanted) || wanted == typeof(Component) || wanted == typeof(Behaviour) || wanted == typeof(MonoBehaviour) || typeof(Transform).IsAssignableFrom(wanted)) continue;
+                        Component[] found = made.Where(c => c != owner && wanted.IsInstanceOfType(c)).ToArray();
+                        if (found.Length == 0) continue;
+                        // Only what the placeholder gave (nothing, or blank children of the owner) is replaced.
+                        object value = f.GetValue(mb);
+                        IEnumerable<object> held = et == null ? new[] { value } : value as IEnumerable<object> ?? new object[0];
+                        if (held.Any(x => x != null && !(x is Component c && c.transform.parent == mb.transform))) continue;
+                        foreach (Component blank in held.OfType<Component>()) Object.destroyNow(blank.gameObject);
+                        if (et == null) { f.SetValue(mb, found[0]); continue; }
+                        Array a = Array.CreateInstance(et, found.Length);
+                        Array.Copy(found, a, found.Length);
+                        f.SetValue(mb, ft.IsArray ? a : Activator.CreateInstance(ft, a));
+                    }
         }
 
         static void unload(Data d)

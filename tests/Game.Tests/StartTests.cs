@@ -1,12 +1,8 @@
-using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Core;
+using Game.Mission;
+using GameGUI;
 using GameGUI.ScreenManagement;
-using UnityEngine;
-using UnityEngine.SceneManagement;
+using Platform;
 using Xunit;
 
 namespace Game.Tests
@@ -14,61 +10,26 @@ namespace Game.Tests
     [Collection("engine loop")]
     public class StartTests
     {
-        static int freePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>
         /// The program as the player starts it: first scene, runner, bootstrap, lobby, sign-in,
         /// dictionaries and game server on the server stand-in, then the region screen of the
-        /// player's current mission.
+        /// player's current mission, whose presenter reads the mission from its scene's name.
         /// </summary>
         [Fact]
-        public void startReachesTheRegionScreenAfterGameStart()
+        public void startReachesTheRegionScreenOfTheCurrentMission()
         {
-            int lobbyPort = freePort(), gamePort = freePort(), chatPort = freePort();
-            var data = new GameServer.DataStore(Path.Combine(AppContext.BaseDirectory, "data"));
-            new GameServer.Frontend(gamePort, new GameServer.GameCommands(data)).start();
-            new GameServer.Frontend(chatPort, new GameServer.ChatCommands(data)).start();
-            new GameServer.Lobby(lobbyPort, gamePort, chatPort, data).start();
-
-            EngineLoop.Reset();
-            EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(EngineLoop.PersistentDataPath);
-            TheGame.ioc = TheGame.produceIoC();
-            var configuration = TheGame.ioc.getClass<ISettings>().serverConfigurations.configurations["local"];
-            string url = "http://127.0.0.1:" + lobbyPort + "/";
-            configuration.lobbyServer = configuration.fileServer = url;
-            configuration.resourceRevisions = url + "files.txt";
-            configuration.resourceChecksums = url + "checksums.txt";
-            bool gameStarted = false;
-            TheGame.ioc.getClass<IEventDispatcher>().addEventListener("game_start_received", x => gameStarted = true);
-
-            SceneManager.LoadScene("ApplicationRunner");
-            var screenManager = TheGame.ioc.getClass<IScreenManager>();
-            var until = DateTime.Now.AddSeconds(60);
-            while (DateTime.Now < until && (GameObject.Find("RegionScreen") == null || GameObject.Find("region_1") == null))
+            using (var start = new GameStart())
             {
-                EngineLoop.RunFrame(1f / 30f);
-                Thread.Sleep(5);
-            }
+                string loaded = null;
+                TheGame.ioc.getClass<IEventDispatcher>().addEventListener("mission_loaded", x => loaded = (string)x);
 
-            try
-            {
-                Assert.True(gameStarted);
-                Assert.Equal("sc_region_1", screenManager.currentScreen.name);
-                Assert.NotNull(GameObject.Find("RegionScreen"));
-                Assert.NotNull(GameObject.Find("region_1"));
-            }
-            finally
-            {
-                Application.Quit();
-                EngineLoop.Reset();
+                Assert.True(start.runUntil(() => loaded != null));
+
+                var presenter = SceneUtils.objectOfType<RegionPresenter>();
+                Assert.Equal("sc_region_1", TheGame.ioc.getClass<IScreenManager>().currentScreen.name);
+                Assert.Equal("sc_region_1", SceneUtils.objectOfType<RegionScreen>().name);
+                Assert.Equal("sc_region_1", presenter.regionMissionId);
+                Assert.Equal("sc_region_1", loaded);
             }
         }
     }
