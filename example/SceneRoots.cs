@@ -18,8 +18,8 @@ public static class SceneRoots
     {
         ["bootstrap"] = new[] { "Bootstrap", "SplashScreen" },
         // A region's logic scene is named by its mission id (GUIScreen.name is its scene's name).
-        ["sc_region_1"] = new[] { "RegionScreen", "RegionPresenter" }.Concat(seaMap("ep_1", "ep_2", "pvp_fort_1", "region_2")).ToArray(),
-        ["sc_region_2"] = new[] { "RegionScreen", "RegionPresenter" }.Concat(seaMap("ep_1", "region_1")).ToArray(),
+        ["sc_region_1"] = new[] { "RegionScreen", "RegionPresenter" }.Concat(seaMap("pvp_fort_1", "clan_boss_kraken", "region_2")).ToArray(),
+        ["sc_region_2"] = new[] { "RegionScreen", "RegionPresenter" }.Concat(seaMap("region_1")).ToArray(),
         ["region_1"] = new[] { "PlaneOcean" },
         ["region_2"] = new[] { "PlaneOcean" },
         ["GlobalMapScreen"] = new[] { "GlobalMapScreen", "RegionPresenter" }.Concat(seaMap("region_1", "region_2")).ToArray(),

@@ -29,6 +29,7 @@ namespace Game.Tests
                 Assert.Equal("sc_region_1", TheGame.ioc.getClass<IScreenManager>().currentScreen.name);
                 Assert.Equal("sc_region_1", SceneUtils.objectOfType<RegionScreen>().name);
                 Assert.Equal("sc_region_1", presenter.regionMissionId);
+                Assert.Equal("region_1", presenter.regionId);
                 Assert.Equal("sc_region_1", loaded);
             }
         }
