@@ -18,7 +18,6 @@ public static class Program
 {
     private const float FrameSeconds = 1f / 30f;
     private const string FirstScene = "ApplicationRunner";
-    private static bool _releaseMouse;
 
     public static void Main(string[] args)
     {
@@ -55,8 +54,6 @@ public static class Program
     {
         try { EngineLoop.RunFrame(FrameSeconds); }
         catch (Exception e) { Console.WriteLine("frame {0}: {1}", Time.frameCount, e); }
-        // A click's press is seen for one frame, then the finger lifts.
-        if (_releaseMouse) { _releaseMouse = false; EngineLoop.ReleaseMouse(0); }
     }
 
     private static void run(string line)
@@ -127,10 +124,12 @@ public static class Program
     private static bool click(GameObject go)
     {
         if (go == null) return false;
+        // A touch: the press is seen in Input for one frame, then the finger lifts and the click lands.
         EngineLoop.PressMouse(0);
-        _releaseMouse = true;
         var d = new PointerEventData(EventSystem.current);
         d.pointerPress = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerDownHandler);
+        frame();
+        EngineLoop.ReleaseMouse(0);
         ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerUpHandler);
         ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerClickHandler);
         return true;
