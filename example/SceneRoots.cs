@@ -24,7 +24,7 @@ public static class SceneRoots
         ["region_2"] = new[] { "PlaneOcean" },
         ["GlobalMapScreen"] = new[] { "GlobalMapScreen", "RegionPresenter" }.Concat(seaMap("region_1", "region_2")).ToArray(),
         ["GlobalMap"] = new[] { "PlaneOcean" },
-        ["ShipBattle"] = new[] { "ShipBattle", "ShipRegionPresenter", "ShipsBattleController" }.Concat(seaMap()).Append("PlaneOcean").ToArray(),
+        ["ShipBattle"] = new[] { "ShipBattle", "ShipRegionPresenter", "ShipsBattleController", "Transform FriendsShips_Pool", "Transform FoesShips_Pool", "PlaneOcean" }.Concat(seaMap()).ToArray(),
         ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera" },
         ["BattleScreen"] = new[] { "BattleScreen", "HeroesHealthPanel", "GestureManagerView" },
         ["arena_beach"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },
