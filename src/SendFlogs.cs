@@ -76,6 +76,7 @@ public static class Flogs
     form.AddField("log", logString);
     var go = new UnityEngine.GameObject(SenderName);
     var fs = go.AddComponent<FlogsSender>();
+    fs.StartCoroutine(sendForm(url, form, errorType));
   }
 
   private static IEnumerator sendForm(string url, WWWForm form, string type = "") {

@@ -13,6 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("engine loop")]
     public class BattleTests
     {
         /// <summary>
@@ -82,8 +83,8 @@ namespace Game.Tests
         public void stateMachineTakesABattleOfTwoEnemySetsToItsEnd()
         {
             var storage = blank<ISimpleDiskStorage>();
-            var model = new BattleModel(Log, new BattleParameters(Log, storage), blank<IGameModel>(), null, blank<Core.IEventDispatcher>(),
-                blank<Game.Stat.IStatDataAggregator>(), new PseudorandomTable(), new TacticLibrary(Log, storage));
+            var model = new BattleModel(Log, TheGame.ioc.getClass<IBattleParameters>(), blank<IGameModel>(), null, blank<Core.IEventDispatcher>(),
+                blank<Game.Stat.IStatDataAggregator>(), TheGame.ioc.getClass<IPseudorandomTable>(), TheGame.ioc.getClass<ISimpleLibrary<BattleTactic>>());
             var generator = new BattleGenerator(Log, storage);
             var controller = blank<IBattleController>();
             var result = new BattleResult();

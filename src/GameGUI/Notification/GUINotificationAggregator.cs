@@ -393,6 +393,7 @@ namespace GameGUI.Notification
 				notificationsForTypeAdd(NotificationType.TournamentNew, notifications);
 			}
 
+			enqueueNewNotifications(notificationsFinished, NotificationType.TournamentFinished, NotificationQueueItemData.Type.TournamentFinished);
 			notificationsForType(NotificationType.TournamentFinished, notificationsFinished);
 		}
 
@@ -474,6 +475,18 @@ namespace GameGUI.Notification
 			}
 		}
 
+		/// <summary>
+		/// Queues a popup for each id of the list that the badge type neither lists nor has seen, so
+		/// each change pops up once; called before the badge list is replaced.
+		/// </summary>
+		private void enqueueNewNotifications(List<string> list, NotificationType notificationType, NotificationQueueItemData.Type type)
+		{
+			var known = new List<string>();
+			if (_list.TryGetValue(notificationType, out var listed)) known.AddRange(listed);
+			if (_seen.TryGetValue(notificationType, out var seen) && seen != null) known.AddRange(seen);
+			enqueueBuildingsNotifications(list ?? new List<string>(), known, type);
+		}
+
 		private void notifyQuestFinished(object questIdObj)
 		{
 			var questId = (string)questIdObj;
@@ -486,6 +499,8 @@ namespace GameGUI.Notification
 			// QuestFinished, and all the rest to AchievementFinished.
 			var type = wrapper.template.hasTag(QuestTags.daily_reward) ? NotificationType.DailyRewardClaim :
 					wrapper.type == Data.GameObjects.QuestType.daily ? NotificationType.QuestFinished : NotificationType.AchievementFinished;
+			enqueueNewNotifications(new List<string> { questId }, type, type == NotificationType.DailyRewardClaim ? NotificationQueueItemData.Type.DailyRewardBuy :
+				type == NotificationType.QuestFinished ? NotificationQueueItemData.Type.Quest : NotificationQueueItemData.Type.Achievement);
 			notifyUpdated(type, questId);
 
 			// A finished daily quest is no longer new, so its QuestNew badge is dropped.
@@ -572,6 +587,7 @@ namespace GameGUI.Notification
 		{
 			if (state != null && _playerState.state.tech_tree.updating_buff == null)
 			{
+				enqueueBuildingsNotifications(state.Keys.Select(Common.MergeObject.getFieldName).ToList(), new List<string>(), NotificationQueueItemData.Type.TechTreeBuffUpdated);
 				notificationsForType(NotificationType.ShipUpgrade, new List<string> { "shipUpgrade" });
 			}
 		}
@@ -645,6 +661,7 @@ namespace GameGUI.Notification
 					notificationsNew.Add(taskId);
 				}
 			}
+			enqueueNewNotifications(notificationsComplete, NotificationType.HeroTaskClaim, NotificationQueueItemData.Type.HeroTaskFinished);
 			notificationsForType(NotificationType.HeroTaskClaim, notificationsComplete);
 			notificationsForType(NotificationType.HeroTaskNew, notificationsNew);
 		}
@@ -659,6 +676,7 @@ namespace GameGUI.Notification
 					notifications.Add(invite.Key);
 				}
 			}
+			enqueueNewNotifications(notifications, NotificationType.ClanInvite, NotificationQueueItemData.Type.ClanInviteReceive);
 			notificationsForType(NotificationType.ClanInvite, notifications);
 		}
 
@@ -676,6 +694,7 @@ namespace GameGUI.Notification
 						notifications.Add(contractor.Key);
 					}
 				}
+				enqueueNewNotifications(notifications, NotificationType.ClanJoin, NotificationQueueItemData.Type.ClanJoinRequest);
 				notificationsForType(NotificationType.ClanJoin, notifications);
 			}
 		}
@@ -686,6 +705,7 @@ namespace GameGUI.Notification
 			// change. Its id is the started_at string, so each new store run is a distinct badge.
 			if (_playerState.state.clan.store != null && after != null && after.ContainsKey("started_at") && _playerState.state.clan.store.started_at != (after["started_at"] as string))
 			{
+				enqueueNewNotifications(new List<string>() { _playerState.state.clan.store.started_at }, NotificationType.ClanShop, NotificationQueueItemData.Type.ClanStoreRefresh);
 				notificationsForType(NotificationType.ClanShop, new List<string>() { _playerState.state.clan.store.started_at });
 			}
 		}
@@ -701,6 +721,7 @@ namespace GameGUI.Notification
 					events.Add(@event.Value.ident);
 				}
 			}
+			enqueueNewNotifications(events, NotificationType.ClanEvent, NotificationQueueItemData.Type.ClanEventFinished);
 			notificationsForType(NotificationType.ClanEvent, events);
 		}
 
@@ -715,6 +736,7 @@ namespace GameGUI.Notification
 					events.Add(@event.Value.ident);
 				}
 			}
+			enqueueNewNotifications(events, NotificationType.ClanBossFinished, NotificationQueueItemData.Type.ClanBossFinished);
 			notificationsForType(NotificationType.ClanBossFinished, events);
 		}
 
@@ -764,6 +786,7 @@ namespace GameGUI.Notification
 					bossEvents.Add(evend);
 				}
 			}
+			enqueueNewNotifications(bossEvents, NotificationType.ClanBossStart, NotificationQueueItemData.Type.ClanBossStarted);
 			notificationsForType(NotificationType.ClanBossStart, bossEvents);
 		}
 
@@ -773,21 +796,27 @@ namespace GameGUI.Notification
 			// leaves.
 			if (_playerState.state.clan.stash != null && _playerState.state.clan.stash.salary != null && !_playerState.state.clan.stash.salary.isListEmpty)
 			{
+				enqueueNewNotifications(new List<string>() { "stash" }, NotificationType.ClanStash, NotificationQueueItemData.Type.ClanStashAvailable);
 				notificationsForType(NotificationType.ClanStash, new List<string>() { "stash" });
 			}
 		}
 
 		private void onClanWar(string path, Dictionary<string, object> state)
 		{
+			var notifications = new List<string>();
 			if (_playerState.state.clan.wars != null)
 			{
 				foreach (var war in _playerState.state.clan.wars)
 				{
 					if (war.Value.status != ClanWarStatus.battle && war.Value.status == ClanWarStatus.request)
 					{
+						notifications.Add(war.Key);
 					}
 				}
 			}
+			// A requested war can be attacked from the league window, where the popup leads.
+			enqueueNewNotifications(notifications, NotificationType.ClanWar, NotificationQueueItemData.Type.ClanAttackAvailable);
+			notificationsForType(NotificationType.ClanWar, notifications);
 		}
 
 		private void getNotifOnStartRooms(GOChat chat)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Core;
 using Game;
 using Server;
 using UnityEngine;
@@ -15,13 +16,16 @@ namespace GameGUI.Notification
         public const int MaxShown = 3;
 
         private readonly IGUILoader _guiLoader;
+        private readonly IEventDispatcher _eventDispatcher;
         private readonly Queue<NotificationQueueItemData> _pending = new Queue<NotificationQueueItemData>();
         private readonly List<NotificationQueueItem> _shown = new List<NotificationQueueItem>();
         private bool _disposed;
 
-        public NotificationQueue(ILog log, IServer server, IGUILoader guiLoader) : base(log, server)
+        public NotificationQueue(ILog log, IServer server, IGUILoader guiLoader, IEventDispatcher eventDispatcher) : base(log, server)
         {
             _guiLoader = guiLoader;
+            _eventDispatcher = eventDispatcher;
+            _eventDispatcher.addEventListener(GlobalEventsName.NewMessageNotifQueue, onNewPrivateMessages);
         }
 
         public int pendingCount { get { return _pending.Count; } }
@@ -46,6 +50,16 @@ namespace GameGUI.Notification
             }
         }
 
+        /// <summary>
+        /// The chat's private messages from players not yet told of this session: a popup each,
+        /// which opens the private room with that player.
+        /// </summary>
+        private void onNewPrivateMessages(object friendIds)
+        {
+            foreach (var friendId in (List<long>)friendIds)
+                enqueue(new NotificationQueueItemData { type = NotificationQueueItemData.Type.PrivateMessage, id = friendId.ToString() });
+        }
+
         private void onItemDestroyed(NotificationQueueItem item)
         {
             int index = _shown.IndexOf(item);
@@ -59,6 +73,7 @@ namespace GameGUI.Notification
         public override void Dispose()
         {
             _disposed = true;
+            _eventDispatcher.removeEventListener(GlobalEventsName.NewMessageNotifQueue, onNewPrivateMessages);
             _pending.Clear();
             base.Dispose();
         }

@@ -19,11 +19,13 @@ namespace Platform.App
             gameObject.AddComponent<GameSchedulerHelper>();
             gameObject.AddComponent<EventSystem>();
             gameObject.AddComponent<ResourceManagerGameObject>();
-            // The first scene's global canvas (the GUI root), kept across scenes; its stats panel shows later.
+            // The first scene's global canvas (the GUI root), kept across scenes. Its stats panel reads the
+            // player, so it starts with the player's game and then hides itself by the top_panel flag.
             var canvas = Instantiate(Resources.Load<GameGUI.GUICanvasGlobalContainer>("GlobalCanvas"));
             canvas.name = "GlobalCanvas";
             canvas.gameObject.AddComponent<Canvas>();
             canvas.statsPanel.gameObject.SetActive(false);
+            TheGame.ioc.getClass<Core.IEventDispatcher>().addEventListener(Core.GlobalEventsName.GameStart, _ => canvas.statsPanel.gameObject.SetActive(true));
             DontDestroyOnLoad(canvas.gameObject);
             ReflectionUtility.executeAllStaticWithAttribute<InitOnFirstStartHomeThreadAttribute>();
         }

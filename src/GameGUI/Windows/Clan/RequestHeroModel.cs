@@ -82,9 +82,15 @@ namespace GameGUI.Windows.Clan
 			return clan.requests_finalize != null && clan.requests_finalize.TryGetValue(requestId, out data) ? data : null;
 		}
 
+		/// <summary>
+		/// Gives what the request still lacks, up to the cards the donor has, as the chat message
+		/// reads them from the request.
+		/// </summary>
 		public void donateHero(string request_id, Action<RecompenseHelper> onDone)
 		{
-			_server.sendMessage(new SMDonateHero(request_id, 1), (command, message) =>
+			var request = buildRequestMessage(request_id);
+			var count = request == null ? 0 : Math.Min(request.goal - request.count, request.cardsHave);
+			_server.sendMessage(new SMDonateHero(request_id, count), (command, message) =>
 			{
 				if (onDone != null) onDone(ServerMessageUtility.rewardFromUser(ServerMessageUtility.getUserFromEvent(message)));
 			}, error => _log.LogError(LogTag, error));
@@ -110,9 +116,12 @@ namespace GameGUI.Windows.Clan
 			return !getClanHeroRequests().Exists(r => r.requestInfo.status == RequestStatus.open && r.requestInfo.userId == _playerState.id);
 		}
 
+		/// <summary>
+		/// Heroes that still lack experience for their next level, which the request card shows.
+		/// </summary>
 		public List<PlayerHero> getHeroToRequests()
 		{
-			return new List<PlayerHero>(_playerState.state.heroes.by_id.Values);
+			return new List<PlayerHero>(_playerState.state.heroes.by_id.Values).FindAll(hero => hero.goHero.ExpToLevelUp > hero.exp);
 		}
 
 		public List<GOClanRequest> getClanHeroRequests()
