@@ -692,6 +692,7 @@ namespace Game
 				}
 
 				IResourceVerifier verifier = (IResourceVerifier)TheGame.ioc.create(typeof(IResourceVerifier));
+				verifier.goodFile = goodFile;
 				verifier.initByJsonString(bulkDownloadClient.textResult, resourceSources, resourceSourceFilePaths, filterPath, resourceSourcesDefaults, defaultFile, resourceSourceHttpHeaders);
 				verifier.onDone = (x) => { _filteredFiles = x; downloadDataTask.signal(); };
 				// A verification error shows a fatal dialog but never signals downloadDataTask, so

@@ -11,6 +11,10 @@ namespace Server.Auxiliary
     {
         Action<List<BulkDownloaderTask>> onDone { get; set; }
         Action<string> onError { get; set; }
+        /// <summary>
+        /// Whether the local file (a storage path) holds the given checksum.
+        /// </summary>
+        Func<string, string, bool> goodFile { get; set; }
 
         /// <summary>
         /// fileList is the revision list's text; the filter's first part, before '|', is the server
