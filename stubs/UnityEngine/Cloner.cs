@@ -39,7 +39,7 @@ namespace UnityEngine
         /// Builds the tree's objects and components, outside the world (no messages yet).
         static GameObject shell(GameObject source, Dictionary<object, object> map)
         {
-            var go = new GameObject(source.name, false, source.transform is RectTransform) { tag = source.tag, layer = source.layer, hideFlags = source.hideFlags };
+            var go = new GameObject(source.name, false, source.transform is RectTransform) { tag = source.tag, layer = source.layer, hideFlags = source.hideFlags, _placeholder = source._placeholder };
             if (!source.activeSelf) go.SetActive(false);
             map[source] = go;
             map[source.transform] = go.transform;

@@ -160,6 +160,8 @@ namespace UnityEngine
         internal readonly List<Component> _components = new List<Component>();
         internal bool _inWorld;
         internal int _scene;
+        /// Made by the stand-in as a blank prefab's part (or cloned from one): lookups on it answer what a real prefab would hold (see Placeholders).
+        internal bool _placeholder;
         bool _activeSelf = true;
 
         public Transform transform { get; internal set; }
@@ -245,7 +247,8 @@ namespace UnityEngine
             EngineLoop.unregister(this);
         }
 
-        public Component AddComponent(Type componentType)
+        public Component AddComponent(Type componentType) { return addComponent(componentType, true); }
+        internal Component addComponent(Type componentType, bool wake)
         {
             if (componentType == typeof(Transform)) return transform;
             if (componentType == typeof(RectTransform))
@@ -255,17 +258,18 @@ namespace UnityEngine
             }
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (t != null && !t.IsAbstract && (t == typeof(RectTransform) ? !(transform is RectTransform) : GetComponent(t) == null)) AddComponent(t);
+                    if (t != null && !t.IsAbstract && (t == typeof(RectTransform) ? !(transform is RectTransform) : find(t) == null)) AddComponent(t);
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.gameObject = this;
             _components.Add(c);
-            if (c is MonoBehaviour mb && live) mb.wake();
+            if (wake && c is MonoBehaviour mb && live) mb.wake();
             return c;
         }
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        public T GetComponent<T>() { foreach (Component c in _components) if (c is T t && alive(c)) return t; return default(T); }
-        public Component GetComponent(Type type) { foreach (Component c in _components) if (type.IsInstanceOfType(c) && alive(c)) return c; return null; }
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public Component GetComponent(Type type) { return find(type) ?? (_placeholder ? Placeholders.part(this, type) : null); }
+        internal Component find(Type type) { foreach (Component c in _components) if (type.IsInstanceOfType(c) && alive(c)) return c; return null; }
         public T[] GetComponents<T>() { return _components.Where(c => alive(c)).OfType<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return _components.Where(c => alive(c) && type.IsInstanceOfType(c)).ToArray(); }
 
@@ -277,7 +281,12 @@ namespace UnityEngine
                 foreach (GameObject go in child.gameObject.below(includeInactive)) yield return go;
         }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            T found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+            if (found != null || !_placeholder || (!includeInactive && !activeInHierarchy)) return found;
+            return (T)(object)Placeholders.part(this, typeof(T));
+        }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return below(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }

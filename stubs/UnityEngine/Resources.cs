@@ -67,7 +67,8 @@ namespace UnityEngine
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             string dir = Path.Combine(EngineLoop.ResourcesPath, path);
-            if (!Directory.Exists(dir) || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return new Object[0];
+            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return Placeholders.sheet(path, systemTypeInstance);
+            if (!Directory.Exists(dir)) return new Object[0];
             return Directory.GetFiles(dir, "*", SearchOption.AllDirectories)
                 .Where(f => TextExtensions.Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => Load(Path.ChangeExtension(Path.GetRelativePath(EngineLoop.ResourcesPath, f), null).Replace('\\', '/'), systemTypeInstance))
@@ -105,13 +106,39 @@ namespace UnityEngine
         }
     }
 
-    /// The blank stand-ins for assets that are not on disk (see PLAN: a prefab or scene named N).
+    /// The blank stand-ins for assets that are not on disk (see PLAN: a prefab or scene named N). Their objects are
+    /// flagged placeholders (GameObject._placeholder, which Instantiate copies) and answer what a real prefab holds:
+    /// - GetComponent/GetComponentInChildren of a concrete component type that is missing gives a blank one (part),
+    ///   except a second behaviour of the same project kind beside one already there (a view is one view), and the
+    ///   NotParts, whose presence the code tests as a state. Objects that code makes itself answer null, as in the engine.
+    /// - Transform.Find of a missing name or path gives a blank child (child); NamedChildren are there from the start.
+    /// - Serialized fields are filled as deep as the types reach; a type already being filled on the current path is
+    ///   left unfilled there, which ends cycles.
+    /// - A blank array or list holds BlankElements elements and a sprite sheet (LoadAll) SheetAssets assets: the code
+    ///   indexes them by small numbers and enums, and the stand-in cannot know the real counts (its own choice).
+    /// - A field whose name says it holds a prefab or template (TemplateWords) gets a template outside the world, as a
+    ///   prefab asset is: only what the code instantiates from it runs. Other object fields get the owner's children,
+    ///   as a scene's or prefab's own children are.
     internal static class Placeholders
     {
-        const int MaxDepth = 3;
+        const int BlankElements = 8;
+        const int SheetAssets = 16;
+        static readonly string[] TemplateWords = { "prefab", "template" };
+        /// Components whose presence is a state the code tests, not a part of a prefab: a running tween, an image-effects camera.
+        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "ImageEffects" };
+        /// Children that the code finds by walking a prefab's children by name (SceneUtils.findChild), which Transform.Find
+        /// cannot answer: the prefab holding the behaviour named on the left holds them.
+        static readonly Dictionary<string, string[]> NamedChildren = new Dictionary<string, string[]>
+        {
+            ["HeroController"] = new[] { "spine_1" },
+            ["HeroCollectionWindow"] = new[] { "Divider" }, ["BattlePrepareWindow"] = new[] { "Divider" }, ["SitesWindow"] = new[] { "Divider" },
+            ["TournamentInfoWindow"] = new[] { "Divider" }, ["ClanQuestWindow"] = new[] { "Divider" }, ["BossListWindow"] = new[] { "Divider" },
+        };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
-        internal static void reset() { _prefabs.Clear(); }
+        static readonly Dictionary<(string, Type), Object[]> _sheets = new Dictionary<(string, Type), Object[]>();
+        static readonly HashSet<Type> _filling = new HashSet<Type>();
+        internal static void reset() { _prefabs.Clear(); _sheets.Clear(); }
 
         static List<Type> _candidates;
         static int _assemblyCount;
@@ -148,9 +175,7 @@ namespace UnityEngine
             if (type == typeof(TextAsset)) return null;
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                Type wanted = typeof(Component).IsAssignableFrom(type) ? type : null;
-                if (!_prefabs.TryGetValue(path, out GameObject go) || !Object.alive(go)) _prefabs[path] = go = prefab(name, wanted);
-                else if (wanted != null && go.GetComponent(wanted) == null) addWanted(go, wanted);
+                if (!_prefabs.TryGetValue(path, out GameObject go) || !Object.alive(go)) _prefabs[path] = go = prefab(name, null);
                 return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : go;
             }
             Object blank = blankAsset(type);
@@ -158,12 +183,21 @@ namespace UnityEngine
             return blank;
         }
 
-        internal static Object blankAsset(Type type, int depth = 0)
+        /// A sprite sheet (or other assets loaded together) at path: SheetAssets blank assets named as the engine names a sheet's parts.
+        internal static Object[] sheet(string path, Type type)
+        {
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) return new Object[0];
+            if (!_sheets.TryGetValue((path, type), out Object[] all))
+                _sheets[(path, type)] = all = Enumerable.Range(0, SheetAssets).Select(i => blank(null, lastSegment(path) + "_" + i, type, false)).OfType<Object>().ToArray();
+            return all;
+        }
+
+        internal static Object blankAsset(Type type)
         {
             if (type.IsAbstract || type.ContainsGenericParameters) return null;
             if (typeof(ScriptableObject).IsAssignableFrom(type)) {
                 var so = (ScriptableObject)Activator.CreateInstance(type, true);
-                fill(so, null, depth);
+                fill(so, null);
                 Messages.call(so, "Awake");
                 Messages.call(so, "OnEnable");
                 return so;
@@ -174,69 +208,100 @@ namespace UnityEngine
         /// A template GameObject named N, outside the world, with the project's MonoBehaviour named N (and the wanted component).
         internal static GameObject prefab(string name, Type wanted)
         {
-            var go = new GameObject(name, false, true);
+            var go = new GameObject(name, false, true) { _placeholder = true };
             Type own = behaviourNamed(name);
-            if (own != null) fill(go.AddComponent(own), go.transform, 0);
-            if (wanted != null && go.GetComponent(wanted) == null) addWanted(go, wanted);
+            if (own != null) addPart(go, own);
+            if (wanted != null) go.GetComponent(wanted);
             return go;
         }
 
-        static void addWanted(GameObject go, Type wanted)
+        /// The blank component a placeholder answers for a missing type (null where a prefab would not hold one).
+        internal static Component part(GameObject go, Type type)
         {
-            if (wanted.IsAbstract || wanted.IsInterface) return;
-            Component c = go.AddComponent(wanted);
-            if (c is MonoBehaviour) fill(c, go.transform, 0);
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters || NotParts.Contains(type.Name) || go._destroyed) return null;
+            foreach (Component c in go._components)
+                for (Type t = type.BaseType; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                    if (t.IsInstanceOfType(c)) return null;
+            Component added = addPart(go, type);
+            if (added is MonoBehaviour mb && go.live) mb.wake();
+            return added;
         }
 
-        /// Gives the serialized fields what the engine would deserialize: blank child objects for Component and
-        /// GameObject fields (and their arrays and lists), empty arrays, lists and strings, new serializable objects.
-        static void fill(Object mb, Transform owner, int depth)
+        static Component addPart(GameObject go, Type type)
         {
-            for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            Component c = go.addComponent(type, false);
+            if (c is MonoBehaviour) fill(c, go.transform);
+            return c;
+        }
+
+        /// A blank child named name under owner (none: a template outside the world), holding a blank component of type.
+        internal static GameObject child(Transform owner, string name, Type type)
+        {
+            var go = new GameObject(name, false, owner == null || owner is RectTransform) { _placeholder = true };
+            if (type != typeof(GameObject)) addPart(go, type);
+            if (owner != null) go.transform.SetParent(owner, false);
+            return go;
+        }
+
+        /// Gives the serialized fields what the engine would deserialize: blank children for Component and GameObject
+        /// fields (templates for prefab fields), BlankElements elements for arrays and lists, empty strings, filled
+        /// serializable objects.
+        static void fill(object target, Transform owner)
+        {
+            Type type = target.GetType();
+            if (!_filling.Add(type)) return;
+            try
             {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (owner != null && NamedChildren.TryGetValue(type.Name, out string[] names))
+                    foreach (string n in names) if (owner.Find(n) == null) child(owner, n, typeof(GameObject));
+                for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                 {
-                    if (f.IsInitOnly || !Cloner.serialized(f) || f.GetValue(mb) != null) continue;
-                    Type ft = f.FieldType;
-                    object value = null;
-                    if (ft == typeof(string)) value = "";
-                    else if (ft.IsArray)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        Type et = ft.GetElementType();
-                        object one = depth < MaxDepth ? blank(owner, f.Name + "0", et, depth) : null;
-                        Array a = Array.CreateInstance(et, one == null ? 0 : 1);
-                        if (one != null) a.SetValue(one, 0);
-                        value = a;
+                        if (f.IsInitOnly || !Cloner.serialized(f) || f.GetValue(target) != null) continue;
+                        Type ft = f.FieldType;
+                        bool template = TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
+                        object value;
+                        if (ft.IsArray)
+                        {
+                            Type et = ft.GetElementType();
+                            Array a = Array.CreateInstance(et, BlankElements);
+                            for (int i = 0; i < BlankElements; i++) a.SetValue(blank(owner, f.Name + i, et, template), i);
+                            value = a;
+                        }
+                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        {
+                            var list = (IList)Activator.CreateInstance(ft);
+                            for (int i = 0; i < BlankElements; i++) list.Add(blank(owner, f.Name + i, ft.GetGenericArguments()[0], template));
+                            value = list;
+                        }
+                        else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
+                        if (value != null) f.SetValue(target, value);
                     }
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        var list = (IList)Activator.CreateInstance(ft);
-                        object one = depth < MaxDepth ? blank(owner, f.Name + "0", ft.GetGenericArguments()[0], depth) : null;
-                        if (one != null) list.Add(one);
-                        value = list;
-                    }
-                    else if (typeof(Object).IsAssignableFrom(ft)) value = depth < MaxDepth ? blank(owner, f.Name, ft, depth) : null;
-                    else if (ft.IsClass && !ft.IsAbstract && (ft.IsDefined(typeof(SerializableAttribute), false) || ft.Assembly == typeof(Object).Assembly) && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(IDictionary).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
-                        value = Activator.CreateInstance(ft);
-                    if (value != null) f.SetValue(mb, value);
                 }
             }
+            finally { _filling.Remove(type); }
         }
 
-        /// A blank child object (GameObject or component) for a field, or a blank asset for other engine objects.
-        static object blank(Transform owner, string name, Type type, int depth)
+        /// A blank value of type for a field or element: a child object (GameObject or component), a blank asset, an
+        /// empty string, a filled serializable object, or the default.
+        static object blank(Transform owner, string name, Type type, bool template)
         {
+            if (type == typeof(string)) return "";
+            if (type.IsValueType) return Activator.CreateInstance(type);
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract || type.IsInterface) return null;
-                var child = new GameObject(name, false, true);
-                if (owner != null) child.transform.SetParent(owner, false);
-                if (type == typeof(GameObject)) return child;
-                Component c = typeof(Transform).IsAssignableFrom(type) ? child.transform : child.AddComponent(type);
-                if (c is MonoBehaviour) fill(c, child.transform, depth + 1);
-                return c;
+                GameObject go = child(template ? null : owner, name, type);
+                return type == typeof(GameObject) ? (object)go : go.find(type);
             }
-            if (typeof(Object).IsAssignableFrom(type)) { Object a = blankAsset(type, depth + 1); if (a != null) a.name = name; return a; }
+            if (typeof(Object).IsAssignableFrom(type)) { Object a = blankAsset(type); if (a != null) a.name = name; return a; }
+            if (type.IsClass && !type.IsAbstract && (type.IsDefined(typeof(SerializableAttribute), false) || type.Assembly == typeof(Object).Assembly) && !typeof(Delegate).IsAssignableFrom(type) && !typeof(IDictionary).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                object inst = Activator.CreateInstance(type);
+                if (type.Assembly != typeof(Object).Assembly) fill(inst, owner);
+                return inst;
+            }
             return null;
         }
     }

@@ -80,6 +80,7 @@ namespace UnityEngine
                 if (part.Length == 0) continue;
                 Transform next = null;
                 foreach (Transform c in t._children) if (c.name == part) { next = c; break; }
+                if (next == null && t.gameObject._placeholder) next = Placeholders.child(t, part, typeof(GameObject)).transform;
                 if (next == null) return null;
                 t = next;
             }

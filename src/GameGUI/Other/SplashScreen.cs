@@ -13,7 +13,6 @@ using TMPro;
 
 namespace GameGUI.Other {
 
-	[RequireComponent(typeof(Canvas))]
 	public class SplashScreen : MonoBehaviour {
 
 		private const string HintLocalizationsKey = "dialog/loading_hint";
