@@ -284,8 +284,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             T found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-            if (found != null || !_placeholder || (!includeInactive && !activeInHierarchy)) return found;
-            return (T)(object)Placeholders.part(this, typeof(T));
+            return found != null || !_placeholder || (!includeInactive && !activeInHierarchy) ? found : (T)(object)Placeholders.part(this, typeof(T));
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return below(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
@@ -295,7 +294,11 @@ namespace UnityEngine
         {
             for (Transform t = transform; t != null; t = t.parent) yield return t.gameObject;
         }
-        public T GetComponentInParent<T>() { return GetComponentsInParent<T>(false).FirstOrDefault(); }
+        public T GetComponentInParent<T>()
+        {
+            T found = GetComponentsInParent<T>(false).FirstOrDefault();
+            return found != null || !_placeholder || !activeInHierarchy ? found : (T)(object)Placeholders.part(this, typeof(T));
+        }
         public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
         public T[] GetComponentsInParent<T>(bool includeInactive) { return above().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray(); }
 
@@ -312,7 +315,7 @@ namespace UnityEngine
                 {
                     if (go.transform.parent != null || go.name != rootName || !go.activeInHierarchy) continue;
                     if (slash < 0) return go;
-                    Transform t = go.transform.Find(path.Substring(slash + 1));
+                    Transform t = go.transform.find(path.Substring(slash + 1), false);
                     if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
                 }
                 return null;

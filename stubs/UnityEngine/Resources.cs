@@ -108,9 +108,10 @@ namespace UnityEngine
 
     /// The blank stand-ins for assets that are not on disk (see PLAN: a prefab or scene named N). Their objects are
     /// flagged placeholders (GameObject._placeholder, which Instantiate copies) and answer what a real prefab holds:
-    /// - GetComponent/GetComponentInChildren of a concrete component type that is missing gives a blank one (part),
-    ///   except a second behaviour of the same project kind beside one already there (a view is one view), and the
-    ///   NotParts, whose presence the code tests as a state. Objects that code makes itself answer null, as in the engine.
+    /// - GetComponent/GetComponentInChildren/GetComponentInParent of a concrete component type that is missing gives a
+    ///   blank one on the object asked (part). Not for a second behaviour of a project kind the object already holds
+    ///   (a view is one view), nor the NotParts, whose presence the code tests as a state. Objects that code makes
+    ///   itself answer null, as in the engine; the stand-in's own look-ups use GameObject.find, which supplies nothing.
     /// - Transform.Find of a missing name or path gives a blank child (child); NamedChildren are there from the start.
     /// - Serialized fields are filled as deep as the types reach; a type already being filled on the current path is
     ///   left unfilled there, which ends cycles.
@@ -124,8 +125,9 @@ namespace UnityEngine
         const int BlankElements = 8;
         const int SheetAssets = 16;
         static readonly string[] TemplateWords = { "prefab", "template" };
-        /// Components whose presence is a state the code tests, not a part of a prefab: a running tween, an image-effects camera.
-        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "ImageEffects" };
+        /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
+        /// GUI animation that the code adds itself, an image-effects camera.
+        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects" };
         /// Children that the code finds by walking a prefab's children by name (SceneUtils.findChild), which Transform.Find
         /// cannot answer: the prefab holding the behaviour named on the left holds them.
         static readonly Dictionary<string, string[]> NamedChildren = new Dictionary<string, string[]>
@@ -218,7 +220,8 @@ namespace UnityEngine
         /// The blank component a placeholder answers for a missing type (null where a prefab would not hold one).
         internal static Component part(GameObject go, Type type)
         {
-            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters || NotParts.Contains(type.Name) || go._destroyed) return null;
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters || go._destroyed) return null;
+            for (Type t = type; t != null; t = t.BaseType) if (NotParts.Contains(t.Name)) return null;
             foreach (Component c in go._components)
                 for (Type t = type.BaseType; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                     if (t.IsInstanceOfType(c)) return null;
@@ -253,7 +256,7 @@ namespace UnityEngine
             try
             {
                 if (owner != null && NamedChildren.TryGetValue(type.Name, out string[] names))
-                    foreach (string n in names) if (owner.Find(n) == null) child(owner, n, typeof(GameObject));
+                    foreach (string n in names) if (owner.find(n, false) == null) child(owner, n, typeof(GameObject));
                 for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -72,7 +72,9 @@ namespace UnityEngine
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
-        public Transform Find(string n)
+        public Transform Find(string n) { return find(n, true); }
+        /// supply: on a placeholder a missing child is made blank (see Placeholders); a search of the world does not.
+        internal Transform find(string n, bool supply)
         {
             Transform t = this;
             foreach (string part in n.Split('/'))
@@ -80,7 +82,7 @@ namespace UnityEngine
                 if (part.Length == 0) continue;
                 Transform next = null;
                 foreach (Transform c in t._children) if (c.name == part) { next = c; break; }
-                if (next == null && t.gameObject._placeholder) next = Placeholders.child(t, part, typeof(GameObject)).transform;
+                if (next == null && supply && t.gameObject._placeholder) next = Placeholders.child(t, part, typeof(GameObject)).transform;
                 if (next == null) return null;
                 t = next;
             }

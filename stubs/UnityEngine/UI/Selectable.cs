@@ -97,7 +97,7 @@ namespace UnityEngine.UI
         protected override void Awake()
         {
             base.Awake();
-            if (targetGraphic == null) targetGraphic = GetComponent<Graphic>();
+            if (targetGraphic == null) targetGraphic = gameObject.find(typeof(Graphic)) as Graphic;
         }
 
         protected override void OnEnable()
