@@ -129,10 +129,10 @@ namespace UnityEngine
         /// GUI animation that the code adds itself, an image-effects camera.
         static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects" };
         /// Children that the code finds by walking a prefab's children by name (SceneUtils.findChild), which Transform.Find
-        /// cannot answer: the prefab holding the behaviour named on the left holds them.
+        /// cannot answer: the object holding the behaviour named on the left (or its field, "Behaviour/field") holds them.
         static readonly Dictionary<string, string[]> NamedChildren = new Dictionary<string, string[]>
         {
-            ["HeroController"] = new[] { "spine_1" },
+            ["HeroController"] = new[] { "spine_1" }, ["ShopItem/_descriptionContainer"] = new[] { "Back" },
             ["HeroCollectionWindow"] = new[] { "Divider" }, ["BattlePrepareWindow"] = new[] { "Divider" }, ["SitesWindow"] = new[] { "Divider" },
             ["TournamentInfoWindow"] = new[] { "Divider" }, ["ClanQuestWindow"] = new[] { "Divider" }, ["BossListWindow"] = new[] { "Divider" },
         };
@@ -246,6 +246,12 @@ namespace UnityEngine
             return go;
         }
 
+        static void addNamed(Transform owner, string key)
+        {
+            if (owner != null && NamedChildren.TryGetValue(key, out string[] names))
+                foreach (string n in names) if (owner.find(n, false) == null) child(owner, n, typeof(GameObject));
+        }
+
         /// Gives the serialized fields what the engine would deserialize: blank children for Component and GameObject
         /// fields (templates for prefab fields), BlankElements elements for arrays and lists, empty strings, filled
         /// serializable objects.
@@ -255,8 +261,7 @@ namespace UnityEngine
             if (!_filling.Add(type)) return;
             try
             {
-                if (owner != null && NamedChildren.TryGetValue(type.Name, out string[] names))
-                    foreach (string n in names) if (owner.find(n, false) == null) child(owner, n, typeof(GameObject));
+                addNamed(owner, type.Name);
                 for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -280,6 +285,7 @@ namespace UnityEngine
                         }
                         else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
+                        addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
                     }
                 }
             }
