@@ -116,7 +116,7 @@ public static class Program
     private static void tree(Transform t, int depth)
     {
         if (!t.gameObject.activeInHierarchy) return;
-        string text = t.GetComponent<Text>()?.text ?? t.GetComponent<TMPro.TextMeshProUGUI>()?.text ?? t.GetComponent<InputField>()?.text;
+        string text = t.GetComponents<Text>().FirstOrDefault()?.text ?? t.GetComponents<TMPro.TextMeshProUGUI>().FirstOrDefault()?.text ?? t.GetComponents<InputField>().FirstOrDefault()?.text;
         Console.WriteLine("{0}{1}{2}", new string(' ', depth * 2), t.name, text == null ? string.Empty : " \"" + text + "\"");
         for (int i = 0; i < t.childCount; i++) tree(t.GetChild(i), depth + 1);
     }

@@ -115,7 +115,8 @@ namespace UnityEngine
     /// - Transform.Find of a missing name or path gives a blank child (child); NamedChildren are there from the start.
     /// - Serialized fields are filled as deep as the types reach; a type already being filled on the current path is
     ///   left unfilled there, which ends cycles.
-    /// - A blank array or list holds BlankElements elements and a sprite sheet (LoadAll) SheetAssets assets: the code
+    /// - A blank array or list (null or left empty by its initializer) holds BlankElements elements, settings objects keyed
+    ///   by an enum one for each of its values, and a sprite sheet (LoadAll) SheetAssets assets: the code
     ///   indexes them by small numbers and enums, and the stand-in cannot know the real counts (its own choice).
     /// - A field whose name says it holds a prefab or template (TemplateWords) gets a template outside the world, as a
     ///   prefab asset is: only what the code instantiates from it runs. Other object fields get the owner's children,
@@ -266,7 +267,9 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || !Cloner.serialized(f) || f.GetValue(target) != null) continue;
+                        // The engine overwrites a field's initial value; an empty list or array is filled like a null one.
+                        object initial = f.GetValue(target);
+                        if (f.IsInitOnly || !Cloner.serialized(f) || (initial != null && !(initial is ICollection c && c.Count == 0 && !(initial is IDictionary)))) continue;
                         Type ft = f.FieldType;
                         bool template = TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
                         object value;
@@ -274,13 +277,13 @@ namespace UnityEngine
                         {
                             Type et = ft.GetElementType();
                             Array a = Array.CreateInstance(et, BlankElements);
-                            for (int i = 0; i < BlankElements; i++) a.SetValue(blank(owner, f.Name + i, et, template), i);
+                            for (int i = 0; i < BlankElements; i++) a.SetValue(keyed(blank(owner, f.Name + i, et, template), i), i);
                             value = a;
                         }
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                         {
                             var list = (IList)Activator.CreateInstance(ft);
-                            for (int i = 0; i < BlankElements; i++) list.Add(blank(owner, f.Name + i, ft.GetGenericArguments()[0], template));
+                            for (int i = 0; i < BlankElements; i++) list.Add(keyed(blank(owner, f.Name + i, ft.GetGenericArguments()[0], template), i));
                             value = list;
                         }
                         else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
@@ -290,6 +293,15 @@ namespace UnityEngine
                 }
             }
             finally { _filling.Remove(type); }
+        }
+
+        /// Element i of a blank list of serializable settings: its first enum field holds the enum's i-th value, so a list
+        /// that the code searches by an enum (one entry a mode) holds each.
+        static object keyed(object element, int i)
+        {
+            FieldInfo key = element == null || element is Object || element.GetType().IsValueType ? null : element.GetType().GetFields().FirstOrDefault(f => f.FieldType.IsEnum);
+            if (key != null) { Array values = Enum.GetValues(key.FieldType); key.SetValue(element, values.GetValue(i % values.Length)); }
+            return element;
         }
 
         /// A blank value of type for a field or element: a child object (GameObject or component), a blank asset, an

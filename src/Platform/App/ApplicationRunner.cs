@@ -6,7 +6,7 @@ namespace Platform.App
 {
     /// <summary>
     /// Carried by the first scene: keeps itself, adds the kept parts no scene brings (the scheduler
-    /// ticks, the event system, the bundle holder, the global canvas), runs the [InitOnFirstStartHomeThread] methods and
+    /// ticks, the event system, the bundle holder, the global canvas, the screen fader), runs the [InitOnFirstStartHomeThread] methods and
     /// turns the player's pause and quit messages into the life-cycle attribute handlers.
     /// </summary>
     public class ApplicationRunner : MonoBehaviour
@@ -27,6 +27,7 @@ namespace Platform.App
             canvas.statsPanel.gameObject.SetActive(false);
             TheGame.ioc.getClass<Core.IEventDispatcher>().addEventListener(Core.GlobalEventsName.GameStart, _ => canvas.statsPanel.gameObject.SetActive(true));
             DontDestroyOnLoad(canvas.gameObject);
+            DontDestroyOnLoad(Instantiate(Resources.Load<FadePanel>("FadePanel")).gameObject);
             ReflectionUtility.executeAllStaticWithAttribute<InitOnFirstStartHomeThreadAttribute>();
         }
 
