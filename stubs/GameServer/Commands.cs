@@ -1,9 +1,11 @@
 // Part of the server stand-in (stubs/GameServer): a plain stand-in for the game's servers.
 // Answers each command with an event of its own name, {name, users:{uid:{state diff}}}. It applies
-// no game rules: game_start gives data/server/player.json, a read answers from data/server, and a
-// plain write (storage_set, set_team, flag_set) is kept in memory; any other command gets an
-// empty diff.
+// no game rules: game_start gives data/server/player.json, a read answers from data/server and the
+// dictionaries, a plain write (storage_set, set_team, flag_set) is kept in memory; any other
+// command gets an empty diff. A reward that the data names (an episode's action rewards) is given
+// as its own values in the command's event, then the player's new totals in a "sync" event.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -11,7 +13,10 @@ namespace GameServer
 {
 	public class GameCommands : ICommands
 	{
+		private const string SyncEvent = "sync";
+
 		private readonly DataStore _data;
+		private readonly Dictionary<string, JsonObject> _battles = new Dictionary<string, JsonObject>();
 
 		public GameCommands(DataStore data)
 		{
@@ -20,18 +25,26 @@ namespace GameServer
 
 		public void onSignedIn(Session session) {}
 
-		public static JsonObject userEvent(string name, JsonObject diff)
+		public static JsonObject userEvent(Session session, string name, JsonObject diff)
 		{
-			return new JsonObject { ["name"] = name, ["users"] = new JsonObject { [DataStore.UserId] = diff } };
+			return new JsonObject { ["name"] = name, ["users"] = new JsonObject { [session.userId] = diff } };
 		}
 
 		public JsonArray handle(Session session, string name, JsonObject message)
 		{
+			var events = new JsonArray();
 			lock (_data.sync)
-				return new JsonArray(userEvent(name, diff(name, message, message["args"] as JsonObject)));
+			{
+				var main = userEvent(session, name, diff(session, name, message, message["args"] as JsonObject, events));
+				if (name == "clan_division_info")
+					foreach (var part in _data.league)
+						main[part.Key] = part.Value.DeepClone();
+				events.Insert(0, main);
+			}
+			return events;
 		}
 
-		private JsonObject diff(string name, JsonObject message, JsonObject args)
+		private JsonObject diff(Session session, string name, JsonObject message, JsonObject args, JsonArray events)
 		{
 			var player = _data.player;
 			switch (name)
@@ -53,23 +66,193 @@ namespace GameServer
 						["clans_info"] = pick(_data.clans, clanIds)
 					};
 				case "clan_get_profile":
-					return new JsonObject { ["clans_info"] = pick(_data.clans, new[] { (string)args["clan_id"] }) };
+					return new JsonObject { ["clan_profile"] = pick(_data.clans, new[] { (string)(args?["clan_id"] ?? message["clan_id"]) }) };
+				case "clan_get_candidates":
+					var candidates = ((JsonArray)_data.players["candidates"]).Select(x => x.ToString()).ToArray();
+					return new JsonObject {
+						["clan"] = new JsonObject { ["candidates"] = _data.players["candidates"].DeepClone() },
+						["clan_canditates"] = pick((JsonObject)_data.players["users_info"], candidates),
+						["users_info"] = pick((JsonObject)_data.players["users_info"], candidates)
+					};
 				case "load_clan_info":
 					return new JsonObject { ["clans_info"] = pick(_data.clans, ids(args)) };
 				case "load_user_info":
 					return new JsonObject { ["users_info"] = pick((JsonObject)_data.players["users_info"], ids(args)) };
 				case "user_search":
 					var info = (JsonObject)_data.players["users_info"];
-					var userIds = info.Where(x => x.Key != DataStore.UserId && matches(x.Value, (string)args?["name"])).Select(x => x.Key).ToArray();
+					var userIds = info.Where(x => x.Key != session.userId && matches(x.Value, (string)args?["name"])).Select(x => x.Key).ToArray();
 					return new JsonObject {
 						["users"] = new JsonObject { ["search"] = new JsonArray(userIds.Select(x => (JsonNode)x).ToArray()) },
 						["users_info"] = pick(info, userIds)
 					};
 				case "get_game_profile":
 					return new JsonObject { ["game_profile"] = pick((JsonObject)_data.players["game_profile"], new[] { message["user_id"].ToString() }) };
+				case "check":
+					return check((string)args["type"], args["ids"] as JsonArray);
+				case "battle_preview":
+					return battlePreview((string)message["type"], (JsonObject)message["params"]);
+				case "battle_start":
+					return battle((string)message["battle_id"], "probability_attack");
+				case "battle_finish":
+					var battleData = _battles[(string)message["battle_id"]];
+					return reward(session, episodeAction(battleData, (int)message["result"] == 1 ? "win" : "lose"), events);
+				case "mission_start":
+					return missionStart((string)message["mission"], (string)message["episode"]);
+				case "mission_action":
+					return missionAction(session, (string)message["mission"], (string)message["episode"], (string)message["action"], events);
 				default:
 					return new JsonObject();
 			}
+		}
+
+		/// <summary>
+		/// The state that data/server/checks.json gives each asked id of the type (or of all its ids),
+		/// kept and answered under the type's path.
+		/// </summary>
+		private JsonObject check(string type, JsonArray askedIds)
+		{
+			var entry = _data.checks[type] as JsonObject;
+			if (entry == null)
+				return new JsonObject();
+			var states = (JsonObject)entry["states"];
+			var keys = askedIds == null ? states.Select(x => x.Key).ToArray() : askedIds.Select(x => x.ToString()).ToArray();
+			var answer = new JsonObject();
+			var path = ((string)entry["path"]).Split('.');
+			JsonObject section = _data.player, part = answer;
+			foreach (var step in path)
+			{
+				if (section[step] == null)
+					section[step] = new JsonObject();
+				section = (JsonObject)section[step];
+				part = (JsonObject)(part[step] = new JsonObject());
+			}
+			foreach (var id in keys.Where(states.ContainsKey))
+			{
+				var state = (JsonObject)states[id];
+				if (section[id] == null)
+					section[id] = new JsonObject();
+				foreach (var field in state)
+					section[id][field.Key] = field.Value.DeepClone();
+				part[id] = state.DeepClone();
+			}
+			return answer;
+		}
+
+		/// <summary>
+		/// A new battle: the enemies of the mission's episode (the player's mission state, else the
+		/// episode's troop in missions.json), or those battles.json gives the battle type, with the
+		/// preview fields of battles.json ("default" for a type it does not name).
+		/// </summary>
+		private JsonObject battlePreview(string type, JsonObject parameters)
+		{
+			var mission = (string)parameters?["mission"];
+			var episode = (string)parameters?["episode"];
+			var id = string.Format("{0}_{1}", type, _battles.Count + 1);
+			var battle = (JsonObject)_data.battles["preview"].DeepClone();
+			JsonNode enemy = null;
+			if (mission != null && episode != null)
+			{
+				enemy = _data.player["missions"]?["active"]?[mission]?["episodes"]?[episode]?["enemy"]?.DeepClone();
+				if (enemy == null)
+					enemy = new JsonArray(((JsonArray)episodeTemplate(mission, episode)["troop"])
+						.Select(x => (JsonNode)new JsonObject { ["id"] = (string)x["id"], ["l"] = (int)x["level"] }).ToArray());
+			}
+			battle["enemy"] = enemy ?? (_data.battles["enemies"][type] ?? _data.battles["enemies"]["default"]).DeepClone();
+			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["battle"] = battle.DeepClone() };
+			return new JsonObject { ["battle"] = new JsonObject { [id] = battle } };
+		}
+
+		/// <summary>The named fields of the battle's preview, under battle.{id}.</summary>
+		private JsonObject battle(string id, params string[] fields)
+		{
+			var preview = (JsonObject)_battles[id]["battle"];
+			var answer = new JsonObject();
+			foreach (var field in fields)
+				answer[field] = preview[field]?.DeepClone();
+			return new JsonObject { ["battle"] = new JsonObject { [id] = answer } };
+		}
+
+		private JsonObject episodeTemplate(string mission, string episode)
+		{
+			return (JsonObject)_data.dict("missions.json")["objects"][mission]["episodes"][episode];
+		}
+
+		/// <summary>The action of the battle's episode in missions.json, or null for a battle of no episode.</summary>
+		private JsonObject episodeAction(JsonObject battleData, string action)
+		{
+			var episode = (string)battleData["episode"];
+			return episode == null ? null : episodeTemplate((string)battleData["mission"], episode)["actions"]?[action] as JsonObject;
+		}
+
+		/// <summary>
+		/// The mission as missions.json starts it: its initial episodes active (or the one asked).
+		/// </summary>
+		private JsonObject missionStart(string mission, string episode)
+		{
+			var template = (JsonObject)_data.dict("missions.json")["objects"][mission];
+			var active = episode != null ? new JsonArray(episode) : (JsonArray)template["initial_episodes"].DeepClone();
+			var state = new JsonObject {
+				["id"] = mission, ["mid"] = mission, ["level"] = (int)template["level"],
+				["active_episodes"] = active, ["finished_episodes"] = new JsonArray(), ["episodes"] = new JsonObject()
+			};
+			keep(_data.player["missions"].AsObject(), "active", mission, state);
+			return new JsonObject { ["missions"] = new JsonObject { ["active"] = new JsonObject { [mission] = state.DeepClone() } } };
+		}
+
+		/// <summary>
+		/// The episode's action in missions.json: the episode moves to finished, the action's next
+		/// episodes become active, and its rewards are given.
+		/// </summary>
+		private JsonObject missionAction(Session session, string mission, string episode, string action, JsonArray events)
+		{
+			var template = episodeTemplate(mission, episode)["actions"]?[action] as JsonObject;
+			var state = (JsonObject)_data.player["missions"]["active"][mission];
+			var active = ((JsonArray)state["active_episodes"]).Select(x => x.ToString()).Where(x => x != episode);
+			var next = ((JsonArray)template?["next"])?.Select(x => x.ToString()) ?? Enumerable.Empty<string>();
+			state["active_episodes"] = new JsonArray(active.Concat(next).Select(x => (JsonNode)x).ToArray());
+			((JsonArray)state["finished_episodes"]).Add(episode);
+			var answer = reward(session, template, events);
+			answer["missions"] = new JsonObject { ["active"] = new JsonObject { [mission] = state.DeepClone() } };
+			return answer;
+		}
+
+		/// <summary>
+		/// The action's rewards ([name, value] or ["inventory", item, count]) as the command's diff;
+		/// the player's new totals go in a "sync" event after it.
+		/// </summary>
+		private JsonObject reward(Session session, JsonObject action, JsonArray events)
+		{
+			var given = new JsonObject();
+			var totals = new JsonObject();
+			foreach (var item in (action?["rewards"] as JsonArray) ?? new JsonArray())
+			{
+				var kind = (string)item[0];
+				if (kind == "inventory")
+				{
+					var type = _data.dict("gear.json").ContainsKey((string)item[1]) ? "gear" : "booster";
+					add(_data.player, new[] { "inventory", "by_type", type, (string)item[1] }, (int)item[2], given, totals);
+				}
+				else
+					add(_data.player, kind == "exp" ? new[] { "exp" } : new[] { "wealth", kind }, (int)item[1], given, totals);
+			}
+			events.Add(userEvent(session, SyncEvent, totals));
+			return given;
+		}
+
+		/// <summary>Adds value at path in the player; given gets the value, totals the new sum.</summary>
+		private static void add(JsonObject player, string[] path, int value, JsonObject given, JsonObject totals)
+		{
+			for (int i = 0; i < path.Length - 1; i++)
+			{
+				player = (JsonObject)(player[path[i]] ?? (player[path[i]] = new JsonObject()));
+				given = (JsonObject)(given[path[i]] ?? (given[path[i]] = new JsonObject()));
+				totals = (JsonObject)(totals[path[i]] ?? (totals[path[i]] = new JsonObject()));
+			}
+			var key = path[path.Length - 1];
+			var sum = ((int?)player[key] ?? 0) + value;
+			player[key] = sum;
+			given[key] = ((int?)given[key] ?? 0) + value;
+			totals[key] = sum;
 		}
 
 		/// <summary>Stores value under player[section][key] and gives the same as the diff.</summary>
@@ -103,12 +286,17 @@ namespace GameServer
 
 	/// <summary>
 	/// The chat server: pushes the rooms of data/server/chat_rooms.json as "meta" on sign-in, keeps
-	/// sent messages in memory and pushes them as "new_message"; get_history gives them as "history".
+	/// sent messages in memory (chunks of ChunkSize) and gives them as "new_message"; get_history
+	/// gives the asked chunk as "history"; create_private_room adds a private room and gives it as
+	/// "meta".
 	/// </summary>
 	public class ChatCommands : ICommands
 	{
+		/// <summary>Messages a history chunk holds.</summary>
+		private const int ChunkSize = 20;
+		private const int PrivateRoomType = 20;
+
 		private readonly DataStore _data;
-		private int _lastIdent;
 
 		public ChatCommands(DataStore data)
 		{
@@ -120,19 +308,32 @@ namespace GameServer
 			JsonNode rooms;
 			lock (_data.sync)
 				rooms = _data.chatRooms.DeepClone();
-			session.send(new JsonObject {
-				["cmd_id"] = 0,
-				["srv_time"] = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
-				["events"] = new JsonArray(new JsonObject { ["name"] = "meta", ["meta"] = new JsonObject { ["rooms"] = rooms } })
-			});
+			session.push(new JsonArray(meta((JsonObject)rooms)));
+		}
+
+		private static JsonObject meta(JsonObject rooms)
+		{
+			return new JsonObject { ["name"] = "meta", ["meta"] = new JsonObject { ["rooms"] = rooms } };
 		}
 
 		public JsonArray handle(Session session, string name, JsonObject message)
 		{
-			var events = new JsonArray(GameCommands.userEvent(name, new JsonObject()));
+			var events = new JsonArray(GameCommands.userEvent(session, name, new JsonObject()));
 			var roomId = (string)message["room_id"];
 			lock (_data.sync)
 			{
+				if (name == "create_private_room")
+				{
+					var target = (string)message["target_id"];
+					var id = string.Format("private_{0}_{1}", session.userId, target);
+					_data.chatRooms[id] = new JsonObject {
+						["created_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["type"] = PrivateRoomType,
+						["members"] = new JsonArray(session.userId, target),
+						["last_history_chunk"] = 1, ["last_history_chunk_ident"] = 0, ["message"] = new JsonArray()
+					};
+					events.Add(meta(new JsonObject { [id] = _data.chatRooms[id].DeepClone() }));
+					return events;
+				}
 				var room = roomId == null ? null : _data.chatRooms[roomId] as JsonObject;
 				if (room == null)
 					return events;
@@ -141,18 +342,31 @@ namespace GameServer
 				var messages = (JsonArray)room["message"];
 				if (name == "send_message")
 				{
+					var chunk = (int?)room["last_history_chunk"] ?? 1;
+					var inChunk = messages.Count(x => (int)x["chunk"] == chunk);
+					if (inChunk >= ChunkSize)
+					{
+						chunk++;
+						inChunk = 0;
+					}
+					room["last_history_chunk"] = chunk;
+					room["last_history_chunk_ident"] = inChunk;
 					var sent = new JsonObject {
-						["chunk"] = 1, ["chunk_ident"] = ++_lastIdent, ["date"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
-						["user_id"] = long.Parse(DataStore.UserId), ["message"] = (string)message["message"],
-						["type"] = "text", ["status"] = "sent", ["room_id"] = roomId
+						["chunk"] = chunk, ["chunk_ident"] = inChunk, ["date"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+						["user_id"] = long.Parse(session.userId), ["message"] = (string)message["message"],
+						["type"] = "text", ["status"] = "not_moderated", ["room_id"] = roomId
 					};
 					messages.Add(sent);
-					events.Add(roomEvent("new_message", roomId, new JsonObject { ["message"] = new JsonArray(sent.DeepClone()) }));
+					events.Add(roomEvent("new_message", roomId, new JsonObject {
+						["message"] = new JsonArray(sent.DeepClone()), ["last_history_chunk"] = chunk, ["last_history_chunk_ident"] = inChunk
+					}));
 				}
 				else if (name == "get_history")
 				{
+					var chunkId = (int?)message["chunk_id"] ?? 0;
+					var history = messages.Where(x => (int)x["chunk"] == chunkId).Select(x => x.DeepClone()).ToArray();
 					events.Add(roomEvent("history", roomId, new JsonObject {
-						["history"] = new JsonArray(messages.DeepClone()), ["last_history_chunk"] = 1
+						["history"] = new JsonArray(new JsonArray(history)), ["last_history_chunk"] = room["last_history_chunk"]?.DeepClone()
 					}));
 				}
 			}

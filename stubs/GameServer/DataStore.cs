@@ -1,6 +1,7 @@
 // Part of the server stand-in (stubs/GameServer): a plain stand-in for the game's servers.
 // The data it serves, read from data/: dict/ holds the client's dictionaries, l10n/ one JSON of
-// texts per locale, server/ the player, clans, other players and chat rooms the servers answer with.
+// texts per locale, server/ the player, clans, other players, chat rooms, the lobby's state, battle
+// previews, check answers and the league the servers answer with; push/ holds example push files.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +29,10 @@ namespace GameServer
 		public readonly JsonObject clans;
 		public readonly JsonObject players;
 		public readonly JsonObject chatRooms;
+		public readonly JsonObject battles;
+		public readonly JsonObject checks;
+		public readonly JsonObject league;
+		public readonly string lobbyFile;
 		public readonly object sync = new object();
 
 		private readonly Dictionary<string, string> _localPaths = new Dictionary<string, string>();
@@ -58,11 +63,26 @@ namespace GameServer
 			dictZip = zip();
 
 			var serverDir = Path.Combine(dir, "server");
-			JsonObject read(string name) => JsonNode.Parse(File.ReadAllText(Path.Combine(serverDir, name))).AsObject();
+			lobbyFile = Path.Combine(serverDir, "lobby.json");
+			JsonObject read(string name) => DataStore.read(Path.Combine(serverDir, name));
 			player = read("player.json");
 			clans = read("clans.json");
 			players = read("players.json");
 			chatRooms = read("chat_rooms.json");
+			battles = read("battles.json");
+			checks = read("checks.json");
+			league = read("league.json");
+		}
+
+		/// <summary>The served dictionary of that name, e.g. "missions.json".</summary>
+		public JsonObject dict(string name)
+		{
+			return JsonNode.Parse(files[DictPath + "/" + name]).AsObject();
+		}
+
+		public static JsonObject read(string file)
+		{
+			return JsonNode.Parse(File.ReadAllText(file)).AsObject();
 		}
 
 		public static byte[] zlib(byte[] bytes)

@@ -2,7 +2,8 @@
 // The game and chat front end over TCP: NUL-ended UTF-8 frames. "SYN QUE <id> <AUTH> <extra>" is
 // answered by "ACK <key>", "RSY <key> <n>" by "RSY <last client frame>" and a resend, and each
 // "<n>>PAS JSN {json}" by "<m>>{cmd_id, srv_time, events}"; "<n>>NOOP" needs no answer. "POON" is
-// sent every 5 s so that the client never finds the line silent.
+// sent every 5 s so that the client never finds the line silent. push() sends events unasked
+// (cmd_id 0) to the last signed-in session.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -20,10 +21,31 @@ namespace GameServer
 		private const int HistorySize = 400;
 
 		public readonly string key = Guid.NewGuid().ToString("N");
+		public readonly string userId;
 		public int lastClientFrame;
 		private int _lastServerFrame;
 		private readonly List<KeyValuePair<int, string>> _history = new List<KeyValuePair<int, string>>();
 		private NetworkStream _stream;
+
+		/// <param name="auth">The AUTH token of SYN QUE, as authToken gave it.</param>
+		public Session(string auth)
+		{
+			userId = auth.Split(':')[0];
+		}
+
+		/// <summary>The lobby's AUTH token: the player's id, then the device's.</summary>
+		public static string authToken(string userId, string deviceId)
+		{
+			return userId + ":" + deviceId;
+		}
+
+		/// <summary>Sends events unasked, as a push (cmd_id 0).</summary>
+		public void push(JsonArray events)
+		{
+			send(new JsonObject {
+				["cmd_id"] = 0, ["srv_time"] = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["events"] = events
+			});
+		}
 
 		public void attach(NetworkStream stream)
 		{
@@ -66,6 +88,7 @@ namespace GameServer
 		private readonly int _port;
 		private readonly ICommands _commands;
 		private readonly ConcurrentDictionary<string, Session> _sessions = new ConcurrentDictionary<string, Session>();
+		private Session _lastSession;
 
 		public Frontend(int port, ICommands commands)
 		{
@@ -84,6 +107,16 @@ namespace GameServer
 					new Thread(() => serve(client)) { IsBackground = true }.Start();
 				}
 			}) { IsBackground = true }.Start();
+		}
+
+		/// <summary>Pushes the events to the last signed-in session; false when there is none.</summary>
+		public bool push(JsonArray events)
+		{
+			var session = _lastSession;
+			if (session == null)
+				return false;
+			session.push(events);
+			return true;
 		}
 
 		public static void write(NetworkStream stream, string frame)
@@ -139,9 +172,10 @@ namespace GameServer
 			var words = frame.Split(' ');
 			if (frame.StartsWith("SYN QUE "))
 			{
-				session = new Session();
+				session = new Session(words.Length > 3 ? words[3] : string.Empty);
 				session.attach(stream);
 				_sessions[session.key] = session;
+				_lastSession = session;
 				write(stream, "ACK " + session.key);
 				_commands.onSignedIn(session);
 				return session;

@@ -1,6 +1,8 @@
 // Part of the server stand-in (stubs/GameServer): a plain stand-in for the game's servers.
 // The lobby and data server over HTTP: server config, settings, sign-in, backend addresses,
-// the revision list, dict.zip, single dictionary files and empty bundles.
+// the revision list, dict.zip, single dictionary files and empty bundles. The sign-in's answer
+// comes from data/server/lobby.json, read at each sign-in: the user id, a ban, or an error code
+// (101 is maintenance).
 using System;
 using System.IO;
 using System.Net;
@@ -80,7 +82,7 @@ namespace GameServer
 			if (head == "settings" && parts.Length == 2)
 				return json(new JsonObject());
 			if (path == "/social/application")
-				return json(socialApplication(request));
+				return json(socialApplication(request, ref status));
 			if (path.StartsWith("/mcore/server/backend/"))
 			{
 				var chat = id.Equals("Chat", StringComparison.OrdinalIgnoreCase) || id == "clash";
@@ -106,21 +108,37 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Signs in anyone: the device id (md_id) is taken as is, and the one player of data/ is
-		/// given to it. The AUTH token is checked by no one.
+		/// Signs in anyone: the device id (md_id) is taken as is, and the player of lobby.json is
+		/// given to it; the AUTH token carries that player's id to the game and chat servers. A
+		/// non-zero error_code answers {"code"} instead; a ban (is_permanent, or duration in seconds
+		/// from now, and reason) is given as ban.expired_at/is_permanent/reason.
 		/// </summary>
-		private JsonObject socialApplication(HttpListenerRequest request)
+		private JsonObject socialApplication(HttpListenerRequest request, ref int status)
 		{
 			string form;
 			using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
 				form = reader.ReadToEnd();
 			var fields = HttpUtility.ParseQueryString(form);
 			var now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			var lobby = DataStore.read(_data.lobbyFile);
+			var code = (int?)lobby["error_code"] ?? 0;
+			if (code != 0)
+			{
+				status = 503;
+				return new JsonObject { ["code"] = code };
+			}
+			var ban = lobby["ban"] as JsonObject;
+			var userId = (int)lobby["user_id"];
 			return new JsonObject {
+				["ban"] = ban == null ? null : new JsonObject {
+					["expired_at"] = now + ((int?)ban["duration"] ?? 0),
+					["is_permanent"] = (int?)ban["is_permanent"] ?? 0,
+					["reason"] = (string)ban["reason"]
+				},
 				["social"] = new JsonObject {
-					["AUTH"] = "auth-" + (fields["md_id"] ?? "device"),
+					["AUTH"] = Session.authToken(userId.ToString(), fields["md_id"] ?? "device"),
 					["user"] = new JsonObject {
-						["id"] = int.Parse(DataStore.UserId),
+						["id"] = userId,
 						["bundle_part"] = "",
 						["partner"] = fields["partner"] ?? "unknown"
 					},
