@@ -2,8 +2,9 @@
 // Answers each command with an event of its own name, {name, users:{uid:{state diff}}}. It applies
 // no game rules: game_start gives data/server/player.json, a read answers from data/server and the
 // dictionaries, a plain write (storage_set, set_team, flag_set) is kept in memory; any other
-// command gets an empty diff. A reward that the data names (an episode's action rewards) is given
-// as its own values in the command's event, then the player's new totals in a "sync" event.
+// command gets an empty diff. A reward that the data names (an episode's action rewards, a direct
+// message's, a PvP building's pending rewards, a clan store item) is given as its own values in the
+// command's event, then the player's new totals in a "sync" event.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,14 +96,93 @@ namespace GameServer
 					return battle((string)message["battle_id"], "probability_attack");
 				case "battle_finish":
 					var battleData = _battles[(string)message["battle_id"]];
-					return reward(session, episodeAction(battleData, (int)message["result"] == 1 ? "win" : "lose"), events);
+					return reward(session, episodeAction(battleData, (int)message["result"] == 1 ? "win" : "lose")?["rewards"] as JsonArray, events);
 				case "mission_start":
 					return missionStart((string)message["mission"], (string)message["episode"]);
 				case "mission_action":
 					return missionAction(session, (string)message["mission"], (string)message["episode"], (string)message["action"], events);
+				case "pvp_building_preview":
+					return section("pvp_buildings", "by_id", (string)message["type"]);
+				case "pvp_building_claim_rewards":
+					var building = (JsonObject)player["pvp_buildings"]["by_id"][(string)message["type"]];
+					var pending = building["pending_rewards"]?.DeepClone() as JsonArray;
+					building["pending_rewards"] = new JsonArray();
+					return merge(reward(session, pending, events), section("pvp_buildings", "by_id", (string)message["type"]));
+				case "view_direct_message":
+					var letter = (JsonObject)player["direct_messages"][(string)message["message_id"]];
+					letter["status"] = "read";
+					return merge(reward(session, letter["rewards"]?.DeepClone() as JsonArray, events), section("direct_messages", (string)message["message_id"]));
+				case "clan_store_buy":
+					var product = player["clan"]["store"]["products"][(int)args["product_idx"]];
+					return reward(session, product["item"].DeepClone() as JsonArray, events);
+				case "daily_reward_buy":
+					var daily = (JsonObject)_data.dict("daily_rewards.json")["objects"][(string)message["value"]];
+					keep(player["daily_rewards"].AsObject(), (string)message["value"], "active", true);
+					keep(player["daily_rewards"].AsObject(), (string)message["value"], "started_at", DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+					keep(player["daily_rewards"].AsObject(), (string)message["value"], "duration", daily["duration"]);
+					return section("daily_rewards", (string)message["value"]);
+				case "tournament_enter":
+					return section("tournaments", "available", (string)message["id"]);
+				case "hero_upgrade":
+					var hero = (JsonObject)player["heroes"]["by_id"][(string)message["id"]];
+					var levels = (JsonArray)_data.dict("heroes/" + message["id"] + ".json")["levels"];
+					hero["l"] = Math.Min((int)hero["l"] + 1, levels.Count);
+					return section("heroes", "by_id", (string)message["id"]);
+				case "clan_create":
+					return clanCreate(session, args);
 				default:
 					return new JsonObject();
 			}
+		}
+
+		/// <summary>The player's state at the path, as a diff of the same path.</summary>
+		private JsonObject section(params string[] path)
+		{
+			JsonNode node = _data.player;
+			foreach (var step in path)
+				node = node?[step];
+			var diff = (JsonNode)node?.DeepClone() ?? new JsonObject();
+			for (int i = path.Length - 1; i >= 0; i--)
+				diff = new JsonObject { [path[i]] = diff };
+			return (JsonObject)diff;
+		}
+
+		private static JsonObject merge(JsonObject diff, JsonObject more)
+		{
+			foreach (var part in more.ToArray())
+			{
+				more.Remove(part.Key);
+				diff[part.Key] = part.Value;
+			}
+			return diff;
+		}
+
+		/// <summary>
+		/// A new clan of the asked fields, led by the player, kept in clans; a name that a clan of
+		/// clans.json has already is answered with service_clan.result error "clanname_is_busy".
+		/// </summary>
+		private JsonObject clanCreate(Session session, JsonObject args)
+		{
+			var name = (string)args["name"];
+			if (_data.clans.Any(x => (string)x.Value["name"] == name))
+				return new JsonObject { ["service_clan"] = new JsonObject { ["result"] = new JsonObject { ["status"] = "error", ["message"] = "clanname_is_busy" } } };
+			var id = (_data.clans.Select(x => int.Parse(x.Key)).Max() + 1).ToString();
+			var info = (JsonObject)args.DeepClone();
+			info["created_at"] = DateTimeOffset.UtcNow.ToString("yyyy-MM-dd");
+			info["size"] = 1;
+			_data.clans[id] = info.DeepClone();
+			_data.clans[id]["id"] = id;
+			_data.clans[id]["clan_id"] = id;
+			var clan = new JsonObject {
+				["id"] = id, ["info"] = info,
+				["members"] = new JsonObject { [session.userId] = new JsonObject { ["rank"] = "clan_leader" } },
+				["requests"] = new JsonObject(), ["invites"] = new JsonObject(), ["events"] = new JsonObject(), ["wars"] = new JsonObject()
+			};
+			_data.player["clan"] = clan.DeepClone();
+			return new JsonObject {
+				["clan"] = clan,
+				["service_clan"] = new JsonObject { ["result"] = new JsonObject { ["status"] = "ok", ["message"] = string.Empty } }
+			};
 		}
 
 		/// <summary>
@@ -211,25 +291,25 @@ namespace GameServer
 			var next = ((JsonArray)template?["next"])?.Select(x => x.ToString()) ?? Enumerable.Empty<string>();
 			state["active_episodes"] = new JsonArray(active.Concat(next).Select(x => (JsonNode)x).ToArray());
 			((JsonArray)state["finished_episodes"]).Add(episode);
-			var answer = reward(session, template, events);
+			var answer = reward(session, template?["rewards"] as JsonArray, events);
 			answer["missions"] = new JsonObject { ["active"] = new JsonObject { [mission] = state.DeepClone() } };
 			return answer;
 		}
 
 		/// <summary>
-		/// The action's rewards ([name, value] or ["inventory", item, count]) as the command's diff;
-		/// the player's new totals go in a "sync" event after it.
+		/// The rewards ([name, value] or ["inventory", item, count]) as the command's diff; the
+		/// player's new totals go in a "sync" event after it.
 		/// </summary>
-		private JsonObject reward(Session session, JsonObject action, JsonArray events)
+		private JsonObject reward(Session session, JsonArray rewards, JsonArray events)
 		{
 			var given = new JsonObject();
 			var totals = new JsonObject();
-			foreach (var item in (action?["rewards"] as JsonArray) ?? new JsonArray())
+			foreach (var item in rewards ?? new JsonArray())
 			{
 				var kind = (string)item[0];
 				if (kind == "inventory")
 				{
-					var type = _data.dict("gear.json").ContainsKey((string)item[1]) ? "gear" : "booster";
+					var type = ((JsonObject)_data.dict("gear.json")["items"]).ContainsKey((string)item[1]) ? "gear" : "booster";
 					add(_data.player, new[] { "inventory", "by_type", type, (string)item[1] }, (int)item[2], given, totals);
 				}
 				else
