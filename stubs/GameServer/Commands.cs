@@ -223,8 +223,10 @@ namespace GameServer
 
 		/// <summary>
 		/// A new battle: the enemies of the mission's episode (the player's mission state, else the
-		/// episode's troop in missions.json), or those battles.json gives the battle type, with the
-		/// preview fields of battles.json ("default" for a type it does not name).
+		/// episode's troop in missions.json), or the rival team the request names, or those
+		/// battles.json gives the battle type ("default" for a type it does not name), with the
+		/// preview fields of battles.json; a clan war battle's rival is the first of the other side
+		/// in the war's data.
 		/// </summary>
 		private JsonObject battlePreview(string type, JsonObject parameters)
 		{
@@ -240,9 +242,41 @@ namespace GameServer
 					enemy = new JsonArray(((JsonArray)episodeTemplate(mission, episode)["troop"])
 						.Select(x => (JsonNode)new JsonObject { ["id"] = (string)x["id"], ["l"] = (int)x["level"] }).ToArray());
 			}
-			battle["enemy"] = enemy ?? (_data.battles["enemies"][type] ?? _data.battles["enemies"]["default"]).DeepClone();
+			var war = _data.player["clan"]?["wars"]?[(string)parameters?["war_id"] ?? string.Empty];
+			if (war != null)
+			{
+				var rivals = (string)war["attacker"] == (string)_data.player["clan"]["id"] ? "defenders" : "attackers";
+				var rivalId = (string)war["data"]?[rivals]?["vector"]?[0];
+				battle["battle_params"] = new JsonObject { ["rival_id"] = rivalId };
+				parameters["enemy_id"] = rivalId;
+			}
+			battle["enemy"] = enemy ?? rivalTeam(parameters) ?? (_data.battles["enemies"][type] ?? _data.battles["enemies"]["default"]).DeepClone();
 			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["battle"] = battle.DeepClone() };
 			return new JsonObject { ["battle"] = new JsonObject { [id] = battle } };
+		}
+
+		/// <summary>
+		/// The team the request names: a PvP ship's (ident = ship group, enemy_id), a PvP building's
+		/// troops (ident), a clan event's first stage (event_id), another player's defenders
+		/// (enemy_id, from players.json); null when the data has none.
+		/// </summary>
+		private JsonNode rivalTeam(JsonObject parameters)
+		{
+			var ident = (string)parameters?["ident"];
+			var enemyId = (string)parameters?["enemy_id"];
+			var eventId = (string)parameters?["event_id"];
+			var team = ident == null ? null
+				: _data.player["pvp_ships"]?[ident]?["active"]?[enemyId ?? string.Empty]?["team"]
+					?? _data.player["pvp_buildings"]?["by_id"]?[ident]?["building_data"]?["troops"];
+			if (team == null && eventId != null)
+			{
+				var clanEvent = ((JsonObject)_data.player["clan"]?["events"])?.FirstOrDefault(x => (string)x.Value["id"] == eventId || x.Key == eventId).Value;
+				if (clanEvent != null)
+					team = _data.dict("clan_events/" + clanEvent["ident"] + ".json")["stages"]?[0]?["troops"];
+			}
+			if (team == null && enemyId != null)
+				team = _data.players["game_profile"]?[enemyId]?["defenders"]?["defenders"]?["team"];
+			return team?.DeepClone();
 		}
 
 		/// <summary>The named fields of the battle's preview, under battle.{id}.</summary>
