@@ -405,7 +405,7 @@ namespace GameServer
 	/// The chat server: pushes the rooms of data/server/chat_rooms.json as "meta" on sign-in, keeps
 	/// sent messages in memory (chunks of ChunkSize) and gives them as "new_message"; get_history
 	/// gives the asked chunk as "history"; create_private_room adds a private room and gives it as
-	/// "meta".
+	/// "meta", leave_private_room removes it ("-rooms" in "meta").
 	/// </summary>
 	public class ChatCommands : ICommands
 	{
@@ -454,6 +454,12 @@ namespace GameServer
 				var room = roomId == null ? null : _data.chatRooms[roomId] as JsonObject;
 				if (room == null)
 					return events;
+				if (name == "leave_private_room")
+				{
+					_data.chatRooms.Remove(roomId);
+					events.Add(new JsonObject { ["name"] = "meta", ["meta"] = new JsonObject { ["-rooms"] = new JsonArray(roomId) } });
+					return events;
+				}
 				if (room["message"] == null)
 					room["message"] = new JsonArray();
 				var messages = (JsonArray)room["message"];
