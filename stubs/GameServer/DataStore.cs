@@ -9,6 +9,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -80,9 +81,16 @@ namespace GameServer
 			return JsonNode.Parse(files[DictPath + "/" + name]).AsObject();
 		}
 
+		/// <summary>
+		/// A server data file. A time in it may be written "now", "now+N" or "now-N" (seconds from the
+		/// stand-in's start), so cooldowns, offers and events keep their place against the clock.
+		/// </summary>
 		public static JsonObject read(string file)
 		{
-			return JsonNode.Parse(File.ReadAllText(file)).AsObject();
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			string text = Regex.Replace(File.ReadAllText(file), "\"now(?:([+-])(\\d+))?\"",
+				m => (now + (m.Groups[2].Success ? (m.Groups[1].Value == "-" ? -1 : 1) * long.Parse(m.Groups[2].Value) : 0)).ToString());
+			return JsonNode.Parse(text).AsObject();
 		}
 
 		public static byte[] zlib(byte[] bytes)
