@@ -113,6 +113,8 @@ namespace UnityEngine
     ///   (a view is one view), nor the NotParts, whose presence the code tests as a state. Objects that code makes
     ///   itself answer null, as in the engine; the stand-in's own look-ups use GameObject.find, which supplies nothing.
     /// - Transform.Find of a missing name or path gives a blank child (child); NamedChildren are there from the start.
+    /// - A plain field that the code reads and never sets holds what the prefab's Inspector gives it where InspectorValues
+    ///   says so; other plain fields keep their defaults.
     /// - Serialized fields are filled as deep as the types reach; a type already being filled on the current path is
     ///   left unfilled there, which ends cycles.
     /// - A blank array or list (null or left empty by its initializer) holds BlankElements elements, settings objects keyed
@@ -136,6 +138,13 @@ namespace UnityEngine
             ["HeroController"] = new[] { "spine_1" }, ["ShopItem/_descriptionContainer"] = new[] { "Back" },
             ["HeroCollectionWindow"] = new[] { "Divider" }, ["BattlePrepareWindow"] = new[] { "Divider" }, ["SitesWindow"] = new[] { "Divider" },
             ["TournamentInfoWindow"] = new[] { "Divider" }, ["ClanQuestWindow"] = new[] { "Divider" }, ["BossListWindow"] = new[] { "Divider" },
+        };
+        /// Plain values a prefab's Inspector sets: the component under the field on the left ("Behaviour/field") holds, in
+        /// its field named first, the value second (an enum's member names as Enum.Parse reads them).
+        static readonly Dictionary<string, (string, string)> InspectorValues = new Dictionary<string, (string, string)>
+        {
+            // The top bar's currency bar: each currency that GameGUI.Currency loads.
+            ["StatsPanel/_currencyLayout"] = ("_type", "battle_points, autobattle_points, gold, premium, clan_points, tech_points"),
         };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
@@ -253,6 +262,13 @@ namespace UnityEngine
                 foreach (string n in names) if (owner.find(n, false) == null) child(owner, n, typeof(GameObject));
         }
 
+        static void setValue(Component holder, string key)
+        {
+            if (holder == null || !InspectorValues.TryGetValue(key, out (string field, string value) v)) return;
+            FieldInfo f = holder.GetType().GetField(v.field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            f.SetValue(holder, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, v.value) : Convert.ChangeType(v.value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
         /// Gives the serialized fields what the engine would deserialize: blank children for Component and GameObject
         /// fields (templates for prefab fields), BlankElements elements for arrays and lists, empty strings, filled
         /// serializable objects.
@@ -289,6 +305,7 @@ namespace UnityEngine
                         else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
                         addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
+                        setValue(value as Component, type.Name + "/" + f.Name);
                     }
                 }
             }

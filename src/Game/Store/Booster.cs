@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using Core;
 using Game.Auxiliary;
+using Platform.Storage;
 
 namespace Game.Store
 {
@@ -13,6 +15,25 @@ namespace Game.Store
         public List<BoosterGenerateParameters> all_of;
         public Dictionary<string, BoosterGenerateParameters> one_of;
         public ProductClient client = new ProductClient();
+    }
+
+    public class BoosterLibraryServiceInitializer : IServiceInitializer
+    {
+        public void registerServices(IIoC ioc)
+        {
+            ioc.register<ISimpleLibrary<Booster>, BoosterLibrary>();
+        }
+    }
+
+    /// <summary>
+    /// The boosters of boosters.json (StoreScreenModel.BoostersFileName), keyed by id.
+    /// </summary>
+    public class BoosterLibrary : SimpleLibrary<Booster>
+    {
+        public BoosterLibrary(ILog log, ISimpleDiskStorage simpleStorage) :
+            base(log, simpleStorage, StoreScreenModel.BoostersFileName)
+        {
+        }
     }
 
     /// <summary>
