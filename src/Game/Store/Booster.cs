@@ -17,25 +17,6 @@ namespace Game.Store
         public ProductClient client = new ProductClient();
     }
 
-    public class BoosterLibraryServiceInitializer : IServiceInitializer
-    {
-        public void registerServices(IIoC ioc)
-        {
-            ioc.register<ISimpleLibrary<Booster>, BoosterLibrary>();
-        }
-    }
-
-    /// <summary>
-    /// The boosters of boosters.json (StoreScreenModel.BoostersFileName), keyed by id.
-    /// </summary>
-    public class BoosterLibrary : SimpleLibrary<Booster>
-    {
-        public BoosterLibrary(ILog log, ISimpleDiskStorage simpleStorage) :
-            base(log, simpleStorage, StoreScreenModel.BoostersFileName)
-        {
-        }
-    }
-
     /// <summary>
     /// How many heroes a booster gives of the rarity named by hero.hero_id.column_name: amount is [min, max].
     /// </summary>
@@ -52,6 +33,22 @@ namespace Game.Store
         public class Column
         {
             public string column_name;
+        }
+    }
+
+    public class BoosterLibraryServiceInitializer : IServiceInitializer
+    {
+        public void registerServices(IIoC ioc)
+        {
+            ioc.register<ISimpleLibrary<Booster>, BoosterLibrary>();
+        }
+    }
+
+    public class BoosterLibrary : SimpleLibrary<Booster>
+    {
+        public BoosterLibrary(ILog log, ISimpleDiskStorage simpleStorage) :
+            base(log, simpleStorage, StoreScreenModel.BoostersFileName)
+        {
         }
     }
 }
