@@ -262,6 +262,7 @@ namespace UnityEngine
                 foreach (string n in names) if (owner.find(n, false) == null) child(owner, n, typeof(GameObject));
         }
 
+        /// Gives the component under the field named by key the value that InspectorValues names for it.
         static void setValue(Component holder, string key)
         {
             if (holder == null || !InspectorValues.TryGetValue(key, out (string field, string value) v)) return;
