@@ -3,7 +3,7 @@
 // no game rules: game_start gives data/server/player.json, a read answers from data/server and the
 // dictionaries, a plain write (storage_set, set_team, flag_set) is kept in memory; any other
 // command gets an empty diff. A reward that the data names (an episode's action rewards, a direct
-// message's, a quest's, a PvP building's pending rewards, a clan store item) is given as its own values in the
+// message's, a quest's, a PvP building's pending rewards, a clan store item, a bought or opened booster) is given as its own values in the
 // command's event, then the player's new totals in a "sync" event.
 using System;
 using System.Collections.Generic;
@@ -130,6 +130,10 @@ namespace GameServer
 					return section("heroes", "by_id", (string)message["id"]);
 				case "clan_create":
 					return clanCreate(session, args);
+				case "booster_buy":
+					return reward(session, new JsonArray(new JsonArray("inventory", (string)message["id"], 1)), events);
+				case "booster_open":
+					return reward(session, new JsonArray(new JsonArray("inventory", (string)message["id"], -1)), events);
 				case "quest_claim_rewards":
 					var quest = _data.dict("quests.json")["objects"][(string)message["id"]];
 					return reward(session, quest?["rewards"]?.DeepClone() as JsonArray, events);

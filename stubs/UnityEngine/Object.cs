@@ -236,11 +236,12 @@ namespace UnityEngine
         {
             if (_destroyed) return;
             bool wasLive = live;
-            foreach (Transform child in transform.childList()) child.gameObject.destroyTree();
+            // As in the engine, a behaviour's OnDestroy still finds its children's components.
             foreach (Component c in _components.ToArray())
             {
                 if (c is MonoBehaviour mb) { if (wasLive) mb.sleep(); mb.tearDown(); }
             }
+            foreach (Transform child in transform.childList()) child.gameObject.destroyTree();
             foreach (Component c in _components) c._destroyed = true;
             transform.detach();
             _destroyed = true;
@@ -315,12 +316,24 @@ namespace UnityEngine
                 {
                     if (go.transform.parent != null || go.name != rootName || !go.activeInHierarchy) continue;
                     if (slash < 0) return go;
-                    Transform t = go.transform.find(path.Substring(slash + 1), false);
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                    Transform t = activePath(go.transform, path.Substring(slash + 1).Split('/', StringSplitOptions.RemoveEmptyEntries), 0);
+                    if (t != null) return t.gameObject;
                 }
                 return null;
             }
             return EngineLoop.worldObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
+        }
+        /// <summary>The first active object along the path, past inactive ones of the same name.</summary>
+        static Transform activePath(Transform t, string[] parts, int i)
+        {
+            if (i == parts.Length) return t;
+            foreach (Transform c in t.childList())
+                if (c.name == parts[i] && c.gameObject.activeSelf)
+                {
+                    Transform found = activePath(c, parts, i + 1);
+                    if (found != null) return found;
+                }
+            return null;
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using Core;
 using Game.Auxiliary;
+using Platform.Storage;
 
 namespace Game.Store
 {
@@ -31,6 +33,22 @@ namespace Game.Store
         public class Column
         {
             public string column_name;
+        }
+    }
+
+    public class BoosterLibraryServiceInitializer : IServiceInitializer
+    {
+        public void registerServices(IIoC ioc)
+        {
+            ioc.register<ISimpleLibrary<Booster>, BoosterLibrary>();
+        }
+    }
+
+    public class BoosterLibrary : SimpleLibrary<Booster>
+    {
+        public BoosterLibrary(ILog log, ISimpleDiskStorage simpleStorage) :
+            base(log, simpleStorage, StoreScreenModel.BoostersFileName)
+        {
         }
     }
 }

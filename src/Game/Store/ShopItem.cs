@@ -388,7 +388,7 @@ namespace Game.Store {
 						_frame.color = Data.wrapper.subscription.isClaimable
 							? GUIConstant.ColorAction
 							: Data.wrapper.subscription.isActive ? GUIConstant.ColorInfo : Color.white;
-						var content = _subscriptionPanel.GetComponentInChildren<RewardPanel>();
+						var content = _subscriptionPanel.GetComponentInChildren<RewardPanel>(true);
 						if (wrapper.subscription.isActive && wrapper.subscription.isClaimable) {
 							_subscriptionPanel.SetActive(true);
 							_subscriptionReady.text = GetComponent<GUILocalized>().localized("ready", _subscriptionReady);
@@ -423,7 +423,7 @@ namespace Game.Store {
 
 						// For subscriptions this badge replaces the one-time badge set above,
 						// since both share _freeSplash.
-						var text2 = _freeSplash.GetComponentInChildren<Text>();
+						var text2 = _freeSplash.GetComponentInChildren<Text>(true);
 						text2.text = "BEST\nDEAL!";
 						text2.fontSize = 45;
 						text2.lineSpacing = 1f;
