@@ -124,14 +124,7 @@ public static class Program
     private static bool click(GameObject go)
     {
         if (go == null) return false;
-        // A touch: the press is seen in Input for one frame, then the finger lifts and the click lands.
-        EngineLoop.PressMouse(0);
-        var d = new PointerEventData(EventSystem.current);
-        d.pointerPress = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerDownHandler);
-        frame();
-        EngineLoop.ReleaseMouse(0);
-        ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerUpHandler);
-        ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerClickHandler);
+        EngineLoop.Touch(go, frame);
         return true;
     }
 

@@ -220,6 +220,19 @@ namespace UnityEngine
         public static void ReleaseKey(KeyCode key) { Input._keysHeld.Remove(key); }
         public static void SetTouches(params Touch[] touches) { Input._touches = touches ?? new Touch[0]; }
 
+        /// A touch on the object: the press is seen in Input for one frame (which frame runs), then the finger lifts and
+        /// the click lands, as pointer events to the object's handlers and its parents'.
+        public static void Touch(GameObject go, Action frame)
+        {
+            PressMouse(0);
+            var touch = new EventSystems.PointerEventData(EventSystems.EventSystem.current);
+            touch.pointerPress = EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerDownHandler);
+            frame();
+            ReleaseMouse(0);
+            EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerUpHandler);
+            EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerClickHandler);
+        }
+
         /// For tests: drops every object, scene, coroutine and pending call, and resets Time.
         public static void Reset()
         {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using System.Threading;
 using Core;
 using UnityEngine;
@@ -69,6 +70,30 @@ namespace Game.Tests
         {
             var until = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < until) frame();
+        }
+
+        /// <summary>
+        /// A touch on the active object at the path, as the host's click: pressed for one frame, then released.
+        /// </summary>
+        public bool click(string path)
+        {
+            return click(GameObject.Find(path));
+        }
+
+        public bool click(GameObject go)
+        {
+            if (go == null) return false;
+            EngineLoop.Touch(go, frame);
+            return true;
+        }
+
+        /// <summary>
+        /// Sends the game events of data/push/FILE.json to the signed-in player, as the stand-in's "push FILE" does.
+        /// </summary>
+        public bool push(string file)
+        {
+            var events = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "push", file + ".json")))["events"];
+            return game.push((JsonArray)events.DeepClone());
         }
 
         public void Dispose()

@@ -1,0 +1,95 @@
+using System;
+using Core;
+using GameGUI;
+using GameGUI.Screens;
+using Platform;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Daily rewards, the store and the notification popups, run from the region screen of one start.
+    /// </summary>
+    [Collection("engine loop")]
+    public class StoreRewardsNotificationJobTests : IClassFixture<StoreRewardsNotificationJobTests.RegionStart>
+    {
+        public sealed class RegionStart : IDisposable
+        {
+            public readonly GameStart start = new GameStart();
+
+            public RegionStart()
+            {
+                string loaded = null;
+                TheGame.ioc.getClass<IEventDispatcher>().addEventListener("mission_loaded", x => loaded = (string)x);
+                Assert.True(start.runUntil(() => loaded != null));
+                start.runFrames(1);
+            }
+
+            public void Dispose()
+            {
+                start.Dispose();
+            }
+        }
+
+        private readonly GameStart _start;
+
+        public StoreRewardsNotificationJobTests(RegionStart region)
+        {
+            _start = region.start;
+        }
+
+        /// <summary>The server's push, then a tap on the popup it queued.</summary>
+        private void tapPopupOf(string pushFile)
+        {
+            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
+            int shown = queue.childCount;
+            Assert.True(_start.push(pushFile));
+            Assert.True(_start.runUntil(() => queue.childCount > shown, 10));
+            Assert.True(_start.click(queue.GetChild(queue.childCount - 1).gameObject));
+        }
+
+        /// <summary>
+        /// A finished daily reward quest pops up; its tap opens the daily reward list, where buying a reward
+        /// sends daily_reward_buy with its id and the answer activates it.
+        /// </summary>
+        [Fact]
+        public void dailyRewardPopupOpensTheListWhereABuyActivatesTheReward()
+        {
+            tapPopupOf("daily_reward");
+            Assert.True(_start.runUntil(() => GameObject.Find("daily_02/_startButton_Affordable") != null, 10));
+
+            Assert.True(_start.click("daily_02/_startButton_Affordable"));
+
+            var state = TheGame.ioc.getClass<IPlayerState>().state;
+            Assert.True(_start.runUntil(() => state.daily_rewards["daily_02"].active, 10));
+        }
+
+        /// <summary>
+        /// The heroes window's store start lists the boosters; buying one for gold goes to the server, whose
+        /// answer brings the booster, which is opened and shown on the booster screen.
+        /// </summary>
+        [Fact]
+        public void heroesStoreBoosterBuyOpensTheBoosterScreen()
+        {
+            Assert.True(_start.click("RegionScreen/_heroesButton"));
+            Assert.True(_start.runUntil(() => _start.click("GlobalCanvas/HeroCollectionWindow/_getNewHeroesButton"), 10));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButton_Affordable") != null, 10));
+
+            Assert.True(_start.click("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButton_Affordable"));
+
+            Assert.True(_start.runUntil(() => SceneUtils.objectOfType<BoosterScreen>() != null, 10));
+        }
+
+        /// <summary>
+        /// A tournament that the server reports finished pops up in the queue; the tap opens its preview.
+        /// </summary>
+        [Fact]
+        public void finishedTournamentPopupOpensTheTournamentPreview()
+        {
+            tapPopupOf("tournament_result");
+
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/TournamentPreviewWindow") != null, 10));
+        }
+    }
+}
