@@ -117,7 +117,7 @@ namespace Game
             
 			stateChangeTrack(
 				"rating"
-				,ratingChanges
+				,ratingChanges, null
 			);
 
             _missionLibrary = missionLibrary;
@@ -1106,12 +1106,12 @@ namespace Game
 
 			stateChangeTrackCancel(
 				"rating"
-				,ratingChanges
+				,ratingChanges, null
 			);
 
 			stateChangeTrack(
 				"rating"
-				,ratingChanges
+				,ratingChanges, null
 			);
         }
 
@@ -1128,7 +1128,7 @@ namespace Game
 			
 			stateChangeTrackCancel(
 				"rating"
-				,ratingChanges
+				,ratingChanges, null
 			);
 			
             Server.shutdown();
