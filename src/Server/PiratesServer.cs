@@ -450,8 +450,8 @@ namespace Server
 						continue;
 					}
 
-					if (_eventsRouter.TryGetValue(command, out task)) {
-						_homeThread.execute(_ => task.callback(new ServerAnswer(eventsList, false, null)));
+					if (_eventsRouter.TryGetValue(command, out var routed)) {
+						_homeThread.execute(_ => routed.callback(new ServerAnswer(eventsList, false, null)));
 						_eventsRouter.Remove(command);
 					}
 				}
