@@ -18,7 +18,9 @@ public static class SceneRoots
     {
         ["bootstrap"] = new[] { "Bootstrap", "SplashScreen" },
         // A region's logic scene is named by its mission id (GUIScreen.name is its scene's name).
-        ["sc_region_1"] = new[] { "RegionScreen", "RegionPresenter" }.Concat(seaMap("pvp_fort_1", "clan_boss_kraken", "region_2")).ToArray(),
+        // Its pools are named by the daily mission (chests, ships) or "PvPShips", as the region model looks them up.
+        ["sc_region_1"] = new[] { "RegionScreen", "RegionPresenter", "ObjectsPool daily_chest_1 @0,0,20", "ObjectsPool daily_ship_1 @0,0,20", "ObjectsPool PvPShips @0,0,20" }
+            .Concat(seaMap("enc_cove", "enc_reef", "enc_wreck", "enc_fort", "weekly", "pvp_fort_1", "clan_boss_kraken", "region_2")).ToArray(),
         ["sc_region_2"] = new[] { "RegionScreen", "RegionPresenter" }.Concat(seaMap("region_1")).ToArray(),
         ["region_1"] = new[] { "PlaneOcean" },
         ["region_2"] = new[] { "PlaneOcean" },
