@@ -1,30 +1,33 @@
 // What each of the game's scenes holds at its root, since the scenes themselves are not written: scene name
-// to entries "Type [name] [#tag] [@x,y,z]", each a blank placeholder that carries the project's behaviour (or
-// the engine's component) named Type; see UnityEngine.SceneManagement.SceneManager.Roots. Only what the code
-// finds in a scene by type or name is here. The host and the tests load scenes with this table.
+// to entries "Type [name] [#tag] [!Other] [@x,y,z]", each a blank placeholder that carries the project's
+// behaviour (or the engine's component) named Type, and with what is under it no Other; see
+// UnityEngine.SceneManagement.SceneManager.Roots. Only what the code finds in a scene by type or name is here.
+// The host and the tests load scenes with this table.
 using System.Collections.Generic;
 using System.Linq;
 
 public static class SceneRoots
 {
-    /// A sea map as the camera, input and labels code finds it; its map objects stand in front of the camera.
+    /// A sea map as the camera, input and labels code finds it; its map objects stand in front of the camera, and are
+    /// no ships (a ShipAgent, which the code tests for, would sail them away).
     static string[] seaMap(params string[] sceneObjects)
     {
         return new[] { "PlaneCameraController", "Camera MainCamera #MainCamera", "GlobalMapInputHandler", "RectTransform SceneObjectLabels", "ClampArea" }
-            .Concat(sceneObjects.Select(id => "SceneObject " + id + " @0,0,20")).ToArray();
+            .Concat(sceneObjects.Select(id => "SceneObject " + id + " !ShipAgent @0,0,20")).ToArray();
     }
 
     public static readonly Dictionary<string, string[]> table = new Dictionary<string, string[]>
     {
         ["bootstrap"] = new[] { "Bootstrap", "SplashScreen" },
         // A region's logic scene is named by its mission id (GUIScreen.name is its scene's name).
-        // Its pools are named by the daily mission (chests, ships) or "PvPShips", as the region model looks them up.
-        ["sc_region_1"] = new[] { "RegionScreen", "RegionPresenter", "ObjectsPool daily_chest_1 @0,0,20", "ObjectsPool daily_ship_1 @0,0,20", "ObjectsPool PvPShips @0,0,20" }
+        // Its pools are named by the daily mission (chests, ships) or "PvPShips", as the region model looks them up;
+        // chests are no ships.
+        ["sc_region_1"] = new[] { "RegionScreen", "RegionPresenter", "ObjectsPool daily_chest_1 !ShipAgent @0,0,20", "ObjectsPool daily_ship_1 @0,0,20", "ObjectsPool PvPShips @0,0,20" }
             .Concat(seaMap("enc_cove", "enc_reef", "enc_wreck", "enc_fort", "weekly", "pvp_fort_1", "clan_boss_kraken", "region_2")).ToArray(),
-        ["sc_region_2"] = new[] { "RegionScreen", "RegionPresenter" }.Concat(seaMap("region_1")).ToArray(),
+        ["sc_region_2"] = new[] { "RegionScreen", "RegionPresenter", "ObjectsPool PvPShips" }.Concat(seaMap("enc_bay", "region_1")).ToArray(),
         ["region_1"] = new[] { "PlaneOcean" },
         ["region_2"] = new[] { "PlaneOcean" },
-        ["GlobalMapScreen"] = new[] { "GlobalMapScreen", "RegionPresenter" }.Concat(seaMap("region_1", "region_2")).ToArray(),
+        ["GlobalMapScreen"] = new[] { "GlobalMapScreen", "RegionPresenter", "ObjectsPool PvPShips" }.Concat(seaMap("region_1", "region_2")).ToArray(),
         ["GlobalMap"] = new[] { "PlaneOcean" },
         ["ShipBattle"] = new[] { "ShipBattle", "ShipRegionPresenter", "ShipsBattleController", "Transform FriendsShips_Pool", "Transform FoesShips_Pool", "PlaneOcean" }.Concat(seaMap()).ToArray(),
         ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera" },

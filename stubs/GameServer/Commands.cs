@@ -237,8 +237,7 @@ namespace GameServer
 			{
 				enemy = _data.player["missions"]?["active"]?[mission]?["episodes"]?[episode]?["enemy"]?.DeepClone();
 				if (enemy == null)
-					enemy = new JsonArray(((JsonArray)episodeTemplate(mission, episode)["troop"])
-						.Select(x => (JsonNode)new JsonObject { ["id"] = (string)x["id"], ["l"] = (int)x["level"] }).ToArray());
+					enemy = enemies((JsonArray)episodeTemplate(mission, episode)["troop"]);
 			}
 			battle["enemy"] = enemy ?? (_data.battles["enemies"][type] ?? _data.battles["enemies"]["default"]).DeepClone();
 			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["battle"] = battle.DeepClone() };
@@ -268,18 +267,38 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The mission as missions.json starts it: its initial episodes active (or the one asked).
+		/// The parent mission's episode started: it turns active in the parent, and the mission it opens (its
+		/// submission_id, else its own id) starts as missions.json starts it, its initial episodes active, each
+		/// battle with the enemies of its troop.
 		/// </summary>
 		private JsonObject missionStart(string mission, string episode)
 		{
-			var template = (JsonObject)_data.dict("missions.json")["objects"][mission];
-			var active = episode != null ? new JsonArray(episode) : (JsonArray)template["initial_episodes"].DeepClone();
-			var state = new JsonObject {
-				["id"] = mission, ["mid"] = mission, ["level"] = (int)template["level"],
-				["active_episodes"] = active, ["finished_episodes"] = new JsonArray(), ["episodes"] = new JsonObject()
+			var active = (JsonObject)_data.player["missions"]["active"];
+			var parent = active[mission] as JsonObject ?? newMission(mission, new JsonArray());
+			if (!((JsonArray)parent["active_episodes"]).Any(x => (string)x == episode))
+				((JsonArray)parent["active_episodes"]).Add(episode);
+			var opened = (string)episodeTemplate(mission, episode)["submission_id"] ?? episode;
+			var child = newMission(opened, (JsonArray)_data.dict("missions.json")["objects"][opened]["initial_episodes"].DeepClone());
+			keep(_data.player["missions"].AsObject(), "active", mission, parent);
+			keep(_data.player["missions"].AsObject(), "active", opened, child);
+			return new JsonObject { ["missions"] = new JsonObject { ["active"] = new JsonObject { [mission] = parent.DeepClone(), [opened] = child.DeepClone() } } };
+		}
+
+		private JsonObject newMission(string mission, JsonArray activeEpisodes)
+		{
+			var episodes = new JsonObject();
+			foreach (var episode in activeEpisodes.Select(x => (string)x))
+				if (episodeTemplate(mission, episode)["troop"] is JsonArray troop)
+					episodes[episode] = new JsonObject { ["enemy"] = enemies(troop), ["level"] = episodeTemplate(mission, episode)["level"]?.DeepClone() };
+			return new JsonObject {
+				["id"] = mission, ["mid"] = mission, ["level"] = (int)_data.dict("missions.json")["objects"][mission]["level"],
+				["active_episodes"] = activeEpisodes, ["finished_episodes"] = new JsonArray(), ["episodes"] = episodes
 			};
-			keep(_data.player["missions"].AsObject(), "active", mission, state);
-			return new JsonObject { ["missions"] = new JsonObject { ["active"] = new JsonObject { [mission] = state.DeepClone() } } };
+		}
+
+		private static JsonArray enemies(JsonArray troop)
+		{
+			return new JsonArray(troop.Select(x => (JsonNode)new JsonObject { ["id"] = (string)x["id"], ["l"] = (int)x["level"] }).ToArray());
 		}
 
 		/// <summary>

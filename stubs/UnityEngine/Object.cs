@@ -162,6 +162,8 @@ namespace UnityEngine
         internal int _scene;
         /// Made by the stand-in as a blank prefab's part (or cloned from one): lookups on it answer what a real prefab would hold (see Placeholders).
         internal bool _placeholder;
+        /// Component kinds that a scene's root and what is under it hold none of, as the scene's table says ("!Type").
+        internal HashSet<string> _without;
         bool _activeSelf = true;
 
         public Transform transform { get; internal set; }

@@ -110,7 +110,9 @@ namespace UnityEngine
     /// flagged placeholders (GameObject._placeholder, which Instantiate copies) and answer what a real prefab holds:
     /// - GetComponent/GetComponentInChildren/GetComponentInParent of a concrete component type that is missing gives a
     ///   blank one on the object asked (part). Not for a second behaviour of a project kind the object already holds
-    ///   (a view is one view), nor the NotParts, whose presence the code tests as a state. Objects that code makes
+    ///   (a view is one view), nor the NotParts, whose presence the code tests as a state, nor a kind that a scene's
+    ///   table says its object, and what is under it, holds none of ("!Type", e.g. map objects that are no ships).
+    ///   Objects that code makes
     ///   itself answer null, as in the engine; the stand-in's own look-ups use GameObject.find, which supplies nothing.
     /// - Transform.Find of a missing name or path gives a blank child (child); NamedChildren are there from the start.
     /// - Serialized fields are filled as deep as the types reach; a type already being filled on the current path is
@@ -136,6 +138,7 @@ namespace UnityEngine
             ["HeroController"] = new[] { "spine_1" }, ["ShopItem/_descriptionContainer"] = new[] { "Back" },
             ["HeroCollectionWindow"] = new[] { "Divider" }, ["BattlePrepareWindow"] = new[] { "Divider" }, ["SitesWindow"] = new[] { "Divider" },
             ["TournamentInfoWindow"] = new[] { "Divider" }, ["ClanQuestWindow"] = new[] { "Divider" }, ["BossListWindow"] = new[] { "Divider" },
+            ["ProgressPanelEncounter"] = new[] { "Sphere", "ProgressTravel" },
         };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
@@ -222,13 +225,20 @@ namespace UnityEngine
         internal static Component part(GameObject go, Type type)
         {
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters || go._destroyed) return null;
-            for (Type t = type; t != null; t = t.BaseType) if (NotParts.Contains(t.Name)) return null;
+            for (Type t = type; t != null; t = t.BaseType) if (NotParts.Contains(t.Name) || without(go.transform, t.Name)) return null;
             foreach (Component c in go._components)
                 for (Type t = type.BaseType; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                     if (t.IsInstanceOfType(c)) return null;
             Component added = addPart(go, type);
             if (added is MonoBehaviour mb && go.live) mb.wake();
             return added;
+        }
+
+        /// True when the object or one above it is a scene's root that holds no kind named name ("!Type").
+        static bool without(Transform t, string name)
+        {
+            for (; t != null; t = t.parent) if (t.gameObject._without?.Contains(name) == true) return true;
+            return false;
         }
 
         static Component addPart(GameObject go, Type type)

@@ -46,8 +46,8 @@ namespace UnityEngine.SceneManagement
         static int _active, _nextHandle;
 
         /// Stand-in only: what each scene holds at its root, as the host says it (the game's scenes are not written).
-        /// Scene name to entries "Type [name] [#tag] [@x,y,z]": a blank placeholder object carrying the project's
-        /// behaviour (or the engine's component) named Type. Its fields of the other roots' types, and its empty lists
+        /// Scene name to entries "Type [name] [#tag] [!Other] [@x,y,z]": a blank placeholder object carrying the project's
+        /// behaviour (or the engine's component) named Type; it and what is under it hold no Other. Its fields of the other roots' types, and its empty lists
         /// and arrays of them, refer to those roots, as the scene's Inspector would wire them.
         public static IDictionary<string, string[]> Roots { get; set; }
 
@@ -133,6 +133,7 @@ namespace UnityEngine.SceneManagement
             foreach (string p in parts.Skip(1))
             {
                 if (p.StartsWith("#")) go.tag = p.Substring(1);
+                else if (p.StartsWith("!")) (go._without ??= new HashSet<string>()).Add(p.Substring(1));
                 else if (p.StartsWith("@")) { float[] v = p.Substring(1).Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray(); go.transform.position = new Vector3(v[0], v[1], v[2]); }
                 else go.name = p;
             }

@@ -78,7 +78,10 @@ namespace Game.MapObjects.Data
             Finished = 4,
             HideCompleted = Invisible,
             Inactive = Locked,
-            Available = 5
+            /// <summary>
+            /// Playable but not yet started: the interactor's route for Active starts the mission on the server first.
+            /// </summary>
+            Available = Active
         }
 
         public State state;
