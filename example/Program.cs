@@ -1,7 +1,7 @@
 // The host's part: plays the Unity player for the game in src/. It sets the engine stand-in's
 // folders, loads the first scene, runs frames, and takes the phone's screen and touch as typed
 // commands: frames N, tree [path], click PATH, type PATH TEXT, send PATH METHOD [ARG], pause, resume, quit.
-// What the game's scenes hold at their roots is in SceneRoots.cs.
+// What the game's scenes hold at their roots is in SceneRoots.cs, the touch in HostTouch.cs.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -124,14 +124,7 @@ public static class Program
     private static bool click(GameObject go)
     {
         if (go == null) return false;
-        // A touch: the press is seen in Input for one frame, then the finger lifts and the click lands.
-        EngineLoop.PressMouse(0);
-        var d = new PointerEventData(EventSystem.current);
-        d.pointerPress = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerDownHandler);
-        frame();
-        EngineLoop.ReleaseMouse(0);
-        ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerUpHandler);
-        ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerClickHandler);
+        HostTouch.click(go, frame);
         return true;
     }
 

@@ -38,7 +38,7 @@ namespace GameServer
 			Thread.Sleep(Timeout.Infinite);
 		}
 
-		private static void push(string file, Frontend game, Frontend chat)
+		public static void push(string file, Frontend game, Frontend chat)
 		{
 			var path = File.Exists(file) ? file : Path.Combine(AppContext.BaseDirectory, file);
 			try

@@ -71,6 +71,22 @@ namespace Game.Tests
             while (DateTime.Now < until) frame();
         }
 
+        /// <summary>
+        /// A touch on the object at path, as the host's click command gives it.
+        /// </summary>
+        public void click(string path)
+        {
+            HostTouch.click(GameObject.Find(path) ?? throw new ArgumentException("not found: " + path), frame);
+        }
+
+        /// <summary>
+        /// The events of a push file (e.g. data/push/quest_node.json), as the stand-in's push command sends them.
+        /// </summary>
+        public void push(string file)
+        {
+            GameServer.Program.push(file, game, chat);
+        }
+
         public void Dispose()
         {
             Application.Quit();

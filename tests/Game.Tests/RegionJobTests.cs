@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Core;
+using Data.GameObjects;
+using Game.Mission;
+using GameGUI;
+using GameGUI.ScreenManagement;
+using GameGUI.Windows;
+using GameGUI.Windows.Quests;
+using Platform;
+using Server;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The started program on the region screen of sc_region_1, shared by the jobs of the region map, its
+    /// encounters and chests, and the quests (one start for the class).
+    /// </summary>
+    public sealed class RegionStart : IDisposable
+    {
+        public readonly GameStart start = new GameStart();
+        public readonly List<string> answers = new List<string>();
+
+        public RegionStart()
+        {
+            string loaded = null;
+            TheGame.ioc.getClass<IEventDispatcher>().addEventListener("mission_loaded", x => loaded = (string)x);
+            start.runUntil(() => loaded != null);
+            TheGame.ioc.getClass<IServer>().onData += (name, _) => answers.Add(name);
+        }
+
+        public void Dispose()
+        {
+            start.Dispose();
+        }
+    }
+
+    [Collection("engine loop")]
+    public class RegionJobTests : IClassFixture<RegionStart>
+    {
+        private readonly RegionStart _region;
+        private readonly GameStart _start;
+
+        public RegionJobTests(RegionStart region)
+        {
+            _region = region;
+            _start = region.start;
+            closePopups();
+        }
+
+        /// <summary>
+        /// Closes the popups (a direct message, an offer) until none has come for two seconds: each job starts
+        /// with no window open.
+        /// </summary>
+        private void closePopups()
+        {
+            var gui = TheGame.ioc.getClass<IGUIManager>();
+            for (var quiet = DateTime.Now.AddSeconds(2); DateTime.Now < quiet; _start.runFrames(0.2f))
+            {
+                if (gui.currentWindow == null) continue;
+                gui.currentWindow.close(true, false);
+                quiet = DateTime.Now.AddSeconds(2);
+            }
+        }
+
+        private static string screen => TheGame.ioc.getClass<IScreenManager>().currentScreen?.name;
+
+        /// <summary>
+        /// Job 4: a label for each map object the region model gives (a finished main encounter hides its own);
+        /// the region label opens the region info window, whose enter travels to region 2; the top bar's back
+        /// button goes to the global map, whose region 1 label travels back.
+        /// </summary>
+        [Fact]
+        public void regionShowsALabelForEachMapObjectAndTravels()
+        {
+            var labels = GameObject.Find("SceneObjectLabels").GetComponentsInChildren<Game.MapObjects.Labels.Label>().Select(x => x.name).ToList();
+            // chest_1 is left out: the chests' job opens it.
+            Assert.Empty(new[] { "enc_cove", "enc_reef", "enc_wreck", "weekly", "pvp_fort_1", "clan_boss_kraken", "region_2",
+                "chest_3", "ship_1", "pvp_ship_region_1_1002" }.Except(labels));
+            Assert.DoesNotContain("enc_fort", labels);
+
+            travel("region_2", "sc_region_2", "enc_bay");
+            Assert.Equal("region_2", SceneUtils.objectOfType<RegionPresenter>().regionId);
+            _start.click("GlobalCanvas/statsPanel/backButton");
+            Assert.True(_start.runUntil(() => screen == "GlobalMapScreen" && GameObject.Find("SceneObjectLabels/region_1") != null, 20));
+            travel("region_1", "sc_region_1", "enc_cove");
+        }
+
+        /// <summary>
+        /// After the popups, a touch on a region label, then on the region info window's enter, until the
+        /// region's screen shows the label named arrived.
+        /// </summary>
+        private void travel(string regionLabel, string regionMission, string arrived)
+        {
+            closePopups();
+            _start.click("SceneObjectLabels/" + regionLabel);
+            // The enter is touched once the camera has flown to the label and the window takes touches.
+            var effects = TheGame.ioc.getClass<IGameEffects>();
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RegionInfoWindow/_enterButton") != null && !effects.inputBlocked, 10));
+            _start.runFrames(1);
+            _start.click("GlobalCanvas/RegionInfoWindow/_enterButton");
+            Assert.True(_start.runUntil(() => screen == regionMission && GameObject.Find("SceneObjectLabels/" + arrived) != null, 20));
+        }
+
+        /// <summary>
+        /// Job 5: an encounter not started yet starts on the server with mission_start, then its window shows the
+        /// enemies of its episode; a chest sends mission_action open and the answer's gold reaches the player.
+        /// </summary>
+        [Fact]
+        public void encounterShowsItsEnemiesAndChestGivesItsReward()
+        {
+            _start.click("SceneObjectLabels/enc_wreck");
+            Assert.True(_start.runUntil(() => SceneUtils.objectOfType<EncounterWindow>() != null, 10));
+            Assert.NotNull(_start.data.player["missions"]["active"]["enc_wreck"]);
+            Assert.NotNull(GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_jack"));
+
+            var player = TheGame.ioc.getClass<IPlayerState>();
+            int gold = player.state.wealth.gold;
+            _start.click("SceneObjectLabels/chest_1");
+            Assert.True(_start.runUntil(() => player.state.wealth.gold == gold + 30, 10));
+            Assert.Contains("chest_1", ((JsonArray)_start.data.player["missions"]["active"]["daily_chest_1"]["finished_episodes"]).Select(x => (string)x));
+        }
+
+        /// <summary>
+        /// Waits for a talk and lets its text be written out, so that a touch closes it (a touch while the text
+        /// is still being written only writes it out).
+        /// </summary>
+        private void readTalk()
+        {
+            Assert.True(_start.runUntil(() => SceneUtils.objectOfType<Talk>() != null, 20));
+            _start.runFrames(3);
+        }
+
+        /// <summary>
+        /// Job 8: the pushed node's actions run (a talk closed by a touch, the global map opened, a wait for a
+        /// region screen), quest_node_actions_complete goes out, the next pushed node runs, the quest's completion
+        /// is handled and the finished daily quest's popup opens the quests window.
+        /// </summary>
+        [Fact]
+        public void questNodeActionsRunAndTheQuestCompletes()
+        {
+            _start.push("data/push/quest_node.json");
+            readTalk();
+            _start.click("GlobalCanvas/Talk");
+            Assert.True(_start.runUntil(() => screen == "GlobalMapScreen" && GameObject.Find("SceneObjectLabels/region_1") != null, 20));
+            Assert.DoesNotContain("quest_node_actions_complete", _region.answers);
+            travel("region_1", "sc_region_1", "enc_cove");
+            Assert.True(_start.runUntil(() => _region.answers.Contains("quest_node_actions_complete"), 10));
+            closePopups();
+
+            _start.push("data/push/quest_node_next.json");
+            readTalk();
+            _start.click("GlobalCanvas/Talk");
+            Assert.True(_start.runUntil(() => _region.answers.Count(x => x == "quest_node_actions_complete") == 2, 10));
+
+            _start.push("data/push/quest_complete.json");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/notificationQueue/NotificationQueueItem") != null, 10));
+            Assert.True(TheGame.ioc.getClass<IPlayerState>().state.quests.completed.ContainsKey("quest_intro"));
+            _start.click("GlobalCanvas/notificationQueue/NotificationQueueItem");
+            Assert.True(_start.runUntil(() => SceneUtils.objectOfType<QuestsWindow>() != null, 10));
+        }
+    }
+}
