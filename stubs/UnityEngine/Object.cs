@@ -283,10 +283,12 @@ namespace UnityEngine
                 foreach (GameObject go in child.gameObject.below(includeInactive)) yield return go;
         }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        /// As in the engine, the object itself is searched whether it is active or not; then its active children.
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            T found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-            return found != null || !_placeholder || (!includeInactive && !activeInHierarchy) ? found : (T)(object)Placeholders.part(this, typeof(T));
+            T found = GetComponents<T>().FirstOrDefault();
+            if (found == null) found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+            return found != null || !_placeholder ? found : (T)(object)Placeholders.part(this, typeof(T));
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return below(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
