@@ -1,7 +1,7 @@
 // The host's part: plays the Unity player for the game in src/. It sets the engine stand-in's
 // folders, loads the first scene, runs frames, and takes the phone's screen and touch as typed
 // commands: frames N, tree [path], click PATH, type PATH TEXT, send PATH METHOD [ARG], pause, resume, quit.
-// What the game's scenes hold at their roots is in SceneRoots.cs.
+// What the game's scenes hold at their roots is in SceneRoots.cs; the touch is the engine stand-in's EngineLoop.Touch.
 using System;
 using System.Collections.Concurrent;
 using System.IO;

@@ -38,7 +38,7 @@ namespace GameServer
 			Thread.Sleep(Timeout.Infinite);
 		}
 
-		private static void push(string file, Frontend game, Frontend chat)
+		public static bool push(string file, Frontend game, Frontend chat)
 		{
 			var path = File.Exists(file) ? file : Path.Combine(AppContext.BaseDirectory, file);
 			try
@@ -46,11 +46,14 @@ namespace GameServer
 				var push = JsonNode.Parse(File.ReadAllText(path)).AsObject();
 				var target = (string)push["server"] == "chat" ? chat : game;
 				var events = (JsonArray)push["events"].DeepClone();
-				Console.WriteLine(target.push(events) ? "pushed {0}" : "push {0}: no one signed in", file);
+				bool pushed = target.push(events);
+				Console.WriteLine(pushed ? "pushed {0}" : "push {0}: no one signed in", file);
+				return pushed;
 			}
 			catch (Exception e)
 			{
 				Console.WriteLine("push {0} failed: {1}", file, e.Message);
+				return false;
 			}
 		}
 	}

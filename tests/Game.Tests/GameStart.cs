@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -88,12 +89,12 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Sends the game events of data/push/FILE.json to the signed-in player, as the stand-in's "push FILE" does.
+        /// Sends the events of a push file (e.g. data/push/quest_node.json) to the signed-in player, as the stand-in's
+        /// push command does; false when no one is signed in.
         /// </summary>
         public bool push(string file)
         {
-            var events = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "push", file + ".json")))["events"];
-            return game.push((JsonArray)events.DeepClone());
+            return GameServer.Program.push(file, game, chat);
         }
 
         public void Dispose()
@@ -115,6 +116,36 @@ namespace Game.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
+        }
+    }
+
+    /// <summary>
+    /// The program started once up to the region screen of sc_region_1 with its top bar, for a test class of jobs
+    /// (an xunit class fixture); answers holds the names of the server's answers since then.
+    /// </summary>
+    public sealed class RegionStart : IDisposable
+    {
+        public readonly GameStart start = new GameStart();
+        public readonly List<string> answers = new List<string>();
+
+        public RegionStart()
+        {
+            string loaded = null;
+            TheGame.ioc.getClass<IEventDispatcher>().addEventListener("mission_loaded", x => loaded = (string)x);
+            Xunit.Assert.True(start.runUntil(() => loaded != null && topBar("_nickName") != null));
+            TheGame.ioc.getClass<Server.IServer>().onData += (name, _) => answers.Add(name);
+            start.runFrames(1);
+        }
+
+        /// <summary>The text the top bar's part shows, as the host's tree reads it (null while hidden).</summary>
+        public static string topBar(string part)
+        {
+            return GameObject.Find("GlobalCanvas/statsPanel/" + part)?.GetComponent<UnityEngine.UI.Text>().text;
+        }
+
+        public void Dispose()
+        {
+            start.Dispose();
         }
     }
 }

@@ -14,34 +14,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// The program started once, up to the region screen, for the jobs of start-up, session control,
-    /// player state and the profanity filter.
-    /// </summary>
-    public sealed class RegionStart : IDisposable
-    {
-        public readonly GameStart start = new GameStart();
-
-        public RegionStart()
-        {
-            string loaded = null;
-            TheGame.ioc.getClass<IEventDispatcher>().addEventListener("mission_loaded", x => loaded = (string)x);
-            Assert.True(start.runUntil(() => loaded != null && topBar("_nickName") != null));
-            start.runFrames(1);
-        }
-
-        /// <summary>The text the top bar's part shows, as the host's tree reads it (null while hidden).</summary>
-        public static string topBar(string part)
-        {
-            return GameObject.Find("GlobalCanvas/statsPanel/" + part)?.GetComponent<Text>().text;
-        }
-
-        public void Dispose()
-        {
-            start.Dispose();
-        }
-    }
-
     [Collection("engine loop")]
     public class StartSessionJobTests : IClassFixture<RegionStart>
     {

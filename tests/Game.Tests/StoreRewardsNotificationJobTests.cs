@@ -12,26 +12,8 @@ namespace Game.Tests
     /// Daily rewards, the store and the notification popups, run from the region screen of one start.
     /// </summary>
     [Collection("engine loop")]
-    public class StoreRewardsNotificationJobTests : IClassFixture<StoreRewardsNotificationJobTests.RegionStart>
+    public class StoreRewardsNotificationJobTests : IClassFixture<RegionStart>
     {
-        public sealed class RegionStart : IDisposable
-        {
-            public readonly GameStart start = new GameStart();
-
-            public RegionStart()
-            {
-                string loaded = null;
-                TheGame.ioc.getClass<IEventDispatcher>().addEventListener("mission_loaded", x => loaded = (string)x);
-                Assert.True(start.runUntil(() => loaded != null));
-                start.runFrames(1);
-            }
-
-            public void Dispose()
-            {
-                start.Dispose();
-            }
-        }
-
         private readonly GameStart _start;
 
         public StoreRewardsNotificationJobTests(RegionStart region)
@@ -44,7 +26,7 @@ namespace Game.Tests
         {
             var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
             int shown = queue.childCount;
-            Assert.True(_start.push(pushFile));
+            Assert.True(_start.push("data/push/" + pushFile + ".json"));
             Assert.True(_start.runUntil(() => queue.childCount > shown, 10));
             Assert.True(_start.click(queue.GetChild(queue.childCount - 1).gameObject));
         }
