@@ -25,7 +25,8 @@ public static class SceneRoots
         ["GlobalMapScreen"] = new[] { "GlobalMapScreen", "RegionPresenter" }.Concat(seaMap("region_1", "region_2")).ToArray(),
         ["GlobalMap"] = new[] { "PlaneOcean" },
         ["ShipBattle"] = new[] { "ShipBattle", "ShipRegionPresenter", "ShipsBattleController", "Transform FriendsShips_Pool", "Transform FoesShips_Pool", "PlaneOcean" }.Concat(seaMap()).ToArray(),
-        ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera" },
+        // The ship's cabins, parts of its model, are named by their buffs.
+        ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera", "Transform ship_sloop/buff_hull #ShipCabin", "Transform ship_sloop/buff_cannons #ShipCabin" },
         ["BattleScreen"] = new[] { "BattleScreen", "HeroesHealthPanel", "GestureManagerView" },
         ["arena_beach"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },
     };

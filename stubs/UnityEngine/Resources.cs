@@ -57,6 +57,8 @@ namespace UnityEngine
             Object asset;
             if (f != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
                 asset = new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) };
+            else if (f != null && typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance))
+                asset = Placeholders.settings(File.ReadAllText(f), systemTypeInstance, Path.GetFileNameWithoutExtension(f));
             else asset = Placeholders.asset(path, systemTypeInstance);
             if (asset != null) _cache[(path, systemTypeInstance)] = asset;
             return asset;
@@ -170,6 +172,17 @@ namespace UnityEngine
             n = n.Substring(n.LastIndexOf('/') + 1);
             int dot = n.LastIndexOf('.');
             return dot > 0 ? n.Substring(0, dot) : n;
+        }
+
+        /// A settings asset (ScriptableObject) written under Resources as JSON of its serialized fields, as the engine
+        /// deserializes the asset's YAML.
+        internal static Object settings(string json, Type type, string name)
+        {
+            var so = (ScriptableObject)System.Text.Json.JsonSerializer.Deserialize(json, type, new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
+            so.name = name;
+            Messages.call(so, "Awake");
+            Messages.call(so, "OnEnable");
+            return so;
         }
 
         internal static Object asset(string path, Type type)

@@ -120,7 +120,16 @@ namespace UnityEngine.SceneManagement
             if (Roots == null || !Roots.TryGetValue(sceneName, out entries)) return new[] { Placeholders.prefab(sceneName, null) };
             List<Component> made = entries.Select(root).ToList();
             foreach (Component c in made) wire(c, made);
-            return made.Select(c => c.gameObject);
+            // A name "holder/name" puts the object under a blank holder of that name (one a name), as a model's parts.
+            var holders = new Dictionary<string, GameObject>();
+            foreach (Component c in made.Where(c => c.name.Contains('/')))
+            {
+                string[] path = c.name.Split('/');
+                if (!holders.TryGetValue(path[0], out GameObject holder)) holders[path[0]] = holder = new GameObject(path[0], false, false);
+                c.name = path[1];
+                c.transform.SetParent(holder.transform, false);
+            }
+            return made.Select(c => c.gameObject).Where(go => go.transform.parent == null).Concat(holders.Values);
         }
 
         static Component root(string entry)
