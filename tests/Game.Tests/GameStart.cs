@@ -132,8 +132,9 @@ namespace Game.Tests
         {
             string loaded = null;
             TheGame.ioc.getClass<IEventDispatcher>().addEventListener("mission_loaded", x => loaded = (string)x);
-            Xunit.Assert.True(start.runUntil(() => loaded != null && topBar("_nickName") != null));
+            Xunit.Assert.True(start.runUntil(() => loaded != null));
             TheGame.ioc.getClass<Server.IServer>().onData += (name, _) => answers.Add(name);
+            Xunit.Assert.True(start.runUntil(() => topBar("_nickName") != null));
             start.runFrames(1);
         }
 
