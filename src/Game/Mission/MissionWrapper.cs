@@ -9,6 +9,8 @@ namespace Game.Mission
     /// </summary>
     public class MissionWrapper
     {
+        private const string SubmissionType = "submission";
+
         public readonly GOMissionTemplate missionTemplate;
         public readonly GOMission mission;
         public readonly bool finished;
@@ -68,7 +70,8 @@ namespace Game.Mission
         }
 
         /// <summary>
-        /// The first active episode in the order of the episode ids; null when none is active.
+        /// The first active episode of the mission's own (not a submission, which is another mission) in the order of
+        /// the episode ids; null when none is active.
         /// </summary>
         public LevelObjectWrapper getNextEncounterEpisode()
         {
@@ -79,7 +82,7 @@ namespace Game.Mission
 
             var ids = new List<string>(missionTemplate.episodes.Keys);
             ids.Sort();
-            var id = ids.Find(item => mission.active_episodes.Contains(item));
+            var id = ids.Find(item => mission.active_episodes.Contains(item) && missionTemplate.episodes[item].type != SubmissionType);
             return id == null ? null : getEpisodeWrapper(id);
         }
 
