@@ -1,6 +1,7 @@
 // What each of the game's scenes holds at its root, since the scenes themselves are not written: scene name
-// to entries "Type [name] [#tag] [!Other] [@x,y,z]", each a blank placeholder that carries the project's
-// behaviour (or the engine's component) named Type, and with what is under it no Other; see
+// to entries "Type [name] [#tag] [!Other] [field=value] [@x,y,z]", each a blank placeholder that carries the
+// project's behaviour (or the engine's component) named Type, with what is under it no Other, and the field
+// set as in the scene's Inspector; see
 // UnityEngine.SceneManagement.SceneManager.Roots. Only what the code finds in a scene by type or name is here.
 // The host and the tests load scenes with this table.
 using System.Collections.Generic;
@@ -8,11 +9,11 @@ using System.Linq;
 
 public static class SceneRoots
 {
-    /// A sea map as the camera, input and labels code finds it; its map objects stand in front of the camera, and are
-    /// no ships (a ShipAgent, which the code tests for, would sail them away).
+    /// A sea map as the camera, input and labels code finds it; the camera stands 20 behind the point it looks at,
+    /// and the map objects in front of it, no ships (a ShipAgent, which the code tests for, would sail them away).
     static string[] seaMap(params string[] sceneObjects)
     {
-        return new[] { "PlaneCameraController", "Camera MainCamera #MainCamera", "GlobalMapInputHandler", "RectTransform SceneObjectLabels", "ClampArea" }
+        return new[] { "PlaneCameraController LocalOffset=0,0,-20", "Camera MainCamera #MainCamera", "GlobalMapInputHandler", "RectTransform SceneObjectLabels", "ClampArea" }
             .Concat(sceneObjects.Select(id => "SceneObject " + id + " !ShipAgent @0,0,20")).ToArray();
     }
 

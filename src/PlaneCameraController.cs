@@ -47,11 +47,16 @@ public class PlaneCameraController : CameraController
         return ray.GetPoint((height - ray.origin.y) / ray.direction.y);
     }
 
+    /// <summary>
+    /// Only Zoom takes the field of view from newPosition.w; the other anchors get a map object's position (w 0)
+    /// and keep the current field of view.
+    /// </summary>
     public override void animateChangePosition(Data.Position4D newPosition, float time = 1f, System.Action onAnimateComplete = null, TargetScreenPosition anchor = TargetScreenPosition.Center)
     {
+        var fov = anchor == TargetScreenPosition.Zoom ? newPosition.w : TargetCamera.fieldOfView;
         var target = anchor == TargetScreenPosition.RightZoomed
-            ? new Data.Position4D(newPosition.x - RightZoomedShift, newPosition.y, newPosition.z, newPosition.w)
-            : newPosition;
+            ? new Data.Position4D(newPosition.x - RightZoomedShift, newPosition.y, newPosition.z, fov)
+            : new Data.Position4D(newPosition.x, newPosition.y, newPosition.z, fov);
         _onAnimateTranslateComplete = onAnimateComplete;
         cameraAnimated = true;
         StartCoroutine(startTweenWithDelay(time, target, false));

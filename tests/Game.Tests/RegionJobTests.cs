@@ -108,7 +108,8 @@ namespace Game.Tests
 
         /// <summary>
         /// Job 5: an encounter not started yet starts on the server with mission_start, then its window shows the
-        /// enemies of its episode; a chest sends mission_action open and the answer's gold reaches the player.
+        /// enemies of its episode; a chest sends mission_action open and the answer's gold reaches the player; a
+        /// started encounter shows the enemies of its next episode.
         /// </summary>
         [Fact]
         public void encounterShowsItsEnemiesAndChestGivesItsReward()
@@ -123,6 +124,11 @@ namespace Game.Tests
             _start.click("SceneObjectLabels/chest_1");
             Assert.True(_start.runUntil(() => player.state.wealth.gold == gold + 30, 10));
             Assert.Contains("chest_1", ((JsonArray)_start.data.player["missions"]["active"]["daily_chest_1"]["finished_episodes"]).Select(x => (string)x));
+
+            // An encounter already started fights its own next episode, not the chests' submission it also holds.
+            closePopups();
+            _start.click("SceneObjectLabels/enc_cove");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_diego") != null, 10));
         }
 
         /// <summary>
