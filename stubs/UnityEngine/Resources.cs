@@ -115,6 +115,7 @@ namespace UnityEngine
     ///   Objects that code makes
     ///   itself answer null, as in the engine; the stand-in's own look-ups use GameObject.find, which supplies nothing.
     /// - Transform.Find of a missing name or path gives a blank child (child); NamedChildren are there from the start.
+    /// - An engine UI part that a prefab wires to its own children holds a blank one: a slider's fill.
     /// - Serialized fields are filled as deep as the types reach; a type already being filled on the current path is
     ///   left unfilled there, which ends cycles.
     /// - A blank array or list (null or left empty by its initializer) holds BlankElements elements, settings objects keyed
@@ -245,6 +246,7 @@ namespace UnityEngine
         {
             Component c = go.addComponent(type, false);
             if (c is MonoBehaviour) fill(c, go.transform);
+            if (c is UI.Slider slider) slider.fillRect = child(go.transform, "Fill", typeof(GameObject)).transform as RectTransform;
             return c;
         }
 
