@@ -20,6 +20,7 @@ namespace GameGUI
         private IGUIScreen _currentScreen;
         private bool _blockWindowQueue;
         private bool _runningQueue;
+        private string _loadedScreen;
 
         public event Action onBeforeScreenOpening;
         public event Action onAfterScreenOpened;
@@ -29,6 +30,9 @@ namespace GameGUI
             _guiLoader = guiLoader;
             _screenManager = screenManager;
             _eventDispatcher = eventDispatcher;
+            // A screen's callbacks wait for all its scenes (a battle screen's arena comes after its logic scene).
+            _eventDispatcher.addEventListener(GlobalEventsName.OnBeforeReplacingScene, _ => _loadedScreen = null);
+            _eventDispatcher.addEventListener(GlobalEventsName.ScenesLoaded, name => { _loadedScreen = name as string; runScreenCallbacks(); });
         }
 
         public IGUIScreen currentScreen { get { return _currentScreen != null && _currentScreen.isLoaded() ? _currentScreen : null; } }
@@ -67,11 +71,22 @@ namespace GameGUI
             screen.onDestroy += s => _eventDispatcher.executeEvent(GlobalEventsName.ScreenClosed, s.name);
             screen.ifOrOnReadyOnce(() => _eventDispatcher.executeEvent(GlobalEventsName.ScreenReady, screen.name));
 
+            if (onAfterScreenOpened != null) onAfterScreenOpened();
+            runScreenCallbacks();
+            tryShowQueued();
+        }
+
+        /// <summary>
+        /// Runs the open callbacks of the current screen once it is registered and its scenes are loaded.
+        /// </summary>
+        private void runScreenCallbacks()
+        {
+            var screen = currentScreen;
+            var stack = screenStack;
+            if (screen == null || _loadedScreen == null || (stack.Count > 0 && stack[stack.Count - 1].name != _loadedScreen)) return;
             var callbacks = _screenCallbacks.Where(c => c.Key.IsInstanceOfType(screen)).ToList();
             _screenCallbacks.RemoveAll(callbacks.Contains);
-            if (onAfterScreenOpened != null) onAfterScreenOpened();
             foreach (var callback in callbacks) callback.Value(screen);
-            tryShowQueued();
         }
 
         public void openScreen(string screenName, string condition = "", bool addToStack = true)

@@ -319,7 +319,23 @@ namespace GameServer
 					add(_data.player, kind == "exp" ? new[] { "exp" } : new[] { "wealth", kind }, (int)item[1], given, totals);
 			}
 			events.Add(userEvent(session, SyncEvent, totals));
+			var level = playerLevel((long?)_data.player["exp"] ?? 0);
+			if (level > ((int?)_data.player["level"] ?? 1))
+			{
+				_data.player["level"] = level;
+				events.Add(userEvent(session, "level_up", new JsonObject { ["level"] = level }));
+			}
 			return given;
+		}
+
+		/// <summary>The player's level for exp, by the thresholds of settings.json's user_exp (as the client reckons them).</summary>
+		private int playerLevel(long exp)
+		{
+			var settings = _data.dict("settings.json")["user_exp"];
+			Func<int, long> threshold = l => (long?)settings["override"]?[l.ToString()] ?? (long)settings["base"] * (l - 1) + (long)settings["step"] * (((long)Math.Pow(l, 3) - 7 * l) / 6 + 1);
+			var level = 1;
+			while (threshold(level + 1) <= exp) level++;
+			return level;
 		}
 
 		/// <summary>Adds value at path in the player; given gets the value, totals the new sum.</summary>

@@ -136,7 +136,17 @@ namespace UnityEngine
             ["HeroController"] = new[] { "spine_1" }, ["ShopItem/_descriptionContainer"] = new[] { "Back" },
             ["HeroCollectionWindow"] = new[] { "Divider" }, ["BattlePrepareWindow"] = new[] { "Divider" }, ["SitesWindow"] = new[] { "Divider" },
             ["TournamentInfoWindow"] = new[] { "Divider" }, ["ClanQuestWindow"] = new[] { "Divider" }, ["BossListWindow"] = new[] { "Divider" },
+            ["ProgressPanelEncounter"] = new[] { "Sphere", "ProgressTravel" }, ["BattlePrepareWindow/_weightButton"] = new[] { "TooltipAnchor" },
         };
+        /// Texts that a prefab's label shows before the code writes it, where the code reads the label back (e.g. parses it
+        /// as a number): "Behaviour/field" to the text.
+        static readonly Dictionary<string, string> PrefabTexts = new Dictionary<string, string> { ["BattlePrepareWindow/_teamWeight"] = "0" };
+        /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
+        /// on the object itself (a portrait's animator): "Behaviour/field".
+        static readonly HashSet<string> OwnFields = new HashSet<string> { "HeroPortrait/animator" };
+        /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
+        /// of their own: "Behaviour/field" sits under a blank child named field + "Holder".
+        static readonly HashSet<string> HeldFields = new HashSet<string> { "BattleScreen/tacticsPlaceholder" };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<(string, Type), Object[]> _sheets = new Dictionary<(string, Type), Object[]>();
@@ -286,8 +296,11 @@ namespace UnityEngine
                             for (int i = 0; i < BlankElements; i++) list.Add(keyed(blank(owner, f.Name + i, ft.GetGenericArguments()[0], template), i));
                             value = list;
                         }
+                        else if (owner != null && OwnFields.Contains(t.Name + "/" + f.Name)) value = owner.gameObject.GetComponent(ft);
+                        else if (owner != null && HeldFields.Contains(t.Name + "/" + f.Name)) value = blank(child(owner, f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
                         else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
+                        if (value is UI.Text text && PrefabTexts.TryGetValue(type.Name + "/" + f.Name, out string shown)) text.text = shown;
                         addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
                     }
                 }

@@ -68,7 +68,8 @@ namespace Game.Mission
         }
 
         /// <summary>
-        /// The first active episode in the order of the episode ids; null when none is active.
+        /// The first active battle episode in the order of the episode ids (a submission episode, such as a chest or
+        /// ship pool, is no encounter battle); null when none is active.
         /// </summary>
         public LevelObjectWrapper getNextEncounterEpisode()
         {
@@ -79,7 +80,7 @@ namespace Game.Mission
 
             var ids = new List<string>(missionTemplate.episodes.Keys);
             ids.Sort();
-            var id = ids.Find(item => mission.active_episodes.Contains(item));
+            var id = ids.Find(item => mission.active_episodes.Contains(item) && missionTemplate.episodes[item].type != "submission");
             return id == null ? null : getEpisodeWrapper(id);
         }
 
