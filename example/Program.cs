@@ -10,7 +10,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -124,14 +123,7 @@ public static class Program
     private static bool click(GameObject go)
     {
         if (go == null) return false;
-        // A touch: the press is seen in Input for one frame, then the finger lifts and the click lands.
-        EngineLoop.PressMouse(0);
-        var d = new PointerEventData(EventSystem.current);
-        d.pointerPress = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerDownHandler);
-        frame();
-        EngineLoop.ReleaseMouse(0);
-        ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerUpHandler);
-        ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerClickHandler);
+        Touch.click(go, frame);
         return true;
     }
 

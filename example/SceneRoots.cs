@@ -18,7 +18,7 @@ public static class SceneRoots
     {
         ["bootstrap"] = new[] { "Bootstrap", "SplashScreen" },
         // A region's logic scene is named by its mission id (GUIScreen.name is its scene's name).
-        ["sc_region_1"] = new[] { "RegionScreen", "RegionPresenter" }.Concat(seaMap("pvp_fort_1", "clan_boss_kraken", "region_2", "enc_cove")).ToArray(),
+        ["sc_region_1"] = new[] { "RegionScreen", "RegionPresenter" }.Concat(seaMap("pvp_fort_1", "clan_boss_kraken", "region_2", "enc_cove", "weekly")).ToArray(),
         ["sc_region_2"] = new[] { "RegionScreen", "RegionPresenter" }.Concat(seaMap("region_1")).ToArray(),
         ["region_1"] = new[] { "PlaneOcean" },
         ["region_2"] = new[] { "PlaneOcean" },

@@ -138,9 +138,13 @@ namespace UnityEngine
             ["TournamentInfoWindow"] = new[] { "Divider" }, ["ClanQuestWindow"] = new[] { "Divider" }, ["BossListWindow"] = new[] { "Divider" },
             ["ProgressPanelEncounter"] = new[] { "Sphere", "ProgressTravel" }, ["BattlePrepareWindow/_weightButton"] = new[] { "TooltipAnchor" },
         };
-        /// Texts that a prefab's label shows before the code writes it, where the code reads the label back (e.g. parses it
-        /// as a number): "Behaviour/field" to the text.
-        static readonly Dictionary<string, string> PrefabTexts = new Dictionary<string, string> { ["BattlePrepareWindow/_teamWeight"] = "0" };
+        /// Values that a prefab sets and the code reads back: a label's text before the code writes it (parsed as a number),
+        /// a camera's offset from what it looks at ("x,y,z"; a blank zero offset puts the camera on its target):
+        /// "Behaviour/field" to the value.
+        static readonly Dictionary<string, string> PrefabValues = new Dictionary<string, string>
+        {
+            ["BattlePrepareWindow/_teamWeight"] = "0", ["CameraController/LocalOffset"] = "0,0,-20",
+        };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
         /// on the object itself (a portrait's animator): "Behaviour/field".
         static readonly HashSet<string> OwnFields = new HashSet<string> { "HeroPortrait/animator" };
@@ -277,6 +281,11 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
+                        if (f.FieldType == typeof(Vector3) && PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string v))
+                        {
+                            float[] xyz = v.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                            f.SetValue(target, new Vector3(xyz[0], xyz[1], xyz[2]));
+                        }
                         // The engine overwrites a field's initial value; an empty list or array is filled like a null one.
                         object initial = f.GetValue(target);
                         if (f.IsInitOnly || !Cloner.serialized(f) || (initial != null && !(initial is ICollection c && c.Count == 0 && !(initial is IDictionary)))) continue;
@@ -300,7 +309,7 @@ namespace UnityEngine
                         else if (owner != null && HeldFields.Contains(t.Name + "/" + f.Name)) value = blank(child(owner, f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
                         else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
-                        if (value is UI.Text text && PrefabTexts.TryGetValue(type.Name + "/" + f.Name, out string shown)) text.text = shown;
+                        if (value is UI.Text text && PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string shown)) text.text = shown;
                         addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
                     }
                 }

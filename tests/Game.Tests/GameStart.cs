@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Xunit;
 using Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -69,6 +70,16 @@ namespace Game.Tests
         {
             var until = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < until) frame();
+        }
+
+        /// <summary>
+        /// A touch on the object at path, as the host's click gives it.
+        /// </summary>
+        public void click(string path)
+        {
+            var go = GameObject.Find(path);
+            Assert.NotNull(go);
+            Touch.click(go, frame);
         }
 
         public void Dispose()

@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using Game.Battle;
+using Game.MapObjects.Labels;
+using Game.Mission;
+using Platform;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The program started once for the battle jobs, on the region screen of the player's mission.
+    /// </summary>
+    public sealed class BattleStart : IDisposable
+    {
+        public readonly GameStart start = new GameStart();
+
+        public BattleStart()
+        {
+            Assert.True(start.runUntil(() => GameObject.Find("SceneObjectLabels/enc_cove") != null));
+        }
+
+        public void Dispose()
+        {
+            start.Dispose();
+        }
+    }
+
+    [Collection("engine loop")]
+    public class BattleJobTests : IClassFixture<BattleStart>
+    {
+        private readonly GameStart _start;
+
+        public BattleJobTests(BattleStart fixture)
+        {
+            _start = fixture.start;
+        }
+
+        /// <summary>
+        /// Job 6: the encounter's label opens the preview with the enemies of the stand-in's answer; the prepare
+        /// window's team change goes out as set_team, and the battle runs on the battle screen to its end window.
+        /// </summary>
+        [Fact]
+        public void encounterLabelLeadsThroughPreviewAndPrepareToTheBattleEnd()
+        {
+            tapLabel("enc_cove");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_diego") != null));
+            tap("GlobalCanvas/EncounterWindow(Main)/fightButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
+
+            tap("GlobalCanvas/BattlePrepareWindow/_teamList/_content/HeroPortrait_hero_anne");
+            tap("GlobalCanvas/BattlePrepareWindow/_startBattleButton_Affordable");
+            fight(BattleType.MainEncounter);
+            Assert.Equal(new[] { "hero_jack" }, _start.data.player["heroes"]["team"].AsArray().Select(x => (string)x));
+        }
+
+        /// <summary>
+        /// Job 7, the weekly variant: its label opens the weekly window, whose attack runs a weekly battle.
+        /// </summary>
+        [Fact]
+        public void weeklyLabelRunsAWeeklyBattle()
+        {
+            tapLabel("weekly");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/WeeklyWindow/_enemies") != null));
+            tap("GlobalCanvas/WeeklyWindow/_attackButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
+            tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
+            fight(BattleType.Weekly);
+        }
+
+        /// <summary>
+        /// A touch once the window has had a second to open.
+        /// </summary>
+        private void tap(string path)
+        {
+            _start.runFrames(1);
+            _start.click(path);
+        }
+
+        private void tapLabel(string id)
+        {
+            var label = GameObject.Find("SceneObjectLabels/" + id).GetComponent<Label>();
+            Assert.True(_start.runUntil(() => label.isInScreenRange));
+            tap("SceneObjectLabels/" + id);
+        }
+
+        /// <summary>
+        /// Confirms a team short of three, then waits for the battle of the type and its end window, and closes that.
+        /// </summary>
+        private void fight(BattleType type)
+        {
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/SimpleWarningWindow/okButton") != null));
+            tap("GlobalCanvas/SimpleWarningWindow/okButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow") != null));
+            Assert.Equal(type, BattleController.instance.battleType);
+            tap("GlobalCanvas/BattleEndWindow/_closeButton");
+            Assert.True(_start.runUntil(() => SceneUtils.objectOfType<RegionPresenter>() != null && GameObject.Find("SceneObjectLabels/enc_cove") != null));
+        }
+    }
+}
