@@ -28,5 +28,6 @@ public static class SceneRoots
         ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera" },
         ["BattleScreen"] = new[] { "BattleScreen", "HeroesHealthPanel", "GestureManagerView" },
         ["arena_beach"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },
+        ["arena_ship"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },
     };
 }

@@ -93,10 +93,21 @@ namespace GameServer
 				case "battle_preview":
 					return battlePreview((string)message["type"], (JsonObject)message["params"]);
 				case "battle_start":
+					// A PvP building's battle starts when the server confirms it afterwards, with a pushed battle_started.
+					if ((string)_battles[(string)message["battle_id"]]["type"] == "pvp_building")
+					{
+						var started = new JsonArray { userEvent(session, "battle_started", battle((string)message["battle_id"], "probability_attack")) };
+						System.Threading.Tasks.Task.Delay(500).ContinueWith(_ => session.push(started));
+					}
 					return battle((string)message["battle_id"], "probability_attack");
 				case "battle_finish":
 					var battleData = _battles[(string)message["battle_id"]];
-					return reward(session, episodeAction(battleData, (int)message["result"] == 1 ? "win" : "lose")?["rewards"] as JsonArray, events);
+					var finished = reward(session, episodeAction(battleData, (int)message["result"] == 1 ? "win" : "lose")?["rewards"] as JsonArray, events);
+					// A PvP building's battle ends with the building's state, which its end window waits for.
+					var target = (string)battleData["ident"];
+					if ((string)battleData["type"] == "pvp_building" && _data.player["pvp_buildings"]?["by_id"]?[target] != null)
+						finished["pvp_buildings"] = new JsonObject { ["by_id"] = new JsonObject { [target] = _data.player["pvp_buildings"]["by_id"][target].DeepClone() } };
+					return finished;
 				case "mission_start":
 					return missionStart((string)message["mission"], (string)message["episode"]);
 				case "mission_action":
@@ -241,7 +252,7 @@ namespace GameServer
 						.Select(x => (JsonNode)new JsonObject { ["id"] = (string)x["id"], ["l"] = (int)x["level"] }).ToArray());
 			}
 			battle["enemy"] = enemy ?? (_data.battles["enemies"][type] ?? _data.battles["enemies"]["default"]).DeepClone();
-			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["battle"] = battle.DeepClone() };
+			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["ident"] = (string)parameters?["ident"], ["battle"] = battle.DeepClone() };
 			return new JsonObject { ["battle"] = new JsonObject { [id] = battle } };
 		}
 

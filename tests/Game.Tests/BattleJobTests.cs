@@ -78,6 +78,21 @@ namespace Game.Tests
             _start.click(path);
         }
 
+        /// <summary>
+        /// Job 7, the PvP building variant: its window's fight runs a PvP building battle once the server confirms it,
+        /// and its end window waits for the building's state in battle_finish.
+        /// </summary>
+        [Fact]
+        public void pvpBuildingLabelRunsAPvPBuildingBattle()
+        {
+            tapLabel("pvp_fort_1");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/PVPBuildingWindow/_troopsList/_content/HeroPortrait_hero_jack") != null));
+            tap("GlobalCanvas/PVPBuildingWindow/_buttonFight");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
+            tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
+            fight(BattleType.PVPBuilding);
+        }
+
         private void tapLabel(string id)
         {
             var label = GameObject.Find("SceneObjectLabels/" + id).GetComponent<Label>();
