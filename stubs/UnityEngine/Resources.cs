@@ -248,6 +248,8 @@ namespace UnityEngine
         static Component addPart(GameObject go, Type type)
         {
             Component c = go.addComponent(type, false);
+            // A slider of a prefab always has its fill.
+            if (c is UI.Slider slider) slider.fillRect = child(go.transform, "Fill", typeof(GameObject)).transform as RectTransform;
             if (c is MonoBehaviour) fill(c, go.transform);
             return c;
         }

@@ -61,12 +61,31 @@ namespace Game.Tests
         [Fact]
         public void weeklyLabelRunsAWeeklyBattle()
         {
-            tapLabel("weekly");
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/WeeklyWindow/_enemies") != null));
-            tap("GlobalCanvas/WeeklyWindow/_attackButton");
+            variant("weekly", "WeeklyWindow/_enemies", "WeeklyWindow/_attackButton", "_startAutoBattleButton_Affordable", BattleType.Weekly);
+        }
+
+        /// <summary>
+        /// Job 7, the boss variant: the clan boss's label opens the boss window (its name holds a space, which the host's
+        /// click cannot type), whose fight runs a boss battle.
+        /// </summary>
+        [Fact]
+        public void bossLabelRunsABossBattle()
+        {
+            variant("clan_boss_kraken", "BossWindow (Boss)/_fightButton", "BossWindow (Boss)/_fightButton", "_startBattleButton_Affordable", BattleType.Boss);
+        }
+
+        /// <summary>
+        /// A variant's start: its label, its window (shown once shown is there), the window's fight, then the prepare
+        /// window's start button, and the battle of the type to its end.
+        /// </summary>
+        private void variant(string label, string shown, string fightButton, string startButton, BattleType type)
+        {
+            tapLabel(label);
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/" + shown) != null));
+            tap("GlobalCanvas/" + fightButton);
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
-            tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
-            fight(BattleType.Weekly);
+            tap("GlobalCanvas/BattlePrepareWindow/" + startButton);
+            fight(type);
         }
 
         /// <summary>
@@ -85,19 +104,15 @@ namespace Game.Tests
         [Fact]
         public void pvpBuildingLabelRunsAPvPBuildingBattle()
         {
-            tapLabel("pvp_fort_1");
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/PVPBuildingWindow/_troopsList/_content/HeroPortrait_hero_jack") != null));
-            tap("GlobalCanvas/PVPBuildingWindow/_buttonFight");
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
-            tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
-            fight(BattleType.PVPBuilding);
+            variant("pvp_fort_1", "PVPBuildingWindow/_troopsList/_content/HeroPortrait_hero_jack", "PVPBuildingWindow/_buttonFight",
+                "_startAutoBattleButton_Affordable", BattleType.PVPBuilding);
         }
 
         private void tapLabel(string id)
         {
             var label = GameObject.Find("SceneObjectLabels/" + id).GetComponent<Label>();
             Assert.True(_start.runUntil(() => label.isInScreenRange));
-            tap("SceneObjectLabels/" + id);
+            _start.click("SceneObjectLabels/" + id);
         }
 
         /// <summary>
