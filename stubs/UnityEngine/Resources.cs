@@ -139,11 +139,13 @@ namespace UnityEngine
             ["ProgressPanelEncounter"] = new[] { "Sphere", "ProgressTravel" }, ["BattlePrepareWindow/_weightButton"] = new[] { "TooltipAnchor" },
         };
         /// Values that a prefab sets and the code reads back: a label's text before the code writes it (parsed as a number),
-        /// a camera's offset from what it looks at ("x,y,z"; a blank zero offset puts the camera on its target):
-        /// "Behaviour/field" to the value.
+        /// a camera's offset from what it looks at ("x,y,z"; a blank zero offset puts the camera on its target), an
+        /// array's length where the code indexes it together with data of that length (the test battle's three heroes a
+        /// side): "Behaviour/field" to the value.
         static readonly Dictionary<string, string> PrefabValues = new Dictionary<string, string>
         {
             ["BattlePrepareWindow/_teamWeight"] = "0", ["CameraController/LocalOffset"] = "0,0,-20",
+            ["TestBattleScene/playerHeroes"] = "3", ["TestBattleScene/enemyHeroes"] = "3",
         };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
         /// on the object itself (a portrait's animator): "Behaviour/field".
@@ -297,8 +299,9 @@ namespace UnityEngine
                         if (ft.IsArray)
                         {
                             Type et = ft.GetElementType();
-                            Array a = Array.CreateInstance(et, BlankElements);
-                            for (int i = 0; i < BlankElements; i++) a.SetValue(keyed(blank(owner, f.Name + i, et, template), i), i);
+                            int length = PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string n) ? int.Parse(n) : BlankElements;
+                            Array a = Array.CreateInstance(et, length);
+                            for (int i = 0; i < length; i++) a.SetValue(keyed(blank(owner, f.Name + i, et, template), i), i);
                             value = a;
                         }
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))

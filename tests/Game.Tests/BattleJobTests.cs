@@ -129,3 +129,39 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    [Collection("engine loop")]
+    public class TestBattleSceneTests
+    {
+        /// <summary>
+        /// Job 7, the test battle scene: the bench scene's TestBattleStandalone opens the TestBattleScene screen once the
+        /// game runs; heroes picked in its lists fight on the battle screen, and the battle's end returns to the bench.
+        /// </summary>
+        [Fact]
+        public void benchSceneRunsATestBattleAndReturns()
+        {
+            using (var start = new GameStart())
+            {
+                Assert.True(start.runUntil(() => UnityEngine.GameObject.Find("SceneObjectLabels/enc_cove") != null));
+                UnityEngine.SceneManagement.SceneManager.LoadScene("TestBattleStandalone", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+                Assert.True(start.runUntil(() => UnityEngine.Object.FindObjectOfType<TestBattleScene>() != null));
+                start.runFrames(1);
+                var bench = UnityEngine.Object.FindObjectOfType<TestBattleScene>();
+                pick(bench.playerHeroes[0].heroesList, "hero_anne");
+                pick(bench.enemyHeroes[0].heroesList, "hero_diego");
+
+                start.click("TestBattleScene/fightButton");
+                Assert.True(start.runUntil(() => BattleController.instance != null));
+                Assert.Equal(BattleType.All, BattleController.instance.battleType);
+                Assert.True(start.runUntil(() => UnityEngine.Object.FindObjectOfType<GameGUI.BattleScreen>() == null && UnityEngine.Object.FindObjectOfType<TestBattleScene>() != null));
+            }
+        }
+
+        private static void pick(UnityEngine.UI.Dropdown list, string hero)
+        {
+            list.value = list.options.FindIndex(option => option.text == hero);
+        }
+    }
+}
