@@ -35,5 +35,6 @@ public static class SceneRoots
         ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera", "Transform ship_sloop/buff_hull #ShipCabin", "Transform ship_sloop/buff_cannons #ShipCabin" },
         ["BattleScreen"] = new[] { "BattleScreen", "HeroesHealthPanel", "GestureManagerView" },
         ["arena_beach"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },
+        ["arena_ship"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },
     };
 }

@@ -93,10 +93,21 @@ namespace GameServer
 				case "battle_preview":
 					return battlePreview((string)message["type"], (JsonObject)message["params"]);
 				case "battle_start":
+					// A PvP building's battle starts when the server confirms it afterwards, with a pushed battle_started.
+					if ((string)_battles[(string)message["battle_id"]]["type"] == "pvp_building")
+					{
+						var started = new JsonArray { userEvent(session, "battle_started", battle((string)message["battle_id"], "probability_attack")) };
+						System.Threading.Tasks.Task.Delay(500).ContinueWith(_ => session.push(started));
+					}
 					return battle((string)message["battle_id"], "probability_attack");
 				case "battle_finish":
 					var battleData = _battles[(string)message["battle_id"]];
-					return reward(session, episodeAction(battleData, (int)message["result"] == 1 ? "win" : "lose")?["rewards"] as JsonArray, events);
+					var finished = reward(session, episodeAction(battleData, (int)message["result"] == 1 ? "win" : "lose")?["rewards"] as JsonArray, events);
+					// A PvP building's battle ends with the building's state, which its end window waits for.
+					var target = (string)battleData["ident"];
+					if ((string)battleData["type"] == "pvp_building" && _data.player["pvp_buildings"]?["by_id"]?[target] != null)
+						finished["pvp_buildings"] = new JsonObject { ["by_id"] = new JsonObject { [target] = _data.player["pvp_buildings"]["by_id"][target].DeepClone() } };
+					return finished;
 				case "mission_start":
 					return missionStart((string)message["mission"], (string)message["episode"]);
 				case "mission_action":
@@ -254,7 +265,7 @@ namespace GameServer
 				parameters["enemy_id"] = rivalId;
 			}
 			battle["enemy"] = enemy ?? rivalTeam(parameters) ?? (_data.battles["enemies"][type] ?? _data.battles["enemies"]["default"]).DeepClone();
-			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["battle"] = battle.DeepClone() };
+			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["ident"] = (string)parameters?["ident"], ["battle"] = battle.DeepClone() };
 			return new JsonObject { ["battle"] = new JsonObject { [id] = battle } };
 		}
 
@@ -376,7 +387,23 @@ namespace GameServer
 					add(_data.player, kind == "exp" ? new[] { "exp" } : new[] { "wealth", kind }, (int)item[1], given, totals);
 			}
 			events.Add(userEvent(session, SyncEvent, totals));
+			var level = playerLevel((long?)_data.player["exp"] ?? 0);
+			if (level > ((int?)_data.player["level"] ?? 1))
+			{
+				_data.player["level"] = level;
+				events.Add(userEvent(session, "level_up", new JsonObject { ["level"] = level }));
+			}
 			return given;
+		}
+
+		/// <summary>The player's level for exp, by the thresholds of settings.json's user_exp (as the client reckons them).</summary>
+		private int playerLevel(long exp)
+		{
+			var settings = _data.dict("settings.json")["user_exp"];
+			Func<int, long> threshold = l => (long?)settings["override"]?[l.ToString()] ?? (long)settings["base"] * (l - 1) + (long)settings["step"] * (((long)Math.Pow(l, 3) - 7 * l) / 6 + 1);
+			var level = 1;
+			while (threshold(level + 1) <= exp) level++;
+			return level;
 		}
 
 		/// <summary>Adds value at path in the player; given gets the value, totals the new sum.</summary>

@@ -143,7 +143,7 @@ namespace UnityEngine
             ["HeroController"] = new[] { "spine_1" }, ["ShopItem/_descriptionContainer"] = new[] { "Back" },
             ["HeroCollectionWindow"] = new[] { "Divider" }, ["BattlePrepareWindow"] = new[] { "Divider" }, ["SitesWindow"] = new[] { "Divider" },
             ["TournamentInfoWindow"] = new[] { "Divider" }, ["ClanQuestWindow"] = new[] { "Divider" }, ["BossListWindow"] = new[] { "Divider" },
-            ["ProgressPanelEncounter"] = new[] { "Sphere", "ProgressTravel" },
+            ["ProgressPanelEncounter"] = new[] { "Sphere", "ProgressTravel" }, ["BattlePrepareWindow/_weightButton"] = new[] { "TooltipAnchor" },
         };
         /// Plain values a prefab's Inspector sets: the component under the field on the left ("Behaviour/field") holds, in
         /// its field named first, the value second (an enum's member names as Enum.Parse reads them).
@@ -152,6 +152,21 @@ namespace UnityEngine
             // The top bar's currency bar: each currency that GameGUI.Currency loads.
             ["StatsPanel/_currencyLayout"] = ("_type", "battle_points, autobattle_points, gold, premium, clan_points, tech_points"),
         };
+        /// Values that a prefab sets and the code reads back: a label's text before the code writes it (parsed as a number),
+        /// a camera's offset from what it looks at ("x,y,z"; a blank zero offset puts the camera on its target), an
+        /// array's length where the code indexes it together with data of that length (the test battle's three heroes a
+        /// side): "Behaviour/field" to the value.
+        static readonly Dictionary<string, string> PrefabValues = new Dictionary<string, string>
+        {
+            ["BattlePrepareWindow/_teamWeight"] = "0", ["CameraController/LocalOffset"] = "0,0,-20",
+            ["TestBattleScene/playerHeroes"] = "3", ["TestBattleScene/enemyHeroes"] = "3",
+        };
+        /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
+        /// on the object itself (a portrait's animator): "Behaviour/field".
+        static readonly HashSet<string> OwnFields = new HashSet<string> { "HeroPortrait/animator" };
+        /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
+        /// of their own: "Behaviour/field" sits under a blank child named field + "Holder".
+        static readonly HashSet<string> HeldFields = new HashSet<string> { "BattleScreen/tacticsPlaceholder" };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<(string, Type), Object[]> _sheets = new Dictionary<(string, Type), Object[]>();
@@ -267,8 +282,9 @@ namespace UnityEngine
         static Component addPart(GameObject go, Type type)
         {
             Component c = go.addComponent(type, false);
-            if (c is MonoBehaviour) fill(c, go.transform);
+            // A slider of a prefab always has its fill.
             if (c is UI.Slider slider) slider.fillRect = child(go.transform, "Fill", typeof(GameObject)).transform as RectTransform;
+            if (c is MonoBehaviour) fill(c, go.transform);
             return c;
         }
 
@@ -309,6 +325,11 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
+                        if (f.FieldType == typeof(Vector3) && PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string v))
+                        {
+                            float[] xyz = v.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                            f.SetValue(target, new Vector3(xyz[0], xyz[1], xyz[2]));
+                        }
                         // The engine overwrites a field's initial value; an empty list or array is filled like a null one.
                         object initial = f.GetValue(target);
                         if (f.IsInitOnly || !Cloner.serialized(f) || (initial != null && !(initial is ICollection c && c.Count == 0 && !(initial is IDictionary)))) continue;
@@ -318,8 +339,9 @@ namespace UnityEngine
                         if (ft.IsArray)
                         {
                             Type et = ft.GetElementType();
-                            Array a = Array.CreateInstance(et, BlankElements);
-                            for (int i = 0; i < BlankElements; i++) a.SetValue(keyed(blank(owner, f.Name + i, et, template), i), i);
+                            int length = PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string n) ? int.Parse(n) : BlankElements;
+                            Array a = Array.CreateInstance(et, length);
+                            for (int i = 0; i < length; i++) a.SetValue(keyed(blank(owner, f.Name + i, et, template), i), i);
                             value = a;
                         }
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
@@ -328,8 +350,11 @@ namespace UnityEngine
                             for (int i = 0; i < BlankElements; i++) list.Add(keyed(blank(owner, f.Name + i, ft.GetGenericArguments()[0], template), i));
                             value = list;
                         }
+                        else if (owner != null && OwnFields.Contains(t.Name + "/" + f.Name)) value = owner.gameObject.GetComponent(ft);
+                        else if (owner != null && HeldFields.Contains(t.Name + "/" + f.Name)) value = blank(child(owner, f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
                         else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
+                        if (value is UI.Text text && PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string shown)) text.text = shown;
                         addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
                         setValue(value as Component, type.Name + "/" + f.Name);
                     }

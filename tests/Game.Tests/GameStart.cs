@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
+using Xunit;
 using Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,0 +1,167 @@
+using System;
+using System.Linq;
+using Game.Battle;
+using Game.MapObjects.Labels;
+using Game.Mission;
+using Platform;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The program started once for the battle jobs, on the region screen of the player's mission.
+    /// </summary>
+    public sealed class BattleStart : IDisposable
+    {
+        public readonly GameStart start = new GameStart();
+
+        public BattleStart()
+        {
+            Assert.True(start.runUntil(() => GameObject.Find("SceneObjectLabels/enc_cove") != null));
+        }
+
+        public void Dispose()
+        {
+            start.Dispose();
+        }
+    }
+
+    [Collection("engine loop")]
+    public class BattleJobTests : IClassFixture<BattleStart>
+    {
+        private readonly GameStart _start;
+
+        public BattleJobTests(BattleStart fixture)
+        {
+            _start = fixture.start;
+        }
+
+        /// <summary>
+        /// Job 6: the encounter's label opens the preview with the enemies of the stand-in's answer; the prepare
+        /// window's team change goes out as set_team, and the battle runs on the battle screen to its end window.
+        /// </summary>
+        [Fact]
+        public void encounterLabelLeadsThroughPreviewAndPrepareToTheBattleEnd()
+        {
+            tapLabel("enc_cove");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_diego") != null));
+            tap("GlobalCanvas/EncounterWindow(Main)/fightButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
+
+            tap("GlobalCanvas/BattlePrepareWindow/_teamList/_content/HeroPortrait_hero_anne");
+            tap("GlobalCanvas/BattlePrepareWindow/_startBattleButton_Affordable");
+            fight(BattleType.MainEncounter);
+            Assert.Equal(new[] { "hero_jack" }, _start.data.player["heroes"]["team"].AsArray().Select(x => (string)x));
+        }
+
+        /// <summary>
+        /// Job 7, the weekly variant: its label opens the weekly window, whose attack runs a weekly battle.
+        /// </summary>
+        [Fact]
+        public void weeklyLabelRunsAWeeklyBattle()
+        {
+            variant("weekly", "WeeklyWindow/_enemies", "WeeklyWindow/_attackButton", "_startAutoBattleButton_Affordable", BattleType.Weekly);
+        }
+
+        /// <summary>
+        /// Job 7, the boss variant: the clan boss's label opens the boss window (its name holds a space, which the host's
+        /// click cannot type), whose fight runs a boss battle.
+        /// </summary>
+        [Fact]
+        public void bossLabelRunsABossBattle()
+        {
+            variant("clan_boss_kraken", "BossWindow (Boss)/_fightButton", "BossWindow (Boss)/_fightButton", "_startBattleButton_Affordable", BattleType.Boss);
+        }
+
+        /// <summary>
+        /// A variant's start: its label, its window (shown once shown is there), the window's fight, then the prepare
+        /// window's start button, and the battle of the type to its end.
+        /// </summary>
+        private void variant(string label, string shown, string fightButton, string startButton, BattleType type)
+        {
+            tapLabel(label);
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/" + shown) != null));
+            tap("GlobalCanvas/" + fightButton);
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
+            tap("GlobalCanvas/BattlePrepareWindow/" + startButton);
+            fight(type);
+        }
+
+        /// <summary>
+        /// A touch once the window has had a second to open.
+        /// </summary>
+        private void tap(string path)
+        {
+            _start.runFrames(1);
+            _start.click(path);
+        }
+
+        /// <summary>
+        /// Job 7, the PvP building variant: its window's fight runs a PvP building battle once the server confirms it,
+        /// and its end window waits for the building's state in battle_finish.
+        /// </summary>
+        [Fact]
+        public void pvpBuildingLabelRunsAPvPBuildingBattle()
+        {
+            variant("pvp_fort_1", "PVPBuildingWindow/_troopsList/_content/HeroPortrait_hero_jack", "PVPBuildingWindow/_buttonFight",
+                "_startAutoBattleButton_Affordable", BattleType.PVPBuilding);
+        }
+
+        private void tapLabel(string id)
+        {
+            var label = GameObject.Find("SceneObjectLabels/" + id).GetComponent<Label>();
+            Assert.True(_start.runUntil(() => label.isInScreenRange));
+            _start.click("SceneObjectLabels/" + id);
+        }
+
+        /// <summary>
+        /// Confirms a team short of three, then waits for the battle of the type and its end window, and closes that.
+        /// </summary>
+        private void fight(BattleType type)
+        {
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/SimpleWarningWindow/okButton") != null));
+            tap("GlobalCanvas/SimpleWarningWindow/okButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow") != null));
+            Assert.Equal(type, BattleController.instance.battleType);
+            tap("GlobalCanvas/BattleEndWindow/_closeButton");
+            Assert.True(_start.runUntil(() => SceneUtils.objectOfType<RegionPresenter>() != null && GameObject.Find("SceneObjectLabels/enc_cove") != null));
+        }
+    }
+}
+
+namespace Game.Tests
+{
+    [Collection("engine loop")]
+    public class TestBattleSceneTests
+    {
+        /// <summary>
+        /// Job 7, the test battle scene: the bench scene's TestBattleStandalone opens the TestBattleScene screen once the
+        /// game runs; heroes picked in its lists fight on the battle screen, and the battle's end returns to the bench.
+        /// </summary>
+        [Fact]
+        public void benchSceneRunsATestBattleAndReturns()
+        {
+            using (var start = new GameStart())
+            {
+                Assert.True(start.runUntil(() => UnityEngine.GameObject.Find("SceneObjectLabels/enc_cove") != null));
+                UnityEngine.SceneManagement.SceneManager.LoadScene("TestBattleStandalone", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+                Assert.True(start.runUntil(() => UnityEngine.Object.FindObjectOfType<TestBattleScene>() != null));
+                start.runFrames(1);
+                var bench = UnityEngine.Object.FindObjectOfType<TestBattleScene>();
+                pick(bench.playerHeroes[0].heroesList, "hero_anne");
+                pick(bench.enemyHeroes[0].heroesList, "hero_diego");
+
+                start.click("TestBattleScene/fightButton");
+                Assert.True(start.runUntil(() => BattleController.instance != null));
+                Assert.Equal(BattleType.All, BattleController.instance.battleType);
+                Assert.True(start.runUntil(() => UnityEngine.Object.FindObjectOfType<GameGUI.BattleScreen>() == null && UnityEngine.Object.FindObjectOfType<TestBattleScene>() != null));
+            }
+        }
+
+        private static void pick(UnityEngine.UI.Dropdown list, string hero)
+        {
+            list.value = list.options.FindIndex(option => option.text == hero);
+        }
+    }
+}
