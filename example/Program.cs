@@ -58,7 +58,8 @@ public static class Program
 
     private static void run(string line)
     {
-        string[] parts = line.Split(new[] { ' ' }, line.StartsWith("send ") ? 4 : 3, StringSplitOptions.RemoveEmptyEntries);
+        // A path may hold spaces (objects named "chunk ident") where nothing follows it: tree and click take the rest of the line.
+        string[] parts = line.Split(new[] { ' ' }, line.StartsWith("send ") ? 4 : line.StartsWith("tree ") || line.StartsWith("click ") ? 2 : 3, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length == 0) return;
         switch (parts[0])
         {

@@ -130,6 +130,12 @@ namespace GameServer
 					return section("heroes", "by_id", (string)message["id"]);
 				case "clan_create":
 					return clanCreate(session, args);
+				case "clan_donate_hero":
+					// The donated count joins the request's count and the donor's share, as the chat reads the request.
+					var request = (JsonObject)player["clan"]["requests"][(string)args["request_id"]]["data"];
+					request["count"] = (int)request["count"] + (int)args["count"];
+					keep(request, "info", session.userId, ((int?)request["info"]?[session.userId] ?? 0) + (int)args["count"]);
+					return section("clan", "requests", (string)args["request_id"]);
 				case "quest_claim_rewards":
 					var quest = _data.dict("quests.json")["objects"][(string)message["id"]];
 					return reward(session, quest?["rewards"]?.DeepClone() as JsonArray, events);
@@ -371,7 +377,8 @@ namespace GameServer
 	/// The chat server: pushes the rooms of data/server/chat_rooms.json as "meta" on sign-in, keeps
 	/// sent messages in memory (chunks of ChunkSize) and gives them as "new_message"; get_history
 	/// gives the asked chunk as "history"; create_private_room adds a private room and gives it as
-	/// "meta".
+	/// "meta", leave_private_room removes it ("-rooms"); a ban or unban of a room's member is kept in
+	/// the room's bans and given as "meta"; a reported message is marked and given as "change_message".
 	/// </summary>
 	public class ChatCommands : ICommands
 	{
@@ -392,6 +399,25 @@ namespace GameServer
 			lock (_data.sync)
 				rooms = _data.chatRooms.DeepClone();
 			session.push(new JsonArray(meta((JsonObject)rooms)));
+		}
+
+		/// <summary>
+		/// Keeps the rooms and messages of pushed events (another player's private message) in the rooms the
+		/// stand-in answers from, as the server that sent them would hold them.
+		/// </summary>
+		public void pushed(JsonArray events)
+		{
+			lock (_data.sync)
+				foreach (var e in events)
+				{
+					var rooms = (e["meta"]?["rooms"] ?? e["rooms"]) as JsonObject;
+					foreach (var room in rooms ?? new JsonObject())
+						if (_data.chatRooms[room.Key] == null)
+							_data.chatRooms[room.Key] = room.Value.DeepClone();
+						else if ((string)e["name"] == "new_message")
+							foreach (var m in room.Value["message"].AsArray())
+								_data.chatRooms[room.Key]["message"].AsArray().Add(m.DeepClone());
+				}
 		}
 
 		private static JsonObject meta(JsonObject rooms)
@@ -423,7 +449,33 @@ namespace GameServer
 				if (room["message"] == null)
 					room["message"] = new JsonArray();
 				var messages = (JsonArray)room["message"];
-				if (name == "send_message")
+				if (name == "leave_private_room")
+				{
+					_data.chatRooms.Remove(roomId);
+					events.Add(new JsonObject { ["name"] = "meta", ["meta"] = new JsonObject { ["-rooms"] = new JsonArray(roomId) } });
+				}
+				else if (name == "ban_user_on_chat" || name == "unban_user_on_chat")
+				{
+					// The player's bans of the room's other member, as the client reads them (bans keyed by user id).
+					var target = message["target_id"]?.ToString();
+					if (room["bans"] == null)
+						room["bans"] = new JsonObject();
+					var bans = (JsonObject)room["bans"];
+					if (name == "ban_user_on_chat")
+						bans[target] = new JsonObject { ["expired_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (long)message["duration"], ["reason"] = "" };
+					else
+						bans.Remove(target);
+					events.Add(meta(new JsonObject { [roomId] = name == "ban_user_on_chat" ? new JsonObject { ["bans"] = bans.DeepClone() } : new JsonObject { ["-bans"] = new JsonArray(target) } }));
+				}
+				else if (name == "report_chat_message")
+				{
+					// The reported message's new status, as the client reads it (change_message: parameters and req).
+					var req = new JsonObject { ["chunk"] = (int)message["chunk"], ["chunk_ident"] = (int)message["chunk_ident"], ["room_id"] = roomId };
+					foreach (var m in messages.Where(x => (int)x["chunk"] == (int)req["chunk"] && (int)x["chunk_ident"] == (int)req["chunk_ident"]))
+						m["status"] = "reported";
+					events.Add(new JsonObject { ["name"] = "change_message", ["parameters"] = new JsonObject { ["status"] = "reported" }, ["req"] = req });
+				}
+				else if (name == "send_message")
 				{
 					var chunk = (int?)room["last_history_chunk"] ?? 1;
 					var inChunk = messages.Count(x => (int)x["chunk"] == chunk);

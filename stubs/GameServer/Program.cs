@@ -22,7 +22,8 @@ namespace GameServer
 
 			var data = new DataStore(Path.Combine(AppContext.BaseDirectory, "data"));
 			var game = new Frontend(gamePort, new GameCommands(data));
-			var chat = new Frontend(chatPort, new ChatCommands(data));
+			var chatCommands = new ChatCommands(data);
+			var chat = new Frontend(chatPort, chatCommands);
 			game.start();
 			chat.start();
 			new Lobby(lobbyPort, gamePort, chatPort, data).start();
@@ -33,12 +34,12 @@ namespace GameServer
 			while ((line = Console.ReadLine()) != null)
 			{
 				if (line.StartsWith("push "))
-					push(line.Substring("push ".Length).Trim(), game, chat);
+					push(line.Substring("push ".Length).Trim(), game, chat, chatCommands);
 			}
 			Thread.Sleep(Timeout.Infinite);
 		}
 
-		private static void push(string file, Frontend game, Frontend chat)
+		private static void push(string file, Frontend game, Frontend chat, ChatCommands chatCommands)
 		{
 			var path = File.Exists(file) ? file : Path.Combine(AppContext.BaseDirectory, file);
 			try
@@ -46,6 +47,8 @@ namespace GameServer
 				var push = JsonNode.Parse(File.ReadAllText(path)).AsObject();
 				var target = (string)push["server"] == "chat" ? chat : game;
 				var events = (JsonArray)push["events"].DeepClone();
+				if (target == chat)
+					chatCommands.pushed((JsonArray)events.DeepClone());
 				Console.WriteLine(target.push(events) ? "pushed {0}" : "push {0}: no one signed in", file);
 			}
 			catch (Exception e)

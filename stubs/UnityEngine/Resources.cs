@@ -119,13 +119,15 @@ namespace UnityEngine
     ///   by an enum one for each of its values, and a sprite sheet (LoadAll) SheetAssets assets: the code
     ///   indexes them by small numbers and enums, and the stand-in cannot know the real counts (its own choice).
     /// - A field whose name says it holds a prefab or template (TemplateWords) gets a template outside the world, as a
-    ///   prefab asset is: only what the code instantiates from it runs. Other object fields get the owner's children,
-    ///   as a scene's or prefab's own children are.
+    ///   prefab asset is: only what the code instantiates from it runs; so does a field named in TemplateFields (the
+    ///   item a list view copies, whose name does not say so). Other object fields get the owner's children, as a
+    ///   scene's or prefab's own children are.
     internal static class Placeholders
     {
         const int BlankElements = 8;
         const int SheetAssets = 16;
         static readonly string[] TemplateWords = { "prefab", "template" };
+        static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
         /// GUI animation that the code adds itself, an image-effects camera.
         static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects" };
@@ -271,7 +273,7 @@ namespace UnityEngine
                         object initial = f.GetValue(target);
                         if (f.IsInitOnly || !Cloner.serialized(f) || (initial != null && !(initial is ICollection c && c.Count == 0 && !(initial is IDictionary)))) continue;
                         Type ft = f.FieldType;
-                        bool template = TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
+                        bool template = TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0) || TemplateFields.Contains(t.Name + "/" + f.Name);
                         object value;
                         if (ft.IsArray)
                         {
