@@ -128,6 +128,14 @@ namespace GameServer
 					var levels = (JsonArray)_data.dict("heroes/" + message["id"] + ".json")["levels"];
 					hero["l"] = Math.Min((int)hero["l"] + 1, levels.Count);
 					return section("heroes", "by_id", (string)message["id"]);
+				case "hero_enhance":
+					var enhanced = (JsonObject)player["heroes"]["by_id"][(string)message["id"]];
+					enhanced["enhancement"] = (int)enhanced["enhancement"] + 1;
+					return section("heroes", "by_id", (string)message["id"]);
+				case "hero_skip_time":
+				case "hero_skip_time_free":
+					// The hero as it recovers (checks.json).
+					return check("heroes", new JsonArray((string)message["id"]));
 				case "clan_create":
 					return clanCreate(session, args);
 				case "clan_donate_hero":

@@ -112,6 +112,7 @@ namespace UnityEngine
     ///   blank one on the object asked (part). Not for a second behaviour of a project kind the object already holds
     ///   (a view is one view), nor the NotParts, whose presence the code tests as a state. Objects that code makes
     ///   itself answer null, as in the engine; the stand-in's own look-ups use GameObject.find, which supplies nothing.
+    ///   A blank Canvas comes with its GraphicRaycaster, as a canvas whose buttons take touches holds one.
     /// - Transform.Find of a missing name or path gives a blank child (child); NamedChildren are there from the start.
     /// - Serialized fields are filled as deep as the types reach; a type already being filled on the current path is
     ///   left unfilled there, which ends cycles.
@@ -129,15 +130,17 @@ namespace UnityEngine
         static readonly string[] TemplateWords = { "prefab", "template" };
         static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
-        /// GUI animation that the code adds itself, an image-effects camera.
-        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects" };
+        /// GUI animation that the code adds itself, an image-effects camera, a portrait's experience bar that it adds once.
+        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects", "HeroPortraitExperience" };
         /// Children that the code finds by walking a prefab's children by name (SceneUtils.findChild), which Transform.Find
-        /// cannot answer: the object holding the behaviour named on the left (or its field, "Behaviour/field") holds them.
+        /// cannot answer: the object holding the behaviour named on the left (or its field, "Behaviour/field"), or the
+        /// prefab of that name, holds them.
         static readonly Dictionary<string, string[]> NamedChildren = new Dictionary<string, string[]>
         {
             ["HeroController"] = new[] { "spine_1" }, ["ShopItem/_descriptionContainer"] = new[] { "Back" },
             ["HeroCollectionWindow"] = new[] { "Divider" }, ["BattlePrepareWindow"] = new[] { "Divider" }, ["SitesWindow"] = new[] { "Divider" },
             ["TournamentInfoWindow"] = new[] { "Divider" }, ["ClanQuestWindow"] = new[] { "Divider" }, ["BossListWindow"] = new[] { "Divider" },
+            ["HeroPortraitUpgradeReplace"] = new[] { "GlowOverlay", "EnhanceStar", "UpgradeArrow" },
         };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
@@ -217,6 +220,7 @@ namespace UnityEngine
             Type own = behaviourNamed(name);
             if (own != null) addPart(go, own);
             if (wanted != null) go.GetComponent(wanted);
+            addNamed(go.transform, name);
             return go;
         }
 
@@ -229,6 +233,7 @@ namespace UnityEngine
                 for (Type t = type.BaseType; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                     if (t.IsInstanceOfType(c)) return null;
             Component added = addPart(go, type);
+            if (added is Canvas && go.GetComponents<UI.GraphicRaycaster>().Length == 0) addPart(go, typeof(UI.GraphicRaycaster));
             if (added is MonoBehaviour mb && go.live) mb.wake();
             return added;
         }
