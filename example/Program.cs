@@ -106,8 +106,24 @@ public static class Program
 
     private static GameObject find(string path)
     {
-        var go = GameObject.Find(path);
+        var go = path.Contains('#') ? indexed(path) : GameObject.Find(path);
         if (go == null) Console.WriteLine("not found: {0}", path);
+        return go;
+    }
+
+    /// <summary>
+    /// The object at a path whose segment "name#N" is the N-th (from 0) active child of that name, where clones share one.
+    /// </summary>
+    private static GameObject indexed(string path)
+    {
+        var segments = path.Split('/');
+        var go = GameObject.Find(segments[0]);
+        foreach (var segment in segments.Skip(1))
+        {
+            var named = segment.Split('#');
+            go = go?.transform.Cast<Transform>().Where(t => t.name == named[0] && t.gameObject.activeInHierarchy)
+                .ElementAtOrDefault(named.Length > 1 ? int.Parse(named[1]) : 0)?.gameObject;
+        }
         return go;
     }
 

@@ -136,6 +136,14 @@ namespace GameServer
 				case "hero_skip_time_free":
 					// The hero as it recovers (checks.json).
 					return check("heroes", new JsonArray((string)message["id"]));
+				case "user_change_name":
+					player["nickname"] = (string)message["value"];
+					return merge(profile(session, "name", message["value"]), new JsonObject { ["nickname"] = (string)message["value"] });
+				case "user_change_avatar":
+					return profile(session, "avatar", message["avatar"]);
+				case "user_change_profile":
+					profile(session, "locked", (string)args["locked"] == "lock");
+					return profile(session, "search_locked", (string)args["search_locked"] == "lock");
 				case "clan_create":
 					return clanCreate(session, args);
 				case "clan_donate_hero":
@@ -150,6 +158,13 @@ namespace GameServer
 				default:
 					return new JsonObject();
 			}
+		}
+
+		/// <summary>Keeps the field of the player's own game_profile and gives that profile as the diff.</summary>
+		private JsonObject profile(Session session, string field, JsonNode value)
+		{
+			_data.player["game_profile"][session.userId][field] = value?.DeepClone();
+			return section("game_profile", session.userId);
 		}
 
 		/// <summary>The player's state at the path, as a diff of the same path.</summary>
