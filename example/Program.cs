@@ -141,20 +141,7 @@ public static class Program
     private static bool click(GameObject go)
     {
         if (go == null) return false;
-        // A touch: the press is seen in Input for one frame, then the finger lifts and the click lands.
-        EngineLoop.PressMouse(0);
-        // The finger is on the object's place while it presses (its rect's centre), as Input.touches shows it.
-        var rect = go.transform as RectTransform;
-        var corners = new Vector3[4];
-        rect?.GetWorldCorners(corners);
-        var d = new PointerEventData(EventSystem.current) { position = (corners[0] + corners[2]) / 2 };
-        EngineLoop.SetTouches(new Touch { position = d.position });
-        d.pointerPress = ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerDownHandler);
-        frame();
-        EngineLoop.SetTouches();
-        EngineLoop.ReleaseMouse(0);
-        ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerUpHandler);
-        ExecuteEvents.ExecuteHierarchy(go, d, ExecuteEvents.pointerClickHandler);
+        HostTouch.click(go, frame);
         return true;
     }
 

@@ -71,6 +71,21 @@ namespace Game.Tests
             while (DateTime.Now < until) frame();
         }
 
+        /// <summary>
+        /// A touch on the object (or the active object at path), as the host's click gives it; false when there is none.
+        /// </summary>
+        public bool click(string path)
+        {
+            return click(GameObject.Find(path));
+        }
+
+        public bool click(GameObject go)
+        {
+            if (go == null) return false;
+            HostTouch.click(go, frame);
+            return true;
+        }
+
         public void Dispose()
         {
             Application.Quit();

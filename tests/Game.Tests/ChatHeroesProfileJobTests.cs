@@ -1,0 +1,179 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Game;
+using GameGUI;
+using GameGUI.Windows.Chat;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The program started once for the chat, heroes and profile jobs, on the region screen of the player's mission.
+    /// </summary>
+    public sealed class RegionStart : IDisposable
+    {
+        public readonly GameStart start = new GameStart();
+
+        public RegionStart()
+        {
+            Assert.True(start.runUntil(() => GameObject.Find("RegionPresenter/_chatBtn/_chatBtn") != null
+                && TheGame.ioc.getClass<Game.Chat.IChatModel>().isAnyRooms()));
+            start.runFrames(0.5f);
+        }
+
+        public void Dispose()
+        {
+            start.Dispose();
+        }
+    }
+
+    [Collection("engine loop")]
+    public class ChatHeroesProfileJobTests : IClassFixture<RegionStart>
+    {
+        const string Chat = "GlobalCanvas/ChatWindow/";
+        const string Menu = "GlobalCanvas/HeroCollectionWindow/portraitContextMenu/";
+
+        readonly GameStart _start;
+
+        public ChatHeroesProfileJobTests(RegionStart region)
+        {
+            _start = region.start;
+        }
+
+        /// <summary>
+        /// The chat button opens the chat; the clan room (its toggle's Inspector handler, as the host's send calls it)
+        /// loads its history, and the text typed on the keyboard goes to the chat server.
+        /// </summary>
+        [Fact]
+        public void chatButtonOpensClanRoomAndSendsTypedMessage()
+        {
+            openClanRoom();
+            touch(Chat + "_writeMessageBtn");
+            GameObject.Find("GlobalCanvas/CustomKeyboard/testNativeEdit").GetComponent<InputField>().text = "Ahoy mates";
+            touch("GlobalCanvas/CustomKeyboard/_sendMessageBtn");
+
+            Assert.True(_start.runUntil(() => roomMessages("clan_501").Any(m => (string)m["message"] == "Ahoy mates" && (long)m["user_id"] == 1001)));
+            close(Chat + "_closeButton");
+        }
+
+        /// <summary>
+        /// A donation to a clan mate's hero request gives what the request still lacks, up to the donor's cards of
+        /// the hero (goal 100, count 20, own hero_diego cards 40: 40).
+        /// </summary>
+        [Fact]
+        public void donationGivesWhatTheRequestLacksUpToOwnCards()
+        {
+            openClanRoom();
+            touch(Chat + "_chatView/_scrollRect/_content/1 1/_donateBtn");
+
+            Assert.True(_start.runUntil(() => (int?)_start.data.player["clan"]["requests"]["req_1"]["data"]["info"]["1001"] == 40));
+            close(Chat + "_closeButton");
+        }
+
+        /// <summary>
+        /// A pushed private message shows its popup; a tap opens the chat on the private room with the sender.
+        /// </summary>
+        [Fact]
+        public void privateMessagePopupOpensPrivateRoom()
+        {
+            var push = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data/push/private_message.json")));
+            Assert.True(_start.chat.push((JsonArray)push["events"].DeepClone()));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/notificationQueue/NotificationQueueItem") != null));
+            touch("GlobalCanvas/notificationQueue/NotificationQueueItem");
+
+            Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_roomsGO/private_1001_1002")?.GetComponent<ChatToggle>().isOn == true));
+            close(Chat + "_closeButton");
+        }
+
+        /// <summary>
+        /// The heroes start opens the collection; the upgrade in a portrait's menu, paid, sends hero_upgrade and the
+        /// answer's level is applied.
+        /// </summary>
+        [Fact]
+        public void heroesStartUpgradesHeroFromCollection()
+        {
+            touch("RegionScreen/_heroesButton");
+            const string portrait = "GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_jack_upgradable";
+            touch(portrait);
+            touch(Menu + "_upgradeButton");
+            touch(Menu + "_subPanelOkButton_Affordable");
+
+            Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_jack"].l == 3));
+            close("GlobalCanvas/HeroCollectionWindow/_closeButton");
+        }
+
+        /// <summary>
+        /// The top bar's profile button shows the player's own profile; on the global map the back button opens the
+        /// settings, and their apply sends the changed profile visibility.
+        /// </summary>
+        [Fact]
+        public void profileButtonShowsOwnProfileAndSettingsApplyVisibility()
+        {
+            touch("GlobalCanvas/statsPanel/_profileButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/ProfileWindow/_profileName")?.GetComponent<Text>().text == "Captain"));
+            close("GlobalCanvas/ProfileWindow/_closeButton");
+
+            var guiManager = TheGame.ioc.getClass<IGUIManager>();
+            touch("GlobalCanvas/statsPanel/backButton");
+            Assert.True(_start.runUntil(() => guiManager.currentScreen.name == "GlobalMapScreen"));
+            _start.runFrames(0.5f);
+            touch("GlobalCanvas/statsPanel/backButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/SettingsWindow") != null));
+            var visibility = GameObject.Find("GlobalCanvas/SettingsWindow/_content").transform.Cast<Transform>()
+                .First(t => t.Find("_title").GetComponent<Text>().text.EndsWith("/profile_visibility"));
+            touch(visibility.Find("_nextButton").gameObject);
+            touch("GlobalCanvas/SettingsWindow/_applyButton");
+
+            Assert.True(_start.runUntil(() => (bool?)_start.data.player["game_profile"]["1001"]["locked"] == true));
+            // Back to the region screen for the other jobs.
+            guiManager.openScreen("sc_region_1", string.Empty, false);
+            Assert.True(_start.runUntil(() => GameObject.Find("RegionPresenter/_chatBtn/_chatBtn") != null));
+            _start.runFrames(0.5f);
+        }
+
+        void openClanRoom()
+        {
+            touch("RegionPresenter/_chatBtn/_chatBtn");
+            Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_roomsGO/clan_501") != null));
+            // The user touches the clan tab unless it is the one open; the toggle's Inspector handler follows.
+            var toggle = GameObject.Find(Chat + "_roomsGO/clan_501").GetComponent<ChatToggle>();
+            if (!toggle.isOn) touch(toggle.gameObject);
+            toggle.changeToggle();
+            Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_chatView/_scrollRect/_content/1 0") != null));
+        }
+
+        /// <summary>
+        /// A touch on the object at path once it is there and its safe time after showing (buttons and windows take no
+        /// touch in their first half second) has passed.
+        /// </summary>
+        void touch(string path)
+        {
+            Assert.True(_start.runUntil(() => GameObject.Find(path) != null));
+            _start.runFrames(0.6f);
+            Assert.True(_start.click(path));
+        }
+
+        void touch(GameObject go)
+        {
+            _start.runFrames(0.6f);
+            Assert.True(_start.click(go));
+        }
+
+        JsonArray roomMessages(string roomId)
+        {
+            lock (_start.data.sync)
+                return (JsonArray)_start.data.chatRooms[roomId]["message"].DeepClone();
+        }
+
+        void close(string closeButton)
+        {
+            var window = GameObject.Find(closeButton).transform.parent.gameObject;
+            touch(closeButton);
+            Assert.True(_start.runUntil(() => !window || !window.activeInHierarchy));
+        }
+    }
+}
