@@ -3,7 +3,7 @@
 // no game rules: game_start gives data/server/player.json, a read answers from data/server and the
 // dictionaries, a plain write (storage_set, set_team, flag_set) is kept in memory; any other
 // command gets an empty diff. A reward that the data names (an episode's action rewards, a direct
-// message's, a quest's, a PvP building's pending rewards, a clan store item) is given as its own values in the
+// message's, a quest's, a hero task's, a PvP building's pending rewards, a clan store item) is given as its own values in the
 // command's event, then the player's new totals in a "sync" event.
 using System;
 using System.Collections.Generic;
@@ -128,6 +128,8 @@ namespace GameServer
 					var levels = (JsonArray)_data.dict("heroes/" + message["id"] + ".json")["levels"];
 					hero["l"] = Math.Min((int)hero["l"] + 1, levels.Count);
 					return section("heroes", "by_id", (string)message["id"]);
+				case "hero_task_claim_rewards":
+					return reward(session, player["hero_tasks"]["active"][(string)message["task_id"]]?["base_rewards"]?.DeepClone() as JsonArray, events);
 				case "hero_enhance":
 					var enhanced = (JsonObject)player["heroes"]["by_id"][(string)message["id"]];
 					enhanced["enhancement"] = (int)enhanced["enhancement"] + 1;
