@@ -57,7 +57,8 @@ public static class Program
 
     private static void run(string line)
     {
-        string[] parts = line.Split(new[] { ' ' }, line.StartsWith("send ") ? 4 : 3, StringSplitOptions.RemoveEmptyEntries);
+        // A path may hold spaces (objects named "chunk ident") where nothing follows it: tree and click take the rest of the line.
+        string[] parts = line.Split(new[] { ' ' }, line.StartsWith("send ") ? 4 : line.StartsWith("tree ") || line.StartsWith("click ") ? 2 : 3, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length == 0) return;
         switch (parts[0])
         {
@@ -104,8 +105,24 @@ public static class Program
 
     private static GameObject find(string path)
     {
-        var go = GameObject.Find(path);
+        var go = path.Contains('#') ? indexed(path) : GameObject.Find(path);
         if (go == null) Console.WriteLine("not found: {0}", path);
+        return go;
+    }
+
+    /// <summary>
+    /// The object at a path whose segment "name#N" is the N-th (from 0) active child of that name, where clones share one.
+    /// </summary>
+    private static GameObject indexed(string path)
+    {
+        var segments = path.Split('/');
+        var go = GameObject.Find(segments[0]);
+        foreach (var segment in segments.Skip(1))
+        {
+            var named = segment.Split('#');
+            go = go?.transform.Cast<Transform>().Where(t => t.name == named[0] && t.gameObject.activeInHierarchy)
+                .ElementAtOrDefault(named.Length > 1 ? int.Parse(named[1]) : 0)?.gameObject;
+        }
         return go;
     }
 

@@ -220,14 +220,19 @@ namespace UnityEngine
         public static void ReleaseKey(KeyCode key) { Input._keysHeld.Remove(key); }
         public static void SetTouches(params Touch[] touches) { Input._touches = touches ?? new Touch[0]; }
 
-        /// A touch on the object: the press is seen in Input for one frame (which frame runs), then the finger lifts and
+        /// A touch on the object: the press (and the finger at the centre of the object's rect) is seen in Input for one frame
+        /// (which frame runs), then the finger lifts and
         /// the click lands, as pointer events to the object's handlers and its parents'.
         public static void Touch(GameObject go, Action frame)
         {
             PressMouse(0);
-            var touch = new EventSystems.PointerEventData(EventSystems.EventSystem.current);
+            var corners = new Vector3[4];
+            (go.transform as RectTransform)?.GetWorldCorners(corners);
+            var touch = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = (corners[0] + corners[2]) / 2 };
+            SetTouches(new Touch { position = touch.position });
             touch.pointerPress = EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerDownHandler);
             frame();
+            SetTouches();
             ReleaseMouse(0);
             EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerUpHandler);
             EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerClickHandler);

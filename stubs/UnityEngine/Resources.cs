@@ -116,6 +116,7 @@ namespace UnityEngine
     ///   table says its object, and what is under it, holds none of ("!Type", e.g. map objects that are no ships).
     ///   Objects that code makes
     ///   itself answer null, as in the engine; the stand-in's own look-ups use GameObject.find, which supplies nothing.
+    ///   A blank Canvas comes with its GraphicRaycaster, as a canvas whose buttons take touches holds one.
     /// - Transform.Find of a missing name or path gives a blank child (child); NamedChildren are there from the start.
     /// - A plain field that the code reads and never sets holds what the prefab's Inspector gives it where InspectorValues
     ///   says so; other plain fields keep their defaults.
@@ -126,24 +127,28 @@ namespace UnityEngine
     ///   by an enum one for each of its values, and a sprite sheet (LoadAll) SheetAssets assets: the code
     ///   indexes them by small numbers and enums, and the stand-in cannot know the real counts (its own choice).
     /// - A field whose name says it holds a prefab or template (TemplateWords) gets a template outside the world, as a
-    ///   prefab asset is: only what the code instantiates from it runs. Other object fields get the owner's children,
-    ///   as a scene's or prefab's own children are.
+    ///   prefab asset is: only what the code instantiates from it runs; so does a field named in TemplateFields (the
+    ///   item a list view copies, whose name does not say so). Other object fields get the owner's children, as a
+    ///   scene's or prefab's own children are.
     internal static class Placeholders
     {
         const int BlankElements = 8;
         const int SheetAssets = 16;
         static readonly string[] TemplateWords = { "prefab", "template" };
+        static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
-        /// GUI animation that the code adds itself, an image-effects camera.
-        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects" };
+        /// GUI animation that the code adds itself, an image-effects camera, a portrait's experience bar that it adds once.
+        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects", "HeroPortraitExperience" };
         /// Children that the code finds by walking a prefab's children by name (SceneUtils.findChild), which Transform.Find
-        /// cannot answer: the object holding the behaviour named on the left (or its field, "Behaviour/field") holds them.
+        /// cannot answer: the object holding the behaviour named on the left (or its field, "Behaviour/field"), or the
+        /// prefab of that name, holds them.
         static readonly Dictionary<string, string[]> NamedChildren = new Dictionary<string, string[]>
         {
             ["HeroController"] = new[] { "spine_1" }, ["ShopItem/_descriptionContainer"] = new[] { "Back" },
             ["HeroCollectionWindow"] = new[] { "Divider" }, ["BattlePrepareWindow"] = new[] { "Divider" }, ["SitesWindow"] = new[] { "Divider" },
             ["TournamentInfoWindow"] = new[] { "Divider" }, ["ClanQuestWindow"] = new[] { "Divider" }, ["BossListWindow"] = new[] { "Divider" },
             ["ProgressPanelEncounter"] = new[] { "Sphere", "ProgressTravel" }, ["BattlePrepareWindow/_weightButton"] = new[] { "TooltipAnchor" },
+            ["HeroPortraitUpgradeReplace"] = new[] { "GlowOverlay", "EnhanceStar", "UpgradeArrow" },
         };
         /// Plain values a prefab's Inspector sets: the component under the field on the left ("Behaviour/field") holds, in
         /// its field named first, the value second (an enum's member names as Enum.Parse reads them).
@@ -256,6 +261,7 @@ namespace UnityEngine
             Type own = behaviourNamed(name);
             if (own != null) addPart(go, own);
             if (wanted != null) go.GetComponent(wanted);
+            addNamed(go.transform, name);
             return go;
         }
 
@@ -268,6 +274,7 @@ namespace UnityEngine
                 for (Type t = type.BaseType; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                     if (t.IsInstanceOfType(c)) return null;
             Component added = addPart(go, type);
+            if (added is Canvas && go.GetComponents<UI.GraphicRaycaster>().Length == 0) addPart(go, typeof(UI.GraphicRaycaster));
             if (added is MonoBehaviour mb && go.live) mb.wake();
             return added;
         }
@@ -334,7 +341,7 @@ namespace UnityEngine
                         object initial = f.GetValue(target);
                         if (f.IsInitOnly || !Cloner.serialized(f) || (initial != null && !(initial is ICollection c && c.Count == 0 && !(initial is IDictionary)))) continue;
                         Type ft = f.FieldType;
-                        bool template = TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
+                        bool template = TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0) || TemplateFields.Contains(t.Name + "/" + f.Name);
                         object value;
                         if (ft.IsArray)
                         {

@@ -25,6 +25,7 @@ namespace Game.Tests
 
         public readonly GameServer.DataStore data;
         public readonly GameServer.Frontend game, chat;
+        public readonly GameServer.ChatCommands chatCommands;
         public readonly GameServer.Lobby lobby;
 
         public GameStart()
@@ -32,7 +33,8 @@ namespace Game.Tests
             int lobbyPort = freePort(), gamePort = freePort(), chatPort = freePort();
             data = new GameServer.DataStore(Path.Combine(AppContext.BaseDirectory, "data"));
             game = new GameServer.Frontend(gamePort, new GameServer.GameCommands(data));
-            chat = new GameServer.Frontend(chatPort, new GameServer.ChatCommands(data));
+            chatCommands = new GameServer.ChatCommands(data);
+            chat = new GameServer.Frontend(chatPort, chatCommands);
             lobby = new GameServer.Lobby(lobbyPort, gamePort, chatPort, data);
             game.start();
             chat.start();
@@ -75,7 +77,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A touch on the active object at the path, as the host's click: pressed for one frame, then released.
+        /// A touch on the object (or the active object at path), as the host's click gives it; false when there is none.
         /// </summary>
         public bool click(string path)
         {
@@ -95,7 +97,7 @@ namespace Game.Tests
         /// </summary>
         public bool push(string file)
         {
-            return GameServer.Program.push(file, game, chat);
+            return GameServer.Program.push(file, game, chat, chatCommands);
         }
 
         public void Dispose()
