@@ -51,7 +51,7 @@ namespace GameServer
 			switch (name)
 			{
 				case "game_start":
-					return (JsonObject)player.DeepClone();
+					return withUsers((JsonObject)player.DeepClone(), player["clan"]?["members"]);
 				case "storage_set":
 					return keep(player, "storage", (string)message["key"], message["value"]);
 				case "flag_set":
@@ -67,7 +67,9 @@ namespace GameServer
 						["clans_info"] = pick(_data.clans, clanIds)
 					};
 				case "clan_get_profile":
-					return new JsonObject { ["clan_profile"] = pick(_data.clans, new[] { (string)(args?["clan_id"] ?? message["clan_id"]) }) };
+					var profileId = (string)(args?["clan_id"] ?? message["clan_id"]);
+					var profile = pick(_data.clans, new[] { profileId });
+					return withUsers(new JsonObject { ["clan_profile"] = profile }, profile[profileId]?["members"]);
 				case "clan_get_candidates":
 					var candidates = ((JsonArray)_data.players["candidates"]).Select(x => x.ToString()).ToArray();
 					return new JsonObject {
@@ -148,6 +150,14 @@ namespace GameServer
 			for (int i = path.Length - 1; i >= 0; i--)
 				diff = new JsonObject { [path[i]] = diff };
 			return (JsonObject)diff;
+		}
+
+		/// <summary>The diff with users_info (players.json) of the members' ids, as the client lists members from it.</summary>
+		private JsonObject withUsers(JsonObject diff, JsonNode members)
+		{
+			if (members is JsonObject byId)
+				diff["users_info"] = pick((JsonObject)_data.players["users_info"], byId.Select(x => x.Key).ToArray());
+			return diff;
 		}
 
 		private static JsonObject merge(JsonObject diff, JsonObject more)

@@ -117,15 +117,21 @@ namespace UnityEngine
     ///   left unfilled there, which ends cycles.
     /// - A blank array or list (null or left empty by its initializer) holds BlankElements elements, settings objects keyed
     ///   by an enum one for each of its values, and a sprite sheet (LoadAll) SheetAssets assets: the code
-    ///   indexes them by small numbers and enums, and the stand-in cannot know the real counts (its own choice).
+    ///   indexes them by small numbers and enums, and the stand-in cannot know the real counts (its own choice). The lists
+    ///   of OwnLists, which the code fills itself with what it makes, stay as the prefab saves them: empty.
     /// - A field whose name says it holds a prefab or template (TemplateWords) gets a template outside the world, as a
     ///   prefab asset is: only what the code instantiates from it runs. Other object fields get the owner's children,
-    ///   as a scene's or prefab's own children are.
+    ///   as a scene's or prefab's own children are; so do the prefab fields of OwnTemplates, which the code copies
+    ///   beside the template itself (GUIUtils.dupe), as a prefab's own hidden child is.
     internal static class Placeholders
     {
         const int BlankElements = 8;
         const int SheetAssets = 16;
         static readonly string[] TemplateWords = { "prefab", "template" };
+        /// Prefab fields ("Behaviour/field") that hold a child of the owner which the code hides and copies beside itself.
+        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab" };
+        /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
+        static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
         /// GUI animation that the code adds itself, an image-effects camera.
         static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects" };
@@ -270,8 +276,9 @@ namespace UnityEngine
                         // The engine overwrites a field's initial value; an empty list or array is filled like a null one.
                         object initial = f.GetValue(target);
                         if (f.IsInitOnly || !Cloner.serialized(f) || (initial != null && !(initial is ICollection c && c.Count == 0 && !(initial is IDictionary)))) continue;
+                        if (initial != null && OwnLists.Contains(t.Name + "/" + f.Name)) continue;
                         Type ft = f.FieldType;
-                        bool template = TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
+                        bool template = TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0) && !OwnTemplates.Contains(t.Name + "/" + f.Name);
                         object value;
                         if (ft.IsArray)
                         {
