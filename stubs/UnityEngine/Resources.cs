@@ -121,15 +121,18 @@ namespace UnityEngine
     ///   of OwnLists, which the code fills itself with what it makes, stay as the prefab saves them: empty.
     /// - A field whose name says it holds a prefab or template (TemplateWords) gets a template outside the world, as a
     ///   prefab asset is: only what the code instantiates from it runs. Other object fields get the owner's children,
-    ///   as a scene's or prefab's own children are; so do the prefab fields of OwnTemplates, which the code copies
-    ///   beside the template itself (GUIUtils.dupe), as a prefab's own hidden child is.
+    ///   as a scene's or prefab's own children are; so do the prefab fields of OwnTemplates, the owner's own children
+    ///   that the code copies beside themselves (GUIUtils.dupe) or uses in place. The fields of OwnPanels, whose parent the
+    ///   code shows or hides, get their child inside a blank panel of their own (named field + "Panel").
     internal static class Placeholders
     {
         const int BlankElements = 8;
         const int SheetAssets = 16;
         static readonly string[] TemplateWords = { "prefab", "template" };
-        /// Prefab fields ("Behaviour/field") that hold a child of the owner which the code hides and copies beside itself.
-        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab" };
+        /// Prefab fields ("Behaviour/field") that hold a child of the owner: one the code copies beside itself, or uses in place.
+        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab" };
+        /// Fields ("Behaviour/field") whose object sits in a panel of its own, which the code shows and hides.
+        static readonly HashSet<string> OwnPanels = new HashSet<string> { "ClanWindow/_clanSettingsBtn" };
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
@@ -293,7 +296,7 @@ namespace UnityEngine
                             for (int i = 0; i < BlankElements; i++) list.Add(keyed(blank(owner, f.Name + i, ft.GetGenericArguments()[0], template), i));
                             value = list;
                         }
-                        else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
+                        else value = ft.IsValueType ? null : blank(OwnPanels.Contains(t.Name + "/" + f.Name) ? child(owner, f.Name + "Panel", typeof(GameObject)).transform : owner, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
                         addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
                     }
