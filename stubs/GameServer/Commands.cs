@@ -132,6 +132,10 @@ namespace GameServer
 					return section("heroes", "by_id", (string)message["id"]);
 				case "clan_create":
 					return clanCreate(session, args);
+				case "clan_edit_settings":
+					foreach (var field in args)
+						player["clan"]["info"][field.Key] = field.Value?.DeepClone();
+					return section("clan", "info");
 				case "quest_claim_rewards":
 					var quest = _data.dict("quests.json")["objects"][(string)message["id"]];
 					return reward(session, quest?["rewards"]?.DeepClone() as JsonArray, events);
