@@ -1,0 +1,278 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+using Game;
+using GameGUI.Windows.Clan;
+using GameGUI.Windows.Clan.Ladder;
+using Core;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The program started once for the clan jobs, the player in the clan of player.json: the commands the
+    /// client sends are read from its log ("OUT: ... PAS JSN"), as a user of the host reads them.
+    /// </summary>
+    public sealed class ClanStart : IDisposable
+    {
+        public readonly GameStart start = new GameStart();
+        readonly StringBuilder _log = new StringBuilder();
+        readonly TextWriter _console = Console.Out;
+
+        /// <summary>
+        /// change edits the player's data before the start (e.g. the player without a clan); the start's own
+        /// popups (a direct message, an offer) are left out, as they wait for a touch that other jobs own.
+        /// </summary>
+        public ClanStart(Action<JsonObject> change)
+        {
+            start.data.player.Remove("direct_messages");
+            start.data.player.Remove("offers");
+            change?.Invoke(start.data.player);
+            Console.SetOut(new Tee(_console, _log));
+            Assert.True(start.runUntil(() => GameObject.Find("RegionScreen/_clanButton") != null && TheGame.ioc.getClass<IPlayerState>().state.clan != null));
+            start.runFrames(1);
+        }
+
+        /// <summary>The host's touch on the object at path.</summary>
+        public void click(string path)
+        {
+            var go = GameObject.Find(path);
+            Assert.True(go != null, "not found: " + path);
+            var touch = new PointerEventData(EventSystem.current);
+            EngineLoop.PressMouse(0);
+            touch.pointerPress = ExecuteEvents.ExecuteHierarchy(go, touch, ExecuteEvents.pointerDownHandler);
+            start.runFrames(GameStart.FrameSeconds);
+            EngineLoop.ReleaseMouse(0);
+            ExecuteEvents.ExecuteHierarchy(go, touch, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(go, touch, ExecuteEvents.pointerClickHandler);
+            // A window takes no closing touch in its first half second.
+            start.runFrames(0.7f);
+        }
+
+        /// <summary>A touch on a row, then on the item of the menu it opens.</summary>
+        public void menu(string row, string item)
+        {
+            click(row);
+            click(item + "/btn");
+        }
+
+        /// <summary>The events of the stand-in's push file, pushed as its "push FILE" does.</summary>
+        public void push(string file)
+        {
+            start.game.push((JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "push", file)))["events"].DeepClone());
+        }
+
+        public void type(string path, string text)
+        {
+            click(path);
+            var field = GameObject.Find(path).GetComponent<InputField>();
+            field.text = text;
+            field.DeactivateInputField();
+        }
+
+        /// <summary>
+        /// The first command of that name (with that text in it, if given) sent since the last one found, with its
+        /// arguments; null after a few seconds.
+        /// </summary>
+        public JsonObject sent(string name, string with = "")
+        {
+            JsonObject found = null;
+            start.runUntil(() => (found = take(name, with)) != null, 5);
+            return found;
+        }
+
+        JsonObject take(string name, string with)
+        {
+            lock (_log)
+            {
+                var lines = _log.ToString().Split('\n');
+                var line = lines.FirstOrDefault(x => x.Contains("PAS JSN ") && x.Contains("\"name\":\"" + name + "\"") && x.Contains(with));
+                if (line == null) return null;
+                _log.Clear().Append(string.Join("\n", lines.SkipWhile(x => x != line).Skip(1)));
+                return JsonNode.Parse(line.Substring(line.IndexOf("PAS JSN ") + 8)).AsObject();
+            }
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_console);
+            start.Dispose();
+        }
+
+        sealed class Tee : TextWriter
+        {
+            readonly TextWriter _out;
+            readonly StringBuilder _log;
+            public Tee(TextWriter output, StringBuilder log) { _out = output; _log = log; }
+            public override Encoding Encoding => _out.Encoding;
+            public override void Write(char value) { lock (_log) _log.Append(value); _out.Write(value); }
+            public override void Write(string value) { lock (_log) _log.Append(value); _out.Write(value); }
+            public override void WriteLine(string value) { Write(value + "\n"); }
+        }
+    }
+
+    /// <summary>
+    /// Jobs 9-11 for a player in a clan, started from the region screen's clan button.
+    /// </summary>
+    [Collection("engine loop")]
+    public class ClanJobTests : IClassFixture<ClanJobTests.Start>
+    {
+        const string Window = "GlobalCanvas/ClanWindow";
+        const string Member = Window + "/_memberView/_scrollRect/_content/_clanItemPrefab(Clone)";
+        readonly ClanStart _clan;
+
+        public sealed class Start : IDisposable
+        {
+            public readonly ClanStart clan = new ClanStart(null);
+            public void Dispose() { clan.Dispose(); }
+        }
+
+        public ClanJobTests(Start start)
+        {
+            _clan = start.clan;
+            if (GameObject.Find(Window) == null) _clan.click("RegionScreen/_clanButton");
+        }
+
+        [Fact]
+        public void membersArePromotedAndKickedFromTheirRow()
+        {
+            _clan.menu(Member + "/clickElement", Member + "/promoteRank");
+            Assert.Equal("1002", (string)_clan.sent("clan_promote")["args"]["target_id"]);
+            _clan.menu(Member + "/clickElement", Member + "/delete");
+            Assert.Equal("1002", (string)_clan.sent("clan_kick")["args"]["target_id"]);
+        }
+
+        [Fact]
+        public void joinRequestsAreAcceptedAndDeclined()
+        {
+            const string request = Window + "/_requestView/_scrollRect/_content/_requestItemPrefab(Clone)";
+            _clan.click(Window + "/_tabPanel/Requests");
+            _clan.menu(request + "/clickElement", request + "/accept");
+            Assert.Equal("req_1", (string)_clan.sent("clan_apply_request")["args"]["request_id"]);
+            _clan.menu(request + "/clickElement", request + "/deny");
+            Assert.Equal("req_1", (string)_clan.sent("clan_reject_request")["args"]["request_id"]);
+        }
+
+        [Fact]
+        public void candidatesAreLoadedAndInvited()
+        {
+            const string candidate = Window + "/_candidatesView/_scrollRect/_content/_candidateItemPrefab(Clone)";
+            _clan.click(Window + "/_tabPanel/Candidates");
+            Assert.NotNull(_clan.sent("clan_get_candidates"));
+            _clan.menu(candidate + "/clickElement", candidate + "/invite");
+            Assert.Equal("1003", (string)_clan.sent("clan_invite")["args"]["target_id"]);
+        }
+
+        [Fact]
+        public void activityShowsTheClanProfileAndTheLog()
+        {
+            _clan.click(Window + "/_tabPanel/Activity");
+            Assert.Equal("501", (string)_clan.sent("clan_get_profile")["args"]["clan_id"]);
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Window + "/_clanActivity/_chart/_part(Clone)") != null, 5));
+            _clan.click(Window + "/_clanActivity/_clanLogBtn");
+            Assert.NotNull(GameObject.Find("GlobalCanvas/ClanLogWindow/_logs/_content/_prefabs0(Clone)"));
+            _clan.click("GlobalCanvas/ClanLogWindow/_closeButton");
+        }
+
+        [Fact]
+        public void pushedFinishedWarShowsItsEndAndStats()
+        {
+            _clan.click(Window + "/_closeButton");
+            _clan.push("clan_war_end.json");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanWarEndWindow") != null, 10));
+            Assert.Equal("Black Sails", GameObject.Find("GlobalCanvas/ClanWarEndWindow/_battlePanel/_foeClan/clanName").GetComponent<Text>().text);
+            _clan.click("GlobalCanvas/ClanWarEndWindow/_showStatButton");
+            Assert.Equal("Sea Wolves", GameObject.Find("GlobalCanvas/ClanWarStatWindow/_battlePanel/_friendClan/clanName").GetComponent<Text>().text);
+            _clan.click("GlobalCanvas/ClanWarStatWindow/_closeButton");
+        }
+
+        [Fact]
+        public void settingsEditTheClan()
+        {
+            _clan.click(Window + "/_clanSettingsBtnPanel/_clanSettingsBtn");
+            _clan.type("GlobalCanvas/ClanCreateWindow/_powerInput", "250");
+            _clan.click("GlobalCanvas/ClanCreateWindow/_editButton");
+            Assert.Equal(250, (int)_clan.sent("clan_edit_settings")["args"]["min_power"]);
+        }
+    }
+
+    /// <summary>
+    /// Job 10 for a player without a clan: the ladder with its search and join, another clan's lobby,
+    /// invites, and a new clan from the fields typed into the create window.
+    /// </summary>
+    [Collection("engine loop")]
+    public class ClanWithoutClanJobTests : IClassFixture<ClanWithoutClanJobTests.Start>
+    {
+        const string Ladder = "GlobalCanvas/ClanLadderWindow";
+        const string Row = Ladder + "/_clanView/_scrollRect/_content/_itemPrefab(Clone)";
+        readonly ClanStart _clan;
+
+        public sealed class Start : IDisposable
+        {
+            public readonly ClanStart clan = new ClanStart(player => player["clan"] = new JsonObject {
+                ["id"] = "", ["members"] = new JsonObject(), ["requests"] = new JsonObject(), ["invites"] = new JsonObject {
+                    ["502"] = new JsonObject { ["status"] = -1 } },
+                ["join_request_history"] = new JsonObject(), ["invites_log"] = new JsonArray(), ["candidates"] = new JsonArray() });
+            public void Dispose() { clan.Dispose(); }
+        }
+
+        public ClanWithoutClanJobTests(Start start)
+        {
+            _clan = start.clan;
+        }
+
+        [Fact]
+        public void ladderSearchesClansByNameAndJoins()
+        {
+            _clan.click("RegionScreen/_clanButton");
+            Assert.NotNull(_clan.sent("clan_search"));
+            _clan.type(Ladder + "/_clanNameInput", "Black");
+            _clan.click(Ladder + "/advancedSearchButton");
+            Assert.NotNull(_clan.sent("clan_search", "\"name\":\"Black\""));
+            _clan.click("GlobalCanvas/ClanSearchWindow/searchApplyButton");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Row + "/clanInfo/clanName")?.GetComponent<Text>().text == "Black Sails", 5));
+            _clan.click(Row + "/joinButton");
+            Assert.Equal("502", (string)_clan.sent("clan_join")["args"]["clan_id"]);
+            _clan.click(Row + "/itemButton");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanWindow/_clanInfo/clanName")?.GetComponent<Text>().text == "Black Sails", 5));
+            _clan.click("GlobalCanvas/ClanWindow/_closeButton");
+            _clan.click(Ladder + "/_closeButton");
+        }
+
+        [Fact]
+        public void createSendsTheTypedFields()
+        {
+            const string create = "GlobalCanvas/ClanCreateWindow";
+            _clan.click("RegionScreen/_clanCreateButton");
+            _clan.type(create + "/_clanNameInput", "Iron Tide");
+            _clan.click(create + "/_accessToggle/Private");
+            _clan.type(create + "/_ratingInput", "900");
+            _clan.click(create + "/_createButton_Affordable");
+            var args = _clan.sent("clan_create")["args"];
+            Assert.Equal(("Iron Tide", "tprivate", 900), ((string)args["name"], (string)args["type"], (int)args["min_rating"]));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanWindow/_clanInfo/clanName")?.GetComponent<Text>().text == "Iron Tide", 5));
+            _clan.click("GlobalCanvas/ClanWindow/_closeButton");
+            // The server takes the player out of the new clan again, for the other jobs of this start.
+            _clan.push("clan_left.json");
+            Assert.True(_clan.start.runUntil(() => !ClanGOHelper.isPlayerInClan, 5));
+        }
+
+        [Fact]
+        public void invitesAreListedAndAnswered()
+        {
+            const string invite = "GlobalCanvas/ClanInvitesWindow/_scrollRect/_content/_clanItemPrefab(Clone)";
+            _clan.click("RegionScreen/_clanInvitesButton");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(invite) != null, 5));
+            _clan.menu(invite + "/itemButton", invite + "/access");
+            Assert.Equal("502", (string)_clan.sent("clan_invite_apply")["args"]["clan_id"]);
+            _clan.menu(invite + "/itemButton", invite + "/deny");
+            Assert.Equal("502", (string)_clan.sent("clan_invite_reject")["args"]["clan_id"]);
+            _clan.click("GlobalCanvas/ClanInvitesWindow/_closeButton");
+        }
+    }
+}
