@@ -43,6 +43,11 @@ namespace Game.Tests
         {
             var go = GameObject.Find(path);
             Assert.True(go != null, "not found: " + path);
+            click(go);
+        }
+
+        public void click(GameObject go)
+        {
             var touch = new PointerEventData(EventSystem.current);
             EngineLoop.PressMouse(0);
             touch.pointerPress = ExecuteEvents.ExecuteHierarchy(go, touch, ExecuteEvents.pointerDownHandler);
@@ -189,6 +194,24 @@ namespace Game.Tests
             _clan.click("GlobalCanvas/ClanWarEndWindow/_showStatButton");
             Assert.Equal("Sea Wolves", GameObject.Find("GlobalCanvas/ClanWarStatWindow/_battlePanel/_friendClan/clanName").GetComponent<Text>().text);
             _clan.click("GlobalCanvas/ClanWarStatWindow/_closeButton");
+        }
+
+        /// <summary>
+        /// The clan's popups from the start's clan data: a join request (which a tap routes nowhere), the boss
+        /// list and the treasury.
+        /// </summary>
+        [Fact]
+        public void clanPopupsOpenTheBossListAndTheTreasury()
+        {
+            _clan.click(Window + "/_closeButton");
+            var popups = GameObject.Find("GlobalCanvas/notificationQueue").transform.Cast<Transform>().Select(x => x.gameObject).ToList();
+            Assert.Equal(3, popups.Count);
+            _clan.click(popups[1]);
+            Assert.NotNull(GameObject.Find("GlobalCanvas/BossListWindow"));
+            _clan.click(popups[2]);
+            Assert.NotNull(GameObject.Find("GlobalCanvas/StashDataView/timerText"));
+            _clan.click("GlobalCanvas/StashDataView/_closeButton");
+            _clan.click("GlobalCanvas/BossListWindow/_closeButton");
         }
 
         [Fact]
