@@ -201,7 +201,7 @@ namespace Game.Tests
         /// list and the treasury.
         /// </summary>
         [Fact]
-        public void clanPopupsOpenTheBossListAndTheTreasury()
+        public void clanPopupsOpenTheBossListAndTheTreasuryWhoseSalaryIsClaimedAndSharesEdited()
         {
             _clan.click(Window + "/_closeButton");
             var popups = GameObject.Find("GlobalCanvas/notificationQueue").transform.Cast<Transform>().Select(x => x.gameObject).ToList();
@@ -209,7 +209,11 @@ namespace Game.Tests
             _clan.click(popups[1]);
             Assert.NotNull(GameObject.Find("GlobalCanvas/BossListWindow"));
             _clan.click(popups[2]);
-            Assert.NotNull(GameObject.Find("GlobalCanvas/StashDataView/timerText"));
+            _clan.click("GlobalCanvas/StashDataView/claim");
+            Assert.NotNull(_clan.sent("clan_stash_claim_salary"));
+            _clan.click("GlobalCanvas/StashDataView/manage");
+            _clan.click("GlobalCanvas/ManageStashView/apply");
+            Assert.Equal(0.4, (double)_clan.sent("clan_stash_edit_settings")["args"]["clan_leader"], 3);
             _clan.click("GlobalCanvas/StashDataView/_closeButton");
             _clan.click("GlobalCanvas/BossListWindow/_closeButton");
         }
