@@ -143,13 +143,29 @@ namespace Game.Tests
             if (GameObject.Find(Window) == null) _clan.click("RegionScreen/_clanButton");
         }
 
+        /// <summary>
+        /// A member is promoted and kicked; once the server makes them first assistant, reduced, and made
+        /// leader after the warning; the player's own row leaves the clan after its warning.
+        /// </summary>
         [Fact]
-        public void membersArePromotedAndKickedFromTheirRow()
+        public void memberRowsChangeRanksKickAndLeave()
         {
             _clan.menu(Member + "/clickElement", Member + "/promoteRank");
             Assert.Equal("1002", (string)_clan.sent("clan_promote")["args"]["target_id"]);
             _clan.menu(Member + "/clickElement", Member + "/delete");
             Assert.Equal("1002", (string)_clan.sent("clan_kick")["args"]["target_id"]);
+            _clan.push("clan_ranks.json");
+            _clan.start.runFrames(0.5f);
+            _clan.menu(Member + "/clickElement", Member + "/reduceRank");
+            Assert.Equal("1002", (string)_clan.sent("clan_reduce")["args"]["target_id"]);
+            _clan.menu(Member + "/clickElement", Member + "/promoteRank");
+            _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
+            Assert.Equal("1002", (string)_clan.sent("clan_change_leader")["args"]["target_id"]);
+            var own = GameObject.Find(Member).transform.parent.GetChild(1);
+            _clan.click(own.Find("clickElement").gameObject);
+            _clan.click(own.Find("delete/btn").gameObject);
+            _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
+            Assert.NotNull(_clan.sent("clan_leave"));
         }
 
         [Fact]
