@@ -235,12 +235,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void settingsEditTheClan()
+        public void settingsEditAndDestroyTheClan()
         {
             _clan.click(Window + "/_clanSettingsBtnPanel/_clanSettingsBtn");
             _clan.type("GlobalCanvas/ClanCreateWindow/_powerInput", "250");
             _clan.click("GlobalCanvas/ClanCreateWindow/_editButton");
             Assert.Equal(250, (int)_clan.sent("clan_edit_settings")["args"]["min_power"]);
+            _clan.click(Window + "/_clanSettingsBtnPanel/_clanSettingsBtn");
+            _clan.click("GlobalCanvas/ClanCreateWindow/_deleteButton");
+            _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
+            Assert.NotNull(_clan.sent("clan_destroy"));
         }
     }
 
