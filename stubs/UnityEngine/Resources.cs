@@ -125,17 +125,23 @@ namespace UnityEngine
     ///   left unfilled there, which ends cycles.
     /// - A blank array or list (null or left empty by its initializer) holds BlankElements elements, settings objects keyed
     ///   by an enum one for each of its values, and a sprite sheet (LoadAll) SheetAssets assets: the code
-    ///   indexes them by small numbers and enums, and the stand-in cannot know the real counts (its own choice).
+    ///   indexes them by small numbers and enums, and the stand-in cannot know the real counts (its own choice). The lists
+    ///   of OwnLists, which the code fills itself with what it makes, stay as the prefab saves them: empty.
     /// - A field whose name says it holds a prefab or template (TemplateWords) gets a template outside the world, as a
     ///   prefab asset is: only what the code instantiates from it runs; so does a field named in TemplateFields (the
     ///   item a list view copies, whose name does not say so). Other object fields get the owner's children, as a
-    ///   scene's or prefab's own children are.
+    ///   scene's or prefab's own children are; so do the prefab fields of OwnTemplates, the owner's own children that the
+    ///   code copies beside themselves (GUIUtils.dupe) or uses in place.
     internal static class Placeholders
     {
         const int BlankElements = 8;
         const int SheetAssets = 16;
         static readonly string[] TemplateWords = { "prefab", "template" };
         static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
+        /// Prefab fields ("Behaviour/field") that hold a child of the owner: one the code copies beside itself, or uses in place.
+        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab" };
+        /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
+        static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
         /// GUI animation that the code adds itself, an image-effects camera, a portrait's experience bar that it adds once.
         static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects", "HeroPortraitExperience" };
@@ -171,7 +177,7 @@ namespace UnityEngine
         static readonly HashSet<string> OwnFields = new HashSet<string> { "HeroPortrait/animator" };
         /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
         /// of their own: "Behaviour/field" sits under a blank child named field + "Holder".
-        static readonly HashSet<string> HeldFields = new HashSet<string> { "BattleScreen/tacticsPlaceholder" };
+        static readonly HashSet<string> HeldFields = new HashSet<string> { "BattleScreen/tacticsPlaceholder", "ClanWindow/_clanSettingsBtn" };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<(string, Type), Object[]> _sheets = new Dictionary<(string, Type), Object[]>();
@@ -340,8 +346,9 @@ namespace UnityEngine
                         // The engine overwrites a field's initial value; an empty list or array is filled like a null one.
                         object initial = f.GetValue(target);
                         if (f.IsInitOnly || !Cloner.serialized(f) || (initial != null && !(initial is ICollection c && c.Count == 0 && !(initial is IDictionary)))) continue;
+                        if (initial != null && OwnLists.Contains(t.Name + "/" + f.Name)) continue;
                         Type ft = f.FieldType;
-                        bool template = TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0) || TemplateFields.Contains(t.Name + "/" + f.Name);
+                        bool template = (TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0) && !OwnTemplates.Contains(t.Name + "/" + f.Name)) || TemplateFields.Contains(t.Name + "/" + f.Name);
                         object value;
                         if (ft.IsArray)
                         {
