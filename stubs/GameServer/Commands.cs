@@ -68,8 +68,8 @@ namespace GameServer
 					};
 				case "clan_get_profile":
 					var profileId = (string)(args?["clan_id"] ?? message["clan_id"]);
-					var profile = pick(_data.clans, new[] { profileId });
-					return withUsers(new JsonObject { ["clan_profile"] = profile }, profile[profileId]?["members"]);
+					var clanProfile = pick(_data.clans, new[] { profileId });
+					return withUsers(new JsonObject { ["clan_profile"] = clanProfile }, clanProfile[profileId]?["members"]);
 				case "clan_get_candidates":
 					var candidates = ((JsonArray)_data.players["candidates"]).Select(x => x.ToString()).ToArray();
 					return new JsonObject {
