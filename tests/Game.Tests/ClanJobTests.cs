@@ -8,7 +8,6 @@ using GameGUI.Windows.Clan;
 using GameGUI.Windows.Clan.Ladder;
 using Core;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -48,13 +47,7 @@ namespace Game.Tests
 
         public void click(GameObject go)
         {
-            var touch = new PointerEventData(EventSystem.current);
-            EngineLoop.PressMouse(0);
-            touch.pointerPress = ExecuteEvents.ExecuteHierarchy(go, touch, ExecuteEvents.pointerDownHandler);
-            start.runFrames(GameStart.FrameSeconds);
-            EngineLoop.ReleaseMouse(0);
-            ExecuteEvents.ExecuteHierarchy(go, touch, ExecuteEvents.pointerUpHandler);
-            ExecuteEvents.ExecuteHierarchy(go, touch, ExecuteEvents.pointerClickHandler);
+            start.click(go);
             // A window takes no closing touch in its first half second.
             start.runFrames(0.7f);
         }
@@ -69,7 +62,7 @@ namespace Game.Tests
         /// <summary>The events of the stand-in's push file, pushed as its "push FILE" does.</summary>
         public void push(string file)
         {
-            start.game.push((JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "push", file)))["events"].DeepClone());
+            Assert.True(start.push("data/push/" + file));
         }
 
         public void type(string path, string text)
@@ -133,7 +126,8 @@ namespace Game.Tests
 
         public sealed class Start : IDisposable
         {
-            public readonly ClanStart clan = new ClanStart(null);
+            // The clan at no war: a war locks the members' ranks, kicks, invites and the clan's destroy.
+            public readonly ClanStart clan = new ClanStart(player => player["clan"]["wars"] = new JsonObject());
             public void Dispose() { clan.Dispose(); }
         }
 
@@ -213,15 +207,17 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The clan's popups from the start's clan data: a join request (which a tap routes nowhere), the boss
+        /// The clan's popups from the pushed clan data: a join request (which a tap routes nowhere), the boss
         /// list and the treasury.
         /// </summary>
         [Fact]
         public void clanPopupsOpenTheBossListAndTheTreasuryWhoseSalaryIsClaimedAndSharesEdited()
         {
             _clan.click(Window + "/_closeButton");
-            var popups = GameObject.Find("GlobalCanvas/notificationQueue").transform.Cast<Transform>().Select(x => x.gameObject).ToList();
-            Assert.Equal(3, popups.Count);
+            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
+            _clan.push("clan_data.json");
+            Assert.True(_clan.start.runUntil(() => queue.childCount == 3, 5));
+            var popups = queue.Cast<Transform>().Select(x => x.gameObject).ToList();
             _clan.click(popups[1]);
             Assert.NotNull(GameObject.Find("GlobalCanvas/BossListWindow"));
             _clan.click(popups[2]);
