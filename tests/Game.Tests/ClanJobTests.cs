@@ -126,8 +126,7 @@ namespace Game.Tests
 
         public sealed class Start : IDisposable
         {
-            // The clan at no war: a war locks the members' ranks, kicks, invites and the clan's destroy.
-            public readonly ClanStart clan = new ClanStart(player => player["clan"]["wars"] = new JsonObject());
+            public readonly ClanStart clan = new ClanStart(null);
             public void Dispose() { clan.Dispose(); }
         }
 
