@@ -418,7 +418,7 @@ namespace GameServer
 					add(_data.player, kind == "exp" ? new[] { "exp" } : new[] { "wealth", kind }, (int)item[1], given, totals);
 			}
 			events.Add(userEvent(session, SyncEvent, totals));
-			var level = playerLevel((long?)_data.player["exp"] ?? 0);
+			var level = playerLevel((int?)_data.player["exp"] ?? 0);
 			if (level > ((int?)_data.player["level"] ?? 1))
 			{
 				_data.player["level"] = level;
