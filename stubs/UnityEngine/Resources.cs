@@ -160,11 +160,13 @@ namespace UnityEngine
         /// Values that a prefab sets and the code reads back: a label's text before the code writes it (parsed as a number),
         /// a camera's offset from what it looks at ("x,y,z"; a blank zero offset puts the camera on its target), an
         /// array's length where the code indexes it together with data of that length (the test battle's three heroes a
-        /// side): "Behaviour/field" to the value.
+        /// side), a list's length where the prefab leaves it empty (a reward panel's type filters): "Behaviour/field" to
+        /// the value.
         static readonly Dictionary<string, string> PrefabValues = new Dictionary<string, string>
         {
             ["BattlePrepareWindow/_teamWeight"] = "0", ["CameraController/LocalOffset"] = "0,0,-20",
             ["TestBattleScene/playerHeroes"] = "3", ["TestBattleScene/enemyHeroes"] = "3",
+            ["RewardPanel/showedTypes"] = "0", ["RewardPanel/dontShowedTypes"] = "0",
         };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
         /// on the object itself (a portrait's animator): "Behaviour/field".
@@ -354,7 +356,8 @@ namespace UnityEngine
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                         {
                             var list = (IList)Activator.CreateInstance(ft);
-                            for (int i = 0; i < BlankElements; i++) list.Add(keyed(blank(owner, f.Name + i, ft.GetGenericArguments()[0], template), i));
+                            int count = PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string n) ? int.Parse(n) : BlankElements;
+                            for (int i = 0; i < count; i++) list.Add(keyed(blank(owner, f.Name + i, ft.GetGenericArguments()[0], template), i));
                             value = list;
                         }
                         else if (owner != null && OwnFields.Contains(t.Name + "/" + f.Name)) value = owner.gameObject.GetComponent(ft);
