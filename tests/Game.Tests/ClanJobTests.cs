@@ -23,11 +23,16 @@ namespace Game.Tests
         readonly StringBuilder _log = new StringBuilder();
         readonly TextWriter _console = Console.Out;
 
+        /// <summary>The player in the clan of player.json.</summary>
+        public ClanStart() : this(null)
+        {
+        }
+
         /// <summary>
         /// change edits the player's data before the start (e.g. the player without a clan); the start's own
         /// popups (a direct message, an offer) are left out, as they wait for a touch that other jobs own.
         /// </summary>
-        public ClanStart(Action<JsonObject> change)
+        internal ClanStart(Action<JsonObject> change)
         {
             start.data.player.Remove("direct_messages");
             start.data.player.Remove("offers");
@@ -118,21 +123,15 @@ namespace Game.Tests
     /// Jobs 9-11 for a player in a clan, started from the region screen's clan button.
     /// </summary>
     [Collection("engine loop")]
-    public class ClanJobTests : IClassFixture<ClanJobTests.Start>
+    public class ClanJobTests : IClassFixture<ClanStart>
     {
         const string Window = "GlobalCanvas/ClanWindow";
         const string Member = Window + "/_memberView/_scrollRect/_content/_clanItemPrefab(Clone)";
         readonly ClanStart _clan;
 
-        public sealed class Start : IDisposable
+        public ClanJobTests(ClanStart clan)
         {
-            public readonly ClanStart clan = new ClanStart(null);
-            public void Dispose() { clan.Dispose(); }
-        }
-
-        public ClanJobTests(Start start)
-        {
-            _clan = start.clan;
+            _clan = clan;
             if (GameObject.Find(Window) == null) _clan.click("RegionScreen/_clanButton");
         }
 
