@@ -323,7 +323,19 @@ namespace UnityEngine
         {
             if (holder == null || !InspectorValues.TryGetValue(key, out (string field, string value) v)) return;
             FieldInfo f = holder.GetType().GetField(v.field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            f.SetValue(holder, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, v.value) : Convert.ChangeType(v.value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+            f.SetValue(holder, parse(f.FieldType, v.value));
+        }
+
+        /// A plain value as a prefab's Inspector writes it: a vector as "x,y,z", an enum by its member names, else a number or text.
+        static object parse(Type type, string value)
+        {
+            var invariant = System.Globalization.CultureInfo.InvariantCulture;
+            if (type == typeof(Vector3))
+            {
+                float[] xyz = value.Split(',').Select(x => float.Parse(x, invariant)).ToArray();
+                return new Vector3(xyz[0], xyz[1], xyz[2]);
+            }
+            return type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type, invariant);
         }
 
         /// Gives the serialized fields what the engine would deserialize: blank children for Component and GameObject
@@ -340,22 +352,20 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.FieldType == typeof(Vector3) && PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string v))
-                        {
-                            float[] xyz = v.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-                            f.SetValue(target, new Vector3(xyz[0], xyz[1], xyz[2]));
-                        }
+                        string key = t.Name + "/" + f.Name;
+                        PrefabValues.TryGetValue(key, out string preset);
+                        if (preset != null && f.FieldType.IsValueType) f.SetValue(target, parse(f.FieldType, preset));
                         // The engine overwrites a field's initial value; an empty list or array is filled like a null one.
                         object initial = f.GetValue(target);
                         if (f.IsInitOnly || !Cloner.serialized(f) || (initial != null && !(initial is ICollection c && c.Count == 0 && !(initial is IDictionary)))) continue;
-                        if (initial != null && OwnLists.Contains(t.Name + "/" + f.Name)) continue;
+                        if (initial != null && OwnLists.Contains(key)) continue;
                         Type ft = f.FieldType;
-                        bool template = (TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0) && !OwnTemplates.Contains(t.Name + "/" + f.Name)) || TemplateFields.Contains(t.Name + "/" + f.Name);
+                        bool template = (TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0) && !OwnTemplates.Contains(key)) || TemplateFields.Contains(key);
                         object value;
                         if (ft.IsArray)
                         {
                             Type et = ft.GetElementType();
-                            int length = PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string n) ? int.Parse(n) : BlankElements;
+                            int length = preset != null ? int.Parse(preset) : BlankElements;
                             Array a = Array.CreateInstance(et, length);
                             for (int i = 0; i < length; i++) a.SetValue(keyed(blank(owner, f.Name + i, et, template), i), i);
                             value = a;
@@ -363,15 +373,15 @@ namespace UnityEngine
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                         {
                             var list = (IList)Activator.CreateInstance(ft);
-                            int count = PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string n) ? int.Parse(n) : BlankElements;
+                            int count = preset != null ? int.Parse(preset) : BlankElements;
                             for (int i = 0; i < count; i++) list.Add(keyed(blank(owner, f.Name + i, ft.GetGenericArguments()[0], template), i));
                             value = list;
                         }
-                        else if (owner != null && OwnFields.Contains(t.Name + "/" + f.Name)) value = owner.gameObject.GetComponent(ft);
-                        else if (owner != null && HeldFields.Contains(t.Name + "/" + f.Name)) value = blank(child(owner, f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
+                        else if (owner != null && OwnFields.Contains(key)) value = owner.gameObject.GetComponent(ft);
+                        else if (owner != null && HeldFields.Contains(key)) value = blank(child(owner, f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
                         else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
-                        if (value is UI.Text text && PrefabValues.TryGetValue(t.Name + "/" + f.Name, out string shown)) text.text = shown;
+                        if (value is UI.Text text && preset != null) text.text = preset;
                         addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
                         setValue(value as Component, type.Name + "/" + f.Name);
                     }
