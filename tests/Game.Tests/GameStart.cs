@@ -112,7 +112,8 @@ namespace Game.Tests
             Thread.Sleep(5);
         }
 
-        static int freePort()
+        /// <summary>A loopback port that no one listens on now.</summary>
+        internal static int freePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

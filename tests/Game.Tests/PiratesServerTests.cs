@@ -22,7 +22,7 @@ namespace Game.Tests
             var game = new TcpListener(IPAddress.Loopback, 0);
             game.Start();
             var lobby = new HttpListener();
-            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", freePort());
+            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", GameStart.freePort());
             lobby.Prefixes.Add(lobbyUrl);
             lobby.Start();
             string backendPath = null;

@@ -121,15 +121,6 @@ namespace Game.Tests
             }
         }
 
-        static int freePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         static IHomeThreadHelper homeThread()
         {
             return new UnityEngine.GameObject("home").AddComponent<HomeThreadHelper>();
@@ -199,7 +190,7 @@ namespace Game.Tests
         [Fact]
         public void lobbySocialApplicationReplyIsReadIntoSocialApplication()
         {
-            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", freePort());
+            var lobbyUrl = string.Format("http://127.0.0.1:{0}/", GameStart.freePort());
             var lobby = new HttpListener();
             lobby.Prefixes.Add(lobbyUrl);
             lobby.Start();
