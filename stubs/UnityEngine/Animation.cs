@@ -1,5 +1,6 @@
 // Part of the engine stand-in (stubs/UnityEngine): Animator and the legacy Animation keep their parameters,
-// states and clip times; a state's time runs with Time.time. No controller graph is evaluated.
+// states and clip times; a state's time runs with Time.time. No controller graph is evaluated; an Animator with a
+// controller enters its default state (the controller's first clip) and calls its clip's events as their times come.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,10 +14,17 @@ namespace UnityEngine
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
+    public class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
+    }
+
     public class AnimationClip : Object
     {
         public float length { get; set; }
         public WrapMode wrapMode { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
     }
 
     public class RuntimeAnimatorController : Object
@@ -64,6 +72,10 @@ namespace UnityEngine
         List<StateMachineBehaviour> _behaviours = new List<StateMachineBehaviour>();
         readonly List<Layer> _layers = new List<Layer> { new Layer { weight = 1f } };
         int _owner;
+        int _eventsState;
+        float _eventsEntered, _eventsDone;
+
+        public Animator() { EngineLoop.addAnimator(this); }
 
         /// <summary>Instantiate copies fields by reference; a copy takes its own tables (and behaviours) on first use.</summary>
         void own()
@@ -146,6 +158,25 @@ namespace UnityEngine
             var clip = n == null ? null : runtimeAnimatorController?.animationClips.FirstOrDefault(c => c != null && c.name == n);
             var length = clip != null && clip.length > 0 ? clip.length : 1f;
             return new AnimatorStateInfo { _name = l.state, _fullPath = l.path, _length = length, _speed = speed, _loop = clip != null && clip.wrapMode == WrapMode.Loop, _time = l.startTime + (now - l.enteredAt) * speed / length };
+        }
+
+        /// <summary>
+        /// Run by the player loop after Update: a live Animator with a controller enters its default state (the first clip)
+        /// and calls, on its object's behaviours, the events of its current state's clip whose time has come since last.
+        /// </summary>
+        internal void step()
+        {
+            var clips = runtimeAnimatorController?.animationClips;
+            if (clips == null || clips.Length == 0 || !isActiveAndEnabled || !gameObject.live) return;
+            var l = _layers[0];
+            if (l.state == 0) Play(clips[0].name, 0);
+            string n; lock (_names) _names.TryGetValue(l.state, out n);
+            var clip = clips.FirstOrDefault(c => c != null && c.name == n);
+            if (clip == null) return;
+            if (_eventsState != l.state || _eventsEntered != l.enteredAt) { _eventsState = l.state; _eventsEntered = l.enteredAt; _eventsDone = -1f; }
+            float time = l.startTime * clip.length + (now - l.enteredAt) * speed, done = _eventsDone;
+            _eventsDone = time;
+            foreach (var e in clip.events) if (e.time > done && e.time <= time && Object.alive(this)) Messages.send(gameObject, e.functionName, null);
         }
 
         /// <summary>The behaviour of type T on the controller's states: one kept per animator, made on first request.</summary>

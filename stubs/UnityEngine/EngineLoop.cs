@@ -96,6 +96,7 @@ namespace UnityEngine
 
         static readonly List<GameObject> _world = new List<GameObject>();
         static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+        static readonly List<Animator> _animators = new List<Animator>();
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         static readonly List<Invocation> _invokes = new List<Invocation>();
         static readonly List<(Object obj, float at)> _destroys = new List<(Object, float)>();
@@ -116,6 +117,7 @@ namespace UnityEngine
         internal static void unregister(GameObject go) { _world.Remove(go); }
         internal static List<GameObject> worldObjects() { return _world.ToList(); }
         internal static void addBehaviour(MonoBehaviour mb) { _behaviours.Add(mb); }
+        internal static void addAnimator(Animator a) { _animators.Add(a); }
         internal static void onNextFrame(Action a) { _nextFrame.Add(a); }
 
         internal static Coroutine startCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
@@ -150,7 +152,7 @@ namespace UnityEngine
                 if (!mb._destroyed && mb._started == started && mb.isActiveAndEnabled && Messages.has(mb, message)) Messages.call(mb, message);
         }
 
-        /// Runs one frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, then destroys.
+        /// Runs one frame: Start, FixedUpdate, Update, Invoke, coroutines, animators, LateUpdate, end-of-frame coroutines, then destroys.
         public static void RunFrame(float deltaSeconds)
         {
             Time.frameCount++;
@@ -179,6 +181,8 @@ namespace UnityEngine
                 if (i.owner.isActiveAndEnabled || i.repeat <= 0) Messages.call(i.owner, i.method);
             }
             stepCoroutines(false);
+            _animators.RemoveAll(a => a._destroyed);
+            foreach (Animator a in _animators.ToArray()) a.step();
             each("LateUpdate", true);
             stepCoroutines(true);
             foreach (var d in _destroys.ToArray())
@@ -242,7 +246,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in _world.ToArray()) if (go.transform.parent == null) Object.destroyNow(go);
-            _world.Clear(); _behaviours.Clear(); _coroutines.Clear(); _invokes.Clear(); _destroys.Clear(); _nextFrame.Clear();
+            _world.Clear(); _behaviours.Clear(); _animators.Clear(); _coroutines.Clear(); _invokes.Clear(); _destroys.Clear(); _nextFrame.Clear();
             SceneManagement.SceneManager.reset();
             Resources.reset();
             Input.reset();

@@ -132,6 +132,8 @@ namespace UnityEngine
     ///   item a list view copies, whose name does not say so). Other object fields get the owner's children, as a
     ///   scene's or prefab's own children are; so do the prefab fields of OwnTemplates, the owner's own children that the
     ///   code copies beside themselves (GUIUtils.dupe) or uses in place.
+    /// - A behaviour whose handlers only its prefab's animation calls (ClipEvents) comes with that prefab's Animator, whose
+    ///   default clip calls them at their times once the object is in the world.
     internal static class Placeholders
     {
         const int BlankElements = 8;
@@ -155,6 +157,7 @@ namespace UnityEngine
             ["TournamentInfoWindow"] = new[] { "Divider" }, ["ClanQuestWindow"] = new[] { "Divider" }, ["BossListWindow"] = new[] { "Divider" },
             ["ProgressPanelEncounter"] = new[] { "Sphere", "ProgressTravel" }, ["BattlePrepareWindow/_weightButton"] = new[] { "TooltipAnchor" },
             ["HeroPortraitUpgradeReplace"] = new[] { "GlowOverlay", "EnhanceStar", "UpgradeArrow" },
+            ["RewardItem"] = new[] { "Status" },
         };
         /// Plain values a prefab's Inspector sets: the component under the field on the left ("Behaviour/field") holds, in
         /// its field named first, the value second (an enum's member names as Enum.Parse reads them).
@@ -173,6 +176,14 @@ namespace UnityEngine
             ["BattlePrepareWindow/_teamWeight"] = "0", ["CameraController/LocalOffset"] = "0,0,-20",
             ["TestBattleScene/playerHeroes"] = "3", ["TestBattleScene/enemyHeroes"] = "3",
             ["RewardPanel/showedTypes"] = "0", ["RewardPanel/dontShowedTypes"] = "0",
+        };
+        /// Animation events of the clip that a prefab's own Animator plays from the start: "Behaviour" to the methods that
+        /// the events call (named in the code, called by nothing in it) and their times in seconds. The times are the
+        /// stand-in's choice; the real clip is prefab content.
+        static readonly Dictionary<string, (string, float)[]> ClipEvents = new Dictionary<string, (string, float)[]>
+        {
+            // A notification popup slides in, stays a while, slides out and destroys itself.
+            ["NotificationQueueItem"] = new[] { ("fireShown", 0.5f), ("fireDestroy", 8f) },
         };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
         /// on the object itself (a portrait's animator): "Behaviour/field".
@@ -300,6 +311,11 @@ namespace UnityEngine
             // A slider of a prefab always has its fill.
             if (c is UI.Slider slider) slider.fillRect = child(go.transform, "Fill", typeof(GameObject)).transform as RectTransform;
             if (c is MonoBehaviour) fill(c, go.transform);
+            if (c is MonoBehaviour && ClipEvents.TryGetValue(type.Name, out (string method, float time)[] events))
+            {
+                var clip = new AnimationClip { name = type.Name, length = events.Max(e => e.time), events = events.Select(e => new AnimationEvent { functionName = e.method, time = e.time }).ToArray() };
+                ((Animator)go.addComponent(typeof(Animator), false)).runtimeAnimatorController = new RuntimeAnimatorController { name = type.Name, animationClips = new[] { clip } };
+            }
             return c;
         }
 

@@ -73,5 +73,25 @@ namespace Game.Tests
 
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/TournamentPreviewWindow") != null, 10));
         }
+
+        /// <summary>
+        /// The column holds three popups: a fourth change's popup waits until the shown ones leave at their animation's
+        /// end, then shows, and its tap opens its window (a finished hero task's list).
+        /// </summary>
+        [Fact]
+        public void popupBeyondTheShownThreeShowsWhenTheyLeaveAndOpensItsWindow()
+        {
+            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
+            Assert.True(_start.runUntil(() => queue.childCount == 0, 20));
+            Assert.True(_start.push("data/push/clan_data.json"));
+            Assert.True(_start.runUntil(() => queue.childCount == 3, 10));
+            Assert.True(_start.push("data/push/hero_task.json"));
+
+            Assert.True(_start.runUntil(() => queue.childCount == 1, 30));
+            Assert.True(_start.click(queue.GetChild(0).gameObject));
+
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/HeroTasksListWindow") != null, 10));
+            _start.click("GlobalCanvas/HeroTasksListWindow/_closeButton");
+        }
     }
 }

@@ -7,8 +7,9 @@ using UnityEngine;
 namespace GameGUI.Notification
 {
     /// <summary>
-    /// Shows notification popups in a column under the global canvas, a few at a time; the rest
-    /// wait their turn. When a popup goes, the ones below it move up.
+    /// Shows notification popups in a column under the global canvas, a few at a time, each once the
+    /// one before has come in (its slot is counted when it starts); the rest wait their turn. When a
+    /// popup goes, the ones below it move up.
     /// </summary>
     public class NotificationQueue : ServerModel, INotificationQueue
     {
@@ -19,6 +20,7 @@ namespace GameGUI.Notification
         private readonly IEventDispatcher _eventDispatcher;
         private readonly Queue<NotificationQueueItemData> _pending = new Queue<NotificationQueueItemData>();
         private readonly List<NotificationQueueItem> _shown = new List<NotificationQueueItem>();
+        private NotificationQueueItem _coming;
         private bool _disposed;
 
         public NotificationQueue(ILog log, IServer server, IGUILoader guiLoader, IEventDispatcher eventDispatcher) : base(log, server)
@@ -39,15 +41,21 @@ namespace GameGUI.Notification
 
         private void showNext()
         {
-            while (!_disposed && _shown.Count < MaxShown && _pending.Count > 0)
-            {
-                var container = Object.FindObjectOfType<GUICanvasGlobalContainer>();
-                var item = _guiLoader.loadWidget<NotificationQueueItem>(container != null ? container.notificationQueue : null);
-                if (item == null) return;
-                _shown.Add(item);
-                item.onDestroyed += () => onItemDestroyed(item);
-                item.show(_pending.Dequeue());
-            }
+            if (_disposed || _coming != null || _shown.Count >= MaxShown || _pending.Count == 0) return;
+            var container = Object.FindObjectOfType<GUICanvasGlobalContainer>();
+            var item = _guiLoader.loadWidget<NotificationQueueItem>(container != null ? container.notificationQueue : null);
+            if (item == null) return;
+            _shown.Add(item);
+            _coming = item;
+            item.onShown += onItemShown;
+            item.onDestroyed += () => onItemDestroyed(item);
+            item.show(_pending.Dequeue());
+        }
+
+        private void onItemShown()
+        {
+            _coming = null;
+            showNext();
         }
 
         /// <summary>
@@ -62,6 +70,7 @@ namespace GameGUI.Notification
 
         private void onItemDestroyed(NotificationQueueItem item)
         {
+            if (_coming == item) _coming = null;
             int index = _shown.IndexOf(item);
             if (index < 0) return;
             _shown.RemoveAt(index);
