@@ -33,6 +33,7 @@ public class BattleShip : MonoBehaviour
         transform.position = new Vector3(position.x, transform.position.y, position.z);
         lookTarget = look;
         faceLookTarget();
+        keepAfloat();
     }
 
     public void setBattleEnd(bool alive, bool animate)
@@ -58,12 +59,24 @@ public class BattleShip : MonoBehaviour
             transform.position = _destination;
             _sailing = false;
             faceLookTarget();
+            keepAfloat();
             if (onShipStopped != null)
                 onShipStopped(this);
             return;
         }
         transform.rotation = Quaternion.LookRotation(toTarget);
         transform.position += toTarget.normalized * step;
+        keepAfloat();
+    }
+
+    /// <summary>
+    /// The ship's buoyancy holds it where it floats, so it is told the ship's new place and heading, as a ShipAgent does.
+    /// </summary>
+    private void keepAfloat()
+    {
+        var buoyancy = GetComponent<GameGraphics.Buoyancy>();
+        buoyancy.TargetYaw = transform.eulerAngles.y;
+        buoyancy.TargetOceanPos = new Vector2(transform.position.x, transform.position.z);
     }
 
     private void faceLookTarget()

@@ -109,6 +109,15 @@ namespace GameServer
 					var target = (string)battleData["ident"];
 					if ((string)battleData["type"] == "pvp_building" && _data.player["pvp_buildings"]?["by_id"]?[target] != null)
 						finished["pvp_buildings"] = new JsonObject { ["by_id"] = new JsonObject { [target] = _data.player["pvp_buildings"]["by_id"][target].DeepClone() } };
+					// A tournament's battle ends with the tournament's state, the battle in the player's count and log, which
+					// its end waits for.
+					var entrant = (string)battleData["type"] == "tour" ? _data.player["tournaments"]?["available"]?[target]?["users"]?[session.userId] as JsonObject : null;
+					if (entrant != null)
+					{
+						entrant["count"] = (int)entrant["count"] + 1;
+						entrant["battle_log"].AsArray().Add(new JsonArray(DateTimeOffset.UtcNow.ToUnixTimeSeconds(), (string)battleData["enemy_id"], "attack", (int)message["result"]));
+						finished["tournaments"] = new JsonObject { ["available"] = new JsonObject { [target] = _data.player["tournaments"]["available"][target].DeepClone() } };
+					}
 					return finished;
 				case "mission_start":
 					return missionStart((string)message["mission"], (string)message["episode"]);
@@ -310,7 +319,7 @@ namespace GameServer
 				parameters["enemy_id"] = rivalId;
 			}
 			battle["enemy"] = enemy ?? rivalTeam(parameters) ?? (_data.battles["enemies"][type] ?? _data.battles["enemies"]["default"]).DeepClone();
-			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["ident"] = (string)parameters?["ident"], ["battle"] = battle.DeepClone() };
+			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["ident"] = (string)parameters?["ident"], ["enemy_id"] = (string)parameters?["enemy_id"], ["battle"] = battle.DeepClone() };
 			return new JsonObject { ["battle"] = new JsonObject { [id] = battle } };
 		}
 

@@ -108,6 +108,59 @@ namespace Game.Tests
                 "_startAutoBattleButton_Affordable", BattleType.PVPBuilding);
         }
 
+        /// <summary>
+        /// Job 7, the PvP ship variant: the label of another player's ship opens its battle window, whose fight runs a
+        /// PvP ship battle.
+        /// </summary>
+        [Fact]
+        public void pvpShipLabelRunsAPvPShipBattle()
+        {
+            variant("pvp_ship_region_1_1002", "BattleWindow (PvPShip)/_fightButton", "BattleWindow (PvPShip)/_fightButton",
+                "_startAutoBattleButton_Affordable", BattleType.PvPShip);
+        }
+
+        /// <summary>
+        /// Job 7, the tournament variant: a running tournament's info window attacks a rival, and the battle's end waits
+        /// for the tournament's state, which battle_finish brings with the battle in the player's count.
+        /// </summary>
+        [Fact]
+        public void tournamentAttackRunsATournamentBattle()
+        {
+            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
+            int shown = queue.childCount;
+            Assert.True(_start.push("data/push/tournament_result.json"));
+            Assert.True(_start.runUntil(() => queue.childCount > shown, 10));
+            Assert.True(_start.click(queue.GetChild(queue.childCount - 1).gameObject));
+            Assert.True(_start.push("data/push/tournament_start.json"));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/TournamentInfoWindow/_users/_content/_prefabs0(Clone)/_attackButton") != null));
+            tap("GlobalCanvas/TournamentInfoWindow/_users/_content/_prefabs0(Clone)/_attackButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
+            tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
+            fight(BattleType.Tournament);
+            Assert.Equal(3, (int)_start.data.player["tournaments"]["available"]["tournament_1"]["users"]["1001"]["count"]);
+        }
+
+        /// <summary>
+        /// Job 7, the clan war variant: a pushed war's button opens the sea of the war; a tap there searches a rival, the
+        /// pushed match sails both ships to their meeting point, and a tap then opens the prepare window of a clan war
+        /// battle, whose end returns to the sea.
+        /// </summary>
+        [Fact]
+        public void clanWarSeaRunsAClanWarBattle()
+        {
+            Assert.True(_start.push("data/push/clan_war_start.json"));
+            Assert.True(_start.runUntil(() => GameObject.Find("RegionPresenter/_clanWarBtn/clanWarButton") != null));
+            tap("RegionPresenter/_clanWarBtn/clanWarButton");
+            Assert.True(_start.runUntil(() => SceneUtils.objectOfType<GameGUI.ShipBattle>() != null));
+            tap("ShipBattle");
+            Assert.True(_start.push("data/push/clan_war_match.json"));
+            Assert.True(_start.runUntil(() => _start.click("ShipBattle") && GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
+            tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
+            fight(BattleType.ClanWar, () => SceneUtils.objectOfType<GameGUI.ShipBattle>() != null);
+            tap("GlobalCanvas/statsPanel/backButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("SceneObjectLabels/enc_cove") != null));
+        }
+
         private void tapLabel(string id)
         {
             var label = GameObject.Find("SceneObjectLabels/" + id).GetComponent<Label>();
@@ -116,16 +169,17 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Confirms a team short of three, then waits for the battle of the type and its end window, and closes that.
+        /// Confirms a team short of three, then waits for the battle of the type and its end window, and closes that; then
+        /// waits to be back where returned says (the region by default).
         /// </summary>
-        private void fight(BattleType type)
+        private void fight(BattleType type, Func<bool> returned = null)
         {
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/SimpleWarningWindow/okButton") != null));
             tap("GlobalCanvas/SimpleWarningWindow/okButton");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow") != null));
             Assert.Equal(type, BattleController.instance.battleType);
             tap("GlobalCanvas/BattleEndWindow/_closeButton");
-            Assert.True(_start.runUntil(() => SceneUtils.objectOfType<RegionPresenter>() != null && GameObject.Find("SceneObjectLabels/enc_cove") != null));
+            Assert.True(_start.runUntil(returned ?? (() => SceneUtils.objectOfType<RegionPresenter>() != null && GameObject.Find("SceneObjectLabels/enc_cove") != null)));
         }
     }
 }
