@@ -30,6 +30,7 @@ public static class SceneRoots
         ["region_2"] = new[] { "PlaneOcean" },
         ["GlobalMapScreen"] = new[] { "GlobalMapScreen", "RegionPresenter", "ObjectsPool PvPShips" }.Concat(seaMap("region_1", "region_2")).ToArray(),
         ["GlobalMap"] = new[] { "PlaneOcean" },
+        // The clan war's sea: each side's ships wait in its pool (one here, a player a side).
         ["ShipBattle"] = new[] { "ShipBattle", "ShipRegionPresenter", "ShipsBattleController", "BattleShip FriendsShips_Pool/ship_1", "BattleShip FoesShips_Pool/ship_1", "PlaneOcean" }.Concat(seaMap()).ToArray(),
         // The ship's cabins, parts of its model, are named by their buffs.
         ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera", "Transform ship_sloop/buff_hull #ShipCabin", "Transform ship_sloop/buff_cannons #ShipCabin" },
