@@ -33,6 +33,8 @@ public static class SceneRoots
         ["ShipBattle"] = new[] { "ShipBattle", "ShipRegionPresenter", "ShipsBattleController", "Transform FriendsShips_Pool", "Transform FoesShips_Pool", "PlaneOcean" }.Concat(seaMap()).ToArray(),
         // The ship's cabins, parts of its model, are named by their buffs.
         ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera", "Transform ship_sloop/buff_hull #ShipCabin", "Transform ship_sloop/buff_cannons #ShipCabin" },
+        // The hero info window's gear slots hold no gear item until the window puts one in each.
+        ["HeroInfoScreen"] = new[] { "HeroInfoScreen !GearItem" },
         ["BattleScreen"] = new[] { "BattleScreen", "HeroesHealthPanel", "GestureManagerView" },
         ["arena_beach"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },
         ["arena_ship"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },

@@ -141,6 +141,26 @@ namespace GameServer
 					var levels = (JsonArray)_data.dict("heroes/" + message["id"] + ".json")["levels"];
 					hero["l"] = Math.Min((int)hero["l"] + 1, levels.Count);
 					return section("heroes", "by_id", (string)message["id"]);
+				case "hero_add_gear":
+					// The slot's item is equipped and one taken from the gear inventory ("item:tier").
+					var slot = (JsonObject)player["heroes"]["by_id"][(string)message["id"]]["gear"][(int)message["slot"]];
+					slot["equipped"] = 1;
+					var stock = (JsonObject)player["inventory"]["by_type"]["gear"];
+					var stockId = slot["item_id"] + ":" + slot["tier"];
+					stock[stockId] = (int)stock[stockId] - 1;
+					return merge(section("heroes", "by_id", (string)message["id"]), section("inventory", "by_type", "gear"));
+				case "hero_fuse":
+					// The next gear level, with the slots of heroes_gear.json's next tier to fill (the last level keeps its own).
+					var fused = (JsonObject)player["heroes"]["by_id"][(string)message["id"]];
+					fused["gear_level"] = (int)fused["gear_level"] + 1;
+					var nextSlots = _data.dict("heroes_gear.json")["heroes"][(string)message["id"]]?["tier"]?[((int)fused["gear_level"] + 1).ToString()]?["slots"];
+					if (nextSlots != null)
+						fused["gear"] = nextSlots.DeepClone();
+					return section("heroes", "by_id", (string)message["id"]);
+				case "defenders_set_team":
+					// The asked heroes, as the player holds them, are the new defenders.
+					player["defenders"]["team"] = new JsonArray(((JsonArray)message["team"]).Select(x => player["heroes"]["by_id"][(string)x].DeepClone()).ToArray());
+					return section("defenders");
 				case "hero_task_claim_rewards":
 					return reward(session, player["hero_tasks"]["active"][(string)message["task_id"]]?["base_rewards"]?.DeepClone() as JsonArray, events);
 				case "hero_enhance":

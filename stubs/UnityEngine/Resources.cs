@@ -139,7 +139,7 @@ namespace UnityEngine
         static readonly string[] TemplateWords = { "prefab", "template" };
         static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Prefab fields ("Behaviour/field") that hold a child of the owner: one the code copies beside itself, or uses in place.
-        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab" };
+        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab" };
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
@@ -166,13 +166,14 @@ namespace UnityEngine
         /// Values that a prefab sets and the code reads back: a label's text before the code writes it (parsed as a number),
         /// a camera's offset from what it looks at ("x,y,z"; a blank zero offset puts the camera on its target), an
         /// array's length where the code indexes it together with data of that length (the test battle's three heroes a
-        /// side), a list's length where the prefab leaves it empty (a reward panel's type filters): "Behaviour/field" to
-        /// the value.
+        /// side), a list's length where the prefab leaves it empty (a reward panel's type filters), the touches a carousel's
+        /// hero portrait takes (those the prepare window handles): "Behaviour/field" to the value.
         static readonly Dictionary<string, string> PrefabValues = new Dictionary<string, string>
         {
             ["BattlePrepareWindow/_teamWeight"] = "0", ["CameraController/LocalOffset"] = "0,0,-20",
             ["TestBattleScene/playerHeroes"] = "3", ["TestBattleScene/enemyHeroes"] = "3",
             ["RewardPanel/showedTypes"] = "0", ["RewardPanel/dontShowedTypes"] = "0",
+            ["HeroCarouselPortrait/clickableItem"] = "Click, DoubleClick, Hold",
         };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
         /// on the object itself (a portrait's animator): "Behaviour/field".

@@ -62,9 +62,7 @@ namespace Game.Tests
         public void privateMessagePopupOpensPrivateRoom()
         {
             var push = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data/push/private_message.json")));
-            Assert.True(_start.chat.push((JsonArray)push["events"].DeepClone()));
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/notificationQueue/NotificationQueueItem") != null));
-            touch("GlobalCanvas/notificationQueue/NotificationQueueItem");
+            tapPopupAfter(() => Assert.True(_start.chat.push((JsonArray)push["events"].DeepClone())));
 
             Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_roomsGO/private_1001_1002")?.GetComponent<ChatToggle>().isOn == true));
             close(Chat + "_closeButton");
@@ -85,6 +83,59 @@ namespace Game.Tests
 
             Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_jack"].l == 3));
             close("GlobalCanvas/HeroCollectionWindow/_closeButton");
+        }
+
+        /// <summary>
+        /// Hero info's gear slot shows the item the player holds; its equip sends hero_add_gear with the hero and
+        /// the slot, and the answer equips it.
+        /// </summary>
+        [Fact]
+        public void heroInfoGearSlotEquipsHeldItem()
+        {
+            touch("RegionScreen/_heroesButton");
+            touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_jack_upgradable");
+            touch(Menu + "_infoButton");
+            touch("HeroInfoScreen/_window/_gearLayout/1/GearItem(Clone)");
+            touch("GlobalCanvas/GearWindow/_addGearButton");
+
+            Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_jack"].gear[0].equipped == 1));
+            close("HeroInfoScreen/_window/_closeButton");
+        }
+
+        /// <summary>
+        /// A hero whose gear is all equipped offers the fuse in its portrait's menu; paid, it sends hero_fuse and
+        /// the answer's gear level is applied.
+        /// </summary>
+        [Fact]
+        public void collectionMenuFusesFullyGearedHero()
+        {
+            touch("RegionScreen/_heroesButton");
+            touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_anne");
+            touch(Menu + "_upgradeGearButton");
+            touch(Menu + "_subPanelOkButton_Affordable");
+
+            Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_anne"].gear_level == 1));
+            close("GlobalCanvas/HeroCollectionWindow/_closeButton");
+        }
+
+        /// <summary>
+        /// The defenders start of a running tournament's info window shows the defenders; a hero added in their
+        /// team change goes out with defenders_set_team and stands on the screen after the answer.
+        /// </summary>
+        [Fact]
+        public void tournamentDefendersTeamChangeSetsDefenders()
+        {
+            tapPopupAfter(() => Assert.True(_start.push("data/push/tournament_result.json")));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/TournamentPreviewWindow") != null));
+            Assert.True(_start.push("data/push/tournament_start.json"));
+            touch("GlobalCanvas/TournamentInfoWindow/_defendersButton");
+            touch("GlobalCanvas/DefendersWindow/_prepareButton");
+            touch("GlobalCanvas/BattlePrepareWindow/_scrollRect/_content/HeroPortrait_hero_anne");
+            touch("GlobalCanvas/BattlePrepareWindow/_startBattleButton_Affordable");
+
+            Assert.True(_start.runUntil(() => GameObject.Find("DefendersScreen/_standPoints1/hero_anne") != null));
+            close("GlobalCanvas/DefendersWindow/_closeButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("RegionPresenter/_chatBtn/_chatBtn") != null));
         }
 
         /// <summary>
@@ -136,6 +187,16 @@ namespace Game.Tests
             Assert.True(_start.runUntil(() => GameObject.Find(path) != null));
             _start.runFrames(0.6f);
             Assert.True(_start.click(path));
+        }
+
+        /// <summary>A tap on the popup that the push queues (the last; earlier popups stay, see the README).</summary>
+        void tapPopupAfter(Action push)
+        {
+            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
+            int shown = queue.childCount;
+            push();
+            Assert.True(_start.runUntil(() => queue.childCount > shown));
+            touch(queue.GetChild(queue.childCount - 1).gameObject);
         }
 
         void touch(GameObject go)
