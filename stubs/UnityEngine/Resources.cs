@@ -116,7 +116,9 @@ namespace UnityEngine
     ///   table says its object, and what is under it, holds none of ("!Type", e.g. map objects that are no ships).
     ///   Objects that code makes
     ///   itself answer null, as in the engine; the stand-in's own look-ups use GameObject.find, which supplies nothing.
-    ///   A blank Canvas comes with its GraphicRaycaster, as a canvas whose buttons take touches holds one.
+    ///   A blank Canvas comes with its GraphicRaycaster, as a canvas whose buttons take touches holds one. An interface
+    ///   of the project asked that way gives the one project behaviour that implements it (a list row's view), none
+    ///   where several or none do.
     /// - Transform.Find of a missing name or path gives a blank child (child); NamedChildren are there from the start.
     /// - A plain field that the code reads and never sets holds what the prefab's Inspector gives it where InspectorValues
     ///   says so; other plain fields keep their defaults.
@@ -192,6 +194,24 @@ namespace UnityEngine
 
         internal static Type behaviourNamed(string name)
         {
+            loadCandidates();
+            if (_behaviours.TryGetValue(name, out Type found)) return found;
+            found = _candidates.FirstOrDefault(t => t.Name == name) ?? _candidates.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+            _behaviours[name] = found;
+            return found;
+        }
+
+        /// The one project behaviour that implements the project's interface, or null.
+        static Type implementer(Type face)
+        {
+            if (face.Assembly == typeof(Object).Assembly) return null;
+            loadCandidates();
+            Type[] all = _candidates.Where(face.IsAssignableFrom).Take(2).ToArray();
+            return all.Length == 1 ? all[0] : null;
+        }
+
+        static void loadCandidates()
+        {
             Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
             if (_candidates == null || assemblies.Length != _assemblyCount)
             {
@@ -202,10 +222,6 @@ namespace UnityEngine
                     try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
                 }).Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters).ToList();
             }
-            if (_behaviours.TryGetValue(name, out Type found)) return found;
-            found = _candidates.FirstOrDefault(t => t.Name == name) ?? _candidates.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
-            _behaviours[name] = found;
-            return found;
         }
 
         static string lastSegment(string path)
@@ -277,6 +293,7 @@ namespace UnityEngine
         /// The blank component a placeholder answers for a missing type (null where a prefab would not hold one).
         internal static Component part(GameObject go, Type type)
         {
+            if (type.IsInterface) type = implementer(type) ?? type;
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters || go._destroyed) return null;
             for (Type t = type; t != null; t = t.BaseType) if (NotParts.Contains(t.Name) || without(go.transform, t.Name)) return null;
             foreach (Component c in go._components)

@@ -1,9 +1,11 @@
 using System;
+using System.Linq;
 using Core;
 using GameGUI;
 using GameGUI.Screens;
 using Platform;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -61,6 +63,49 @@ namespace Game.Tests
             Assert.True(_start.click("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButton_Affordable"));
 
             Assert.True(_start.runUntil(() => SceneUtils.objectOfType<BoosterScreen>() != null, 10));
+        }
+
+        /// <summary>
+        /// A PvP building's reward pops up the sites list, a row for each building with its name; a site's travel
+        /// takes the player to its region, where, once the windows of the region's entry are closed, its building
+        /// window opens with the building's preview.
+        /// </summary>
+        [Fact]
+        public void sitesListRowTravelsToTheSiteAndOpensItsWindow()
+        {
+            tapPopupOf("pvp_building_reward");
+            Assert.True(_start.runUntil(() => siteRow("Cliff Fort") != null, 10));
+            Assert.NotNull(siteRow("Bay Fort"));
+            _start.runFrames(0.6f);
+
+            Assert.True(_start.click(siteRow("Cliff Fort").Find("_transportButton").gameObject));
+
+            var guiManager = TheGame.ioc.getClass<IGUIManager>();
+            // The user closes what the region shows on entry (a direct message, an offer) until the building's window opens.
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/PVPBuildingWindow") != null || closeTopWindow(guiManager), 30));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/PVPBuildingWindow/_buildingName").GetComponent<TMPro.TextMeshProUGUI>().text == "Cliff Fort"));
+            Assert.Equal("sc_region_2", guiManager.currentScreen.name);
+            guiManager.openScreen("sc_region_1", string.Empty, false);
+            Assert.True(_start.runUntil(() => GameObject.Find("RegionScreen/_heroesButton") != null && guiManager.currentScreen.name == "sc_region_1"));
+        }
+
+        /// <summary>
+        /// A touch on the window on top to close it, as the user closes what a region shows on entry: a direct message
+        /// is claimed, then confirmed. Always false, so a wait goes on.
+        /// </summary>
+        private bool closeTopWindow(IGUIManager guiManager)
+        {
+            var top = guiManager.currentWindow as Component;
+            var button = top == null ? null : new[] { "claimButton", "okButton", "_closeButton" }
+                .Select(b => GameObject.Find("GlobalCanvas/" + top.name + "/" + b)).FirstOrDefault(b => b != null);
+            if (button != null) _start.click(button);
+            return false;
+        }
+
+        private static Transform siteRow(string title)
+        {
+            var rows = GameObject.Find("GlobalCanvas/SitesWindow/_sitesList/_content");
+            return rows == null ? null : rows.transform.Cast<Transform>().FirstOrDefault(row => row.Find("_title").GetComponent<Text>().text == title);
         }
 
         /// <summary>
