@@ -116,7 +116,9 @@ namespace UnityEngine
     ///   table says its object, and what is under it, holds none of ("!Type", e.g. map objects that are no ships).
     ///   Objects that code makes
     ///   itself answer null, as in the engine; the stand-in's own look-ups use GameObject.find, which supplies nothing.
-    ///   A blank Canvas comes with its GraphicRaycaster, as a canvas whose buttons take touches holds one.
+    ///   A blank Canvas comes with its GraphicRaycaster, as a canvas whose buttons take touches holds one. An interface
+    ///   of the project asked that way gives the one project behaviour that implements it (a list row's view), none
+    ///   where several or none do.
     /// - Transform.Find of a missing name or path gives a blank child (child); NamedChildren are there from the start.
     /// - A plain field that the code reads and never sets holds what the prefab's Inspector gives it where InspectorValues
     ///   says so; other plain fields keep their defaults.
@@ -141,7 +143,7 @@ namespace UnityEngine
         static readonly string[] TemplateWords = { "prefab", "template" };
         static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Prefab fields ("Behaviour/field") that hold a child of the owner: one the code copies beside itself, or uses in place.
-        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab" };
+        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab" };
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
@@ -169,13 +171,14 @@ namespace UnityEngine
         /// Values that a prefab sets and the code reads back: a label's text before the code writes it (parsed as a number),
         /// a camera's offset from what it looks at ("x,y,z"; a blank zero offset puts the camera on its target), an
         /// array's length where the code indexes it together with data of that length (the test battle's three heroes a
-        /// side), a list's length where the prefab leaves it empty (a reward panel's type filters): "Behaviour/field" to
-        /// the value.
+        /// side), a list's length where the prefab leaves it empty (a reward panel's type filters), the touches a carousel's
+        /// hero portrait takes (those the prepare window handles): "Behaviour/field" to the value.
         static readonly Dictionary<string, string> PrefabValues = new Dictionary<string, string>
         {
             ["BattlePrepareWindow/_teamWeight"] = "0", ["CameraController/LocalOffset"] = "0,0,-20",
             ["TestBattleScene/playerHeroes"] = "3", ["TestBattleScene/enemyHeroes"] = "3",
             ["RewardPanel/showedTypes"] = "0", ["RewardPanel/dontShowedTypes"] = "0",
+            ["HeroCarouselPortrait/clickableItem"] = "Click, DoubleClick, Hold",
         };
         /// Animation events of the clip that a prefab's own Animator plays from the start: "Behaviour" to the methods that
         /// the events call (named in the code, called by nothing in it) and their times in seconds. The times are the
@@ -202,6 +205,24 @@ namespace UnityEngine
 
         internal static Type behaviourNamed(string name)
         {
+            loadCandidates();
+            if (_behaviours.TryGetValue(name, out Type found)) return found;
+            found = _candidates.FirstOrDefault(t => t.Name == name) ?? _candidates.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+            _behaviours[name] = found;
+            return found;
+        }
+
+        /// The one project behaviour that implements the project's interface, or null.
+        static Type implementer(Type face)
+        {
+            if (face.Assembly == typeof(Object).Assembly) return null;
+            loadCandidates();
+            Type[] all = _candidates.Where(face.IsAssignableFrom).Take(2).ToArray();
+            return all.Length == 1 ? all[0] : null;
+        }
+
+        static void loadCandidates()
+        {
             Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
             if (_candidates == null || assemblies.Length != _assemblyCount)
             {
@@ -212,10 +233,6 @@ namespace UnityEngine
                     try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
                 }).Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters).ToList();
             }
-            if (_behaviours.TryGetValue(name, out Type found)) return found;
-            found = _candidates.FirstOrDefault(t => t.Name == name) ?? _candidates.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
-            _behaviours[name] = found;
-            return found;
         }
 
         static string lastSegment(string path)
@@ -287,6 +304,7 @@ namespace UnityEngine
         /// The blank component a placeholder answers for a missing type (null where a prefab would not hold one).
         internal static Component part(GameObject go, Type type)
         {
+            if (type.IsInterface) type = implementer(type) ?? type;
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || type.ContainsGenericParameters || go._destroyed) return null;
             for (Type t = type; t != null; t = t.BaseType) if (NotParts.Contains(t.Name) || without(go.transform, t.Name)) return null;
             foreach (Component c in go._components)
