@@ -37,10 +37,15 @@ namespace GameServer
 			lock (_data.sync)
 			{
 				var main = userEvent(session, name, diff(session, name, message, message["args"] as JsonObject, events));
-				if (name == "clan_division_info")
-					foreach (var part in _data.league)
-						main[part.Key] = part.Value.DeepClone();
 				events.Insert(0, main);
+				// The client asks for no division: the server sends the clan's league with the game's start.
+				if (name == "game_start")
+				{
+					var division = new JsonObject { ["name"] = "clan_division_info" };
+					foreach (var part in _data.league)
+						division[part.Key] = part.Value.DeepClone();
+					events.Add(division);
+				}
 			}
 			return events;
 		}

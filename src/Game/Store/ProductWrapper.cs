@@ -12,6 +12,8 @@ namespace Game.Store
     public struct ProductWrapper
     {
         private static readonly ProductClient EmptyClient = new ProductClient();
+        /// <summary>A clan product's server data has no client part; the clan shop lists it under its category.</summary>
+        private static readonly ProductClient ClanClient = new ProductClient { category = "clan" };
 
         public readonly string id;
         public readonly Booster booster;
@@ -62,7 +64,7 @@ namespace Game.Store
 
         public ProductClient client
         {
-            get { return (pack != null ? pack.client : booster != null ? booster.client : null) ?? EmptyClient; }
+            get { return (pack != null ? pack.client : booster != null ? booster.client : clanProduct != null ? ClanClient : null) ?? EmptyClient; }
         }
 
         public bool isSubscription { get { return pack != null && pack.is_subscription; } }

@@ -13,7 +13,7 @@ namespace GameGUI.Windows.League
 	/// </summary>
 	public class LeagueWindow : GUIDialog
 	{
-		[SerializeField] private ClanLadderView _ladder;
+		[SerializeField] private DivisionView _ladder;
 		[SerializeField] private Text _timer;
 		[SerializeField] private Text _leagueName;
 		[SerializeField] private GameObject _leagueChanged;
@@ -32,7 +32,7 @@ namespace GameGUI.Windows.League
 
 		public void setLadderDataSource(LadderDataSource<GOClanMeta> dataSource)
 		{
-			_ladder.setDataSource(dataSource);
+			_ladder.DataSource = dataSource;
 		}
 
 		/// <summary>
