@@ -143,8 +143,9 @@ namespace UnityEngine
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
-        /// GUI animation that the code adds itself, an image-effects camera, a portrait's experience bar that it adds once.
-        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects", "HeroPortraitExperience" };
+        /// GUI animation that the code adds itself, an image-effects camera, a portrait's experience bar that it adds once, a
+        /// window (a prefab of its own that the GUI manager loads; a view asks for one to tell a window from a list row).
+        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects", "HeroPortraitExperience", "GUIDialog" };
         /// Children that the code finds by walking a prefab's children by name (SceneUtils.findChild), which Transform.Find
         /// cannot answer: the object holding the behaviour named on the left (or its field, "Behaviour/field"), or the
         /// prefab of that name, holds them.
@@ -179,7 +180,8 @@ namespace UnityEngine
         static readonly HashSet<string> OwnFields = new HashSet<string> { "HeroPortrait/animator" };
         /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
         /// of their own: "Behaviour/field" sits under a blank child named field + "Holder".
-        static readonly HashSet<string> HeldFields = new HashSet<string> { "BattleScreen/tacticsPlaceholder", "ClanWindow/_clanSettingsBtn" };
+        static readonly HashSet<string> HeldFields = new HashSet<string> { "BattleScreen/tacticsPlaceholder", "ClanWindow/_clanSettingsBtn",
+            "BossListWindow/_availableBossList", "BossListWindow/_unavailableBossList" };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<(string, Type), Object[]> _sheets = new Dictionary<(string, Type), Object[]>();

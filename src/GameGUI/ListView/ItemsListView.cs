@@ -45,6 +45,7 @@ namespace GameGUI.ListView
 
         private readonly List<GameObject> _items = new List<GameObject>();
         private IItemsListViewModel _viewModel;
+        private bool _stale;
 
         public IItemsListViewModel viewModel
         {
@@ -87,8 +88,14 @@ namespace GameGUI.ListView
             }
         }
 
+        /// <summary>
+        /// Rows are made while the list is shown, so a row's own Awake has run before its data is bound; a hidden
+        /// list (a window loaded before its show) makes them when it is enabled.
+        /// </summary>
         private void rebuild()
         {
+            _stale = !isActiveAndEnabled;
+            if (_stale) return;
             foreach (var item in _items)
                 if (item != null) Destroy(item);
             _items.Clear();
@@ -114,14 +121,21 @@ namespace GameGUI.ListView
             return item;
         }
 
+        private void OnEnable()
+        {
+            if (_stale) rebuild();
+        }
+
         private void addItem(object data, int index)
         {
+            if (_stale || !isActiveAndEnabled) { _stale = true; return; }
             var item = createItem(data, index);
             if (onAdded != null) onAdded(item);
         }
 
         private void removeItem(object data)
         {
+            if (_stale) return;
             var item = _items.Find(i => i != null && i.GetComponent<DataMarker>().data == data);
             if (item == null) return;
             _items.Remove(item);
@@ -131,7 +145,7 @@ namespace GameGUI.ListView
 
         private void resetItem(object was, object now, int index)
         {
-            if (index < 0 || index >= _items.Count || _items[index] == null) return;
+            if (_stale || index < 0 || index >= _items.Count || _items[index] == null) return;
             var item = _items[index];
             item.GetComponent<DataMarker>().data = now;
             if (onResetData != null) onResetData(was, now, item);

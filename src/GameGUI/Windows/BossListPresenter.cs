@@ -80,6 +80,9 @@ namespace GameGUI.Windows
 				else 
 					_availableBossModel.add(boss);
 			}
+			// A plain list model shows what it holds from its refresh on.
+			_availableBossModel.refresh();
+			_unavailableBossModel.refresh();
 		}
 	}
 }
