@@ -211,11 +211,7 @@ namespace Game.Tests
         [Fact]
         public void clanPopupsOpenTheBossListAndTheTreasuryWhoseSalaryIsClaimedAndSharesEdited()
         {
-            _clan.click(Window + "/_closeButton");
-            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
-            _clan.push("clan_data.json");
-            Assert.True(_clan.start.runUntil(() => queue.childCount == 3, 5));
-            var popups = queue.Cast<Transform>().Select(x => x.gameObject).ToList();
+            var popups = clanPopups();
             _clan.click(popups[1]);
             Assert.NotNull(GameObject.Find("GlobalCanvas/BossListWindow"));
             _clan.click(popups[2]);
@@ -226,6 +222,28 @@ namespace Game.Tests
             Assert.Equal(0.4, (double)_clan.sent("clan_stash_edit_settings")["args"]["clan_leader"], 3);
             _clan.click("GlobalCanvas/StashDataView/_closeButton");
             _clan.click("GlobalCanvas/BossListWindow/_closeButton");
+        }
+
+        /// <summary>The clan's popups (join request, boss list, treasury) that the pushed clan data raises; they stay.</summary>
+        System.Collections.Generic.List<GameObject> clanPopups()
+        {
+            _clan.click(Window + "/_closeButton");
+            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
+            if (queue.childCount == 0) _clan.push("clan_data.json");
+            Assert.True(_clan.start.runUntil(() => queue.childCount == 3, 5));
+            return queue.Cast<Transform>().Select(x => x.gameObject).ToList();
+        }
+
+        /// <summary>The boss list's row of the running boss starts its battle: the preview of the clan's run.</summary>
+        [Fact]
+        public void bossListRowStartsTheBossBattle()
+        {
+            _clan.click(clanPopups()[1]);
+            _clan.click("GlobalCanvas/BossListWindow/_availableBossListHolder/_availableBossList/_content/_prefabs0(Clone)/_fightButton");
+            var preview = _clan.sent("battle_preview");
+            Assert.Equal(("clan_event", "ev_1"), ((string)preview["type"], (string)preview["params"]["event_id"]));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow/_bossName")?.GetComponent<Text>().text == "The Kraken", 5));
+            _clan.click("GlobalCanvas/BattlePrepareWindow/_closeButton");
         }
 
         [Fact]
@@ -239,6 +257,88 @@ namespace Game.Tests
             _clan.click("GlobalCanvas/ClanCreateWindow/_deleteButton");
             _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
             Assert.NotNull(_clan.sent("clan_destroy"));
+        }
+    }
+
+    /// <summary>
+    /// Job 11's popups that the clan window has no start for, on a start whose clan data raises none of its own (no join
+    /// request, salary or running boss): the clan shop, the clan quest, and the league where a war is started.
+    /// </summary>
+    [Collection("engine loop")]
+    public class ClanPopupJobTests : IClassFixture<ClanPopupJobTests.Start>
+    {
+        readonly Start _start;
+        readonly ClanStart _clan;
+
+        public sealed class Start : IDisposable
+        {
+            public readonly ClanStart clan = new ClanStart(player =>
+            {
+                var clan = player["clan"].AsObject();
+                clan["requests"].AsObject().Remove("req_2");
+                clan["stash"]["salary"] = new JsonArray();
+                clan["events"] = new JsonObject();
+            });
+            public bool clanData;
+            public void Dispose() { clan.Dispose(); }
+        }
+
+        public ClanPopupJobTests(Start start)
+        {
+            _start = start;
+            _clan = start.clan;
+        }
+
+        /// <summary>The popup that the push FILE adds to the queue, after the clan data that lets the clan's changes pop up.</summary>
+        GameObject popup(string file)
+        {
+            if (!_start.clanData) _clan.push("clan_data.json");
+            _start.clanData = true;
+            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
+            int shown = queue.childCount;
+            _clan.push(file);
+            Assert.True(_clan.start.runUntil(() => queue.childCount > shown, 5));
+            return queue.GetChild(queue.childCount - 1).gameObject;
+        }
+
+        [Fact]
+        public void shopPopupListsTheClanStoreWhoseItemIsBought()
+        {
+            const string item = "GlobalCanvas/ShopWindow/_scrollRect/_content/1";
+            _clan.click(popup("clan_store.json"));
+            Assert.Equal("Gear bag", GameObject.Find(item + "/_nameText").GetComponent<TMPro.TextMeshProUGUI>().text);
+            _clan.click(item + "/buyButton_Affordable");
+            Assert.Equal(1, (int)_clan.sent("clan_store_buy")["args"]["product_idx"]);
+        }
+
+        [Fact]
+        public void questPopupShowsTheFinishedClanQuest()
+        {
+            const string quest = "GlobalCanvas/ClanQuestWindow";
+            _clan.click(popup("clan_quest.json"));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(quest + "/_title")?.GetComponent<TMPro.TextMeshProUGUI>().text == "High Tides", 5));
+            Assert.NotNull(GameObject.Find(quest + "/_claimButton"));
+            _clan.click(quest + "/_closeButton");
+        }
+
+        /// <summary>
+        /// A requested war pops up and opens the league, where the rival's row starts a war with the preparation time
+        /// of the start window; the war that the server then pushes puts the clan at war.
+        /// </summary>
+        [Fact]
+        public void warPopupOpensTheLeagueWhereARivalIsAttackedAndThePushedWarStarts()
+        {
+            _clan.click(popup("clan_war_request.json"));
+            Transform rival = null;
+            Assert.True(_clan.start.runUntil(() => (rival = GameObject.Find("GlobalCanvas/LeagueWindow/_ladder")?.transform.Cast<Transform>()
+                .Where(x => x.name == "_itemPrefab(Clone)" && x.gameObject.activeSelf).ElementAtOrDefault(1)) != null, 5));
+            _clan.click(rival.Find("clanWarAttackButton").gameObject);
+            _clan.click("GlobalCanvas/ClanWarStartWindow/attackButton_Affordable");
+            var args = _clan.sent("clan_init_war")["args"];
+            Assert.Equal((502, 2100), ((int)args["clan_id"], (int)args["time"]));
+            _clan.click("GlobalCanvas/LeagueWindow/_closeButton");
+            _clan.push("clan_war_start.json");
+            Assert.True(_clan.start.runUntil(() => TheGame.ioc.getClass<Game.Clan.ClanWar.IClanWarModel>().isClanInWar, 5));
         }
     }
 
