@@ -130,6 +130,9 @@ namespace GameServer
 					var letter = (JsonObject)player["direct_messages"][(string)message["message_id"]];
 					letter["status"] = "read";
 					return merge(reward(session, letter["rewards"]?.DeepClone() as JsonArray, events), section("direct_messages", (string)message["message_id"]));
+				case "clan_event_claim_rewards":
+					// The clan's finished events as the stand-in keeps them; the client's event windows refresh from them.
+					return section("clan", "events_finished");
 				case "clan_store_buy":
 					var product = player["clan"]["store"]["products"][(int)args["product_idx"]];
 					return reward(session, product["item"].DeepClone() as JsonArray, events);

@@ -234,7 +234,10 @@ namespace Game.Tests
             return queue.Cast<Transform>().Select(x => x.gameObject).ToList();
         }
 
-        /// <summary>The boss list's row of the running boss starts its battle: the preview of the clan's run.</summary>
+        /// <summary>
+        /// The boss list's row of the running boss starts its battle: the preview of the clan's run, then the boss battle,
+        /// whose end returns to the region.
+        /// </summary>
         [Fact]
         public void bossListRowStartsTheBossBattle()
         {
@@ -243,7 +246,13 @@ namespace Game.Tests
             var preview = _clan.sent("battle_preview");
             Assert.Equal(("clan_event", "ev_1"), ((string)preview["type"], (string)preview["params"]["event_id"]));
             Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow/_bossName")?.GetComponent<Text>().text == "The Kraken", 5));
-            _clan.click("GlobalCanvas/BattlePrepareWindow/_closeButton");
+            _clan.click("GlobalCanvas/BattlePrepareWindow/_startBattleButton_Affordable");
+            _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
+            Assert.Equal("clan_event_1", (string)_clan.sent("battle_start")["battle_id"]);
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow") != null, 30));
+            _clan.start.runFrames(1);
+            _clan.click("GlobalCanvas/BattleEndWindow/_closeButton");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("RegionScreen/_clanButton") != null));
         }
 
         [Fact]
@@ -312,12 +321,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void questPopupShowsTheFinishedClanQuest()
+        public void questPopupShowsTheFinishedClanQuestWhoseRewardIsClaimed()
         {
             const string quest = "GlobalCanvas/ClanQuestWindow";
             _clan.click(popup("clan_quest.json"));
             Assert.True(_clan.start.runUntil(() => GameObject.Find(quest + "/_title")?.GetComponent<TMPro.TextMeshProUGUI>().text == "High Tides", 5));
-            Assert.NotNull(GameObject.Find(quest + "/_claimButton"));
+            _clan.click(quest + "/_claimButton");
+            Assert.Equal("quest", (string)_clan.sent("clan_event_claim_rewards")["args"]["event_ident"]);
             _clan.click(quest + "/_closeButton");
         }
 
