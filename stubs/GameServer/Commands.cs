@@ -37,10 +37,15 @@ namespace GameServer
 			lock (_data.sync)
 			{
 				var main = userEvent(session, name, diff(session, name, message, message["args"] as JsonObject, events));
-				if (name == "clan_division_info")
-					foreach (var part in _data.league)
-						main[part.Key] = part.Value.DeepClone();
 				events.Insert(0, main);
+				// The client asks for no division: the server sends the clan's league with the game's start.
+				if (name == "game_start")
+				{
+					var division = new JsonObject { ["name"] = "clan_division_info" };
+					foreach (var part in _data.league)
+						division[part.Key] = part.Value.DeepClone();
+					events.Add(division);
+				}
 			}
 			return events;
 		}
@@ -134,6 +139,9 @@ namespace GameServer
 					var letter = (JsonObject)player["direct_messages"][(string)message["message_id"]];
 					letter["status"] = "read";
 					return merge(reward(session, letter["rewards"]?.DeepClone() as JsonArray, events), section("direct_messages", (string)message["message_id"]));
+				case "clan_event_claim_rewards":
+					// The clan's finished events as the stand-in keeps them; the client's event windows refresh from them.
+					return section("clan", "events_finished");
 				case "clan_store_buy":
 					var product = player["clan"]["store"]["products"][(int)args["product_idx"]];
 					return reward(session, product["item"].DeepClone() as JsonArray, events);
