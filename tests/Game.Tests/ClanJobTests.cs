@@ -206,7 +206,8 @@ namespace Game.Tests
 
         /// <summary>
         /// The clan's popups from the pushed clan data: a join request (which a tap routes nowhere), the boss
-        /// list and the treasury.
+        /// list and the treasury; then the boss list's row of the running boss starts its battle: the preview of the
+        /// clan's run, then the boss battle, whose end returns to the region.
         /// </summary>
         [Fact]
         public void clanPopupsOpenTheBossListAndTheTreasuryWhoseSalaryIsClaimedAndSharesEdited()
@@ -221,27 +222,6 @@ namespace Game.Tests
             _clan.click("GlobalCanvas/ManageStashView/apply");
             Assert.Equal(0.4, (double)_clan.sent("clan_stash_edit_settings")["args"]["clan_leader"], 3);
             _clan.click("GlobalCanvas/StashDataView/_closeButton");
-            _clan.click("GlobalCanvas/BossListWindow/_closeButton");
-        }
-
-        /// <summary>The clan's popups (join request, boss list, treasury) that the pushed clan data raises; they stay.</summary>
-        System.Collections.Generic.List<GameObject> clanPopups()
-        {
-            _clan.click(Window + "/_closeButton");
-            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
-            if (queue.childCount == 0) _clan.push("clan_data.json");
-            Assert.True(_clan.start.runUntil(() => queue.childCount == 3, 5));
-            return queue.Cast<Transform>().Select(x => x.gameObject).ToList();
-        }
-
-        /// <summary>
-        /// The boss list's row of the running boss starts its battle: the preview of the clan's run, then the boss battle,
-        /// whose end returns to the region.
-        /// </summary>
-        [Fact]
-        public void bossListRowStartsTheBossBattle()
-        {
-            _clan.click(clanPopups()[1]);
             _clan.click("GlobalCanvas/BossListWindow/_availableBossListHolder/_availableBossList/_content/_prefabs0(Clone)/_fightButton");
             var preview = _clan.sent("battle_preview");
             Assert.Equal(("clan_event", "ev_1"), ((string)preview["type"], (string)preview["params"]["event_id"]));
@@ -253,6 +233,16 @@ namespace Game.Tests
             _clan.start.runFrames(1);
             _clan.click("GlobalCanvas/BattleEndWindow/_closeButton");
             Assert.True(_clan.start.runUntil(() => GameObject.Find("RegionScreen/_clanButton") != null));
+        }
+
+        /// <summary>The clan's popups (join request, boss list, treasury) that the pushed clan data raises.</summary>
+        System.Collections.Generic.List<GameObject> clanPopups()
+        {
+            _clan.click(Window + "/_closeButton");
+            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
+            if (queue.childCount == 0) _clan.push("clan_data.json");
+            Assert.True(_clan.start.runUntil(() => queue.childCount == 3, 5));
+            return queue.Cast<Transform>().Select(x => x.gameObject).ToList();
         }
 
         [Fact]
