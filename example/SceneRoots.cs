@@ -24,7 +24,7 @@ public static class SceneRoots
         // Its pools are named by the daily mission (chests, ships) or "PvPShips", as the region model looks them up;
         // chests are no ships.
         ["sc_region_1"] = new[] { "RegionScreen", "RegionPresenter", "ObjectsPool daily_chest_1 !ShipAgent @0,0,20", "ObjectsPool daily_ship_1 @0,0,20", "ObjectsPool PvPShips @0,0,20" }
-            .Concat(seaMap("enc_cove", "enc_reef", "enc_wreck", "enc_fort", "weekly", "pvp_fort_1", "clan_boss_kraken", "region_2")).ToArray(),
+            .Concat(seaMap("enc_cove", "enc_reef", "enc_wreck", "enc_fort", "weekly", "pvp_fort_region_1", "clan_boss_kraken", "region_2")).ToArray(),
         ["sc_region_2"] = new[] { "RegionScreen", "RegionPresenter", "ObjectsPool PvPShips" }.Concat(seaMap("enc_bay", "region_1", "pvp_fort_region_2")).ToArray(),
         ["region_1"] = new[] { "PlaneOcean" },
         ["region_2"] = new[] { "PlaneOcean" },

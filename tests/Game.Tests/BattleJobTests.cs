@@ -104,7 +104,7 @@ namespace Game.Tests
         [Fact]
         public void pvpBuildingLabelRunsAPvPBuildingBattle()
         {
-            variant("pvp_fort_1", "PVPBuildingWindow/_troopsList/_content/HeroPortrait_hero_jack", "PVPBuildingWindow/_buttonFight",
+            variant("pvp_fort_region_1", "PVPBuildingWindow/_troopsList/_content/HeroPortrait_hero_jack", "PVPBuildingWindow/_buttonFight",
                 "_startAutoBattleButton_Affordable", BattleType.PVPBuilding);
         }
 

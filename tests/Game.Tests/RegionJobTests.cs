@@ -56,7 +56,7 @@ namespace Game.Tests
         {
             var labels = GameObject.Find("SceneObjectLabels").GetComponentsInChildren<Game.MapObjects.Labels.Label>().Select(x => x.name).ToList();
             // chest_1 is left out: the chests' job opens it.
-            Assert.Empty(new[] { "enc_cove", "enc_reef", "enc_wreck", "weekly", "pvp_fort_1", "clan_boss_kraken", "region_2",
+            Assert.Empty(new[] { "enc_cove", "enc_reef", "enc_wreck", "weekly", "pvp_fort_region_1", "clan_boss_kraken", "region_2",
                 "chest_3", "ship_1", "pvp_ship_region_1_1002" }.Except(labels));
             Assert.DoesNotContain("enc_fort", labels);
 
