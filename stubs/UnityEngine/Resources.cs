@@ -143,7 +143,8 @@ namespace UnityEngine
         static readonly string[] TemplateWords = { "prefab", "template" };
         static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Prefab fields ("Behaviour/field") that hold a child of the owner: one the code copies beside itself, or uses in place.
-        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab" };
+        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab",
+            "ProfileAvatarWindow/_groupNamePrefab", "ProfileAvatarWindow/_groupContainerPrefab" };
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
@@ -193,9 +194,12 @@ namespace UnityEngine
         /// on the object itself (a portrait's animator): "Behaviour/field".
         static readonly HashSet<string> OwnFields = new HashSet<string> { "HeroPortrait/animator" };
         /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
-        /// of their own: "Behaviour/field" sits under a blank child named field + "Holder".
-        static readonly HashSet<string> HeldFields = new HashSet<string> { "BattleScreen/tacticsPlaceholder", "ClanWindow/_clanSettingsBtn",
-            "BossListWindow/_availableBossList", "BossListWindow/_unavailableBossList" };
+        /// of their own: "Behaviour/field" sits under a blank child named field + "Holder"; or that the prefab puts under
+        /// another of the behaviour's fields, where the code looks for what it copies beside them (the avatar window's
+        /// groups under its portraits): "Behaviour/field" to that field's name.
+        static readonly Dictionary<string, string> HeldFields = new Dictionary<string, string> { ["BattleScreen/tacticsPlaceholder"] = null,
+            ["ClanWindow/_clanSettingsBtn"] = null, ["BossListWindow/_availableBossList"] = null, ["BossListWindow/_unavailableBossList"] = null,
+            ["ProfileAvatarWindow/_groupNamePrefab"] = "_portraits", ["ProfileAvatarWindow/_groupContainerPrefab"] = "_portraits" };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<(string, Type), Object[]> _sheets = new Dictionary<(string, Type), Object[]>();
@@ -414,7 +418,8 @@ namespace UnityEngine
                             value = list;
                         }
                         else if (owner != null && OwnFields.Contains(key)) value = owner.gameObject.GetComponent(ft);
-                        else if (owner != null && HeldFields.Contains(key)) value = blank(child(owner, f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
+                        else if (owner != null && HeldFields.TryGetValue(key, out string holder))
+                            value = blank(owner.find(holder ?? "", false) ?? child(owner, holder ?? f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
                         else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
                         if (value is UI.Text text && preset != null) text.text = preset;

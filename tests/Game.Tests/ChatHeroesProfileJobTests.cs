@@ -139,14 +139,19 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The top bar's profile button shows the player's own profile; on the global map the back button opens the
-        /// settings, and their apply sends the changed profile visibility.
+        /// The top bar's profile button shows the player's own profile, whose edit changes the avatar to the one picked; on
+        /// the global map the back button opens the settings, and their apply sends the changed profile visibility.
         /// </summary>
         [Fact]
         public void profileButtonShowsOwnProfileAndSettingsApplyVisibility()
         {
             touch("GlobalCanvas/statsPanel/_profileButton");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/ProfileWindow/_profileName")?.GetComponent<Text>().text == "Captain"));
+            touch("GlobalCanvas/ProfileWindow/_editButton");
+            touch("GlobalCanvas/ProfileAvatarWindow/_portraits/_groupContainerPrefab(Clone)/ava_2/_button");
+            touch("GlobalCanvas/ProfileAvatarWindow/_applyButton");
+            Assert.True(_start.runUntil(() => (string)_start.data.player["game_profile"]["1001"]["avatar"] == "ava_2"
+                && GameObject.Find("GlobalCanvas/ProfileWindow/_closeButton") != null));
             close("GlobalCanvas/ProfileWindow/_closeButton");
 
             var guiManager = TheGame.ioc.getClass<IGUIManager>();
