@@ -419,7 +419,7 @@ namespace UnityEngine
                         }
                         else if (owner != null && OwnFields.Contains(key)) value = owner.gameObject.GetComponent(ft);
                         else if (owner != null && HeldFields.TryGetValue(key, out string holder))
-                            value = blank(owner.find(holder ?? "", false) ?? child(owner, holder ?? f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
+                            value = blank((holder == null ? null : owner.find(holder, false)) ?? child(owner, holder ?? f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
                         else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
                         if (value is UI.Text text && preset != null) text.text = preset;
