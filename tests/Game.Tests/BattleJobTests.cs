@@ -126,11 +126,7 @@ namespace Game.Tests
         [Fact]
         public void tournamentAttackRunsATournamentBattle()
         {
-            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
-            int shown = queue.childCount;
-            Assert.True(_start.push("data/push/tournament_result.json"));
-            Assert.True(_start.runUntil(() => queue.childCount > shown, 10));
-            Assert.True(_start.click(queue.GetChild(queue.childCount - 1).gameObject));
+            Assert.True(_start.click(_start.popupAfter(() => Assert.True(_start.push("data/push/tournament_result.json")))));
             Assert.True(_start.push("data/push/tournament_start.json"));
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/TournamentInfoWindow/_users/_content/_prefabs0(Clone)/_attackButton") != null));
             tap("GlobalCanvas/TournamentInfoWindow/_users/_content/_prefabs0(Clone)/_attackButton");

@@ -194,14 +194,10 @@ namespace Game.Tests
             Assert.True(_start.click(path));
         }
 
-        /// <summary>A tap on the popup that the push queues (the last; earlier popups stay, see the README).</summary>
+        /// <summary>A tap on the popup that the push queues.</summary>
         void tapPopupAfter(Action push)
         {
-            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
-            int shown = queue.childCount;
-            push();
-            Assert.True(_start.runUntil(() => queue.childCount > shown));
-            touch(queue.GetChild(queue.childCount - 1).gameObject);
+            touch(_start.popupAfter(push));
         }
 
         void touch(GameObject go)

@@ -293,11 +293,7 @@ namespace Game.Tests
         {
             if (!_start.clanData) _clan.push("clan_data.json");
             _start.clanData = true;
-            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
-            int shown = queue.childCount;
-            _clan.push(file);
-            Assert.True(_clan.start.runUntil(() => queue.childCount > shown, 5));
-            return queue.GetChild(queue.childCount - 1).gameObject;
+            return _clan.start.popupAfter(() => _clan.push(file), 5);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
@@ -98,6 +99,19 @@ namespace Game.Tests
         public bool push(string file)
         {
             return GameServer.Program.push(file, game, chat, chatCommands);
+        }
+
+        /// <summary>
+        /// The popup that push adds to the notification queue; earlier popups may still be shown, or leave meanwhile.
+        /// </summary>
+        public GameObject popupAfter(Action push, float timeoutSeconds = 10)
+        {
+            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
+            var shown = queue.Cast<Transform>().ToList();
+            push();
+            Transform added = null;
+            Assert.True(runUntil(() => (added = queue.Cast<Transform>().FirstOrDefault(popup => !shown.Contains(popup))) != null, timeoutSeconds));
+            return added.gameObject;
         }
 
         public void Dispose()

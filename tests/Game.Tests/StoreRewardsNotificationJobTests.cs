@@ -26,11 +26,7 @@ namespace Game.Tests
         /// <summary>The server's push, then a tap on the popup it queued.</summary>
         private void tapPopupOf(string pushFile)
         {
-            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
-            int shown = queue.childCount;
-            Assert.True(_start.push("data/push/" + pushFile + ".json"));
-            Assert.True(_start.runUntil(() => queue.childCount > shown, 10));
-            Assert.True(_start.click(queue.GetChild(queue.childCount - 1).gameObject));
+            Assert.True(_start.click(_start.popupAfter(() => Assert.True(_start.push("data/push/" + pushFile + ".json")))));
         }
 
         /// <summary>
