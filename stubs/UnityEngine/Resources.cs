@@ -143,8 +143,7 @@ namespace UnityEngine
         static readonly string[] TemplateWords = { "prefab", "template" };
         static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Prefab fields ("Behaviour/field") that hold a child of the owner: one the code copies beside itself, or uses in place.
-        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab",
-            "ProfileAvatarWindow/_groupNamePrefab", "ProfileAvatarWindow/_groupContainerPrefab" };
+        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab" };
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
@@ -196,7 +195,7 @@ namespace UnityEngine
         /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
         /// of their own: "Behaviour/field" sits under a blank child named field + "Holder"; or that the prefab puts under
         /// another of the behaviour's fields, where the code looks for what it copies beside them (the avatar window's
-        /// groups under its portraits): "Behaviour/field" to that field's name.
+        /// groups under its portraits): "Behaviour/field" to that field's name. A held field is in place, never a template.
         static readonly Dictionary<string, string> HeldFields = new Dictionary<string, string> { ["BattleScreen/tacticsPlaceholder"] = null,
             ["ClanWindow/_clanSettingsBtn"] = null, ["BossListWindow/_availableBossList"] = null, ["BossListWindow/_unavailableBossList"] = null,
             ["ProfileAvatarWindow/_groupNamePrefab"] = "_portraits", ["ProfileAvatarWindow/_groupContainerPrefab"] = "_portraits" };
@@ -400,7 +399,7 @@ namespace UnityEngine
                         if (f.IsInitOnly || !Cloner.serialized(f) || (initial != null && !(initial is ICollection c && c.Count == 0 && !(initial is IDictionary)))) continue;
                         if (initial != null && OwnLists.Contains(key)) continue;
                         Type ft = f.FieldType;
-                        bool template = (TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0) && !OwnTemplates.Contains(key)) || TemplateFields.Contains(key);
+                        bool template = (TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0) && !OwnTemplates.Contains(key) && !HeldFields.ContainsKey(key)) || TemplateFields.Contains(key);
                         object value;
                         if (ft.IsArray)
                         {

@@ -212,7 +212,11 @@ namespace Game.Tests
         [Fact]
         public void clanPopupsOpenTheBossListAndTheTreasuryWhoseSalaryIsClaimedAndSharesEdited()
         {
-            var popups = clanPopups();
+            _clan.click(Window + "/_closeButton");
+            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
+            _clan.push("clan_data.json");
+            Assert.True(_clan.start.runUntil(() => queue.childCount == 3, 5));
+            var popups = queue.Cast<Transform>().Select(x => x.gameObject).ToList();
             _clan.click(popups[1]);
             Assert.NotNull(GameObject.Find("GlobalCanvas/BossListWindow"));
             _clan.click(popups[2]);
@@ -233,16 +237,6 @@ namespace Game.Tests
             _clan.start.runFrames(1);
             _clan.click("GlobalCanvas/BattleEndWindow/_closeButton");
             Assert.True(_clan.start.runUntil(() => GameObject.Find("RegionScreen/_clanButton") != null));
-        }
-
-        /// <summary>The clan's popups (join request, boss list, treasury) that the pushed clan data raises.</summary>
-        System.Collections.Generic.List<GameObject> clanPopups()
-        {
-            _clan.click(Window + "/_closeButton");
-            var queue = GameObject.Find("GlobalCanvas/notificationQueue").transform;
-            if (queue.childCount == 0) _clan.push("clan_data.json");
-            Assert.True(_clan.start.runUntil(() => queue.childCount == 3, 5));
-            return queue.Cast<Transform>().Select(x => x.gameObject).ToList();
         }
 
         [Fact]
