@@ -28,7 +28,8 @@ public static class Flogs
     Game.IUserIdentification _userIdentification = TheGame.ioc.getClass<Game.IUserIdentification>();
     Game.IGameController _gameController = TheGame.ioc.getClass<Game.IGameController>();
     // The random query value gives each request a different URL.
-    string url = "https://flogs.example/addlog?" + UnityEngine.Random.Range(0f, 1f);
+    Core.ISettings settings = TheGame.ioc.getClass<Core.ISettings>();
+    string url = (settings.serverConfigurations.configurations[settings.serverConfigurationName].flogsUrl ?? "https://flogs.example/addlog") + "?" + UnityEngine.Random.Range(0f, 1f);
     
     WWWForm form = new WWWForm();
 

@@ -2,8 +2,11 @@
 // The lobby and data server over HTTP: server config, settings, sign-in, backend addresses,
 // the revision list, dict.zip, single dictionary files and empty bundles. The sign-in's answer
 // comes from data/server/lobby.json, read at each sign-in: the user id, a ban, or an error code
-// (101 is maintenance).
+// (101 is maintenance). It also receives the client's stat events (/stat/...) and error logs
+// (/flogs/...), as the local server configuration's statUrl and flogsUrl name them, and logs
+// each one's body.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -20,6 +23,8 @@ namespace GameServer
 		private readonly string _base;
 		private readonly DataStore _data;
 		private readonly HttpListener _listener = new HttpListener();
+		/// <summary>The stat events and error logs received, as logged.</summary>
+		public readonly ConcurrentQueue<string> received = new ConcurrentQueue<string>();
 
 		public Lobby(int port, int gamePort, int chatPort, DataStore data)
 		{
@@ -81,6 +86,16 @@ namespace GameServer
 				});
 			if (head == "settings" && parts.Length == 2)
 				return json(new JsonObject());
+			if (head == "stat" || head == "flogs")
+			{
+				string body;
+				using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+					body = reader.ReadToEnd();
+				var line = head + ": " + (head == "flogs" ? HttpUtility.UrlDecode(body) : body);
+				received.Enqueue(line);
+				Console.WriteLine(line);
+				return json(new JsonObject());
+			}
 			if (path == "/social/application")
 				return json(socialApplication(request, ref status));
 			if (path.StartsWith("/mcore/server/backend/"))

@@ -51,6 +51,8 @@ namespace Game.Tests
             configuration.lobbyServer = configuration.fileServer = url;
             configuration.resourceRevisions = url + "files.txt";
             configuration.resourceChecksums = url + "checksums.txt";
+            configuration.statUrl = url + "stat/event";
+            configuration.flogsUrl = url + "flogs/addlog";
             SceneManager.LoadScene("ApplicationRunner");
         }
 

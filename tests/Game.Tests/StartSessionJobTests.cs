@@ -27,7 +27,7 @@ namespace Game.Tests
 
         /// <summary>
         /// Job 1: the top bar shows the player's name, the level its experience gives, and an item a
-        /// currency with the player's wealth.
+        /// currency with the player's wealth; the start's steps went to the stat stand-in.
         /// </summary>
         [Fact]
         public void startShowsTheTopBarWithNameLevelAndCurrencies()
@@ -38,6 +38,7 @@ namespace Game.Tests
                 .Select(x => x.transform.Find("_value").GetComponent<Text>().text).ToList();
             Assert.Equal(6, values.Count);
             Assert.Contains(player.wealth.gold.ToString(), values);
+            Assert.Contains(_region.start.lobby.received, x => x.StartsWith("stat: ") && x.Contains("\"type\":\"run.step.client.application\""));
         }
 
         /// <summary>

@@ -14,6 +14,11 @@ namespace Data.Settings
             public string resourceRevisions;
             public string resourceChecksums;
             public string statProjectName;
+            /// <summary>
+            /// Optional addresses of the stat events and the error logs; absent, the built-in ones stay.
+            /// </summary>
+            public string statUrl;
+            public string flogsUrl;
             public string serverId;
             public string mainServerUrl;
             public string[] additionalServersUrl;

@@ -34,7 +34,8 @@ namespace Game.Stat
             }
             
             var request = JsonMapper.ToJson(statData);
-            sendEvent(URL, request);
+            var settings = TheGame.ioc.getClass<Core.ISettings>();
+            sendEvent(settings.serverConfigurations.configurations[settings.serverConfigurationName].statUrl ?? URL, request);
         }
     }
 }
