@@ -163,11 +163,14 @@ namespace UnityEngine
             ["RewardItem"] = new[] { "Status" },
         };
         /// Plain values a prefab's Inspector sets: the component under the field on the left ("Behaviour/field") holds, in
-        /// its field named first, the value second (an enum's member names as Enum.Parse reads them).
+        /// its field named first, the value second (an enum's member names as Enum.Parse reads them). Named "GUILocalized"
+        /// first, the value is the localization key that the owner's GUILocalized lists for the field's object (its first item).
         static readonly Dictionary<string, (string, string)> InspectorValues = new Dictionary<string, (string, string)>
         {
             // The top bar's currency bar: each currency that GameGUI.Currency loads.
             ["StatsPanel/_currencyLayout"] = ("_type", "battle_points, autobattle_points, gold, premium, clan_points, tech_points"),
+            // The reboot hint's label: the format that its countdown fills.
+            ["RebootHint/_reconnectText"] = ("GUILocalized", "dialog/reboot_hint/text"),
         };
         /// Values that a prefab sets and the code reads back: a label's text before the code writes it (parsed as a number),
         /// a camera's offset from what it looks at ("x,y,z"; a blank zero offset puts the camera on its target), an
@@ -361,8 +364,19 @@ namespace UnityEngine
         static void setValue(Component holder, string key)
         {
             if (holder == null || !InspectorValues.TryGetValue(key, out (string field, string value) v)) return;
+            if (v.field == "GUILocalized") { localize(holder, v.value); return; }
             FieldInfo f = holder.GetType().GetField(v.field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             f.SetValue(holder, parse(f.FieldType, v.value));
+        }
+
+        /// The owner's GUILocalized lists the holder's object under the localization key path, in its first item.
+        static void localize(Component holder, string path)
+        {
+            Component localized = holder.transform.parent.gameObject.GetComponent(behaviourNamed("GUILocalized"));
+            object item = ((IList)localized.GetType().GetField("_localizedItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(localized))[0];
+            item.GetType().GetField("target").SetValue(item, holder.gameObject);
+            object first = ((IList)item.GetType().GetField("localizationPaths").GetValue(item))[0];
+            first.GetType().GetField("value").SetValue(first, path);
         }
 
         /// A plain value as a prefab's Inspector writes it: a vector as "x,y,z", an enum by its member names, else a number or text.
