@@ -259,13 +259,13 @@ namespace GameServer
 
 		/// <summary>
 		/// A new clan of the asked fields, led by the player, kept in clans; a name that a clan of
-		/// clans.json has already is answered with service_clan.result error "clanname_is_busy".
+		/// clans.json has already is answered with service_clan.result error "name_is_already_use".
 		/// </summary>
 		private JsonObject clanCreate(Session session, JsonObject args)
 		{
 			var name = (string)args["name"];
 			if (_data.clans.Any(x => (string)x.Value["name"] == name))
-				return new JsonObject { ["service_clan"] = new JsonObject { ["result"] = new JsonObject { ["status"] = "error", ["message"] = "clanname_is_busy" } } };
+				return new JsonObject { ["service_clan"] = new JsonObject { ["result"] = new JsonObject { ["status"] = "error", ["message"] = "name_is_already_use" } } };
 			var id = (_data.clans.Select(x => int.Parse(x.Key)).Max() + 1).ToString();
 			var info = (JsonObject)args.DeepClone();
 			info["created_at"] = DateTimeOffset.UtcNow.ToString("yyyy-MM-dd");

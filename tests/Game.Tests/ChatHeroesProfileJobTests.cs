@@ -161,7 +161,7 @@ namespace Game.Tests
             touch("GlobalCanvas/statsPanel/backButton");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/SettingsWindow") != null));
             var visibility = GameObject.Find("GlobalCanvas/SettingsWindow/_content").transform.Cast<Transform>()
-                .First(t => t.Find("_title").GetComponent<Text>().text.EndsWith("/profile_visibility"));
+                .First(t => t.Find("_title").GetComponent<Text>().text == "Profile visibility");
             touch(visibility.Find("_nextButton").gameObject);
             touch("GlobalCanvas/SettingsWindow/_applyButton");
 
