@@ -190,8 +190,13 @@ namespace UnityEngine
             ["NotificationQueueItem"] = new[] { ("fireShown", 0.5f), ("fireDestroy", 8f) },
         };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
-        /// on the object itself (a portrait's animator): "Behaviour/field".
-        static readonly HashSet<string> OwnFields = new HashSet<string> { "HeroPortrait/animator" };
+        /// on the object itself (a portrait's animator): "Behaviour/field" to null; or to a component on the object of another
+        /// of its fields, named on the right (the keyboard's native edit box sits on its input field, whose text it edits).
+        static readonly Dictionary<string, string> OwnFields = new Dictionary<string, string> { ["HeroPortrait/animator"] = null,
+            ["CustomKeyboard/testNativeEdit"] = "inputField" };
+        /// Toggles that a prefab lays out as tabs (the kind on the left): each sits in a ToggleGroup on its parent, and its
+        /// onValueChanged calls the handler on the right (the prefab's listener: named in the code, called by nothing in it).
+        static readonly Dictionary<string, string> Tabs = new Dictionary<string, string> { ["ChatToggle"] = "changeToggle" };
         /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
         /// of their own: "Behaviour/field" sits under a blank child named field + "Holder"; or that the prefab puts under
         /// another of the behaviour's fields, where the code looks for what it copies beside them (the avatar window's
@@ -334,6 +339,11 @@ namespace UnityEngine
             // A slider of a prefab always has its fill.
             if (c is UI.Slider slider) slider.fillRect = child(go.transform, "Fill", typeof(GameObject)).transform as RectTransform;
             if (c is MonoBehaviour) fill(c, go.transform);
+            if (c is UI.Toggle tab && Tabs.TryGetValue(type.Name, out string handler))
+            {
+                tab.onValueChanged.AddListener(on => Messages.call(tab, handler));
+                if (go.transform.parent != null) tab.group = go.transform.parent.gameObject.GetComponent<UI.ToggleGroup>();
+            }
             if (c is MonoBehaviour && ClipEvents.TryGetValue(type.Name, out (string method, float time)[] events))
             {
                 var clip = new AnimationClip { name = type.Name, length = events.Max(e => e.time), events = events.Select(e => new AnimationEvent { functionName = e.method, time = e.time }).ToArray() };
@@ -416,7 +426,7 @@ namespace UnityEngine
                             for (int i = 0; i < count; i++) list.Add(keyed(blank(owner, f.Name + i, ft.GetGenericArguments()[0], template), i));
                             value = list;
                         }
-                        else if (owner != null && OwnFields.Contains(key)) value = owner.gameObject.GetComponent(ft);
+                        else if (owner != null && OwnFields.TryGetValue(key, out string on)) value = (on == null ? owner : owner.find(on, false)).gameObject.GetComponent(ft);
                         else if (owner != null && HeldFields.TryGetValue(key, out string holder))
                             value = blank((holder == null ? null : owner.find(holder, false)) ?? child(owner, holder ?? f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
                         else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);

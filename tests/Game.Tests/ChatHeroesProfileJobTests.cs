@@ -26,18 +26,20 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The chat button opens the chat; the clan room (its toggle's Inspector handler, as the host's send calls it)
-        /// loads its history, and the text typed on the keyboard goes to the chat server.
+        /// The chat button opens the chat on the clan room, which loads its history; two messages typed in a row on
+        /// the keyboard's input field both go to the chat server.
         /// </summary>
         [Fact]
-        public void chatButtonOpensClanRoomAndSendsTypedMessage()
+        public void chatButtonOpensClanRoomAndSendsTypedMessages()
         {
             openClanRoom();
-            touch(Chat + "_writeMessageBtn");
-            GameObject.Find("GlobalCanvas/CustomKeyboard/testNativeEdit").GetComponent<InputField>().text = "Ahoy mates";
-            touch("GlobalCanvas/CustomKeyboard/_sendMessageBtn");
-
-            Assert.True(_start.runUntil(() => roomMessages("clan_501").Any(m => (string)m["message"] == "Ahoy mates" && (long)m["user_id"] == 1001)));
+            foreach (var text in new[] { "Ahoy mates", "Hoist the colours" })
+            {
+                touch(Chat + "_writeMessageBtn");
+                type("GlobalCanvas/CustomKeyboard/inputField", text);
+                touch("GlobalCanvas/CustomKeyboard/_sendMessageBtn");
+                Assert.True(_start.runUntil(() => roomMessages("clan_501").Any(m => (string)m["message"] == text && (long)m["user_id"] == 1001)));
+            }
             close(Chat + "_closeButton");
         }
 
@@ -56,15 +58,19 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A pushed private message shows its popup; a tap opens the chat on the private room with the sender.
+        /// A pushed private message shows its popup; a tap opens the chat on the private room with the sender, which
+        /// the leave button leaves (leave_private_room), and the clan room is picked in its place.
         /// </summary>
         [Fact]
-        public void privateMessagePopupOpensPrivateRoom()
+        public void privateMessagePopupOpensPrivateRoomToLeave()
         {
-            var push = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data/push/private_message.json")));
-            tapPopupAfter(() => Assert.True(_start.chat.push((JsonArray)push["events"].DeepClone())));
+            tapPopupAfter(() => Assert.True(_start.push("data/push/private_message.json")));
 
             Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_roomsGO/private_1001_1002")?.GetComponent<ChatToggle>().isOn == true));
+            touch(Chat + "_leaveBtn");
+            touch(Chat + "_leaveContinue");
+            Assert.True(_start.runUntil(() => { lock (_start.data.sync) return !_start.data.chatRooms.ContainsKey("private_1001_1002"); }));
+            Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_roomsGO/clan_501").GetComponent<ChatToggle>().isOn));
             close(Chat + "_closeButton");
         }
 
@@ -175,11 +181,7 @@ namespace Game.Tests
         void openClanRoom()
         {
             touch("RegionPresenter/_chatBtn/_chatBtn");
-            Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_roomsGO/clan_501") != null));
-            // The user touches the clan tab unless it is the one open; the toggle's Inspector handler follows.
-            var toggle = GameObject.Find(Chat + "_roomsGO/clan_501").GetComponent<ChatToggle>();
-            if (!toggle.isOn) touch(toggle.gameObject);
-            toggle.changeToggle();
+            touch(Chat + "_roomsGO/clan_501");
             Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_chatView/_scrollRect/_content/1 0") != null));
         }
 
@@ -192,6 +194,15 @@ namespace Game.Tests
             Assert.True(_start.runUntil(() => GameObject.Find(path) != null));
             _start.runFrames(0.6f);
             Assert.True(_start.click(path));
+        }
+
+        /// <summary>A touch on the input field, then text typed into it and the field left, as the host's type.</summary>
+        void type(string path, string text)
+        {
+            touch(path);
+            var field = GameObject.Find(path).GetComponent<InputField>();
+            field.text = text;
+            field.DeactivateInputField();
         }
 
         /// <summary>A tap on the popup that the push queues.</summary>

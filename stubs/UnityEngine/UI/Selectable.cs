@@ -1,7 +1,8 @@
-// Part of the engine stand-in (stubs/UnityEngine): selectable UI controls (Button, Toggle, InputField, Slider, Scrollbar, ScrollRect, Dropdown).
+// Part of the engine stand-in (stubs/UnityEngine): selectable UI controls (Button, Toggle and ToggleGroup, InputField, Slider, Scrollbar, ScrollRect, Dropdown).
 // They keep their values and fire their events when the values change or when pointer events reach them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -185,14 +186,34 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
 
         private bool m_IsOn;
+        private ToggleGroup m_Group;
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
-        /// <summary>A change fires onValueChanged.</summary>
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set { m_Group?._toggles.Remove(this); m_Group = value; m_Group?._toggles.Add(this); }
+        }
+
+        /// <summary>
+        /// A change fires onValueChanged. In an active group a toggle turned on turns the group's others off, and the
+        /// only one on stays on unless the group allows switching off (a touch on the selected tab leaves it selected).
+        /// </summary>
         public bool isOn
         {
             get { return m_IsOn; }
-            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                if (m_Group != null && m_Group.isActiveAndEnabled && IsActive() && (m_IsOn || !m_Group.allowSwitchOff && !m_Group._toggles.Any(t => t.m_IsOn && t.IsActive())))
+                {
+                    m_IsOn = true;
+                    foreach (Toggle other in m_Group._toggles.ToArray()) if (other != this && other.IsActive()) other.isOn = false;
+                }
+                onValueChanged.Invoke(m_IsOn);
+            }
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -200,6 +221,14 @@ namespace UnityEngine.UI
             if (eventData.button != PointerEventData.InputButton.Left) return;
             if (IsActive() && IsInteractable()) isOn = !isOn;
         }
+    }
+
+    /// <summary>Tabs: toggles of which one is on at a time.</summary>
+    public class ToggleGroup : UIBehaviour
+    {
+        internal readonly List<Toggle> _toggles = new List<Toggle>();
+
+        public bool allowSwitchOff { get; set; }
     }
 
     /// <summary>
