@@ -175,8 +175,9 @@ namespace Server
 
             _log.LogFormat(LogTag, SubTag + " Connecting to frontend at {0}:{1}", _host, _port);
             // Detaches the handlers from the old client first, so its late close or error events
-            // cannot reach this connection.
+            // cannot reach this connection; a client still open is closed with its handshake.
             closeClient(_networkClient);
+            close(CloseReason.CLOSE_REASON_MANUAL);
             _networkClient = createClient();
             Game.Stat.InitStatHelper.sendEvent (Game.Stat.InitStatHelper.InitStep.run_step_client_xconnect, new object[]{ "status/pd", "rqst" });
             return _networkClient.connect(host, port);
