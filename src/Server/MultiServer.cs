@@ -45,6 +45,7 @@ namespace Server
         private readonly IAuthenticationProvider _socialAuthentication;
 
         private readonly Dictionary<ServerType, PiratesServer> _servers = new Dictionary<ServerType, PiratesServer>();
+        private ISchedulerTask _reconnectTask;
 
         /// <summary>
         /// Event accessors forward the handler to every server present at that moment. Servers
@@ -251,6 +252,8 @@ namespace Server
 
         public void close()
         {
+            // A reconnect scheduled before the close would open the server again.
+            _scheduler.remove(_reconnectTask);
             allServers((server) =>
             {
                 server.close();
@@ -501,7 +504,7 @@ namespace Server
                 // after ReconnectPauseTime.
                 if (!server.active)
                 {
-                    _scheduler.schedule(ReconnectPauseTime, obj =>
+                    _reconnectTask = _scheduler.schedule(ReconnectPauseTime, obj =>
                     {
                         if (!server.isMainServer)
                             server.connect(() => { });
