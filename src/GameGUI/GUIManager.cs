@@ -30,8 +30,9 @@ namespace GameGUI
             _guiLoader = guiLoader;
             _screenManager = screenManager;
             _eventDispatcher = eventDispatcher;
-            // A screen's callbacks wait for all its scenes (a battle screen's arena comes after its logic scene).
-            _eventDispatcher.addEventListener(GlobalEventsName.OnBeforeReplacingScene, _ => _loadedScreen = null);
+            // A screen's callbacks wait for all its scenes (a battle screen's arena comes after its logic scene); any
+            // screen change, also one made on the screen manager itself (a region's enter), closes the windows left.
+            _eventDispatcher.addEventListener(GlobalEventsName.OnBeforeReplacingScene, _ => { _loadedScreen = null; beforeScreenChange(); });
             _eventDispatcher.addEventListener(GlobalEventsName.ScenesLoaded, name => { _loadedScreen = name as string; runScreenCallbacks(); });
         }
 
@@ -91,7 +92,6 @@ namespace GameGUI
 
         public void openScreen(string screenName, string condition = "", bool addToStack = true)
         {
-            beforeScreenChange();
             if (addToStack)
                 _screenManager.pushScreen(screenName, condition);
             else
@@ -117,7 +117,6 @@ namespace GameGUI
             int times = 1;
             while (skipScreenName != null && names.Count - times > 1 && names[names.Count - 1 - times] == skipScreenName)
                 times++;
-            beforeScreenChange();
             _screenManager.goBack(times);
         }
 

@@ -30,18 +30,15 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Closes the popups (a direct message, an offer) until none has come for two seconds: each job starts
-        /// with no window open.
+        /// Closes the popups the region shows on entry with their buttons, as the user does (the direct message's
+        /// claim and ok, the offer's close), until none has come for two seconds; any other window stays.
         /// </summary>
         private void closePopups()
         {
-            var gui = TheGame.ioc.getClass<IGUIManager>();
+            var buttons = new[] { "DirectMessageWindow/claimButton", "DirectMessageWindow/okButton", "OfferWindow/_closeButton" };
             for (var quiet = DateTime.Now.AddSeconds(2); DateTime.Now < quiet; _start.runFrames(0.2f))
-            {
-                if (gui.currentWindow == null) continue;
-                gui.currentWindow.close(true, false);
-                quiet = DateTime.Now.AddSeconds(2);
-            }
+                if (buttons.Any(x => _start.click("GlobalCanvas/" + x)))
+                    quiet = DateTime.Now.AddSeconds(2);
         }
 
         private static string screen => TheGame.ioc.getClass<IScreenManager>().currentScreen?.name;
@@ -131,6 +128,8 @@ namespace Game.Tests
             _start.click("GlobalCanvas/Talk");
             Assert.True(_start.runUntil(() => screen == "GlobalMapScreen" && GameObject.Find("SceneObjectLabels/region_1") != null, 20));
             Assert.DoesNotContain("quest_node_actions_complete", _region.answers);
+            // A user taps the label twice (a tap off screen first flies the camera): a second region window opens.
+            _start.click("SceneObjectLabels/region_1");
             travel("region_1", "sc_region_1", "enc_cove");
             Assert.True(_start.runUntil(() => _region.answers.Contains("quest_node_actions_complete"), 10));
             closePopups();
