@@ -375,10 +375,21 @@ namespace Game.Tests
             _clan.click(Ladder + "/_closeButton");
         }
 
+        /// <summary>
+        /// A name with a word of the packed word list (job 18) is refused with a message before anything is sent; a
+        /// new clan goes out with the fields typed into the create window.
+        /// </summary>
         [Fact]
         public void createSendsTheTypedFields()
         {
             const string create = "GlobalCanvas/ClanCreateWindow";
+            _clan.click("RegionScreen/_clanCreateButton");
+            _clan.type(create + "/_clanNameInput", "Damn Pirates");
+            _clan.click(create + "/_createButton_Affordable");
+            Assert.Null(_clan.sent("clan_create"));
+            Assert.NotNull(GameObject.Find("GlobalCanvas/MessageBoxWindow"));
+            _clan.click("GlobalCanvas/MessageBoxWindow/okButton");
+
             _clan.click("RegionScreen/_clanCreateButton");
             _clan.type(create + "/_clanNameInput", "Iron Tide");
             _clan.click(create + "/_accessToggle/Private");

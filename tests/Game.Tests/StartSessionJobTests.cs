@@ -70,20 +70,5 @@ namespace Game.Tests
             Assert.True(_region.start.runUntil(() => player.heroes.by_id["hero_anne"].status == GOHeroStatus.available, 10));
             Assert.Equal(100, player.heroes.by_id["hero_anne"].stamina);
         }
-
-        /// <summary>
-        /// Job 18: a clan name with a word of the packed word list is refused before anything is sent.
-        /// </summary>
-        [Fact]
-        public void clanNameWithAListedWordIsRefused()
-        {
-            var clans = TheGame.ioc.getClass<IClanModel>();
-            string failure = null;
-            clans.onClanChangeFailed += x => failure = x;
-
-            clans.clanCreate(new ClanCreateParams("Damn Pirates", ClanType.tpublic, "c1;b1;e1", "WW", "0", "0"));
-
-            Assert.Equal("dialog/message/description/bad_words_found", failure);
-        }
     }
 }
