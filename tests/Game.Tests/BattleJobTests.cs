@@ -120,13 +120,15 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Job 7, the tournament variant: a running tournament's info window attacks a rival, and the battle's end waits
-        /// for the tournament's state, which battle_finish brings with the battle in the player's count.
+        /// Job 7, the tournament variant: a finished tournament's popup opens its preview; once it runs, its info window
+        /// attacks a rival, and the battle's end waits for the tournament's state, which battle_finish brings with the
+        /// battle in the player's count.
         /// </summary>
         [Fact]
         public void tournamentAttackRunsATournamentBattle()
         {
             Assert.True(_start.click(_start.popupAfter(() => Assert.True(_start.push("data/push/tournament_result.json")))));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/TournamentPreviewWindow") != null, 10));
             Assert.True(_start.push("data/push/tournament_start.json"));
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/TournamentInfoWindow/_users/_content/_prefabs0(Clone)/_attackButton") != null));
             tap("GlobalCanvas/TournamentInfoWindow/_users/_content/_prefabs0(Clone)/_attackButton");

@@ -78,23 +78,30 @@ namespace Game.Tests
 
             var guiManager = TheGame.ioc.getClass<IGUIManager>();
             // The user closes what the region shows on entry (a direct message, an offer) until the building's window opens.
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/PVPBuildingWindow") != null || closeTopWindow(guiManager), 30));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/PVPBuildingWindow") != null || closeEntryPopup(), 30));
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/PVPBuildingWindow/_buildingName").GetComponent<TMPro.TextMeshProUGUI>().text == "Cliff Fort"));
             Assert.Equal("sc_region_2", guiManager.currentScreen.name);
-            guiManager.openScreen("sc_region_1", string.Empty, false);
+            // Back to region 1 for the other jobs: the window's close, the top bar's back to the map, region 1's label and enter.
+            _start.runFrames(0.6f);
+            Assert.True(_start.click("GlobalCanvas/PVPBuildingWindow/_closeButton"));
+            _start.runFrames(0.3f);
+            Assert.True(_start.click("GlobalCanvas/statsPanel/backButton"));
+            Assert.True(_start.runUntil(() => guiManager.currentScreen?.name == "GlobalMapScreen" && GameObject.Find("SceneObjectLabels/region_1") != null, 20));
+            Assert.True(_start.click("SceneObjectLabels/region_1"));
+            var effects = TheGame.ioc.getClass<IGameEffects>();
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RegionInfoWindow/_enterButton") != null && !effects.inputBlocked, 10));
+            _start.runFrames(0.6f);
+            Assert.True(_start.click("GlobalCanvas/RegionInfoWindow/_enterButton"));
             Assert.True(_start.runUntil(() => GameObject.Find("RegionScreen/_heroesButton") != null && guiManager.currentScreen.name == "sc_region_1"));
         }
 
         /// <summary>
-        /// A touch on the window on top to close it, as the user closes what a region shows on entry: a direct message
-        /// is claimed, then confirmed. Always false, so a wait goes on.
+        /// A touch on the button that closes a window the region shows on entry: a direct message is claimed, then
+        /// confirmed; an offer is closed. Always false, so a wait goes on.
         /// </summary>
-        private bool closeTopWindow(IGUIManager guiManager)
+        private bool closeEntryPopup()
         {
-            var top = guiManager.currentWindow as Component;
-            var button = top == null ? null : new[] { "claimButton", "okButton", "_closeButton" }
-                .Select(b => GameObject.Find("GlobalCanvas/" + top.name + "/" + b)).FirstOrDefault(b => b != null);
-            if (button != null) _start.click(button);
+            new[] { "DirectMessageWindow/claimButton", "DirectMessageWindow/okButton", "OfferWindow/_closeButton" }.Any(x => _start.click("GlobalCanvas/" + x));
             return false;
         }
 
@@ -102,17 +109,6 @@ namespace Game.Tests
         {
             var rows = GameObject.Find("GlobalCanvas/SitesWindow/_sitesList/_content");
             return rows == null ? null : rows.transform.Cast<Transform>().FirstOrDefault(row => row.Find("_title").GetComponent<Text>().text == title);
-        }
-
-        /// <summary>
-        /// A tournament that the server reports finished pops up in the queue; the tap opens its preview.
-        /// </summary>
-        [Fact]
-        public void finishedTournamentPopupOpensTheTournamentPreview()
-        {
-            tapPopupOf("tournament_result");
-
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/TournamentPreviewWindow") != null, 10));
         }
 
         /// <summary>
