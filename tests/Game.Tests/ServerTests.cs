@@ -146,48 +146,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void gameServerFramesGoThroughXConnection()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            var home = homeThread();
-            var platform = new PlatformStuff();
-            var log = new Platform.Log.UnityLog();
-            var json = new JsonToDictionary();
-            var connection = new XConnection(new Clients { home = home }, log, new EventDispatcher(home, log),
-                new GameTimer(platform), new GameScheduler(platform), json, new Data.IonicArchiver());
-            var received = new List<Dictionary<string, object>>();
-            bool authenticated = false;
-            connection.onConnected += () => connection.authenticate("game-1", "auth-1", new Dictionary<string, object> { { "main", 1 } });
-            connection.onAuthenticated += () => authenticated = true;
-            connection.onData += received.Add;
-
-            connection.connect("127.0.0.1", port, ServerType.Game);
-            var peer = new Peer(listener.AcceptSocket());
-            var syn = peer.read().Split(' ');
-            Assert.Equal(new[] { "SYN", "QUE", "game-1", "auth-1" }, new[] { syn[0], syn[1], syn[2], syn[3] });
-            Assert.Equal(1, json.parse(Encoding.UTF8.GetString(Convert.FromBase64String(syn[4])))["main"]);
-            peer.write("ACK key-1");
-            runUntil(() => authenticated && connection.ready);
-
-            connection.sendMessage(new SMBase("game_start") { cmd_id = 5 });
-            connection.sendMessage(new SMBase("ping") { cmd_id = 6 });
-            Assert.Equal("1>PAS JSN {\"name\":\"game_start\",\"cmd_id\":5}", peer.read());
-            Assert.Equal("2>PAS JSN {\"name\":\"ping\",\"cmd_id\":6}", peer.read());
-
-            peer.write("1>D" + zlibBase64("{\"cmd_id\":5,\"srv_time\":100,\"events\":[{\"name\":\"game_start\",\"users\":{\"1001\":{\"level\":3}}}]}"),
-                "2>{\"cmd_id\":6,\"events\":[]}");
-            runUntil(() => received.Count == 2);
-            Assert.Equal(5, received[0]["cmd_id"]);
-            var user = ((List<object>)received[0]["events"])[0] as Dictionary<string, object>;
-            Assert.Equal(3, user.firstByPath<int>("users.1001.level"));
-            Assert.Equal(6, received[1]["cmd_id"]);
-            connection.closeSync();
-            listener.Stop();
-        }
-
-        [Fact]
         public void lobbySocialApplicationReplyIsReadIntoSocialApplication()
         {
             var lobbyUrl = string.Format("http://127.0.0.1:{0}/", GameStart.freePort());

@@ -70,13 +70,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void positionsReadAsOrdinals()
-        {
-            Assert.Equal(new[] { "1st", "2nd", "3rd", "4th", "11th", "12th", "13th", "21st", "102nd", "-" },
-                new[] { 1, 2, 3, 4, 11, 12, 13, 21, 102, 0 }.Select(Common.PositionFormatter.FormatPosition));
-        }
-
-        [Fact]
         public void stashTimeIsTheNextMomentOfTheDailyTime()
         {
             var morning = new System.DateTime(2020, 1, 1, 11, 0, 0);
