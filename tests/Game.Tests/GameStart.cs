@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Threading;
 using Xunit;
@@ -46,6 +47,10 @@ namespace Game.Tests
             Directory.CreateDirectory(EngineLoop.PersistentDataPath);
             SceneManager.Roots = SceneRoots.table;
             TheGame.ioc = TheGame.produceIoC();
+            // A start is a new program: the stat helper's static injections (the stat sender, the application) resolve anew.
+            foreach (var field in typeof(Game.Stat.InitStatHelper).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
+                .Where(x => x.FieldType.IsGenericType && x.FieldType.GetGenericTypeDefinition() == typeof(LazyInjection<>)))
+                field.SetValue(null, Activator.CreateInstance(field.FieldType));
             var configuration = TheGame.ioc.getClass<ISettings>().serverConfigurations.configurations["local"];
             string url = "http://127.0.0.1:" + lobbyPort + "/";
             configuration.lobbyServer = configuration.fileServer = url;
