@@ -119,6 +119,8 @@ namespace GameGUI.Windows
 				clanWarMemberInfo.position = i + 1;
 				_clanWarMembers.add(clanWarMemberInfo);
 			}
+			// A plain list model shows what it holds from its refresh on.
+			_clanWarMembers.refresh();
 		}
 	}
 }
