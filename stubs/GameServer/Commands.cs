@@ -615,12 +615,7 @@ namespace GameServer
 				if (room["message"] == null)
 					room["message"] = new JsonArray();
 				var messages = (JsonArray)room["message"];
-				if (name == "leave_private_room")
-				{
-					_data.chatRooms.Remove(roomId);
-					events.Add(new JsonObject { ["name"] = "meta", ["meta"] = new JsonObject { ["-rooms"] = new JsonArray(roomId) } });
-				}
-				else if (name == "ban_user_on_chat" || name == "unban_user_on_chat")
+				if (name == "ban_user_on_chat" || name == "unban_user_on_chat")
 				{
 					// The player's bans of the room's other member, as the client reads them (bans keyed by user id).
 					var target = message["target_id"]?.ToString();

@@ -16,7 +16,6 @@ namespace GameServer
 {
 	public class DataStore
 	{
-		public const string UserId = "1001";
 		public const string DictPath = "/s/dict";
 		public const string BundlesPath = "/s/bundles/Android/";
 
