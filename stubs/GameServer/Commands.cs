@@ -26,6 +26,42 @@ namespace GameServer
 
 		public void onSignedIn(Session session) {}
 
+		/// <summary>
+		/// Keeps the player's part of pushed events (a quest's node, a clan's finished event) in the state the stand-in
+		/// answers from.
+		/// </summary>
+		public void pushed(JsonArray events)
+		{
+			lock (_data.sync)
+				foreach (var e in events)
+					foreach (var user in (e["users"] as JsonObject) ?? new JsonObject())
+						keepDiff(_data.player, (JsonObject)user.Value);
+		}
+
+		/// <summary>
+		/// Merges the diff into the state as the client merges it: objects merge, a "-name" removes the keys it lists from
+		/// name (or name itself), a "+name" merges into name, other values replace.
+		/// </summary>
+		private static void keepDiff(JsonObject state, JsonObject diff)
+		{
+			foreach (var part in diff)
+			{
+				var name = part.Key.TrimStart('-', '+');
+				if (part.Key.StartsWith("-") && state[name] is JsonObject section)
+				{
+					var keys = part.Value is JsonArray list ? list.Select(x => x.ToString()) : part.Value is JsonObject listed ? listed.Select(x => x.Key) : new[] { part.Value.ToString() };
+					foreach (var key in keys.ToArray())
+						section.Remove(key);
+				}
+				else if (part.Key.StartsWith("-"))
+					state.Remove(name);
+				else if (state[name] is JsonObject target && part.Value is JsonObject more)
+					keepDiff(target, more);
+				else
+					state[name] = part.Value?.DeepClone();
+			}
+		}
+
 		public static JsonObject userEvent(Session session, string name, JsonObject diff)
 		{
 			return new JsonObject { ["name"] = name, ["users"] = new JsonObject { [session.userId] = diff } };

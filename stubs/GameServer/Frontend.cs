@@ -81,6 +81,8 @@ namespace GameServer
 	{
 		void onSignedIn(Session session);
 		JsonArray handle(Session session, string name, JsonObject message);
+		/// <summary>Keeps what pushed events change, as the server that sent them holds it.</summary>
+		void pushed(JsonArray events);
 	}
 
 	public class Frontend
@@ -112,6 +114,7 @@ namespace GameServer
 		/// <summary>Pushes the events to the last signed-in session; false when there is none.</summary>
 		public bool push(JsonArray events)
 		{
+			_commands.pushed((JsonArray)events.DeepClone());
 			var session = _lastSession;
 			if (session == null)
 				return false;

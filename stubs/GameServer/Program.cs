@@ -34,12 +34,12 @@ namespace GameServer
 			while ((line = Console.ReadLine()) != null)
 			{
 				if (line.StartsWith("push "))
-					push(line.Substring("push ".Length).Trim(), game, chat, chatCommands);
+					push(line.Substring("push ".Length).Trim(), game, chat);
 			}
 			Thread.Sleep(Timeout.Infinite);
 		}
 
-		public static bool push(string file, Frontend game, Frontend chat, ChatCommands chatCommands)
+		public static bool push(string file, Frontend game, Frontend chat)
 		{
 			var path = File.Exists(file) ? file : Path.Combine(AppContext.BaseDirectory, file);
 			try
@@ -47,8 +47,6 @@ namespace GameServer
 				var push = JsonNode.Parse(File.ReadAllText(path)).AsObject();
 				var target = (string)push["server"] == "chat" ? chat : game;
 				var events = (JsonArray)push["events"].DeepClone();
-				if (target == chat)
-					chatCommands.pushed((JsonArray)events.DeepClone());
 				bool pushed = target.push(events);
 				Console.WriteLine(pushed ? "pushed {0}" : "push {0}: no one signed in", file);
 				return pushed;

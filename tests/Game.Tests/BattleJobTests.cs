@@ -133,7 +133,8 @@ namespace Game.Tests
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
             tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
             fight(BattleType.Tournament);
-            Assert.Equal(3, (int)_start.data.player["tournaments"]["available"]["tournament_1"]["users"]["1001"]["count"]);
+            // The pushed tournament (count 0), which the stand-in keeps, with this battle.
+            Assert.Equal(1, (int)_start.data.player["tournaments"]["available"]["tournament_1"]["users"]["1001"]["count"]);
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace Game.Tests
         /// </summary>
         public bool push(string file)
         {
-            return GameServer.Program.push(file, game, chat, chatCommands);
+            return GameServer.Program.push(file, game, chat);
         }
 
         /// <summary>
