@@ -1,9 +1,10 @@
 // Part of the server stand-in (stubs/GameServer): a plain stand-in for the game's servers.
 // Answers each command with an event of its own name, {name, users:{uid:{state diff}}}. It applies
 // no game rules: game_start gives data/server/player.json, a read answers from data/server and the
-// dictionaries, a plain write (storage_set, set_team, flag_set) is kept in memory; any other
-// command gets an empty diff. A reward that the data names (an episode's action rewards, a direct
-// message's, a quest's, a hero task's, a PvP building's pending rewards, a clan store item, a bought or opened booster) is given as its own values in the
+// dictionaries, a plain write (storage_set, set_team, flag_set) is kept in memory, and so is what
+// pushed events change; any other command gets an empty diff. A reward that the data names (an
+// episode's action rewards, a direct message's, a quest's, a hero task's, a PvP building's pending
+// rewards, a clan store item, a claimed clan event's, a bought or opened booster) is given as its own values in the
 // command's event, then the player's new totals in a "sync" event.
 using System;
 using System.Collections.Generic;
@@ -15,9 +16,16 @@ namespace GameServer
 	public class GameCommands : ICommands
 	{
 		private const string SyncEvent = "sync";
+		/// <summary>A hero task's status while it runs (open 0, run 1, complete 2).</summary>
+		private const int HeroTaskRunning = 1;
+		/// <summary>A tech tree buff's status once unlocked (locked 0, unlocked 1).</summary>
+		private const int BuffUnlocked = 1;
+		/// <summary>A clan event's status once its rewards are claimed.</summary>
+		private const string ClanEventClaimed = "cooldown";
 
 		private readonly DataStore _data;
 		private readonly Dictionary<string, JsonObject> _battles = new Dictionary<string, JsonObject>();
+		private readonly Random _random = new Random();
 
 		public GameCommands(DataStore data)
 		{
@@ -176,8 +184,14 @@ namespace GameServer
 					letter["status"] = "read";
 					return merge(reward(session, letter["rewards"]?.DeepClone() as JsonArray, events), section("direct_messages", (string)message["message_id"]));
 				case "clan_event_claim_rewards":
-					// The clan's finished events as the stand-in keeps them; the client's event windows refresh from them.
-					return section("clan", "events_finished");
+					// The finished event the request names (its ident, or its type as the clan quest's window names it) gives
+					// its shared rewards and turns to cooldown; the client's event windows refresh from it.
+					var named = (string)args["event_ident"];
+					var claimed = ((JsonObject)player["clan"]["events_finished"]).FirstOrDefault(x => x.Key == named || (string)_data.dict("clan_events/" + x.Key + ".json")["type"] == named);
+					if (claimed.Value == null)
+						return section("clan", "events_finished");
+					claimed.Value["status"] = ClanEventClaimed;
+					return merge(reward(session, claimed.Value["rewards"]?["shared"]?.DeepClone() as JsonArray, events), section("clan", "events_finished", claimed.Key));
 				case "clan_store_buy":
 					var product = player["clan"]["store"]["products"][(int)args["product_idx"]];
 					return reward(session, product["item"].DeepClone() as JsonArray, events);
@@ -202,6 +216,18 @@ namespace GameServer
 					var stockId = slot["item_id"] + ":" + slot["tier"];
 					stock[stockId] = (int)stock[stockId] - 1;
 					return merge(section("heroes", "by_id", (string)message["id"]), section("inventory", "by_type", "gear"));
+				case "gear_craft":
+					craftGear((string)message["id"], (string)message["tier"]);
+					return merge(section("inventory", "by_type", "gear"), section("wealth"));
+				case "tech_tree_unlock_buff":
+					// The buff takes its next level, unlocked, for the price of the level it had (tech_tree.json's levels:
+					// [duration, price]).
+					var buff = (JsonObject)player["tech_tree"]["buffs"][(string)args["buff"]];
+					var buffLevels = _data.dict("tech_tree.json")["objects"][(string)player["tech_tree"]["ident"]]["buffs"][(string)args["buff"]]["levels"];
+					pay((JsonArray)buffLevels[(int)buff["current_lvl"]][1]);
+					buff["current_lvl"] = (int)buff["current_lvl"] + 1;
+					buff["status"] = BuffUnlocked;
+					return merge(section("tech_tree", "buffs", (string)args["buff"]), section("wealth"));
 				case "hero_fuse":
 					// The next gear level, with the slots of heroes_gear.json's next tier to fill (the last level keeps its own).
 					var fused = (JsonObject)player["heroes"]["by_id"][(string)message["id"]];
@@ -214,6 +240,13 @@ namespace GameServer
 					// The asked heroes, as the player holds them, are the new defenders.
 					player["defenders"]["team"] = new JsonArray(((JsonArray)message["team"]).Select(x => player["heroes"]["by_id"][(string)x].DeepClone()).ToArray());
 					return section("defenders");
+				case "hero_task_run":
+					// The task runs with the asked team until its duration has passed.
+					var task = (JsonObject)player["hero_tasks"]["active"][(string)message["task_id"]];
+					task["status"] = HeroTaskRunning;
+					task["run_team"] = message["team"].DeepClone();
+					task["ending_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (int)task["duration"];
+					return section("hero_tasks", "active", (string)message["task_id"]);
 				case "hero_task_claim_rewards":
 					return reward(session, player["hero_tasks"]["active"][(string)message["task_id"]]?["base_rewards"]?.DeepClone() as JsonArray, events);
 				case "hero_enhance":
@@ -237,7 +270,7 @@ namespace GameServer
 				case "booster_buy":
 					return reward(session, new JsonArray(new JsonArray("inventory", (string)message["id"], 1)), events);
 				case "booster_open":
-					return reward(session, new JsonArray(new JsonArray("inventory", (string)message["id"], -1)), events);
+					return reward(session, boosterContents((string)message["id"]), events);
 				case "clan_donate_hero":
 					// The donated count joins the request's count and the donor's share, as the chat reads the request.
 					var request = (JsonObject)player["clan"]["requests"][(string)args["request_id"]]["data"];
@@ -254,6 +287,62 @@ namespace GameServer
 				default:
 					return new JsonObject();
 			}
+		}
+
+		/// <summary>
+		/// One item of the tier crafted as gear.json's craft names it: its price is taken from the wealth, each item
+		/// of its recipe ([item, tier, count]) from the gear inventory, crafted in turn where the inventory lacks it,
+		/// and the item joins the inventory ("item:tier").
+		/// </summary>
+		private void craftGear(string id, string tier)
+		{
+			var craft = _data.dict("gear.json")["items"][id]["tier"][tier]["craft"];
+			pay((JsonArray)craft["price"]);
+			var stock = (JsonObject)_data.player["inventory"]["by_type"]["gear"];
+			foreach (var part in (JsonArray)craft["recipe"])
+			{
+				var partId = part[0] + ":" + part[1];
+				for (int i = 0; i < (int)part[2]; i++)
+				{
+					if (((int?)stock[partId] ?? 0) == 0)
+						craftGear((string)part[0], part[1].ToString());
+					stock[partId] = (int)stock[partId] - 1;
+				}
+			}
+			stock[id + ":" + tier] = ((int?)stock[id + ":" + tier] ?? 0) + 1;
+		}
+
+		/// <summary>
+		/// The opened booster taken from the inventory, and what boosters.json says it holds: each of its all_of and one
+		/// of its one_of, an amount in [min, max] of heroes whose rarity (heroes/ID.json), or of gear items whose faction
+		/// (gear.json, at the item's first tier), is the entry's column_name.
+		/// </summary>
+		private JsonArray boosterContents(string id)
+		{
+			var booster = _data.dict("boosters.json")["objects"][id];
+			var entries = ((booster["all_of"] as JsonArray) ?? new JsonArray()).ToList();
+			if (booster["one_of"] is JsonObject oneOf && oneOf.Count > 0)
+				entries.Add(oneOf.ElementAt(_random.Next(oneOf.Count)).Value);
+			var rewards = new JsonArray(new JsonArray("inventory", id, -1));
+			var gear = (JsonObject)_data.dict("gear.json")["items"];
+			foreach (var entry in entries)
+			{
+				var column = (string)(entry["hero"]?["hero_id"] ?? entry["gear"]["gear_id"])["column_name"];
+				var ids = entry["hero"] != null
+					? _data.dict("heroes.json")["list"].AsArray().Select(x => (string)x).Where(x => (string)_data.dict("heroes/" + x + ".json")["rarity"] == column).ToArray()
+					: gear.Where(x => (string)x.Value["faction"] == column).Select(x => x.Key + ":" + ((JsonObject)x.Value["tier"]).First().Key).ToArray();
+				for (int i = _random.Next((int)entry["amount"][0], (int)entry["amount"][1] + 1); i > 0; i--)
+					rewards.Add(entry["hero"] != null ? new JsonArray("hero_exp", ids[_random.Next(ids.Length)], 1) : new JsonArray("inventory", ids[_random.Next(ids.Length)], 1));
+			}
+			return rewards;
+		}
+
+		/// <summary>Takes the price ([[currency, amount], ...]) from the player's wealth.</summary>
+		private void pay(JsonArray price)
+		{
+			var wealth = (JsonObject)_data.player["wealth"];
+			foreach (var part in price)
+				wealth[(string)part[0]] = (int)wealth[(string)part[0]] - (int)part[1];
 		}
 
 		/// <summary>Keeps the field of the player's own game_profile and gives that profile as the diff.</summary>
@@ -486,7 +575,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The rewards ([name, value] or ["inventory", item, count]) as the command's diff; the
+		/// The rewards ([name, value], ["inventory", item, count] or ["hero_exp", hero, cards]) as the command's diff; the
 		/// player's new totals go in a "sync" event after it.
 		/// </summary>
 		private JsonObject reward(Session session, JsonArray rewards, JsonArray events)
@@ -498,9 +587,11 @@ namespace GameServer
 				var kind = (string)item[0];
 				if (kind == "inventory")
 				{
-					var type = ((JsonObject)_data.dict("gear.json")["items"]).ContainsKey((string)item[1]) ? "gear" : "booster";
+					var type = ((JsonObject)_data.dict("gear.json")["items"]).ContainsKey(((string)item[1]).Split(':')[0]) ? "gear" : "booster";
 					add(_data.player, new[] { "inventory", "by_type", type, (string)item[1] }, (int)item[2], given, totals);
 				}
+				else if (kind == "hero_exp")
+					add(_data.player, new[] { "heroes", "by_id", (string)item[1], "exp" }, (int)item[2], given, totals);
 				else
 					add(_data.player, kind == "exp" ? new[] { "exp" } : new[] { "wealth", kind }, (int)item[1], given, totals);
 			}

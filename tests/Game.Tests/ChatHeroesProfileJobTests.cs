@@ -103,6 +103,25 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Hero info's gear slot of an item the player lacks offers its craft; the craft, paid its price in gear.json, sends
+        /// gear_craft, and the crafted item is equipped in the slot.
+        /// </summary>
+        [Fact]
+        public void heroInfoGearSlotCraftsAndEquipsMissingItem()
+        {
+            var gold = TheGame.ioc.getClass<IPlayerState>().state.wealth.gold;
+            touch("RegionScreen/_heroesButton");
+            touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_jack_upgradable");
+            touch(Menu + "_infoButton");
+            touch("HeroInfoScreen/_window/_gearLayout/2/GearItem(Clone)");
+            touch("GlobalCanvas/GearWindow/_craftGearButton_Affordable");
+
+            Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_jack"].gear[1].equipped == 1));
+            Assert.Equal(gold - 100, TheGame.ioc.getClass<IPlayerState>().state.wealth.gold);
+            close("HeroInfoScreen/_window/_closeButton");
+        }
+
+        /// <summary>
         /// A hero whose gear is all equipped offers the fuse in its portrait's menu; paid, it sends hero_fuse and
         /// the answer's gear level is applied.
         /// </summary>

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Core;
 using GameGUI;
-using GameGUI.Screens;
-using Platform;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -43,22 +41,6 @@ namespace Game.Tests
 
             var state = TheGame.ioc.getClass<IPlayerState>().state;
             Assert.True(_start.runUntil(() => state.daily_rewards["daily_02"].active, 10));
-        }
-
-        /// <summary>
-        /// The heroes window's store start lists the boosters; buying one for gold goes to the server, whose
-        /// answer brings the booster, which is opened and shown on the booster screen.
-        /// </summary>
-        [Fact]
-        public void heroesStoreBoosterBuyOpensTheBoosterScreen()
-        {
-            Assert.True(_start.click("RegionScreen/_heroesButton"));
-            Assert.True(_start.runUntil(() => _start.click("GlobalCanvas/HeroCollectionWindow/_getNewHeroesButton"), 10));
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButton_Affordable") != null, 10));
-
-            Assert.True(_start.click("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButton_Affordable"));
-
-            Assert.True(_start.runUntil(() => SceneUtils.objectOfType<BoosterScreen>() != null, 10));
         }
 
         /// <summary>
@@ -133,6 +115,25 @@ namespace Game.Tests
 
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/HeroTasksListWindow") != null, 10));
             _start.click("GlobalCanvas/HeroTasksListWindow/_closeButton");
+        }
+
+        /// <summary>
+        /// The heroes window's store start lists the boosters; buying one for gold goes to the server, whose answer
+        /// brings the booster, which is opened: the booster screen shows the hero it holds (boosters.json: a common
+        /// hero) on its stand, with the cards it adds.
+        /// </summary>
+        [Fact]
+        public void heroesStoreBoosterBuyShowsTheBoostersHeroOnTheBoosterScreen()
+        {
+            Assert.True(_start.click("RegionScreen/_heroesButton"));
+            Assert.True(_start.runUntil(() => _start.click("GlobalCanvas/HeroCollectionWindow/_getNewHeroesButton"), 10));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButton_Affordable") != null, 10));
+
+            Assert.True(_start.click("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButton_Affordable"));
+
+            Assert.True(_start.runUntil(() => GameObject.Find("BoosterScreen/_stand/stand/hero_jack") != null, 10));
+            var cards = TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_jack"].exp;
+            Assert.Equal((cards - 1) + " +1", GameObject.Find("BoosterScreen/_heroCount").GetComponent<Text>().text);
         }
     }
 }

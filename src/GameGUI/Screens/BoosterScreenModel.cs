@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Common;
 using Core;
 using Data.GameObjects;
 using Data.Server.Game;
@@ -34,12 +35,14 @@ namespace GameGUI.Screens
 
 		public void openBooster(string boosterId, Action<BoosterWrapper> onDone, Action<string> onError)
 		{
-			_recompenseAccruer.instance.sendWithDeferredAccrue(new SMBoosterOpen(boosterId), (RecompenseHandle handle) =>
+			_recompenseAccruer.instance.sendWithDeferredAccrue(new SMBoosterOpen(boosterId), (userMessage, handle) =>
 			{
+				// The heroes' cards the booster gave stand in the answer as heroes.by_id.ID.exp.
 				var heroes = new List<BoosterHero>();
-				foreach (var hero in handle.recompense.hero_exp)
+				var byId = userMessage.firstByPath<Dictionary<string, object>>("heroes.by_id");
+				foreach (var hero in byId ?? new Dictionary<string, object>())
 				{
-					heroes.Add(new BoosterHero { id = hero.Key, added = hero.Value });
+					heroes.Add(new BoosterHero { id = hero.Key, added = Convert.ToInt32(((Dictionary<string, object>)hero.Value)["exp"]) });
 				}
 				onDone(new BoosterWrapper { boosterId = boosterId, handle = handle, heroes = heroes });
 			}, onError);

@@ -30,10 +30,13 @@ namespace GameGUI.Windows.HeroTask
 			_tasks.viewModel = _model;
 		}
 
+		/// <summary>
+		/// The rows are drawn again even for the same wrappers, which the model keeps a task while its state changes.
+		/// </summary>
 		public void replace(List<HeroTaskWrapper> data)
 		{
 			_model.replace(data);
-			_model.refresh();
+			_model.refresh(true);
 		}
 
 		public void remove(HeroTaskWrapper data)

@@ -45,6 +45,23 @@ namespace GameGUI
 			base.Awake();
 			_shipInfoWindow.onCloseButton += guiManager.instance.openPreviousScreen;
 			_shipInfoWindow.tryChangeName += name => _techTreeModel.instance.changeShipName(name);
+			_techTreeModel.instance.onShipUpdate += onShipUpdate;
+		}
+
+		protected override void OnDestroy()
+		{
+			_techTreeModel.instance.onShipUpdate -= onShipUpdate;
+			base.OnDestroy();
+		}
+
+		/// <summary>
+		/// The player's own ship shows its cabins again after each change of the player's tech tree.
+		/// </summary>
+		private void onShipUpdate()
+		{
+			if (isLocked || techTree == null) return;
+			techTree = TheGame.ioc.getClass<IPlayerState>().state.tech_tree;
+			onSetTechTree?.Invoke();
 		}
 
 		public void setShipInfo(GOTechTree techTree, List<GOMissionHero> team, bool isLocked)
