@@ -189,6 +189,16 @@ namespace UnityEngine
             // A notification popup slides in, stays a while, slides out and destroys itself.
             ["NotificationQueueItem"] = new[] { ("fireShown", 0.5f), ("fireDestroy", 8f) },
         };
+        /// Parts of a prefab that the code finds only by their kind (a battle shot's timeline, the camera's span and the
+        /// events): the prefab at the path on the left holds a child a part, named as the behaviour it carries, with the
+        /// values of its fields as the prefab's Inspector saves them ("field=value ..."). The values are the stand-in's
+        /// choice; the real timeline is prefab content. A player's hit shows the gesture GestureTap and then the damage;
+        /// an enemy's attack shows the damage.
+        static readonly Dictionary<string, (string, string)[]> PrefabParts = new Dictionary<string, (string, string)[]>
+        {
+            ["BattleScenes/Shots/hit"] = new[] { ("ShowGestureGlobal", "Firetime=0.5 Duration=3 gestureName=GestureTap"), ("HeroDamage", "Firetime=3.5 Duration=0.5") },
+            ["BattleScenes/Shots/attack"] = new[] { ("HeroDamage", "Firetime=1 Duration=1") },
+        };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
         /// on the object itself (a portrait's animator): "Behaviour/field".
         static readonly HashSet<string> OwnFields = new HashSet<string> { "HeroPortrait/animator" };
@@ -265,7 +275,7 @@ namespace UnityEngine
             if (type == typeof(TextAsset)) return null;
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                if (!_prefabs.TryGetValue(path, out GameObject go) || !Object.alive(go)) _prefabs[path] = go = prefab(name, null);
+                if (!_prefabs.TryGetValue(path, out GameObject go) || !Object.alive(go)) addParts(_prefabs[path] = go = prefab(name, null), path);
                 return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : go;
             }
             Object blank = blankAsset(type);
@@ -340,6 +350,19 @@ namespace UnityEngine
                 ((Animator)go.addComponent(typeof(Animator), false)).runtimeAnimatorController = new RuntimeAnimatorController { name = type.Name, animationClips = new[] { clip } };
             }
             return c;
+        }
+
+        /// Gives the prefab at path the parts that PrefabParts names for it.
+        static void addParts(GameObject go, string path)
+        {
+            if (!PrefabParts.TryGetValue(path, out (string behaviour, string values)[] parts)) return;
+            foreach ((string behaviour, string values) in parts)
+            {
+                Type type = behaviourNamed(behaviour);
+                Component c = child(go.transform, behaviour, type).GetComponent(type);
+                foreach (string[] v in values.Split(' ').Select(x => x.Split('=')))
+                    type.GetField(v[0]).SetValue(c, parse(type.GetField(v[0]).FieldType, v[1]));
+            }
         }
 
         /// A blank child named name under owner (none: a template outside the world), holding a blank component of type.
