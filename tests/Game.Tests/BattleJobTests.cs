@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Game.Battle;
 using Game.MapObjects.Labels;
 using Game.Mission;
@@ -39,10 +41,44 @@ namespace Game.Tests
 
         /// <summary>
         /// Job 6: the encounter's label opens the preview with the enemies of the stand-in's answer; the prepare
-        /// window's team change goes out as set_team, and the battle runs on the battle screen to its end window.
+        /// window's team change goes out as set_team, and the battle runs on the battle screen to its end window. In a
+        /// watched battle whose gestures no one touches, each gesture's time runs out: battle_finish counts no gesture won.
         /// </summary>
         [Fact]
         public void encounterLabelLeadsThroughPreviewAndPrepareToTheBattleEnd()
+        {
+            var finish = encounter("_startBattleButton_Affordable", null);
+            Assert.Equal(new[] { "hero_jack" }, _start.data.player["heroes"]["team"].AsArray().Select(x => (string)x));
+            Assert.Equal(0, (int)finish[0]);
+        }
+
+        /// <summary>
+        /// Job 6: a watched battle in which the gesture of each attack is touched while it shows lands hits: battle_finish
+        /// counts the gestures won and gives the player's damage.
+        /// </summary>
+        [Fact]
+        public void touchOnTheGestureOfAWatchedBattleLandsAHit()
+        {
+            var finish = encounter("_startBattleButton_Affordable", () => _start.click("GestureManagerView/GestureTap(Clone)"));
+            Assert.True((int)finish[0] > 0);
+            Assert.True((int)finish[2] > 0);
+        }
+
+        /// <summary>
+        /// Job 6: an auto battle played to its end without the skip scores the player's hits with the battle's computed
+        /// gesture results: battle_finish gives the player's damage.
+        /// </summary>
+        [Fact]
+        public void unskippedAutoBattleScoresThePlayersDamage()
+        {
+            Assert.True((int)encounter("_startAutoBattleButton_Affordable", null)[2] > 0);
+        }
+
+        /// <summary>
+        /// The encounter's label, its window's fight, a team change and the prepare window's start button, then the
+        /// battle to its end (touch runs while it plays); the params of its battle_finish as the program's output shows them.
+        /// </summary>
+        private JsonArray encounter(string startButton, Action touch)
         {
             tapLabel("enc_cove");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_diego") != null));
@@ -50,9 +86,20 @@ namespace Game.Tests
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
 
             tap("GlobalCanvas/BattlePrepareWindow/_teamList/_content/HeroPortrait_hero_anne");
-            tap("GlobalCanvas/BattlePrepareWindow/_startBattleButton_Affordable");
-            fight(BattleType.MainEncounter);
-            Assert.Equal(new[] { "hero_jack" }, _start.data.player["heroes"]["team"].AsArray().Select(x => (string)x));
+            tap("GlobalCanvas/BattlePrepareWindow/" + startButton);
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                fight(BattleType.MainEncounter, null, touch);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            string sent = output.ToString().Split('\n').Last(line => line.Contains(" OUT: ") && line.Contains("\"battle_finish\""));
+            return JsonNode.Parse(sent.Substring(sent.IndexOf('{')))["params"].AsArray();
         }
 
         /// <summary>
@@ -165,17 +212,27 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Confirms a team short of three, then waits for the battle of the type and its end window, and closes that; then
-        /// waits to be back where returned says (the region by default).
+        /// Confirms a team short of three, then waits for the battle of the type and its end window (touch runs while it
+        /// plays), and closes that (claiming a win's rewards first); then waits to be back where returned says (the region by default).
         /// </summary>
-        private void fight(BattleType type, Func<bool> returned = null)
+        private void fight(BattleType type, Func<bool> returned = null, Action touch = null)
         {
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/SimpleWarningWindow/okButton") != null));
             tap("GlobalCanvas/SimpleWarningWindow/okButton");
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow") != null));
+            Assert.True(_start.runUntil(() => { touch?.Invoke(); return GameObject.Find("GlobalCanvas/BattleEndWindow") != null; }, 180));
             Assert.Equal(type, BattleController.instance.battleType);
+            // A won battle's end window first claims its rewards.
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow/_claimButton") != null || GameObject.Find("GlobalCanvas/BattleEndWindow/_closeButton") != null));
+            if (GameObject.Find("GlobalCanvas/BattleEndWindow/_claimButton") != null)
+                tap("GlobalCanvas/BattleEndWindow/_claimButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow/_closeButton") != null));
             tap("GlobalCanvas/BattleEndWindow/_closeButton");
-            Assert.True(_start.runUntil(returned ?? (() => SceneUtils.objectOfType<RegionPresenter>() != null && GameObject.Find("SceneObjectLabels/enc_cove") != null)));
+            returned = returned ?? (() => SceneUtils.objectOfType<RegionPresenter>() != null && GameObject.Find("SceneObjectLabels/enc_cove") != null);
+            // A level that the reward crosses shows its window first.
+            Assert.True(_start.runUntil(() => returned() || GameObject.Find("GlobalCanvas/LevelUpWindow/_closeButton") != null));
+            if (GameObject.Find("GlobalCanvas/LevelUpWindow/_closeButton") != null)
+                tap("GlobalCanvas/LevelUpWindow/_closeButton");
+            Assert.True(_start.runUntil(returned));
         }
     }
 }
