@@ -36,7 +36,9 @@ public static class Program
 
         // As the player does, the game's scripts are loaded before the first scene looks for its behaviour.
         System.Reflection.Assembly.Load("Game");
-        SceneManager.LoadScene(FirstScene);
+        // A second argument names the scene to start from instead of the first, as the editor plays the open scene
+        // (the test battle bench, TestBattleStandalone).
+        SceneManager.LoadScene(args.Length > 1 ? args[1] : FirstScene);
         while (!EngineLoop.QuitRequested)
         {
             string line;

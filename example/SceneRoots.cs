@@ -39,5 +39,7 @@ public static class SceneRoots
         ["BattleScreen"] = new[] { "BattleScreen", "HeroesHealthPanel", "GestureManagerView" },
         ["arena_beach"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },
         ["arena_ship"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },
+        // The test battle bench, played on its own as the open scene: the game's runner starts the game beside it.
+        ["TestBattleStandalone"] = new[] { "ApplicationRunner", "TestBattleStandalone" },
     };
 }

@@ -243,32 +243,41 @@ namespace Game.Tests
     public class TestBattleSceneTests
     {
         /// <summary>
-        /// Job 7, the test battle scene: the bench scene's TestBattleStandalone opens the TestBattleScene screen once the
-        /// game runs; heroes picked in its lists fight on the battle screen, and the battle's end returns to the bench.
+        /// Job 7, the test battle scene: the bench scene TestBattleStandalone, started on its own (as the editor plays the
+        /// open scene) with the dictionaries an earlier start of the game kept, opens the TestBattleScene screen; heroes
+        /// picked in its lists fight on the battle screen, and the battle's end returns to the bench.
         /// </summary>
         [Fact]
         public void benchSceneRunsATestBattleAndReturns()
         {
-            using (var start = new GameStart())
+            string kept;
+            using (var game = new GameStart())
             {
-                Assert.True(start.runUntil(() => UnityEngine.GameObject.Find("SceneObjectLabels/enc_cove") != null));
-                UnityEngine.SceneManagement.SceneManager.LoadScene("TestBattleStandalone", UnityEngine.SceneManagement.LoadSceneMode.Additive);
-                Assert.True(start.runUntil(() => UnityEngine.Object.FindObjectOfType<TestBattleScene>() != null));
+                Assert.True(game.runUntil(() => UnityEngine.GameObject.Find("SceneObjectLabels/enc_cove") != null));
+                kept = UnityEngine.EngineLoop.PersistentDataPath;
+            }
+            using (var start = new GameStart("TestBattleStandalone", kept))
+            {
+                Assert.True(start.runUntil(() => UnityEngine.GameObject.Find("TestBattleScene/fightButton") != null));
                 start.runFrames(1);
                 var bench = UnityEngine.Object.FindObjectOfType<TestBattleScene>();
-                pick(bench.playerHeroes[0].heroesList, "hero_anne");
-                pick(bench.enemyHeroes[0].heroesList, "hero_diego");
+                pick(start, bench.playerHeroes[0].heroesList, "hero_anne");
+                pick(start, bench.enemyHeroes[0].heroesList, "hero_diego");
 
                 start.click("TestBattleScene/fightButton");
                 Assert.True(start.runUntil(() => BattleController.instance != null));
                 Assert.Equal(BattleType.All, BattleController.instance.battleType);
-                Assert.True(start.runUntil(() => UnityEngine.Object.FindObjectOfType<GameGUI.BattleScreen>() == null && UnityEngine.Object.FindObjectOfType<TestBattleScene>() != null));
+                Assert.True(start.runUntil(() => UnityEngine.Object.FindObjectOfType<GameGUI.BattleScreen>() == null && UnityEngine.Object.FindObjectOfType<TestBattleScene>() != null, 120));
             }
         }
 
-        private static void pick(UnityEngine.UI.Dropdown list, string hero)
+        /// <summary>
+        /// A touch on the list, then on its item of the hero.
+        /// </summary>
+        private static void pick(GameStart start, UnityEngine.UI.Dropdown list, string hero)
         {
-            list.value = list.options.FindIndex(option => option.text == hero);
+            Assert.True(start.click(list.gameObject));
+            Assert.True(start.click(list.transform.Find("Dropdown List").Cast<UnityEngine.Transform>().First(item => item.name.EndsWith(": " + hero)).gameObject));
         }
     }
 }

@@ -29,7 +29,11 @@ namespace Game.Tests
         public readonly GameServer.ChatCommands chatCommands;
         public readonly GameServer.Lobby lobby;
 
-        public GameStart()
+        /// <summary>
+        /// firstScene names another scene to start from, as the editor plays the open scene; persistentDataPath keeps the
+        /// data of an earlier start (its dictionaries and local saves) for it.
+        /// </summary>
+        public GameStart(string firstScene = "ApplicationRunner", string persistentDataPath = null)
         {
             int lobbyPort = freePort(), gamePort = freePort(), chatPort = freePort();
             data = new GameServer.DataStore(Path.Combine(AppContext.BaseDirectory, "data"));
@@ -42,7 +46,7 @@ namespace Game.Tests
             lobby.start();
 
             EngineLoop.Reset();
-            EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            EngineLoop.PersistentDataPath = persistentDataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(EngineLoop.PersistentDataPath);
             SceneManager.Roots = SceneRoots.table;
             TheGame.ioc = TheGame.produceIoC();
@@ -51,7 +55,7 @@ namespace Game.Tests
             configuration.lobbyServer = configuration.fileServer = url;
             configuration.resourceRevisions = url + "files.txt";
             configuration.resourceChecksums = url + "checksums.txt";
-            SceneManager.LoadScene("ApplicationRunner");
+            SceneManager.LoadScene(firstScene);
         }
 
         /// <summary>

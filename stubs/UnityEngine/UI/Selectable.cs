@@ -334,7 +334,7 @@ namespace UnityEngine.UI
         public virtual void StopMovement() { m_Velocity = Vector2.zero; }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class DropdownEvent : UnityEvent<int> { }
@@ -367,6 +367,36 @@ namespace UnityEngine.UI
         public void AddOptions(List<string> options)
         {
             foreach (var o in options) this.options.Add(new OptionData(o));
+        }
+
+        private GameObject m_List;
+
+        /// <summary>A click shows the options, as the engine's list does ("Dropdown List", an item "Item i: text" each).</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) Show();
+        }
+
+        /// <summary>A click on an item picks its option and hides the list.</summary>
+        public void Show()
+        {
+            if (m_List != null) return;
+            m_List = new GameObject("Dropdown List");
+            m_List.transform.SetParent(transform, false);
+            for (int i = 0; i < options.Count; i++)
+            {
+                int index = i;
+                var item = new GameObject("Item " + i + ": " + options[i].text).AddComponent<Toggle>();
+                item.transform.SetParent(m_List.transform, false);
+                item.isOn = i == value;
+                item.onValueChanged.AddListener(_ => { value = index; Hide(); });
+            }
+        }
+
+        public void Hide()
+        {
+            if (m_List != null) Destroy(m_List);
+            m_List = null;
         }
     }
 }
