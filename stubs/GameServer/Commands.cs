@@ -193,7 +193,10 @@ namespace GameServer
 					claimed.Value["status"] = ClanEventClaimed;
 					return merge(reward(session, claimed.Value["rewards"]?["shared"]?.DeepClone() as JsonArray, events), section("clan", "events_finished", claimed.Key));
 				case "clan_store_buy":
+					// The product's items are given and its price taken; a sync event gives the wealth the price leaves.
 					var product = player["clan"]["store"]["products"][(int)args["product_idx"]];
+					pay((JsonArray)product["price"]);
+					events.Add(userEvent(session, SyncEvent, section("wealth")));
 					return reward(session, product["item"].DeepClone() as JsonArray, events);
 				case "daily_reward_buy":
 					var daily = (JsonObject)_data.dict("daily_rewards.json")["objects"][(string)message["value"]];
