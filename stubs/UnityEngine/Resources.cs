@@ -211,12 +211,13 @@ namespace UnityEngine
         /// onValueChanged calls the handler on the right (the prefab's listener: named in the code, called by nothing in it).
         static readonly Dictionary<string, string> Tabs = new Dictionary<string, string> { ["ChatToggle"] = "changeToggle" };
         /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
-        /// of their own: "Behaviour/field" sits under a blank child named field + "Holder"; or that the prefab puts under
-        /// another of the behaviour's fields, where the code looks for what it copies beside them (the avatar window's
+        /// of their own: "Behaviour/field" (an array's elements too, as a portrait's stars) sits under a blank child named
+        /// field + "Holder"; or that the prefab puts under another of the behaviour's fields, where the code looks for what it copies beside them (the avatar window's
         /// groups under its portraits): "Behaviour/field" to that field's name. A held field is in place, never a template.
         static readonly Dictionary<string, string> HeldFields = new Dictionary<string, string> { ["BattleScreen/tacticsPlaceholder"] = null,
             ["ClanWindow/_clanSettingsBtn"] = null, ["BossListWindow/_availableBossList"] = null, ["BossListWindow/_unavailableBossList"] = null,
-            ["ProfileAvatarWindow/_groupNamePrefab"] = "_portraits", ["ProfileAvatarWindow/_groupContainerPrefab"] = "_portraits" };
+            ["ProfileAvatarWindow/_groupNamePrefab"] = "_portraits", ["ProfileAvatarWindow/_groupContainerPrefab"] = "_portraits",
+            ["HeroPortrait/_levelText"] = null, ["HeroPortrait/_enhancementImages"] = null };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<(string, Type), Object[]> _sheets = new Dictionary<(string, Type), Object[]>();
@@ -447,13 +448,15 @@ namespace UnityEngine
                         if (initial != null && OwnLists.Contains(key)) continue;
                         Type ft = f.FieldType;
                         bool template = (TemplateWords.Any(w => f.Name.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0) && !OwnTemplates.Contains(key) && !HeldFields.ContainsKey(key)) || TemplateFields.Contains(key);
+                        Transform place = owner != null && HeldFields.TryGetValue(key, out string holder)
+                            ? (holder == null ? null : owner.find(holder, false)) ?? child(owner, holder ?? f.Name + "Holder", typeof(GameObject)).transform : owner;
                         object value;
                         if (ft.IsArray)
                         {
                             Type et = ft.GetElementType();
                             int length = preset != null ? int.Parse(preset) : BlankElements;
                             Array a = Array.CreateInstance(et, length);
-                            for (int i = 0; i < length; i++) a.SetValue(keyed(blank(owner, f.Name + i, et, template), i), i);
+                            for (int i = 0; i < length; i++) a.SetValue(keyed(blank(place, f.Name + i, et, template), i), i);
                             value = a;
                         }
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
@@ -464,9 +467,7 @@ namespace UnityEngine
                             value = list;
                         }
                         else if (owner != null && OwnFields.TryGetValue(key, out string on)) value = (on == null ? owner : owner.find(on, false)).gameObject.GetComponent(ft);
-                        else if (owner != null && HeldFields.TryGetValue(key, out string holder))
-                            value = blank((holder == null ? null : owner.find(holder, false)) ?? child(owner, holder ?? f.Name + "Holder", typeof(GameObject)).transform, f.Name, ft, template);
-                        else value = ft.IsValueType ? null : blank(owner, f.Name, ft, template);
+                        else value = ft.IsValueType ? null : blank(place, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
                         if (value is UI.Text text && preset != null) text.text = preset;
                         addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
