@@ -113,6 +113,15 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A touch on the button that closes a window the region shows on entry, as the user closes it: a direct message
+        /// is claimed, then confirmed; an offer is closed. False when none shows.
+        /// </summary>
+        public bool closeEntryPopup()
+        {
+            return new[] { "DirectMessageWindow/claimButton", "DirectMessageWindow/okButton", "OfferWindow/_closeButton" }.Any(x => click("GlobalCanvas/" + x));
+        }
+
+        /// <summary>
         /// The popup that push adds to the notification queue; earlier popups may still be shown, or leave meanwhile.
         /// </summary>
         public GameObject popupAfter(Action push, float timeoutSeconds = 10)

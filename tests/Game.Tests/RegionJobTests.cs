@@ -35,9 +35,8 @@ namespace Game.Tests
         /// </summary>
         private void closePopups()
         {
-            var buttons = new[] { "DirectMessageWindow/claimButton", "DirectMessageWindow/okButton", "OfferWindow/_closeButton" };
             for (var quiet = DateTime.Now.AddSeconds(2); DateTime.Now < quiet; _start.runFrames(0.2f))
-                if (buttons.Any(x => _start.click("GlobalCanvas/" + x)))
+                if (_start.closeEntryPopup())
                     quiet = DateTime.Now.AddSeconds(2);
         }
 

@@ -60,7 +60,13 @@ namespace Game.Tests
 
             var guiManager = TheGame.ioc.getClass<IGUIManager>();
             // The user closes what the region shows on entry (a direct message, an offer) until the building's window opens.
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/PVPBuildingWindow") != null || closeEntryPopup(), 30));
+            Assert.True(_start.runUntil(() =>
+            {
+                if (GameObject.Find("GlobalCanvas/PVPBuildingWindow") != null)
+                    return true;
+                _start.closeEntryPopup();
+                return false;
+            }, 30));
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/PVPBuildingWindow/_buildingName").GetComponent<TMPro.TextMeshProUGUI>().text == "Cliff Fort"));
             Assert.Equal("sc_region_2", guiManager.currentScreen.name);
             // Back to region 1 for the other jobs: the window's close, the top bar's back to the map, region 1's label and enter.
@@ -75,16 +81,6 @@ namespace Game.Tests
             _start.runFrames(0.6f);
             Assert.True(_start.click("GlobalCanvas/RegionInfoWindow/_enterButton"));
             Assert.True(_start.runUntil(() => GameObject.Find("RegionScreen/_heroesButton") != null && guiManager.currentScreen.name == "sc_region_1"));
-        }
-
-        /// <summary>
-        /// A touch on the button that closes a window the region shows on entry: a direct message is claimed, then
-        /// confirmed; an offer is closed. Always false, so a wait goes on.
-        /// </summary>
-        private bool closeEntryPopup()
-        {
-            new[] { "DirectMessageWindow/claimButton", "DirectMessageWindow/okButton", "OfferWindow/_closeButton" }.Any(x => _start.click("GlobalCanvas/" + x));
-            return false;
         }
 
         private static Transform siteRow(string title)
