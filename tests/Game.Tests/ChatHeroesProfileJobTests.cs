@@ -192,9 +192,7 @@ namespace Game.Tests
 
             Assert.True(_start.runUntil(() => (bool?)_start.data.player["game_profile"]["1001"]["locked"] == true));
             // Back to the region screen for the other jobs: its label on the map, then the enter once the camera is there.
-            touch("SceneObjectLabels/region_1");
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RegionInfoWindow") != null && !TheGame.ioc.getClass<IGameEffects>().inputBlocked));
-            touch("GlobalCanvas/RegionInfoWindow/_enterButton");
+            _start.enterRegion("region_1");
             Assert.True(_start.runUntil(() => GameObject.Find("RegionPresenter/_chatBtn/_chatBtn") != null));
             _start.runFrames(0.5f);
         }

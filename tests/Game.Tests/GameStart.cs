@@ -122,6 +122,19 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A touch on a region's label, then on the region info window's enter once the camera has flown to the label and
+        /// the window takes touches.
+        /// </summary>
+        public void enterRegion(string label)
+        {
+            Assert.True(click("SceneObjectLabels/" + label));
+            var effects = TheGame.ioc.getClass<IGameEffects>();
+            Assert.True(runUntil(() => GameObject.Find("GlobalCanvas/RegionInfoWindow/_enterButton") != null && !effects.inputBlocked, 10));
+            runFrames(1);
+            Assert.True(click("GlobalCanvas/RegionInfoWindow/_enterButton"));
+        }
+
+        /// <summary>
         /// The popup that push adds to the notification queue; earlier popups may still be shown, or leave meanwhile.
         /// </summary>
         public GameObject popupAfter(Action push, float timeoutSeconds = 10)

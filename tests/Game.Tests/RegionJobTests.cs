@@ -70,12 +70,7 @@ namespace Game.Tests
         private void travel(string regionLabel, string regionMission, string arrived)
         {
             closePopups();
-            _start.click("SceneObjectLabels/" + regionLabel);
-            // The enter is touched once the camera has flown to the label and the window takes touches.
-            var effects = TheGame.ioc.getClass<IGameEffects>();
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RegionInfoWindow/_enterButton") != null && !effects.inputBlocked, 10));
-            _start.runFrames(1);
-            _start.click("GlobalCanvas/RegionInfoWindow/_enterButton");
+            _start.enterRegion(regionLabel);
             Assert.True(_start.runUntil(() => screen == regionMission && GameObject.Find("SceneObjectLabels/" + arrived) != null, 20));
         }
 

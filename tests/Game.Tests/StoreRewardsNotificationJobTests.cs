@@ -75,11 +75,7 @@ namespace Game.Tests
             _start.runFrames(0.3f);
             Assert.True(_start.click("GlobalCanvas/statsPanel/backButton"));
             Assert.True(_start.runUntil(() => guiManager.currentScreen?.name == "GlobalMapScreen" && GameObject.Find("SceneObjectLabels/region_1") != null, 20));
-            Assert.True(_start.click("SceneObjectLabels/region_1"));
-            var effects = TheGame.ioc.getClass<IGameEffects>();
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RegionInfoWindow/_enterButton") != null && !effects.inputBlocked, 10));
-            _start.runFrames(0.6f);
-            Assert.True(_start.click("GlobalCanvas/RegionInfoWindow/_enterButton"));
+            _start.enterRegion("region_1");
             Assert.True(_start.runUntil(() => GameObject.Find("RegionScreen/_heroesButton") != null && guiManager.currentScreen.name == "sc_region_1"));
         }
 
