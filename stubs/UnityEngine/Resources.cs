@@ -146,6 +146,9 @@ namespace UnityEngine
         static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab" };
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
+        /// Fields ("Behaviour/field") whose object the prefab saves hidden, where the code reads that state back (the gear
+        /// window's suitable heroes, shown only in its inventory mode).
+        static readonly HashSet<string> HiddenFields = new HashSet<string> { "GearWindow/_heroesSuitableList" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
         /// GUI animation that the code adds itself, an image-effects camera, a portrait's experience bar that it adds once, a
         /// window (a prefab of its own that the GUI manager loads; a view asks for one to tell a window from a list row).
@@ -470,6 +473,7 @@ namespace UnityEngine
                         else if (owner != null && OwnFields.TryGetValue(key, out string on)) value = (on == null ? owner : owner.find(on, false)).gameObject.GetComponent(ft);
                         else value = ft.IsValueType ? null : blank(place, f.Name, ft, template);
                         if (value != null) f.SetValue(target, value);
+                        if (HiddenFields.Contains(key)) ((value as Component)?.gameObject ?? value as GameObject)?.SetActive(false);
                         if (value is UI.Text text && preset != null) text.text = preset;
                         addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
                         setValue(value as Component, type.Name + "/" + f.Name);
