@@ -1,8 +1,11 @@
 // Plug-in stand-in (stubs/Plugins/StoreKit): the native store bridge (StoreKit / Google Play billing)
-// and its product record. A billing stand-in: it knows no products and every purchase fails as
-// cancelled, unless a test sets the hooks below; nothing in the program sets them.
+// and its product record. A billing stand-in: it sells the products of its catalogue (products.json,
+// built into the program) at their prices, and every purchase fails as cancelled, unless a test sets
+// the hooks below; nothing in the program sets them.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Plugins.StoreCommon;
 
 namespace Plugins.StoreCommon {
@@ -48,8 +51,19 @@ namespace Plugins.StoreKitPlugin {
         }
 
         public static void validateProductIdentifiers(string[] productIds, Action<IList<StoreProduct>> onDone, Action<string> onFail) {
-            var products = testProducts.FindAll(product => Array.IndexOf(productIds, product.productId) >= 0);
+            var products = testProducts.Concat(catalogue()).Where(product => Array.IndexOf(productIds, product.productId) >= 0).ToList();
             onDone(products);
+        }
+
+        /// <summary>The catalogue's products as the store reports them: the price in millionths, shown with its currency.</summary>
+        private static IEnumerable<StoreProduct> catalogue() {
+            using var file = typeof(StoreKitBridge).Assembly.GetManifestResourceStream("StoreKit.products.json");
+            var products = System.Text.Json.JsonSerializer.Deserialize<List<StoreProduct>>(file, new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
+            return products.Select(product => {
+                product.androidPrice = (long)product.price;
+                product.formatedPrice = string.Format(CultureInfo.InvariantCulture, "{0:0.00} {1}", product.price / 1000000f, product.currency);
+                return product;
+            });
         }
 
         public static void purchaseProduct(string productId, string payload) {
