@@ -81,13 +81,8 @@ public static class Program
                 break;
             case "type":
                 var field = parts.Length > 1 ? find(parts[1]) : null;
-                if (click(field))
-                {
-                    var input = field.GetComponent<InputField>();
-                    if (input == null) { Console.WriteLine("no input field on {0}", parts[1]); break; }
-                    input.text = parts.Length > 2 ? parts[2] : string.Empty;
-                    input.DeactivateInputField();
-                }
+                if (click(field) && !EngineLoop.Type(field, parts.Length > 2 ? parts[2] : string.Empty, frame))
+                    Console.WriteLine("no input field on {0}", parts[1]);
                 break;
             case "send":
                 if (parts.Length > 2) send(find(parts[1]), parts[2], parts.Length > 3 ? parts[3] : null);

@@ -242,6 +242,19 @@ namespace UnityEngine
             EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerClickHandler);
         }
 
+        /// Typing on the phone's keyboard that a touch on the input field opened: its text is typed in one frame run,
+        /// and its done key pressed in the next; false when the object holds no focused field.
+        public static bool Type(GameObject go, string text, Action frame)
+        {
+            TouchScreenKeyboard keyboard = go?.GetComponent<UI.InputField>()?.touchScreenKeyboard;
+            if (keyboard == null) return false;
+            keyboard.text = text;
+            frame();
+            keyboard.done = true;
+            frame();
+            return true;
+        }
+
         /// For tests: drops every object, scene, coroutine and pending call, and resets Time.
         public static void Reset()
         {

@@ -214,13 +214,11 @@ namespace Game.Tests
             Assert.True(_start.click(path));
         }
 
-        /// <summary>A touch on the input field, then text typed into it and the field left, as the host's type.</summary>
+        /// <summary>A touch on the input field, then text typed on the keyboard it opened and its done, as the host's type.</summary>
         void type(string path, string text)
         {
             touch(path);
-            var field = GameObject.Find(path).GetComponent<InputField>();
-            field.text = text;
-            field.DeactivateInputField();
+            Assert.True(_start.type(path, text));
         }
 
         /// <summary>A tap on the popup that the push queues.</summary>

@@ -73,9 +73,7 @@ namespace Game.Tests
         public void type(string path, string text)
         {
             click(path);
-            var field = GameObject.Find(path).GetComponent<InputField>();
-            field.text = text;
-            field.DeactivateInputField();
+            Assert.True(start.type(path, text));
         }
 
         /// <summary>
@@ -363,6 +361,10 @@ namespace Game.Tests
             _clan.click("RegionScreen/_clanButton");
             Assert.NotNull(_clan.sent("clan_search"));
             _clan.type(Ladder + "/_clanNameInput", "Black");
+            // The keyboard's done searches the typed name; the advanced search sends it again.
+            Assert.NotNull(_clan.sent("clan_search", "\"name\":\"Black\""));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Row + "/clanInfo/clanName")?.GetComponent<Text>().text == "Black Sails"
+                && GameObject.Find(Row).transform.parent.Cast<Transform>().Count(row => row.gameObject.activeSelf) == 1, 5));
             _clan.click(Ladder + "/advancedSearchButton");
             Assert.NotNull(_clan.sent("clan_search", "\"name\":\"Black\""));
             _clan.click("GlobalCanvas/ClanSearchWindow/searchApplyButton");

@@ -103,6 +103,12 @@ namespace Game.Tests
             return true;
         }
 
+        /// <summary>Text typed on the keyboard that a touch on the input field at path opened, then its done key.</summary>
+        public bool type(string path, string text)
+        {
+            return EngineLoop.Type(GameObject.Find(path), text, frame);
+        }
+
         /// <summary>
         /// Sends the events of a push file (e.g. data/push/quest_node.json) to the signed-in player, as the stand-in's
         /// push command does; false when no one is signed in.

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Core;
 using GameGUI;
 using UnityEngine;
@@ -103,6 +105,33 @@ namespace Game.Tests
 
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/HeroTasksListWindow") != null, 10));
             _start.click("GlobalCanvas/HeroTasksListWindow/_closeButton");
+        }
+
+        /// <summary>
+        /// Job 15: the tech tree's popup opens the ship screen, whose name field sends a name typed on the keyboard at its
+        /// done (tech_tree_change_name, read from the client's log as a user of the host reads it); the same name again
+        /// sends nothing.
+        /// </summary>
+        [Fact]
+        public void shipScreenRenameSendsTheTypedName()
+        {
+            const string field = "TechTreeScreen/_shipInfoWindow/_newShipNameField";
+            tapPopupOf("tech_tree");
+            Assert.True(_start.runUntil(() => GameObject.Find(field) != null, 10));
+            _start.runFrames(0.6f);
+            TextWriter console = Console.Out, log = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(log));
+            try
+            {
+                foreach (var name in new[] { GameObject.Find(field).GetComponent<InputField>().text, "Sea Hawk" })
+                    Assert.True(_start.click(field) && _start.type(field, name));
+                _start.runFrames(1);
+            }
+            finally { Console.SetOut(console); }
+            var sent = log.ToString().Split('\n').Where(x => x.Contains("OUT:") && x.Contains("\"name\":\"tech_tree_change_name\""));
+            Assert.Equal(new[] { "Sea Hawk" }, sent.Select(x => (string)JsonNode.Parse(x.Substring(x.IndexOf("PAS JSN ") + 8))["args"]["new_name"]));
+            Assert.True(_start.click("TechTreeScreen/_shipInfoWindow/_closeButton"));
+            Assert.True(_start.runUntil(() => GameObject.Find("RegionScreen/_heroesButton") != null, 10));
         }
 
         /// <summary>

@@ -8,7 +8,10 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    /// <summary>The phone's on-screen keyboard; the stand-in has none, so InputField never opens one.</summary>
+    /// <summary>
+    /// The phone's on-screen keyboard, which a focused InputField opens: what is typed is its text, and its done key
+    /// closes it (EngineLoop.Type).
+    /// </summary>
     public class TouchScreenKeyboard
     {
         public string text { get; set; } = string.Empty;
@@ -232,8 +235,9 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// A click (or selection) focuses the field; deselecting it or DeactivateInputField ends the edit and fires onEndEdit.
-    /// Setting text fires onValueChanged when it changes.
+    /// A click (or selection) focuses the field and opens the phone's keyboard, whose text the field takes each frame;
+    /// the keyboard's done, deselecting it or DeactivateInputField ends the edit and fires onEndEdit (the done after the
+    /// frame's Update, so the field is still focused there). Setting text fires onValueChanged when it changes.
     /// </summary>
     public class InputField : Selectable, IPointerClickHandler
     {
@@ -249,6 +253,7 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public bool isFocused { get { return m_AllowInput; } }
+        public TouchScreenKeyboard touchScreenKeyboard { get { return m_Keyboard; } }
 
         public string text
         {
@@ -258,19 +263,23 @@ namespace UnityEngine.UI
                 value = value ?? string.Empty;
                 if (m_Text == value) return;
                 m_Text = value;
+                if (m_Keyboard != null) m_Keyboard.text = m_Text;
                 onValueChanged.Invoke(m_Text);
             }
         }
 
         public void ActivateInputField()
         {
-            if (IsActive() && IsInteractable()) m_AllowInput = true;
+            if (!IsActive() || !IsInteractable() || m_AllowInput) return;
+            m_AllowInput = true;
+            m_Keyboard = new TouchScreenKeyboard { text = m_Text };
         }
 
         public void DeactivateInputField()
         {
             if (!m_AllowInput) return;
             m_AllowInput = false;
+            m_Keyboard = null;
             if (IsInteractable()) onEndEdit.Invoke(m_Text);
         }
 
@@ -283,6 +292,13 @@ namespace UnityEngine.UI
         }
 
         protected override void OnDisable() { DeactivateInputField(); base.OnDisable(); }
+
+        protected virtual void LateUpdate()
+        {
+            if (m_Keyboard == null) return;
+            text = m_Keyboard.text;
+            if (m_Keyboard.done) DeactivateInputField();
+        }
     }
 
     /// <summary>value stays within minValue..maxValue; a change fires onValueChanged and stretches fillRect.</summary>
