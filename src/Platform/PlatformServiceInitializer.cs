@@ -21,6 +21,7 @@ namespace Platform
             ioc.register<IStorage, ResourceLoader>();
             ioc.register<IWritableStorage, WritableStorage>();
             ioc.register<ISimpleDiskStorage, SimpleDiskStorage>();
+            ioc.register<ISimpleResourcesStorage, SimpleResourcesStorage>();
             ioc.register<IResourceManager, ResourceManager>();
             ioc.register<IAssetsCatalogue, AssetsCatalogue>();
             ioc.register<IApplicationBehaviour, ApplicationBehaviour>();
