@@ -32,8 +32,9 @@ public static class SceneRoots
         ["GlobalMap"] = new[] { "PlaneOcean" },
         // The clan war's sea: each side's ships wait in its pool (one here, a player a side).
         ["ShipBattle"] = new[] { "ShipBattle", "ShipRegionPresenter", "ShipsBattleController", "BattleShip FriendsShips_Pool/ship_1", "BattleShip FoesShips_Pool/ship_1", "PlaneOcean" }.Concat(seaMap()).ToArray(),
-        // The ship's cabins, parts of its model, are named by their buffs.
-        ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera", "Transform ship_sloop/buff_hull #ShipCabin", "Transform ship_sloop/buff_cannons #ShipCabin" },
+        // The ship's cabins, parts of its model, are named by their buffs; so are their outlines (TechTreeSettings' outlineName).
+        ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera", "Transform ship_sloop/buff_hull #ShipCabin", "Transform ship_sloop/buff_cannons #ShipCabin",
+            "MeshRenderer ship_sloop/buff_hull_outline", "MeshRenderer ship_sloop/buff_cannons_outline" },
         // The hero info window's gear slots hold no gear item until the window puts one in each.
         ["HeroInfoScreen"] = new[] { "HeroInfoScreen !GearItem" },
         ["BattleScreen"] = new[] { "BattleScreen", "HeroesHealthPanel", "GestureManagerView" },
