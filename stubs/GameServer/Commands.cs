@@ -1,7 +1,7 @@
 // Part of the server stand-in (stubs/GameServer): a plain stand-in for the game's servers.
 // Answers each command with an event of its own name, {name, users:{uid:{state diff}}}. It applies
 // no game rules: game_start gives data/server/player.json, a read answers from data/server and the
-// dictionaries, a plain write (storage_set, set_team, flag_set) is kept in memory, and so is what
+// dictionaries, a plain write (storage_set, set_team, flag_set, a clan's members, requests, invites, stash) is kept in memory, and so is what
 // pushed events change; any other command gets an empty diff. A reward that the data names (an
 // episode's action rewards, a direct message's, a quest's, a hero task's, a PvP building's pending
 // rewards, a clan store item, a claimed clan event's, a bought or opened booster) is given as its own values in the
@@ -26,6 +26,8 @@ namespace GameServer
 		private readonly DataStore _data;
 		private readonly Dictionary<string, JsonObject> _battles = new Dictionary<string, JsonObject>();
 		private readonly Random _random = new Random();
+		/// <summary>Sends chat events to the chat server's player, which keeps them (a clan's hero request in its room).</summary>
+		public Action<JsonArray> toChat;
 
 		public GameCommands(DataStore data)
 		{
@@ -284,6 +286,48 @@ namespace GameServer
 					foreach (var field in args)
 						player["clan"]["info"][field.Key] = field.Value?.DeepClone();
 					return section("clan", "info");
+				case "clan_promote":
+				case "clan_reduce":
+					return clanRankStep((string)args["target_id"], name == "clan_promote" ? -1 : 1);
+				case "clan_change_leader":
+					return clanLeaderChange((string)args["target_id"]);
+				case "clan_kick":
+					return clanKick((string)args["target_id"]);
+				case "clan_leave":
+				case "clan_destroy":
+					return clanLeave();
+				case "clan_apply_request":
+				case "clan_reject_request":
+					return clanRequestClose((string)args["request_id"], name == "clan_apply_request");
+				case "clan_invite":
+					// The candidate invited: an open invite in the clan's invites log, which the requests tab lists.
+					player["clan"]["invites_log"].AsArray().Add(new JsonObject { ["user_id"] = (string)args["target_id"], ["status"] = RequestOpen, ["init_at"] = DateTime.UtcNow.ToString(ClanTimeFormat) });
+					return section("clan", "invites_log");
+				case "clan_join":
+				case "clan_invite_apply":
+					return clanJoin(session, (string)args["clan_id"]);
+				case "clan_invite_reject":
+					// The clan's invite goes ("-invites").
+					var rejectedInvite = pick((JsonObject)player["clan"]["invites"], new[] { (string)args["clan_id"] });
+					player["clan"]["invites"].AsObject().Remove((string)args["clan_id"]);
+					return new JsonObject { ["clan"] = new JsonObject { ["-invites"] = rejectedInvite } };
+				case "clan_stash_claim_salary":
+					// The stash's salary joins the wealth (a sync event gives the totals) and the salary empties.
+					var salary = player["clan"]["stash"]["salary"].DeepClone() as JsonArray;
+					player["clan"]["stash"]["salary"] = new JsonArray();
+					return merge(reward(session, salary, events), section("clan", "stash"));
+				case "clan_stash_edit_settings":
+					// Each rank's share of the salary, as the request names them.
+					foreach (var share in args)
+						player["clan"]["stash"]["settings"]["salary"][share.Key] = share.Value?.DeepClone();
+					return section("clan", "stash");
+				case "clan_init_war":
+					events.Add(clanWar((string)player["clan"]["id"], args["clan_id"].ToString(), (int)args["time"]));
+					return new JsonObject();
+				case "clan_event_activate":
+					return clanEventStart((string)args["event_ident"]);
+				case "clan_init_hero_request":
+					return clanHeroRequest(session, (string)args["hero_id"]);
 				case "quest_claim_rewards":
 					var quest = _data.dict("quests.json")["objects"][(string)message["id"]];
 					return reward(session, quest?["rewards"]?.DeepClone() as JsonArray, events);
@@ -313,6 +357,158 @@ namespace GameServer
 				}
 			}
 			stock[id + ":" + tier] = ((int?)stock[id + ":" + tier] ?? 0) + 1;
+		}
+
+		/// <summary>A clan request's or invite's status while open, and once applied or rejected.</summary>
+		private const int RequestOpen = 0, RequestApplied = 2, RequestRejected = 3;
+		/// <summary>A clan request's type when it asks for a hero's cards.</summary>
+		private const int HeroRequest = 0;
+		/// <summary>A league war's status while it is prepared (league clans' war.status).</summary>
+		private const string WarPrepared = "prepared";
+		/// <summary>How the clan's times (events, invites) are written.</summary>
+		private const string ClanTimeFormat = "yyyy-MM-dd HH:mm:ss";
+
+		/// <summary>The clan ranks, highest first, as clans.json's stash limits name them.</summary>
+		private string[] clanRanks()
+		{
+			return ((JsonObject)_data.dict("clans.json")["stash"]["limits"]).Select(x => x.Key).ToArray();
+		}
+
+		/// <summary>The member's rank a step up (-1) or down (+1) the clan ranks, within them.</summary>
+		private JsonObject clanRankStep(string userId, int step)
+		{
+			var ranks = clanRanks();
+			var member = _data.player["clan"]["members"][userId];
+			member["rank"] = ranks[Math.Clamp(Array.IndexOf(ranks, (string)member["rank"]) + step, 0, ranks.Length - 1)];
+			return section("clan", "members", userId);
+		}
+
+		/// <summary>The leader (the highest rank) and the member swap ranks.</summary>
+		private JsonObject clanLeaderChange(string userId)
+		{
+			var members = (JsonObject)_data.player["clan"]["members"];
+			var leader = members.First(x => (string)x.Value["rank"] == clanRanks()[0]).Value;
+			var rank = members[userId]["rank"].DeepClone();
+			members[userId]["rank"] = leader["rank"].DeepClone();
+			leader["rank"] = rank;
+			return section("clan", "members");
+		}
+
+		/// <summary>The member leaves the clan ("-members"); the info's size follows the members, and the clan window reads it.</summary>
+		private JsonObject clanKick(string userId)
+		{
+			var clan = _data.player["clan"];
+			var kicked = pick((JsonObject)clan["members"], new[] { userId });
+			clan["members"].AsObject().Remove(userId);
+			clan["info"]["size"] = clan["members"].AsObject().Count;
+			return new JsonObject { ["clan"] = new JsonObject { ["-members"] = kicked, ["info"] = clan["info"].DeepClone() } };
+		}
+
+		/// <summary>
+		/// The player leaves the clan (a destroyed one too): no clan id and no members; the info goes with the diff, as the
+		/// clan window closes on it.
+		/// </summary>
+		private JsonObject clanLeave()
+		{
+			var clan = _data.player["clan"];
+			var members = clan["members"].DeepClone();
+			clan["id"] = "";
+			clan["members"] = new JsonObject();
+			return new JsonObject { ["clan"] = new JsonObject { ["id"] = "", ["-members"] = members, ["info"] = clan["info"]?.DeepClone() } };
+		}
+
+		/// <summary>
+		/// The join request closes, applied or rejected; an applied one's user joins the members at the lowest rank, and the
+		/// info's size follows the members.
+		/// </summary>
+		private JsonObject clanRequestClose(string requestId, bool applied)
+		{
+			var clan = _data.player["clan"];
+			var request = clan["requests"][requestId];
+			request["status"] = applied ? RequestApplied : RequestRejected;
+			var diff = section("clan", "requests", requestId);
+			if (!applied)
+				return diff;
+			clan["members"][request["user_id"].ToString()] = new JsonObject { ["rank"] = clanRanks().Last() };
+			clan["info"]["size"] = clan["members"].AsObject().Count;
+			diff["clan"]["members"] = clan["members"].DeepClone();
+			diff["clan"]["info"] = clan["info"].DeepClone();
+			return withUsers(diff, clan["members"]);
+		}
+
+		/// <summary>
+		/// The player joins the clan of clans.json at the lowest rank: its id, info (the clan's fields, its size the members)
+		/// and members are the player's clan, with the members' users_info.
+		/// </summary>
+		private JsonObject clanJoin(Session session, string clanId)
+		{
+			var info = (JsonObject)_data.clans[clanId].DeepClone();
+			var members = (JsonObject)info["members"] ?? new JsonObject();
+			info.Remove("members");
+			info.Remove("activities");
+			members[session.userId] = new JsonObject { ["rank"] = clanRanks().Last() };
+			info["size"] = members.Count;
+			var clan = _data.player["clan"];
+			clan["id"] = clanId;
+			clan["info"] = info;
+			clan["members"] = members;
+			return withUsers(new JsonObject { ["clan"] = new JsonObject { ["id"] = clanId, ["info"] = info.DeepClone(), ["members"] = members.DeepClone() } }, members);
+		}
+
+		/// <summary>
+		/// A war of the clan with the rival for the asked seconds: both clans of the division (league.json) hold it, its
+		/// target, end and side, prepared, as the league window reads them; given as a clan_division_info event.
+		/// </summary>
+		private JsonObject clanWar(string clanId, string rivalId, int time)
+		{
+			var division = (string)_data.league["meta"]["division"];
+			var clans = _data.league["divisions"][division]["clans"];
+			var end = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + time;
+			var changed = new JsonObject();
+			foreach (var (id, target, side) in new[] { (clanId, rivalId, "attackers"), (rivalId, clanId, "defenders") })
+			{
+				clans[id]["war"] = new JsonObject { ["target"] = target, ["ended_at"] = end, ["side"] = side, ["status"] = WarPrepared };
+				changed[id] = new JsonObject { ["war"] = clans[id]["war"].DeepClone() };
+			}
+			return new JsonObject { ["name"] = "clan_division_info", ["divisions"] = new JsonObject { [division] = new JsonObject { ["clans"] = changed } } };
+		}
+
+		/// <summary>The clan's run of the event starts now, open for its duration (clan_events/IDENT.json), with no points yet.</summary>
+		private JsonObject clanEventStart(string ident)
+		{
+			var now = DateTime.UtcNow;
+			_data.player["clan"]["events"][ident] = new JsonObject {
+				["id"] = ident + "_" + DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["ident"] = ident, ["value"] = 0, ["status"] = "open",
+				["started_at"] = now.ToString(ClanTimeFormat), ["ended_at"] = now.AddSeconds((int)_data.dict("clan_events/" + ident + ".json")["duration"]).ToString(ClanTimeFormat),
+				["data"] = new JsonObject()
+			};
+			return section("clan", "events", ident);
+		}
+
+		/// <summary>
+		/// The player's open request for the hero's cards, its goal what the hero lacks for its next level (heroes/ID.json's
+		/// levels, less the hero's exp), in the clan's requests; its message goes to the clan's chat room, where the chat
+		/// shows its card.
+		/// </summary>
+		private JsonObject clanHeroRequest(Session session, string heroId)
+		{
+			var clan = _data.player["clan"];
+			var hero = _data.player["heroes"]["by_id"][heroId];
+			var levels = (JsonArray)_data.dict("heroes/" + heroId + ".json")["levels"];
+			var level = (int)hero["l"];
+			var number = clan["requests"].AsObject().Count + 1;
+			while (clan["requests"]["req_" + number] != null)
+				number++;
+			var requestId = "req_" + number;
+			clan["requests"][requestId] = new JsonObject {
+				["id"] = requestId, ["type"] = HeroRequest, ["user_id"] = long.Parse(session.userId),
+				["created_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["status"] = RequestOpen,
+				["data"] = new JsonObject { ["hero"] = heroId, ["count"] = 0, ["goal"] = (int)levels[level]["exp"] - (int)levels[level - 1]["exp"] - (int)hero["exp"], ["info"] = new JsonObject() }
+			};
+			var room = "clan_" + clan["id"];
+			if (toChat != null && _data.chatRooms[room] != null)
+				toChat(new JsonArray(ChatCommands.newMessage(_data.chatRooms, room, session.userId, "request", "request_id:" + requestId)));
+			return section("clan", "requests", requestId);
 		}
 
 		/// <summary>
@@ -768,24 +964,9 @@ namespace GameServer
 				}
 				else if (name == "send_message")
 				{
-					var chunk = (int?)room["last_history_chunk"] ?? 1;
-					var inChunk = messages.Count(x => (int)x["chunk"] == chunk);
-					if (inChunk >= ChunkSize)
-					{
-						chunk++;
-						inChunk = 0;
-					}
-					room["last_history_chunk"] = chunk;
-					room["last_history_chunk_ident"] = inChunk;
-					var sent = new JsonObject {
-						["chunk"] = chunk, ["chunk_ident"] = inChunk, ["date"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
-						["user_id"] = long.Parse(session.userId), ["message"] = (string)message["message"],
-						["type"] = "text", ["status"] = "not_moderated", ["room_id"] = roomId
-					};
-					messages.Add(sent);
-					events.Add(roomEvent("new_message", roomId, new JsonObject {
-						["message"] = new JsonArray(sent.DeepClone()), ["last_history_chunk"] = chunk, ["last_history_chunk_ident"] = inChunk
-					}));
+					var sent = newMessage(_data.chatRooms, roomId, session.userId, "text", (string)message["message"]);
+					messages.Add(sent["rooms"][roomId]["message"][0].DeepClone());
+					events.Add(sent);
 				}
 				else if (name == "get_history")
 				{
@@ -797,6 +978,31 @@ namespace GameServer
 				}
 			}
 			return events;
+		}
+
+		/// <summary>
+		/// The user's next message in the room (chunks of ChunkSize), as its new_message event; the room keeps it once it is
+		/// sent or pushed.
+		/// </summary>
+		public static JsonObject newMessage(JsonObject rooms, string roomId, string userId, string type, string text)
+		{
+			var room = rooms[roomId];
+			var chunk = (int?)room["last_history_chunk"] ?? 1;
+			var inChunk = ((JsonArray)room["message"] ?? new JsonArray()).Count(x => (int)x["chunk"] == chunk);
+			if (inChunk >= ChunkSize)
+			{
+				chunk++;
+				inChunk = 0;
+			}
+			room["last_history_chunk"] = chunk;
+			room["last_history_chunk_ident"] = inChunk;
+			var sent = new JsonObject {
+				["chunk"] = chunk, ["chunk_ident"] = inChunk, ["date"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+				["user_id"] = long.Parse(userId), ["message"] = text, ["type"] = type, ["status"] = "not_moderated", ["room_id"] = roomId
+			};
+			return roomEvent("new_message", roomId, new JsonObject {
+				["message"] = new JsonArray(sent), ["last_history_chunk"] = chunk, ["last_history_chunk_ident"] = inChunk
+			});
 		}
 
 		private static JsonObject roomEvent(string name, string roomId, JsonObject room)

@@ -21,9 +21,11 @@ namespace GameServer
 			int lobbyPort = port(0, 8085), gamePort = port(1, 8086), chatPort = port(2, 8087);
 
 			var data = new DataStore(Path.Combine(AppContext.BaseDirectory, "data"));
-			var game = new Frontend(gamePort, new GameCommands(data));
+			var gameCommands = new GameCommands(data);
+			var game = new Frontend(gamePort, gameCommands);
 			var chatCommands = new ChatCommands(data);
 			var chat = new Frontend(chatPort, chatCommands);
+			gameCommands.toChat = events => chat.push(events);
 			game.start();
 			chat.start();
 			new Lobby(lobbyPort, gamePort, chatPort, data).start();

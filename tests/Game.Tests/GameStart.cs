@@ -38,9 +38,11 @@ namespace Game.Tests
         {
             int lobbyPort = freePort(), gamePort = freePort(), chatPort = freePort();
             data = new GameServer.DataStore(Path.Combine(AppContext.BaseDirectory, "data"));
-            game = new GameServer.Frontend(gamePort, new GameServer.GameCommands(data));
+            var gameCommands = new GameServer.GameCommands(data);
+            game = new GameServer.Frontend(gamePort, gameCommands);
             chatCommands = new GameServer.ChatCommands(data);
             chat = new GameServer.Frontend(chatPort, chatCommands);
+            gameCommands.toChat = events => chat.push(events);
             lobby = new GameServer.Lobby(lobbyPort, gamePort, chatPort, data);
             game.start();
             chat.start();
