@@ -308,9 +308,8 @@ namespace GameServer
 					return clanJoin(session, (string)args["clan_id"]);
 				case "clan_invite_reject":
 					// The clan's invite goes ("-invites").
-					var rejectedInvite = pick((JsonObject)player["clan"]["invites"], new[] { (string)args["clan_id"] });
-					player["clan"]["invites"].AsObject().Remove((string)args["clan_id"]);
-					return new JsonObject { ["clan"] = new JsonObject { ["-invites"] = rejectedInvite } };
+					player["clan"]["invites"]?.AsObject().Remove((string)args["clan_id"]);
+					return new JsonObject { ["clan"] = new JsonObject { ["-invites"] = new JsonObject { [(string)args["clan_id"]] = new JsonObject() } } };
 				case "clan_stash_claim_salary":
 					// The stash's salary joins the wealth (a sync event gives the totals) and the salary empties.
 					var salary = player["clan"]["stash"]["salary"].DeepClone() as JsonArray;

@@ -22,6 +22,7 @@ namespace Game.Tests
         public readonly GameStart start = new GameStart();
         readonly StringBuilder _log = new StringBuilder();
         readonly TextWriter _console = Console.Out;
+        readonly JsonNode _clan;
 
         /// <summary>The player in the clan of player.json.</summary>
         public ClanStart() : this(null)
@@ -37,9 +38,27 @@ namespace Game.Tests
             start.data.player.Remove("direct_messages");
             start.data.player.Remove("offers");
             change?.Invoke(start.data.player);
+            _clan = start.data.player["clan"].DeepClone();
             Console.SetOut(new Tee(_console, _log));
             Assert.True(start.runUntil(() => GameObject.Find("RegionScreen/_clanButton") != null && TheGame.ioc.getClass<IPlayerState>().state.clan != null));
             start.runFrames(1);
+        }
+
+        /// <summary>
+        /// The server puts the player back in the start's clan (its id, info and members, pushed), for the jobs that follow
+        /// one that leaves it.
+        /// </summary>
+        public void rejoin()
+        {
+            var clan = new JsonObject { ["id"] = _clan["id"].DeepClone(), ["info"] = _clan["info"].DeepClone(), ["members"] = _clan["members"].DeepClone() };
+            start.game.push(new JsonArray(new JsonObject { ["name"] = "clan_update", ["users"] = new JsonObject { ["1001"] = new JsonObject { ["clan"] = clan } } }));
+            Assert.True(start.runUntil(() => ClanGOHelper.isPlayerInClan, 5));
+        }
+
+        /// <summary>True once the clan window's member count reads text, within a few seconds.</summary>
+        public bool members(string text)
+        {
+            return start.runUntil(() => GameObject.Find("GlobalCanvas/ClanWindow/_clanInfo/memberCount")?.GetComponent<TMPro.TextMeshProUGUI>().text == text, 5);
         }
 
         /// <summary>The host's touch on the object at path.</summary>
@@ -136,30 +155,41 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A member is promoted and kicked; once the server makes them first assistant, reduced, and made
-        /// leader after the warning; the player's own row leaves the clan after its warning.
+        /// A member is promoted (an officer's row offers a reduce), reduced and kicked; once the server makes them
+        /// first assistant, made leader after the warning (only the player's own row offers a removal, its leave); that row
+        /// leaves the clan after its warning, which closes the window.
         /// </summary>
         [Fact]
         public void memberRowsChangeRanksKickAndLeave()
         {
             _clan.menu(Member + "/clickElement", Member + "/promoteRank");
             Assert.Equal("1002", (string)_clan.sent("clan_promote")["args"]["target_id"]);
-            _clan.menu(Member + "/clickElement", Member + "/delete");
-            Assert.Equal("1002", (string)_clan.sent("clan_kick")["args"]["target_id"]);
-            _clan.push("clan_ranks.json");
-            _clan.start.runFrames(0.5f);
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Member + "/reduceRank") != null, 5));
             _clan.menu(Member + "/clickElement", Member + "/reduceRank");
             Assert.Equal("1002", (string)_clan.sent("clan_reduce")["args"]["target_id"]);
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Member + "/reduceRank") == null, 5));
+            _clan.menu(Member + "/clickElement", Member + "/delete");
+            Assert.Equal("1002", (string)_clan.sent("clan_kick")["args"]["target_id"]);
+            Assert.True(_clan.members("Members: 1"));
+            _clan.push("clan_ranks.json");
+            _clan.start.runFrames(0.5f);
             _clan.menu(Member + "/clickElement", Member + "/promoteRank");
             _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
             Assert.Equal("1002", (string)_clan.sent("clan_change_leader")["args"]["target_id"]);
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Member).transform.parent.Cast<Transform>().Count(x => x.Find("delete").gameObject.activeSelf) == 1, 5));
             var own = GameObject.Find(Member).transform.parent.GetChild(1);
             _clan.click(own.Find("clickElement").gameObject);
             _clan.click(own.Find("delete/btn").gameObject);
             _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
             Assert.NotNull(_clan.sent("clan_leave"));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Window) == null, 5));
+            _clan.rejoin();
         }
 
+        /// <summary>
+        /// An accepted request's user joins the members; a request that arrives then is declined, and the closed
+        /// requests' rows take no touch (only the open invite's row keeps its line).
+        /// </summary>
         [Fact]
         public void joinRequestsAreAcceptedAndDeclined()
         {
@@ -167,8 +197,13 @@ namespace Game.Tests
             _clan.click(Window + "/_tabPanel/Requests");
             _clan.menu(request + "/clickElement", request + "/accept");
             Assert.Equal("req_2", (string)_clan.sent("clan_apply_request")["args"]["request_id"]);
+            Assert.True(_clan.members("Members: 3"));
+            _clan.start.game.push(JsonNode.Parse("[{\"name\": \"clan_update\", \"users\": {\"1001\": {\"clan\": {\"requests\": {\"req_3\": "
+                + "{\"type\": \"clan_join\", \"user_id\": 1003, \"created_at\": 1797200000, \"status\": 0}}}}}}]").AsArray());
+            _clan.start.runFrames(0.5f);
             _clan.menu(request + "/clickElement", request + "/deny");
-            Assert.Equal("req_2", (string)_clan.sent("clan_reject_request")["args"]["request_id"]);
+            Assert.Equal("req_3", (string)_clan.sent("clan_reject_request")["args"]["request_id"]);
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(request).transform.parent.Cast<Transform>().Count(x => x.Find("line").gameObject.activeSelf) == 1, 5));
         }
 
         [Fact]
@@ -222,6 +257,7 @@ namespace Game.Tests
             _clan.click(popups[2]);
             _clan.click("GlobalCanvas/StashDataView/claim");
             Assert.NotNull(_clan.sent("clan_stash_claim_salary"));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/StashDataView/claim") == null, 5));
             _clan.click("GlobalCanvas/StashDataView/manage");
             _clan.click("GlobalCanvas/ManageStashView/apply");
             Assert.Equal(0.4, (double)_clan.sent("clan_stash_edit_settings")["args"]["clan_leader"], 3);
@@ -250,6 +286,8 @@ namespace Game.Tests
             _clan.click("GlobalCanvas/ClanCreateWindow/_deleteButton");
             _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
             Assert.NotNull(_clan.sent("clan_destroy"));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Window) == null, 5));
+            _clan.rejoin();
         }
     }
 
@@ -326,6 +364,8 @@ namespace Game.Tests
             _clan.click("GlobalCanvas/ClanWarStartWindow/attackButton_Affordable");
             var args = _clan.sent("clan_init_war")["args"];
             Assert.Equal((502, 2100), ((int)args["clan_id"], (int)args["time"]));
+            // The rival, now at war with the clan, is no longer offered an attack.
+            Assert.True(_clan.start.runUntil(() => !rival.Find("clanWarAttackButton").gameObject.activeSelf, 5));
             _clan.click("GlobalCanvas/LeagueWindow/_closeButton");
             _clan.push("clan_war_start.json");
             Assert.True(_clan.start.runUntil(() => TheGame.ioc.getClass<Game.Clan.ClanWar.IClanWarModel>().isClanInWar, 5));
@@ -367,12 +407,17 @@ namespace Game.Tests
             Assert.NotNull(_clan.sent("clan_search", "\"name\":\"Black\""));
             _clan.click("GlobalCanvas/ClanSearchWindow/searchApplyButton");
             Assert.True(_clan.start.runUntil(() => GameObject.Find(Row + "/clanInfo/clanName")?.GetComponent<Text>().text == "Black Sails", 5));
-            _clan.click(Row + "/joinButton");
-            Assert.Equal("502", (string)_clan.sent("clan_join")["args"]["clan_id"]);
             _clan.click(Row + "/itemButton");
             Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanWindow/_clanInfo/clanName")?.GetComponent<Text>().text == "Black Sails", 5));
             _clan.click("GlobalCanvas/ClanWindow/_closeButton");
-            _clan.click(Ladder + "/_closeButton");
+            _clan.click(Row + "/joinButton");
+            Assert.Equal("502", (string)_clan.sent("clan_join")["args"]["clan_id"]);
+            // The player joins: the ladder gives way to the player's clan, the player among its members.
+            Assert.True(_clan.members("Members: 2"));
+            Assert.Null(GameObject.Find(Ladder));
+            _clan.click("GlobalCanvas/ClanWindow/_closeButton");
+            _clan.push("clan_left.json");
+            Assert.True(_clan.start.runUntil(() => !ClanGOHelper.isPlayerInClan, 5));
         }
 
         /// <summary>
@@ -410,11 +455,19 @@ namespace Game.Tests
             const string invite = "GlobalCanvas/ClanInvitesWindow/_scrollRect/_content/_clanItemPrefab(Clone)";
             _clan.click("RegionScreen/_clanInvitesButton");
             Assert.True(_clan.start.runUntil(() => GameObject.Find(invite) != null, 5));
-            _clan.menu(invite + "/itemButton", invite + "/access");
-            Assert.Equal("502", (string)_clan.sent("clan_invite_apply")["args"]["clan_id"]);
             _clan.menu(invite + "/itemButton", invite + "/deny");
             Assert.Equal("502", (string)_clan.sent("clan_invite_reject")["args"]["clan_id"]);
             _clan.click("GlobalCanvas/ClanInvitesWindow/_closeButton");
+            // The declined invite is gone when the window opens again; a new one is accepted, and the player's clan shows.
+            _clan.click("RegionScreen/_clanInvitesButton");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanInvitesWindow/_emptyInvites") != null, 5));
+            Assert.Null(GameObject.Find(invite));
+            _clan.push("clan_invites.json");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(invite) != null, 5));
+            _clan.menu(invite + "/itemButton", invite + "/access");
+            Assert.Equal("502", (string)_clan.sent("clan_invite_apply")["args"]["clan_id"]);
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanWindow/_clanInfo/clanName")?.GetComponent<Text>().text == "Black Sails", 5));
+            _clan.click("GlobalCanvas/ClanWindow/_closeButton");
         }
     }
 }
