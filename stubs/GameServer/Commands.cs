@@ -1,11 +1,12 @@
 // Part of the server stand-in (stubs/GameServer): a plain stand-in for the game's servers.
 // Answers each command with an event of its own name, {name, users:{uid:{state diff}}}. It applies
 // no game rules: game_start gives data/server/player.json, a read answers from data/server and the
-// dictionaries, a plain write (storage_set, set_team, flag_set) is kept in memory, and so is what
-// pushed events change; any other command gets an empty diff. A reward that the data names (an
-// episode's action rewards, a direct message's, a quest's, a hero task's, a PvP building's pending
-// rewards, a clan store item, a claimed clan event's, a bought or opened booster) is given as its own values in the
-// command's event, then the player's new totals in a "sync" event.
+// dictionaries, a write (storage_set, set_team, flag_set, a hero's upgrade, ...) is kept in memory, the
+// price that its data names taken from the wealth (answered in "wealth"), and so is what pushed events
+// change; any other command gets an empty diff. A reward that the data names (an episode's action
+// rewards, a direct message's, a quest's, a hero task's, a PvP building's pending rewards, a clan store
+// item, a claimed clan event's, a bought or opened booster, a tournament's, a subscription's) is given as
+// its own values in the command's event, then the player's new totals in a "sync" event.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,6 +23,8 @@ namespace GameServer
 		private const int BuffUnlocked = 1;
 		/// <summary>A clan event's status once its rewards are claimed.</summary>
 		private const string ClanEventClaimed = "cooldown";
+		/// <summary>The heroes' rarities in the order of heroes.json's price lists.</summary>
+		private static readonly string[] Rarities = { "common", "uncommon", "rare", "legendary", "epic" };
 
 		private readonly DataStore _data;
 		private readonly Dictionary<string, JsonObject> _battles = new Dictionary<string, JsonObject>();
@@ -140,6 +143,9 @@ namespace GameServer
 				case "get_game_profile":
 					return new JsonObject { ["game_profile"] = pick((JsonObject)_data.players["game_profile"], new[] { message["user_id"].ToString() }) };
 				case "check":
+					// The tech tree's check comes when its buff in work is due.
+					if ((string)args["type"] == "tech_tree")
+						return finishBuffWork(false);
 					return check((string)args["type"], args["ids"] as JsonArray);
 				case "battle_preview":
 					return battlePreview((string)message["type"], (JsonObject)message["params"]);
@@ -200,17 +206,20 @@ namespace GameServer
 					return reward(session, product["item"].DeepClone() as JsonArray, events);
 				case "daily_reward_buy":
 					var daily = (JsonObject)_data.dict("daily_rewards.json")["objects"][(string)message["value"]];
+					pay((JsonArray)daily["price"]);
 					keep(player["daily_rewards"].AsObject(), (string)message["value"], "active", true);
 					keep(player["daily_rewards"].AsObject(), (string)message["value"], "started_at", DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 					keep(player["daily_rewards"].AsObject(), (string)message["value"], "duration", daily["duration"]);
-					return section("daily_rewards", (string)message["value"]);
+					return merge(section("daily_rewards", (string)message["value"]), section("wealth"));
 				case "tournament_enter":
 					return section("tournaments", "available", (string)message["id"]);
 				case "hero_upgrade":
 					var hero = (JsonObject)player["heroes"]["by_id"][(string)message["id"]];
 					var levels = (JsonArray)_data.dict("heroes/" + message["id"] + ".json")["levels"];
+					// The price of the level it takes (heroes/ID.json's levels) is taken.
+					pay((JsonArray)levels[(int)hero["l"] + 1]["price"]);
 					hero["l"] = Math.Min((int)hero["l"] + 1, levels.Count);
-					return section("heroes", "by_id", (string)message["id"]);
+					return merge(section("heroes", "by_id", (string)message["id"]), section("wealth"));
 				case "hero_add_gear":
 					// The slot's item is equipped and one taken from the gear inventory ("item:tier").
 					var slot = (JsonObject)player["heroes"]["by_id"][(string)message["id"]]["gear"][(int)message["slot"]];
@@ -232,13 +241,15 @@ namespace GameServer
 					buff["status"] = BuffUnlocked;
 					return merge(section("tech_tree", "buffs", (string)args["buff"]), section("wealth"));
 				case "hero_fuse":
-					// The next gear level, with the slots of heroes_gear.json's next tier to fill (the last level keeps its own).
+					// The next gear level, for its price in heroes.json's gear prices, with the slots of heroes_gear.json's next
+					// tier to fill (the last level keeps its own).
 					var fused = (JsonObject)player["heroes"]["by_id"][(string)message["id"]];
+					pay(rarityPrice(_data.dict("heroes.json")["gear"]["price"]["data"][((int)fused["gear_level"] + 1).ToString()], (string)message["id"]));
 					fused["gear_level"] = (int)fused["gear_level"] + 1;
 					var nextSlots = _data.dict("heroes_gear.json")["heroes"][(string)message["id"]]?["tier"]?[((int)fused["gear_level"] + 1).ToString()]?["slots"];
 					if (nextSlots != null)
 						fused["gear"] = nextSlots.DeepClone();
-					return section("heroes", "by_id", (string)message["id"]);
+					return merge(section("heroes", "by_id", (string)message["id"]), section("wealth"));
 				case "defenders_set_team":
 					// The asked heroes, as the player holds them, are the new defenders.
 					player["defenders"]["team"] = new JsonArray(((JsonArray)message["team"]).Select(x => player["heroes"]["by_id"][(string)x].DeepClone()).ToArray());
@@ -251,11 +262,18 @@ namespace GameServer
 					task["ending_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (int)task["duration"];
 					return section("hero_tasks", "active", (string)message["task_id"]);
 				case "hero_task_claim_rewards":
-					return reward(session, player["hero_tasks"]["active"][(string)message["task_id"]]?["base_rewards"]?.DeepClone() as JsonArray, events);
+					// The task's base rewards are given, and the claimed task leaves the player's tasks.
+					var claimedTask = ((JsonObject)player["hero_tasks"]["active"])[(string)message["task_id"]];
+					((JsonObject)player["hero_tasks"]["active"]).Remove((string)message["task_id"]);
+					var taskReward = reward(session, claimedTask?["base_rewards"]?.DeepClone() as JsonArray, events);
+					return merge(taskReward, new JsonObject { ["hero_tasks"] = new JsonObject { ["-active"] = new JsonArray((string)message["task_id"]) } });
 				case "hero_enhance":
+					// The next enhancement, for its price in the asked currency (heroes.json's enhance levels).
 					var enhanced = (JsonObject)player["heroes"]["by_id"][(string)message["id"]];
+					var enhancePrices = _data.dict("heroes.json")["enhance"]["level_" + ((int)enhanced["enhancement"] + 1)]["price"]["data"];
+					pay(rarityPrice(enhancePrices[(string)message["currency"]], (string)message["id"]));
 					enhanced["enhancement"] = (int)enhanced["enhancement"] + 1;
-					return section("heroes", "by_id", (string)message["id"]);
+					return merge(section("heroes", "by_id", (string)message["id"]), section("wealth"));
 				case "hero_skip_time":
 				case "hero_skip_time_free":
 					// The hero as it recovers (checks.json).
@@ -271,7 +289,9 @@ namespace GameServer
 				case "clan_create":
 					return clanCreate(session, args);
 				case "booster_buy":
-					return reward(session, new JsonArray(new JsonArray("inventory", (string)message["id"], 1)), events);
+					// The booster joins the inventory for its price in boosters.json.
+					pay((JsonArray)_data.dict("boosters.json")["objects"][(string)message["id"]]["price"]);
+					return merge(reward(session, new JsonArray(new JsonArray("inventory", (string)message["id"], 1)), events), section("wealth"));
 				case "booster_open":
 					return reward(session, boosterContents((string)message["id"]), events);
 				case "clan_donate_hero":
@@ -287,6 +307,34 @@ namespace GameServer
 				case "quest_claim_rewards":
 					var quest = _data.dict("quests.json")["objects"][(string)message["id"]];
 					return reward(session, quest?["rewards"]?.DeepClone() as JsonArray, events);
+				case "tech_tree_change_name":
+					player["tech_tree"]["ship_name"] = (string)args["new_name"];
+					return section("tech_tree", "ship_name");
+				case "tech_tree_level_up":
+					// The buff's next level is in work (updating_buff) until its duration has passed, for its price
+					// (tech_tree.json's levels: [duration, price]).
+					var upgraded = (JsonObject)player["tech_tree"]["buffs"][(string)args["buff"]];
+					var nextLevel = _data.dict("tech_tree.json")["objects"][(string)player["tech_tree"]["ident"]]["buffs"][(string)args["buff"]]["levels"][(int)upgraded["current_lvl"] + 1];
+					pay((JsonArray)nextLevel[1]);
+					player["tech_tree"]["updating_buff"] = new JsonObject { ["name"] = (string)args["buff"], ["activate_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (int)nextLevel[0] };
+					return merge(section("tech_tree", "updating_buff"), section("wealth"));
+				case "tech_tree_skip_time":
+					return finishBuffWork(true);
+				case "tournament_claim_rewards":
+					// The finished tournament's rewards ([{place, rewards}]) are given, and it leaves the player's tournaments.
+					var tournaments = (JsonObject)player["tournaments"]["available"];
+					var prizes = ((tournaments[(string)message["id"]]?["rewards"] as JsonArray) ?? new JsonArray()).SelectMany(x => (JsonArray)x["rewards"]);
+					tournaments.Remove((string)message["id"]);
+					var prize = reward(session, new JsonArray(prizes.Select(x => x.DeepClone()).ToArray()), events);
+					return merge(prize, new JsonObject { ["tournaments"] = new JsonObject { ["-available"] = new JsonArray((string)message["id"]) } });
+				case "subscription_claim":
+					// The active subscription's rewards are given, and its last accrual is now: a subscriptions_update event
+					// gives it, on which the store redraws.
+					var subscription = (JsonObject)player["subscriptions"]["active"][(string)args["ident"]];
+					subscription["last_accure"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+					var accrued = reward(session, subscription["rewards"]?.DeepClone() as JsonArray, events);
+					events.Add(userEvent(session, "subscriptions_update", section("subscriptions", "active", (string)args["ident"])));
+					return accrued;
 				default:
 					return new JsonObject();
 			}
@@ -338,6 +386,32 @@ namespace GameServer
 					rewards.Add(entry["hero"] != null ? new JsonArray("hero_exp", ids[_random.Next(ids.Length)], 1) : new JsonArray("inventory", ids[_random.Next(ids.Length)], 1));
 			}
 			return rewards;
+		}
+
+		/// <summary>The price of the hero's rarity in a price list of heroes.json, which lists them in the order of Rarities.</summary>
+		private JsonArray rarityPrice(JsonNode byRarity, string heroId)
+		{
+			return (JsonArray)byRarity[Array.IndexOf(Rarities, (string)_data.dict("heroes/" + heroId + ".json")["rarity"])];
+		}
+
+		/// <summary>
+		/// The tech tree's buff in work (updating_buff) takes its next level and the work ends: at a skip for the premium
+		/// that tech_tree.json's time_skip_minute_price_prem gives the time left, else once its time has passed.
+		/// </summary>
+		private JsonObject finishBuffWork(bool skip)
+		{
+			var techTree = (JsonObject)_data.player["tech_tree"];
+			var work = techTree["updating_buff"];
+			var left = work == null ? 0 : (long)work["activate_time"] - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			if (work == null || (left > 0 && !skip))
+				return section("tech_tree");
+			if (left > 0)
+				pay(new JsonArray(new JsonArray("premium", (int)Math.Ceiling((double)_data.dict("tech_tree.json")["settings"]["time_skip_minute_price_prem"] / 60 * left))));
+			var buff = techTree["buffs"][(string)work["name"]];
+			buff["current_lvl"] = (int)buff["current_lvl"] + 1;
+			techTree.Remove("updating_buff");
+			var diff = new JsonObject { ["buffs"] = new JsonObject { [(string)work["name"]] = buff.DeepClone() }, ["-updating_buff"] = (string)work["name"] };
+			return merge(new JsonObject { ["tech_tree"] = diff }, section("wealth"));
 		}
 
 		/// <summary>Takes the price ([[currency, amount], ...]) from the player's wealth.</summary>

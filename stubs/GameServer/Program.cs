@@ -2,7 +2,8 @@
 // Starts the lobby and data server (HTTP) and the game and chat servers (TCP) on 127.0.0.1.
 // A line "push FILE" on its standard input sends the events of FILE ({"server": "game" or "chat",
 // "events": [client events]}) to the signed-in player; FILE is looked up from the working folder,
-// then from the stand-in's own folder (e.g. data/push/wealth.json).
+// then from the stand-in's own folder (e.g. data/push/wealth.json); its times may be written "now+N"
+// as in data/server.
 using System;
 using System.IO;
 using System.Text.Json.Nodes;
@@ -44,7 +45,7 @@ namespace GameServer
 			var path = File.Exists(file) ? file : Path.Combine(AppContext.BaseDirectory, file);
 			try
 			{
-				var push = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+				var push = DataStore.read(path);
 				var target = (string)push["server"] == "chat" ? chat : game;
 				var events = (JsonArray)push["events"].DeepClone();
 				bool pushed = target.push(events);

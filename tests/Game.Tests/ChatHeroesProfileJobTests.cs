@@ -75,11 +75,12 @@ namespace Game.Tests
 
         /// <summary>
         /// The heroes start opens the collection; the upgrade in a portrait's menu, paid, sends hero_upgrade and the
-        /// answer's level is applied.
+        /// answer's level is applied, and the top bar's gold falls by the level's price (heroes/hero_jack.json: 150).
         /// </summary>
         [Fact]
         public void heroesStartUpgradesHeroFromCollection()
         {
+            var gold = TheGame.ioc.getClass<IPlayerState>().state.wealth.gold;
             touch("RegionScreen/_heroesButton");
             const string portrait = "GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_jack_upgradable";
             touch(portrait);
@@ -87,6 +88,8 @@ namespace Game.Tests
             touch(Menu + "_subPanelOkButton_Affordable");
 
             Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_jack"].l == 3));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/statsPanel/_currencyLayout").GetComponentsInChildren<CurrencyItem>()
+                .Any(x => x.transform.Find("_value").GetComponent<Text>().text == (gold - 150).ToString())));
             close("GlobalCanvas/HeroCollectionWindow/_closeButton");
         }
 
