@@ -55,13 +55,12 @@ namespace GameGUI
 		}
 
 		/// <summary>
-		/// The player's own ship shows its cabins again after each change of the player's tech tree.
+		/// The player's own ship shows its name and cabins again after each change of the player's tech tree.
 		/// </summary>
 		private void onShipUpdate()
 		{
 			if (isLocked || techTree == null) return;
-			techTree = TheGame.ioc.getClass<IPlayerState>().state.tech_tree;
-			onSetTechTree?.Invoke();
+			setShipInfo(TheGame.ioc.getClass<IPlayerState>().state.tech_tree, team, isLocked);
 		}
 
 		public void setShipInfo(GOTechTree techTree, List<GOMissionHero> team, bool isLocked)
