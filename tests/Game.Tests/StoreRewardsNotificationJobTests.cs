@@ -110,7 +110,7 @@ namespace Game.Tests
         /// <summary>
         /// Job 15: the tech tree's popup opens the ship screen, whose name field sends a name typed on the keyboard at its
         /// done (tech_tree_change_name, read from the client's log as a user of the host reads it); the same name again
-        /// sends nothing.
+        /// sends nothing. The server's answer shows the new name.
         /// </summary>
         [Fact]
         public void shipScreenRenameSendsTheTypedName()
@@ -130,6 +130,7 @@ namespace Game.Tests
             finally { Console.SetOut(console); }
             var sent = log.ToString().Split('\n').Where(x => x.Contains("OUT:") && x.Contains("\"name\":\"tech_tree_change_name\""));
             Assert.Equal(new[] { "Sea Hawk" }, sent.Select(x => (string)JsonNode.Parse(x.Substring(x.IndexOf("PAS JSN ") + 8))["args"]["new_name"]));
+            Assert.True(_start.runUntil(() => GameObject.Find(field).GetComponent<InputField>().text == "Sea Hawk", 5));
             Assert.True(_start.click("TechTreeScreen/_shipInfoWindow/_closeButton"));
             Assert.True(_start.runUntil(() => GameObject.Find("RegionScreen/_heroesButton") != null, 10));
         }
