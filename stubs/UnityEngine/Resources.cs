@@ -210,6 +210,9 @@ namespace UnityEngine
         /// Toggles that a prefab lays out as tabs (the kind on the left): each sits in a ToggleGroup on its parent, and its
         /// onValueChanged calls the handler on the right (the prefab's listener: named in the code, called by nothing in it).
         static readonly Dictionary<string, string> Tabs = new Dictionary<string, string> { ["ChatToggle"] = "changeToggle" };
+        /// Behaviours (the kind on the left) whose object the prefab makes a button: its onClick calls the handler on the right
+        /// (the prefab's listener: named in the code, called by nothing in it), a battle portrait's special ability.
+        static readonly Dictionary<string, string> Buttons = new Dictionary<string, string> { ["BattlePortrait"] = "buttonClick" };
         /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
         /// of their own: "Behaviour/field" (an array's elements too, as a portrait's stars) sits under a blank child named
         /// field + "Holder"; or that the prefab puts under another of the behaviour's fields, where the code looks for what it
@@ -359,6 +362,8 @@ namespace UnityEngine
                 tab.onValueChanged.AddListener(on => Messages.call(tab, handler));
                 if (go.transform.parent != null) tab.group = go.transform.parent.gameObject.GetComponent<UI.ToggleGroup>();
             }
+            if (c is MonoBehaviour && Buttons.TryGetValue(type.Name, out string click))
+                ((UI.Button)go.addComponent(typeof(UI.Button), false)).onClick.AddPersistentListener(c, click);
             if (c is MonoBehaviour && ClipEvents.TryGetValue(type.Name, out (string method, float time)[] events))
             {
                 var clip = new AnimationClip { name = type.Name, length = events.Max(e => e.time), events = events.Select(e => new AnimationEvent { functionName = e.method, time = e.time }).ToArray() };

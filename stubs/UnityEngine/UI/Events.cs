@@ -16,7 +16,7 @@ namespace UnityEngine.Events
 
         protected void RemoveCall(Delegate call) { _calls.RemoveAll(c => c.Equals(call)); }
 
-        /// <summary>Removes the listeners added from code (there are no persistent ones here).</summary>
+        /// <summary>Removes the listeners added from code (the persistent ones stay, as a prefab's Inspector wired them).</summary>
         public void RemoveAllListeners() { _calls.Clear(); }
 
         /// <summary>A listener added or removed while the event runs takes effect from the next Invoke.</summary>
@@ -26,9 +26,21 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
+        /// <summary>A call that a prefab's Inspector wires: the object and its method's name. A copy of the prefab
+        /// (Instantiate) calls the method on its own copy of the object.</summary>
+        [Serializable]
+        internal class PersistentCall { public Object target; public string methodName; }
+
+        private readonly List<PersistentCall> _persistentCalls = new List<PersistentCall>();
+
+        internal void AddPersistentListener(Object target, string methodName) { _persistentCalls.Add(new PersistentCall { target = target, methodName = methodName }); }
         public void AddListener(UnityAction call) { AddCall(call); }
         public void RemoveListener(UnityAction call) { RemoveCall(call); }
-        public void Invoke() { foreach (var c in Calls()) ((UnityAction)c)(); }
+        public void Invoke()
+        {
+            foreach (var p in _persistentCalls.ToArray()) Messages.call(p.target, p.methodName);
+            foreach (var c in Calls()) ((UnityAction)c)();
+        }
     }
 
     [Serializable]

@@ -355,14 +355,10 @@ namespace Game.Battle.Generator
             prevPoisonedHeroId = -1;
             getTurnId++;
             if (_isUseRage && _enemyRage >= MaxRage)
-            {
-                GOHero special = _ai.getHeroWithSpecial(_heroes.FindAll(h => h.Side == HeroSide.Enemy).ToArray(), _heroes.FindAll(h => h.Side == HeroSide.Player).ToArray());
-                if (special != null)
-                {
-                    _enemyRage = 0;
-                    activateHeroAbility(_heroes.IndexOf(special), HeroSide.Enemy);
-                }
-            }
+                useRageOfAI(HeroSide.Enemy);
+            // An auto battle spends the player's full rage as the enemy's.
+            if (_isUseRage && _battleModel.isAutoBattle && _playerRage >= MaxRage)
+                useRageOfAI(HeroSide.Player);
             dropInterruptedTurns();
             if (onHeroesOrderChange != null)
                 onHeroesOrderChange();
@@ -399,6 +395,23 @@ namespace Game.Battle.Generator
             activateHeroAbility(heroId, HeroSide.Player);
         }
 
+        /// <summary>
+        /// The side's full rage goes on the special of a hero that the AI picks.
+        /// </summary>
+        private void useRageOfAI(HeroSide side)
+        {
+            GOHero special = _ai.getHeroWithSpecial(_heroes.FindAll(h => h.Side == side).ToArray(), _heroes.FindAll(h => h.Side != side).ToArray());
+            if (special == null)
+                return;
+            if (side == HeroSide.Player)
+                useRage(_heroes.IndexOf(special));
+            else
+            {
+                _enemyRage = 0;
+                activateHeroAbility(_heroes.IndexOf(special), HeroSide.Enemy);
+            }
+        }
+
         public float getPlayerRage()
         {
             return _playerRage;
@@ -415,7 +428,9 @@ namespace Game.Battle.Generator
                 _playerRage = Math.Min(MaxRage, Math.Max(0, _playerRage + rageValue));
             else
                 _enemyRage = Math.Min(MaxRage, Math.Max(0, _enemyRage + rageValue));
-            rageChanged(side == HeroSide.Player);
+            // The battle screen's bar is the player's.
+            if (side == HeroSide.Player)
+                rageChanged(true);
         }
 
         /// <summary>
