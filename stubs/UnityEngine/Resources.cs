@@ -182,7 +182,7 @@ namespace UnityEngine
             ["BattlePrepareWindow/_teamWeight"] = "0", ["CameraController/LocalOffset"] = "0,0,-20",
             ["TestBattleScene/playerHeroes"] = "3", ["TestBattleScene/enemyHeroes"] = "3",
             ["RewardPanel/showedTypes"] = "0", ["RewardPanel/dontShowedTypes"] = "0",
-            ["HeroCarouselPortrait/clickableItem"] = "Click, DoubleClick, Hold",
+            ["HeroCarouselPortrait/clickableItem"] = "Click, DoubleClick, Hold", ["TacticIcon/interactable"] = "true",
         };
         /// Animation events of the clip that a prefab's own Animator plays from the start: "Behaviour" to the methods that
         /// the events call (named in the code, called by nothing in it) and their times in seconds. The times are the
@@ -196,11 +196,13 @@ namespace UnityEngine
         /// events): the prefab at the path on the left holds a child a part, named as the behaviour it carries, with the
         /// values of its fields as the prefab's Inspector saves them ("field=value ..."). The values are the stand-in's
         /// choice; the real timeline is prefab content. A player's hit shows the gesture GestureTap and then the damage;
-        /// an enemy's attack shows the damage.
+        /// an enemy's attack shows the damage; the tactics shot before a player's hit offers the tactics, whose time-out
+        /// comes before the shot's end.
         static readonly Dictionary<string, (string, string)[]> PrefabParts = new Dictionary<string, (string, string)[]>
         {
             ["BattleScenes/Shots/hit"] = new[] { ("ShowGestureGlobal", "Firetime=0.5 Duration=3 gestureName=GestureTap"), ("HeroDamage", "Firetime=3.5 Duration=0.5") },
             ["BattleScenes/Shots/attack"] = new[] { ("HeroDamage", "Firetime=1 Duration=1") },
+            ["BattleScenes/Shots/tactics"] = new[] { ("CinemaShot", "Firetime=0 Duration=3"), ("ShowTactics", "Firetime=0.2 Duration=2.5") },
         };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
         /// on the object itself (a portrait's animator): "Behaviour/field" to null; or to a component on the object of another

@@ -230,8 +230,6 @@ namespace Game.Battle.Generator
                     _pendingFreeAttack = isFree ? abilityData : null;
                     _pendingType = isFree ? (isPlayer ? SequenceType.FreeAttack : SequenceType.FreeDefend) : (isPlayer ? SequenceType.Hit : SequenceType.Defend);
                     step.ActionType = _pendingType;
-                    if (onPreAttack != null && !isFree)
-                        onPreAttack(step);
                     return _currentStep = step;
                 }
                 return _currentStep = applyStep(step, false);
@@ -251,6 +249,9 @@ namespace Game.Battle.Generator
                 return _currentStep;
             IHeroAbility ability = _pendingAbility;
             _pendingAbility = null;
+            // The attack's tactic, which the player picks while the attack waits for its gesture, acts before its damage.
+            if (_pendingFreeAttack == null && onPreAttack != null)
+                onPreAttack(_currentStep);
             BattleStep step = ability.turnContinued(result);
             if (_pendingFreeAttack != null)
             {
