@@ -153,7 +153,7 @@ namespace GameServer
 					return battle((string)message["battle_id"], "probability_attack");
 				case "battle_finish":
 					var battleData = _battles[(string)message["battle_id"]];
-					var finished = reward(session, episodeAction(battleData, (int)message["result"] == 1 ? "win" : "lose")?["rewards"] as JsonArray, events);
+					var finished = battleRewards(session, battleData, (int)message["result"] == 1, events);
 					// A PvP building's battle ends with the building's state, which its end window waits for.
 					var target = (string)battleData["ident"];
 					if ((string)battleData["type"] == "pvp_building" && _data.player["pvp_buildings"]?["by_id"]?[target] != null)
@@ -523,6 +523,21 @@ namespace GameServer
 		{
 			var episode = (string)battleData["episode"];
 			return episode == null ? null : episodeTemplate((string)battleData["mission"], episode)["actions"]?[action] as JsonObject;
+		}
+
+		/// <summary>
+		/// What a battle's end gives, from the data of its kind: a won episode of an active mission finishes as
+		/// mission_action's win does, with its rewards; a lost episode gives its lose action's rewards; a won PvP ship battle
+		/// gives the ship group's battle_rewards.
+		/// </summary>
+		private JsonObject battleRewards(Session session, JsonObject battleData, bool won, JsonArray events)
+		{
+			var mission = (string)battleData["mission"];
+			if (won && _data.player["missions"]?["active"]?[mission ?? string.Empty] != null && battleData["episode"] != null)
+				return missionAction(session, mission, (string)battleData["episode"], "win", events);
+			var rewards = won && (string)battleData["type"] == "pvp_ship" ? _data.player["pvp_ships"]?[(string)battleData["ident"]]?["battle_rewards"]
+				: episodeAction(battleData, won ? "win" : "lose")?["rewards"];
+			return reward(session, rewards as JsonArray, events);
 		}
 
 		/// <summary>
