@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -7,6 +8,7 @@ using Game.MapObjects.Labels;
 using Game.Mission;
 using Platform;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -75,10 +77,59 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The encounter's label, its window's fight, a team change and the prepare window's start button, then the
-        /// battle to its end (touch runs while it plays); the params of its battle_finish as the program's output shows them.
+        /// Job 6: won gestures fill the rage bar of a watched battle; a touch on the player hero's portrait does nothing
+        /// until the bar is full, then plays the hero's special: its name shows on the portrait and the bar is spent.
         /// </summary>
-        private JsonArray encounter(string startButton, Action touch)
+        [Fact]
+        public void touchOnAPortraitWithTheRageBarFullPlaysTheHerosSpecial()
+        {
+            var rage = new List<string>();
+            var shown = new HashSet<string>();
+            encounter("_startBattleButton_Affordable", () =>
+            {
+                _start.click("GestureManagerView/GestureTap(Clone)");
+                string bar = GameObject.Find("BattleScreen/rageBar/_description")?.GetComponent<Text>().text;
+                if (bar != null && rage.LastOrDefault() != bar)
+                    rage.Add(bar);
+                var portrait = UnityEngine.Object.FindObjectsOfType<GameGUI.BattlePortrait>().FirstOrDefault(x => x.name == "BattlePortrait-id_hero_jack");
+                if (portrait != null && _start.click(portrait.gameObject))
+                    shown.Add(portrait.portraitText.specialName.text);
+            });
+            Assert.Contains("100/100", rage);
+            Assert.Equal("0/100", rage[rage.IndexOf("100/100") + 1]);
+            Assert.Contains("Bonus damage", shown);
+        }
+
+        /// <summary>
+        /// Job 6: the tactics offered on the player's turn of a watched battle; a touch on one picks it, and the attack
+        /// takes it when it resolves: the log names it there, before the next turn's attack starts.
+        /// </summary>
+        [Fact]
+        public void pickedTacticActsOnTheAttack()
+        {
+            var output = new StringWriter();
+            var picks = new List<int>();
+            encounter("_startBattleButton_Affordable", () =>
+            {
+                if (_start.click("BattleScreen/tacticsPlaceholderHolder/tacticsPlaceholder/Tactic1"))
+                    picks.Add(output.GetStringBuilder().Length);
+                _start.click("GestureManagerView/GestureTap(Clone)");
+            }, output);
+            Assert.NotEmpty(picks);
+            foreach (int pick in picks)
+            {
+                string after = output.ToString().Substring(pick);
+                int named = after.IndexOf("Selected tactic: aggressive"), next = after.IndexOf("Current dodge chance");
+                Assert.True(named >= 0 && (next < 0 || named < next));
+            }
+        }
+
+        /// <summary>
+        /// The encounter's label, its window's fight, a team change and the prepare window's start button, then the
+        /// battle to its end (touch runs while it plays); the params of its battle_finish as the program's output (into
+        /// output when given) shows them.
+        /// </summary>
+        private JsonArray encounter(string startButton, Action touch, StringWriter output = null)
         {
             tapLabel("enc_cove");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_diego") != null));
@@ -87,7 +138,7 @@ namespace Game.Tests
 
             tap("GlobalCanvas/BattlePrepareWindow/_teamList/_content/HeroPortrait_hero_anne");
             tap("GlobalCanvas/BattlePrepareWindow/" + startButton);
-            var output = new StringWriter();
+            output = output ?? new StringWriter();
             var console = Console.Out;
             Console.SetOut(output);
             try
