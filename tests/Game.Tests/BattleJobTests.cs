@@ -125,12 +125,15 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The encounter's label, its window's fight, a team change and the prepare window's start button, then the
-        /// battle to its end (touch runs while it plays); the params of its battle_finish as the program's output (into
-        /// output when given) shows them.
+        /// The encounter from its first episode (a won battle finishes the episode, so a pushed state puts it back), its
+        /// label, its window's fight, a team change and the prepare window's start button, then the battle to its end
+        /// (touch runs while it plays); the params of its battle_finish as the program's output (into output when given)
+        /// shows them.
         /// </summary>
         private JsonArray encounter(string startButton, Action touch, StringWriter output = null)
         {
+            Assert.True(_start.push("data/push/encounter_cove.json"));
+            Assert.True(_start.runUntil(() => GameObject.Find("SceneObjectLabels/enc_cove/_encounterProgress").GetComponent<Text>().text == "(0/4)"));
             tapLabel("enc_cove");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_diego") != null));
             tap("GlobalCanvas/EncounterWindow(Main)/fightButton");
