@@ -230,8 +230,6 @@ namespace Game.Battle.Generator
                     _pendingFreeAttack = isFree ? abilityData : null;
                     _pendingType = isFree ? (isPlayer ? SequenceType.FreeAttack : SequenceType.FreeDefend) : (isPlayer ? SequenceType.Hit : SequenceType.Defend);
                     step.ActionType = _pendingType;
-                    if (onPreAttack != null && !isFree)
-                        onPreAttack(step);
                     return _currentStep = step;
                 }
                 return _currentStep = applyStep(step, false);
@@ -251,6 +249,9 @@ namespace Game.Battle.Generator
                 return _currentStep;
             IHeroAbility ability = _pendingAbility;
             _pendingAbility = null;
+            // The attack's tactic, which the player picks while the attack waits for its gesture, acts before its damage.
+            if (_pendingFreeAttack == null && onPreAttack != null)
+                onPreAttack(_currentStep);
             BattleStep step = ability.turnContinued(result);
             if (_pendingFreeAttack != null)
             {
@@ -355,14 +356,10 @@ namespace Game.Battle.Generator
             prevPoisonedHeroId = -1;
             getTurnId++;
             if (_isUseRage && _enemyRage >= MaxRage)
-            {
-                GOHero special = _ai.getHeroWithSpecial(_heroes.FindAll(h => h.Side == HeroSide.Enemy).ToArray(), _heroes.FindAll(h => h.Side == HeroSide.Player).ToArray());
-                if (special != null)
-                {
-                    _enemyRage = 0;
-                    activateHeroAbility(_heroes.IndexOf(special), HeroSide.Enemy);
-                }
-            }
+                useRageOfAI(HeroSide.Enemy);
+            // An auto battle spends the player's full rage as the enemy's.
+            if (_isUseRage && _battleModel.isAutoBattle && _playerRage >= MaxRage)
+                useRageOfAI(HeroSide.Player);
             dropInterruptedTurns();
             if (onHeroesOrderChange != null)
                 onHeroesOrderChange();
@@ -399,6 +396,23 @@ namespace Game.Battle.Generator
             activateHeroAbility(heroId, HeroSide.Player);
         }
 
+        /// <summary>
+        /// The side's full rage goes on the special of a hero that the AI picks.
+        /// </summary>
+        private void useRageOfAI(HeroSide side)
+        {
+            GOHero special = _ai.getHeroWithSpecial(_heroes.FindAll(h => h.Side == side).ToArray(), _heroes.FindAll(h => h.Side != side).ToArray());
+            if (special == null)
+                return;
+            if (side == HeroSide.Player)
+                useRage(_heroes.IndexOf(special));
+            else
+            {
+                _enemyRage = 0;
+                activateHeroAbility(_heroes.IndexOf(special), HeroSide.Enemy);
+            }
+        }
+
         public float getPlayerRage()
         {
             return _playerRage;
@@ -415,7 +429,9 @@ namespace Game.Battle.Generator
                 _playerRage = Math.Min(MaxRage, Math.Max(0, _playerRage + rageValue));
             else
                 _enemyRage = Math.Min(MaxRage, Math.Max(0, _enemyRage + rageValue));
-            rageChanged(side == HeroSide.Player);
+            // The battle screen's bar is the player's.
+            if (side == HeroSide.Player)
+                rageChanged(true);
         }
 
         /// <summary>
