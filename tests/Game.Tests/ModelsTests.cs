@@ -14,6 +14,8 @@ using Xunit;
 
 namespace Game.Tests
 {
+    // It swaps the game's IoC, which the engine loop's tests use meanwhile.
+    [Collection("engine loop")]
     public class ModelsTests
     {
         [Fact]
