@@ -434,7 +434,8 @@ namespace GameServer
 		private JsonObject clanLeaderChange(string userId)
 		{
 			var members = (JsonObject)_data.player["clan"]["members"];
-			var leader = members.First(x => (string)x.Value["rank"] == clanRanks()[0]).Value;
+			var leaderRank = clanRanks()[0];
+			var leader = members.First(x => (string)x.Value["rank"] == leaderRank).Value;
 			var rank = members[userId]["rank"].DeepClone();
 			members[userId]["rank"] = leader["rank"].DeepClone();
 			leader["rank"] = rank;
