@@ -369,7 +369,7 @@ namespace GameServer
 					var prizes = ((tournaments[(string)message["id"]]?["rewards"] as JsonArray) ?? new JsonArray()).SelectMany(x => (JsonArray)x["rewards"]);
 					tournaments.Remove((string)message["id"]);
 					var prize = reward(session, new JsonArray(prizes.Select(x => x.DeepClone()).ToArray()), events);
-					return merge(prize, section("tournaments", "available", "-" + message["id"]));
+					return merge(prize, new JsonObject { ["tournaments"] = new JsonObject { ["available"] = new JsonObject { ["-" + message["id"]] = new JsonObject() } } });
 				case "subscription_claim":
 					// The active subscription's rewards are given, and its last accrual is now: a subscriptions_update event
 					// gives it, on which the store redraws.
