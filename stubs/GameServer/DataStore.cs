@@ -72,6 +72,26 @@ namespace GameServer
 			battles = read("battles.json");
 			checks = read("checks.json");
 			league = read("league.json");
+			startTodaysWeekly();
+		}
+
+		/// <summary>
+		/// The server runs the day's weekly mission: the player's weekly-day mission is today's (UTC) of missions.json's
+		/// weekly-day missions, Monday first in the order of their ids, as the client picks the day's.
+		/// </summary>
+		private void startTodaysWeekly()
+		{
+			const string weeklyDay = "weekly_day";
+			var active = (JsonObject)player["missions"]["active"];
+			var weekly = active.FirstOrDefault(x => x.Key.StartsWith(weeklyDay));
+			var days = dict("missions.json")["objects"].AsObject().Select(x => x.Key).Where(x => x.StartsWith(weeklyDay)).OrderBy(x => x, StringComparer.Ordinal).ToList();
+			int day = ((int)DateTime.UtcNow.DayOfWeek + 6) % 7;
+			if (weekly.Value == null || day >= days.Count)
+				return;
+			active.Remove(weekly.Key);
+			weekly.Value["id"] = days[day];
+			weekly.Value["mid"] = days[day];
+			active[days[day]] = weekly.Value;
 		}
 
 		/// <summary>The served dictionary of that name, e.g. "missions.json".</summary>
@@ -82,13 +102,17 @@ namespace GameServer
 
 		/// <summary>
 		/// A server data file. A time in it may be written "now", "now+N" or "now-N" (seconds from the
-		/// stand-in's start), so cooldowns, offers and events keep their place against the clock.
+		/// stand-in's start), so cooldowns, offers and events keep their place against the clock; followed by " date",
+		/// it is written as the clans' times are ("yyyy-MM-dd HH:mm:ss", UTC).
 		/// </summary>
 		public static JsonObject read(string file)
 		{
 			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-			string text = Regex.Replace(File.ReadAllText(file), "\"now(?:([+-])(\\d+))?\"",
-				m => (now + (m.Groups[2].Success ? (m.Groups[1].Value == "-" ? -1 : 1) * long.Parse(m.Groups[2].Value) : 0)).ToString());
+			string text = Regex.Replace(File.ReadAllText(file), "\"now(?:([+-])(\\d+))?( date)?\"", m =>
+			{
+				long time = now + (m.Groups[2].Success ? (m.Groups[1].Value == "-" ? -1 : 1) * long.Parse(m.Groups[2].Value) : 0);
+				return m.Groups[3].Success ? "\"" + DateTimeOffset.FromUnixTimeSeconds(time).ToString("yyyy-MM-dd HH:mm:ss") + "\"" : time.ToString();
+			});
 			return JsonNode.Parse(text).AsObject();
 		}
 
