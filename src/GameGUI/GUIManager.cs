@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using GameGUI.ScreenManagement;
+using UnityEngine;
 
 namespace GameGUI
 {
@@ -17,6 +18,9 @@ namespace GameGUI
         private readonly Dictionary<IGUIDialog, IGUIDialog> _hiddenBy = new Dictionary<IGUIDialog, IGUIDialog>();
         private readonly Queue<Action> _dialogQueue = new Queue<Action>();
         private readonly List<KeyValuePair<Type, Action<IGUIScreen>>> _screenCallbacks = new List<KeyValuePair<Type, Action<IGUIScreen>>>();
+        private readonly Dictionary<ScreenInstanceData, List<IGUIDialog>> _screenWindows = new Dictionary<ScreenInstanceData, List<IGUIDialog>>();
+        private readonly List<IGUIDialog> _deactivated = new List<IGUIDialog>();
+        private ScreenInstanceData _shownScreen;
         private IGUIScreen _currentScreen;
         private bool _blockWindowQueue;
         private bool _runningQueue;
@@ -31,9 +35,9 @@ namespace GameGUI
             _screenManager = screenManager;
             _eventDispatcher = eventDispatcher;
             // A screen's callbacks wait for all its scenes (a battle screen's arena comes after its logic scene); any
-            // screen change, also one made on the screen manager itself (a region's enter), closes the windows left.
+            // screen change, also one made on the screen manager itself (a region's enter), hides or closes the windows left.
             _eventDispatcher.addEventListener(GlobalEventsName.OnBeforeReplacingScene, _ => { _loadedScreen = null; beforeScreenChange(); });
-            _eventDispatcher.addEventListener(GlobalEventsName.ScenesLoaded, name => { _loadedScreen = name as string; runScreenCallbacks(); });
+            _eventDispatcher.addEventListener(GlobalEventsName.ScenesLoaded, name => { _loadedScreen = name as string; restoreWindows(); runScreenCallbacks(); });
         }
 
         public IGUIScreen currentScreen { get { return _currentScreen != null && _currentScreen.isLoaded() ? _currentScreen : null; } }
@@ -127,12 +131,53 @@ namespace GameGUI
         }
 
         /// <summary>
-        /// The windows of the screen being left close without animation.
+        /// The windows of a screen that another is pushed over wait hidden until the user comes back to it (a window
+        /// that opened the screen, as the shop a booster's, is there again); those of a screen left close without
+        /// animation.
         /// </summary>
         private void beforeScreenChange()
         {
             if (onBeforeScreenOpening != null) onBeforeScreenOpening();
-            closeAllWindows();
+            var stack = screenStack;
+            int shownAt = _shownScreen != null ? stack.IndexOf(_shownScreen) : -1;
+            if (shownAt >= 0 && shownAt < stack.Count - 1)
+            {
+                _windows.RemoveAll(w => !w.isLoaded());
+                foreach (var window in _windows.Where(w => gameObjectOf(w).activeSelf))
+                {
+                    gameObjectOf(window).SetActive(false);
+                    _deactivated.Add(window);
+                }
+                _screenWindows[_shownScreen] = _windows.ToList();
+                _windows.Clear();
+            }
+            else
+                closeAllWindows();
+            foreach (var left in _screenWindows.Keys.Where(screen => !stack.Contains(screen)).ToList())
+            {
+                _windows.AddRange(_screenWindows[left]);
+                _screenWindows.Remove(left);
+                closeAllWindows();
+            }
+            _shownScreen = stack.Count > 0 ? stack[stack.Count - 1] : null;
+        }
+
+        private void restoreWindows()
+        {
+            List<IGUIDialog> windows;
+            if (_shownScreen == null || _shownScreen.name != _loadedScreen || !_screenWindows.TryGetValue(_shownScreen, out windows)) return;
+            _screenWindows.Remove(_shownScreen);
+            _windows.InsertRange(0, windows.Where(w => w.isLoaded()));
+            foreach (var window in windows.Where(_deactivated.Contains))
+            {
+                _deactivated.Remove(window);
+                if (window.isLoaded()) gameObjectOf(window).SetActive(true);
+            }
+        }
+
+        private static GameObject gameObjectOf(IGUIDialog window)
+        {
+            return window.GetComponent<Transform>().gameObject;
         }
 
         #endregion
@@ -200,10 +245,13 @@ namespace GameGUI
             bool running = _runningQueue;
             _runningQueue = true;
             foreach (var window in _windows.ToArray())
+            {
+                _deactivated.Remove(window);
+                _hiddenBy.Remove(window);
                 if (window.isLoaded()) window.close(true, false);
+            }
             _runningQueue = running;
             _windows.Clear();
-            _hiddenBy.Clear();
         }
 
         public void enqueueDialog(Action openDialog)
@@ -243,6 +291,8 @@ namespace GameGUI
             _dialogQueue.Clear();
             _screenCallbacks.Clear();
             _blockWindowQueue = false;
+            foreach (var windows in _screenWindows.Values) _windows.AddRange(windows);
+            _screenWindows.Clear();
             closeAllWindows();
         }
     }
