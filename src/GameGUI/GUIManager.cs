@@ -151,14 +151,7 @@ namespace GameGUI
                 _screenWindows[_shownScreen] = _windows.ToList();
                 _windows.Clear();
             }
-            else
-                closeAllWindows();
-            foreach (var left in _screenWindows.Keys.Where(screen => !stack.Contains(screen)).ToList())
-            {
-                _windows.AddRange(_screenWindows[left]);
-                _screenWindows.Remove(left);
-                closeAllWindows();
-            }
+            closeAllWindows(screen => !stack.Contains(screen));
             _shownScreen = stack.Count > 0 ? stack[stack.Count - 1] : null;
         }
 
@@ -238,10 +231,16 @@ namespace GameGUI
         }
 
         /// <summary>
-        /// The queue waits meanwhile: the windows of the next screen are not open yet.
+        /// The open windows close, and so do those kept for the screens that left picks. The queue waits meanwhile: the
+        /// windows of the next screen are not open yet.
         /// </summary>
-        private void closeAllWindows()
+        private void closeAllWindows(Func<ScreenInstanceData, bool> left)
         {
+            foreach (var screen in _screenWindows.Keys.Where(left).ToList())
+            {
+                _windows.AddRange(_screenWindows[screen]);
+                _screenWindows.Remove(screen);
+            }
             bool running = _runningQueue;
             _runningQueue = true;
             foreach (var window in _windows.ToArray())
@@ -291,9 +290,7 @@ namespace GameGUI
             _dialogQueue.Clear();
             _screenCallbacks.Clear();
             _blockWindowQueue = false;
-            foreach (var windows in _screenWindows.Values) _windows.AddRange(windows);
-            _screenWindows.Clear();
-            closeAllWindows();
+            closeAllWindows(screen => true);
         }
     }
 }
