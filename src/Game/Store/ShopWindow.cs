@@ -263,6 +263,7 @@ namespace Game.Store {
                     for (var i = 0; i != items.Count; ++i) {
                         _carousel.ReplaceData(_storeList[i], items[i]);
                     }
+                    _storeList = items;
 
                     _isLoadingItems = false;
                     TryReady();
