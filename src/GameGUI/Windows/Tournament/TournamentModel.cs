@@ -51,7 +51,7 @@ namespace GameGUI.Windows.Tournament
 				onDone(global::Server.ServerMessageUtility.rewardFromUser(message));
 			}, 
 				(error) => {
-				});
+				}, true);
 		}
 
 		/// <summary>
