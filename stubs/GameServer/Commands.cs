@@ -152,13 +152,15 @@ namespace GameServer
 				case "battle_preview":
 					return battlePreview((string)message["type"], (JsonObject)message["params"]);
 				case "battle_start":
-					// A PvP building's battle starts when the server confirms it afterwards, with a pushed battle_started.
+					// The battle's price is taken (battlePrice). A PvP building's battle starts when the server confirms it
+					// afterwards, with a pushed battle_started.
+					pay(battlePrice(_battles[(string)message["battle_id"]], (int?)message["params"]?["is_autobattle"] == 1));
 					if ((string)_battles[(string)message["battle_id"]]["type"] == "pvp_building")
 					{
 						var started = new JsonArray { userEvent(session, "battle_started", battle((string)message["battle_id"], "probability_attack")) };
 						System.Threading.Tasks.Task.Delay(500).ContinueWith(_ => session.push(started));
 					}
-					return battle((string)message["battle_id"], "probability_attack");
+					return merge(battle((string)message["battle_id"], "probability_attack"), section("wealth"));
 				case "battle_finish":
 					var battleData = _battles[(string)message["battle_id"]];
 					var finished = battleRewards(session, battleData, (int)message["result"] == 1, events);
@@ -187,6 +189,17 @@ namespace GameServer
 					var pending = building["pending_rewards"]?.DeepClone() as JsonArray;
 					building["pending_rewards"] = new JsonArray();
 					return merge(reward(session, pending, events), section("pvp_buildings", "by_id", (string)message["type"]));
+				case "pvp_building_fortify":
+					// The player's building takes its fortify level's price (fortify_cost, a price a level) and the next level.
+					var fortified = player["pvp_buildings"]["by_id"][(string)message["type"]]["building_data"];
+					pay((JsonArray)fortified["fortify_cost"][(int)fortified["fortify_level"]]);
+					fortified["fortify_level"] = (int)fortified["fortify_level"] + 1;
+					return merge(section("pvp_buildings", "by_id", (string)message["type"]), section("wealth"));
+				case "pvp_building_change_troops":
+					// The player's building is held by the player's team (heroes.team) as the player holds its heroes; the
+					// request names the building only.
+					player["pvp_buildings"]["by_id"][(string)message["type"]]["building_data"]["troops"] = heroesHeld((JsonArray)player["heroes"]["team"]);
+					return section("pvp_buildings", "by_id", (string)message["type"]);
 				case "view_direct_message":
 					var letter = (JsonObject)player["direct_messages"][(string)message["message_id"]];
 					letter["status"] = "read";
@@ -254,7 +267,7 @@ namespace GameServer
 					return merge(section("heroes", "by_id", (string)message["id"]), section("wealth"));
 				case "defenders_set_team":
 					// The asked heroes, as the player holds them, are the new defenders.
-					player["defenders"]["team"] = new JsonArray(((JsonArray)message["team"]).Select(x => player["heroes"]["by_id"][(string)x].DeepClone()).ToArray());
+					player["defenders"]["team"] = heroesHeld((JsonArray)message["team"]);
 					return section("defenders");
 				case "hero_task_run":
 					// The task runs with the asked team until its duration has passed.
@@ -276,10 +289,13 @@ namespace GameServer
 					pay(rarityPrice(enhancePrices[(string)message["currency"]], (string)message["id"]));
 					enhanced["enhancement"] = (int)enhanced["enhancement"] + 1;
 					return merge(section("heroes", "by_id", (string)message["id"]), section("wealth"));
-				case "hero_skip_time":
 				case "hero_skip_time_free":
-					// The hero as it recovers (checks.json).
-					return check("heroes", new JsonArray((string)message["id"]));
+					// The hero as it recovers (checks.json), and the free skip is spent: the global flag not_free_skip_stamina.
+					return merge(check("heroes", new JsonArray((string)message["id"])), keep(player, "flags", "not_free_skip_stamina", 1));
+				case "hero_skip_time":
+					// The hero as it recovers (checks.json), for the least price of heroes.json's stamina skips (min_price).
+					pay(new JsonArray(new JsonArray("premium", (int)_data.dict("heroes.json")["stamina"]["min_price"])));
+					return merge(check("heroes", new JsonArray((string)message["id"])), section("wealth"));
 				case "user_change_name":
 					player["nickname"] = (string)message["value"];
 					return merge(profile(session, "name", message["value"]), new JsonObject { ["nickname"] = (string)message["value"] });
@@ -348,8 +364,13 @@ namespace GameServer
 				case "clan_init_hero_request":
 					return clanHeroRequest(session, (string)args["hero_id"]);
 				case "quest_claim_rewards":
-					var quest = _data.dict("quests.json")["objects"][(string)message["id"]];
-					return reward(session, quest?["rewards"]?.DeepClone() as JsonArray, events);
+					// The quest's rewards are given, and the claimed quest leaves the current ones for the completed.
+					var questId = (string)message["id"];
+					var quest = _data.dict("quests.json")["objects"][questId];
+					player["quests"]["current"].AsObject().Remove(questId);
+					keep(player["quests"].AsObject(), "completed", questId, "1");
+					var claimedQuest = new JsonObject { ["-current"] = new JsonObject { [questId] = new JsonObject() }, ["completed"] = new JsonObject { [questId] = "1" } };
+					return merge(reward(session, quest?["rewards"]?.DeepClone() as JsonArray, events), new JsonObject { ["quests"] = claimedQuest });
 				case "tech_tree_change_name":
 					player["tech_tree"]["ship_name"] = (string)args["new_name"];
 					return section("tech_tree", "ship_name");
@@ -610,6 +631,12 @@ namespace GameServer
 			return merge(new JsonObject { ["tech_tree"] = diff }, section("wealth"));
 		}
 
+		/// <summary>The heroes of the ids as the player holds them.</summary>
+		private JsonArray heroesHeld(JsonArray ids)
+		{
+			return new JsonArray(ids.Select(x => _data.player["heroes"]["by_id"][(string)x].DeepClone()).ToArray());
+		}
+
 		/// <summary>Takes the price ([[currency, amount], ...]) from the player's wealth.</summary>
 		private void pay(JsonArray price)
 		{
@@ -771,6 +798,17 @@ namespace GameServer
 			if (team == null && enemyId != null)
 				team = _data.players["game_profile"]?[enemyId]?["defenders"]?["defenders"]?["team"];
 			return team?.DeepClone();
+		}
+
+		/// <summary>
+		/// The prices that the battle's preview names: a PvP ship's battle_price (its ship group's), and an auto battle's
+		/// autobattle_price.
+		/// </summary>
+		private JsonArray battlePrice(JsonObject battleData, bool auto)
+		{
+			var ship = (string)battleData["type"] == "pvp_ship" ? _data.player["pvp_ships"]?[(string)battleData["ident"]]?["battle_price"] as JsonArray : null;
+			var parts = (ship ?? new JsonArray()).Concat(auto ? (JsonArray)battleData["battle"]["autobattle_price"] : new JsonArray());
+			return new JsonArray(parts.Select(x => x.DeepClone()).ToArray());
 		}
 
 		/// <summary>The named fields of the battle's preview, under battle.{id}.</summary>
