@@ -68,12 +68,15 @@ namespace Game.Tests
 
         /// <summary>
         /// Job 6: an auto battle played to its end without the skip scores the player's hits with the battle's computed
-        /// gesture results: battle_finish gives the player's damage.
+        /// gesture results: battle_finish gives the player's damage. Its start took the preview's autobattle_price.
         /// </summary>
         [Fact]
         public void unskippedAutoBattleScoresThePlayersDamage()
         {
+            var wealth = TheGame.ioc.getClass<IPlayerState>().state.wealth;
+            int points = wealth.autobattle_points;
             Assert.True((int)encounter("_startAutoBattleButton_Affordable", null)[2] > 0);
+            Assert.Equal(points - 1, wealth.autobattle_points);
         }
 
         /// <summary>
@@ -211,13 +214,16 @@ namespace Game.Tests
 
         /// <summary>
         /// Job 7, the PvP ship variant: the label of another player's ship opens its battle window, whose fight runs a
-        /// PvP ship battle.
+        /// PvP ship battle; its auto start took the ship's battle_price and the auto battle's price.
         /// </summary>
         [Fact]
         public void pvpShipLabelRunsAPvPShipBattle()
         {
+            var wealth = TheGame.ioc.getClass<IPlayerState>().state.wealth;
+            int points = wealth.battle_points, autoPoints = wealth.autobattle_points;
             variant("pvp_ship_region_1_1002", "BattleWindow (PvPShip)/_fightButton", "BattleWindow (PvPShip)/_fightButton",
                 "_startAutoBattleButton_Affordable", BattleType.PvPShip);
+            Assert.Equal((points - 1, autoPoints - 1), (wealth.battle_points, wealth.autobattle_points));
         }
 
         /// <summary>

@@ -48,11 +48,12 @@ namespace Game.Tests
         /// <summary>
         /// A PvP building's reward pops up the sites list, a row for each building with its name; a site's travel
         /// takes the player to its region, where, once the windows of the region's entry are closed, its building
-        /// window opens with the building's preview.
+        /// window opens with the building's preview: the player's own, whose claim gives its pending rewards.
         /// </summary>
         [Fact]
         public void sitesListRowTravelsToTheSiteAndOpensItsWindow()
         {
+            const string own = "GlobalCanvas/PVPBuildingWindow (Own)";
             tapPopupOf("pvp_building_reward");
             Assert.True(_start.runUntil(() => siteRow("Cliff Fort") != null, 10));
             Assert.NotNull(siteRow("Bay Fort"));
@@ -64,16 +65,21 @@ namespace Game.Tests
             // The user closes what the region shows on entry (a direct message, an offer) until the building's window opens.
             Assert.True(_start.runUntil(() =>
             {
-                if (GameObject.Find("GlobalCanvas/PVPBuildingWindow") != null)
+                if (GameObject.Find(own) != null)
                     return true;
                 _start.closeEntryPopup();
                 return false;
             }, 30));
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/PVPBuildingWindow/_buildingName").GetComponent<TMPro.TextMeshProUGUI>().text == "Cliff Fort"));
+            Assert.True(_start.runUntil(() => GameObject.Find(own + "/_buildingName").GetComponent<TMPro.TextMeshProUGUI>().text == "Cliff Fort"));
             Assert.Equal("sc_region_2", guiManager.currentScreen.name);
+            var gold = TheGame.ioc.getClass<IPlayerState>().state.wealth.gold;
+            _start.runFrames(0.6f);
+            Assert.True(_start.click(own + "/_buttonClaim"));
+            Assert.True(_start.runUntil(() => GameObject.Find(own + "/_buttonClaim") == null, 10));
+            Assert.Equal(gold + 100, TheGame.ioc.getClass<IPlayerState>().state.wealth.gold);
             // Back to region 1 for the other jobs: the window's close, the top bar's back to the map, region 1's label and enter.
             _start.runFrames(0.6f);
-            Assert.True(_start.click("GlobalCanvas/PVPBuildingWindow/_closeButton"));
+            Assert.True(_start.click(own + "/_closeButton"));
             _start.runFrames(0.3f);
             Assert.True(_start.click("GlobalCanvas/statsPanel/backButton"));
             Assert.True(_start.runUntil(() => guiManager.currentScreen?.name == "GlobalMapScreen" && GameObject.Find("SceneObjectLabels/region_1") != null, 20));
@@ -108,7 +114,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Job 15: the tech tree's popup opens the ship screen, whose name field sends a name typed on the keyboard at its
+        /// Job 15: the tech tree's popup opens the ship screen, whose name field (the ship's ident's name) sends a name typed on the keyboard at its
         /// done (tech_tree_change_name, read from the client's log as a user of the host reads it); the same name again
         /// sends nothing. The server's answer shows the new name.
         /// </summary>
@@ -119,6 +125,8 @@ namespace Game.Tests
             tapPopupOf("tech_tree");
             Assert.True(_start.runUntil(() => GameObject.Find(field) != null, 10));
             _start.runFrames(0.6f);
+            // The ship's given name is empty: the field shows its ident's name.
+            Assert.Equal("Sloop", GameObject.Find(field).GetComponent<InputField>().text);
             TextWriter console = Console.Out, log = new StringWriter();
             Console.SetOut(TextWriter.Synchronized(log));
             try
