@@ -200,12 +200,14 @@ namespace UnityEngine
         /// values of its fields as the prefab's Inspector saves them ("field=value ..."). The values are the stand-in's
         /// choice; the real timeline is prefab content. A player's hit shows the gesture GestureTap and then the damage;
         /// an enemy's attack shows the damage; the tactics shot before a player's hit offers the tactics, whose time-out
-        /// comes before the shot's end.
+        /// comes before the shot's end; the end shot (the end sequence's and its loop's) lasts as the winners' shot before
+        /// the end window, so the loop behind the window plays it once each 5 s, not each frame.
         static readonly Dictionary<string, (string, string)[]> PrefabParts = new Dictionary<string, (string, string)[]>
         {
             ["BattleScenes/Shots/hit"] = new[] { ("ShowGestureGlobal", "Firetime=0.5 Duration=3 gestureName=GestureTap"), ("HeroDamage", "Firetime=3.5 Duration=0.5") },
             ["BattleScenes/Shots/attack"] = new[] { ("HeroDamage", "Firetime=1 Duration=1") },
             ["BattleScenes/Shots/tactics"] = new[] { ("CinemaShot", "Firetime=0 Duration=3"), ("ShowTactics", "Firetime=0.2 Duration=2.5") },
+            ["BattleScenes/Shots/end"] = new[] { ("CinemaShot", "Firetime=0 Duration=5") },
         };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
         /// on the object itself (a portrait's animator): "Behaviour/field" to null; or to a component on the object of another
