@@ -45,13 +45,18 @@ namespace Game.Tests
         /// Job 6: the encounter's label opens the preview with the enemies of the stand-in's answer; the prepare
         /// window's team change goes out as set_team, and the battle runs on the battle screen to its end window. In a
         /// watched battle whose gestures no one touches, each gesture's time runs out: battle_finish counts no gesture won.
+        /// From battle_finish on, the end sequence plays once before the end window and its loop once behind it while the
+        /// window is claimed and closed, each for its shot's time (not each frame).
         /// </summary>
         [Fact]
         public void encounterLabelLeadsThroughPreviewAndPrepareToTheBattleEnd()
         {
-            var finish = encounter("_startBattleButton_Affordable", null);
+            var output = new StringWriter();
+            var finish = encounter("_startBattleButton_Affordable", null, output);
             Assert.Equal(new[] { "hero_jack" }, _start.data.player["heroes"]["team"].AsArray().Select(x => (string)x));
             Assert.Equal(0, (int)finish[0]);
+            var end = output.ToString().Split('\n').SkipWhile(line => !(line.Contains(" OUT: ") && line.Contains("\"battle_finish\"")));
+            Assert.InRange(end.Count(line => line.Contains("Is shooter sequence")), 2, 3);
         }
 
         /// <summary>
@@ -68,12 +73,13 @@ namespace Game.Tests
 
         /// <summary>
         /// Job 6: an auto battle played to its end without the skip scores the player's hits with the battle's computed
-        /// gesture results: battle_finish gives the player's damage.
+        /// gesture results: battle_finish gives the player's damage. Its troop is four enemies of one tactic (aggressive at
+        /// level 4), which battle_tactics.json gives a level.
         /// </summary>
         [Fact]
         public void unskippedAutoBattleScoresThePlayersDamage()
         {
-            Assert.True((int)encounter("_startAutoBattleButton_Affordable", null)[2] > 0);
+            Assert.True((int)encounter("_startAutoBattleButton_Affordable", null, null, new[] { "hero_diego", "hero_jack", "hero_jack", "hero_diego" })[2] > 0);
         }
 
         /// <summary>
@@ -125,17 +131,21 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The encounter from its first episode (a won battle finishes the episode, so a pushed state puts it back), its
-        /// label, its window's fight, a team change and the prepare window's start button, then the battle to its end
-        /// (touch runs while it plays); the params of its battle_finish as the program's output (into output when given)
-        /// shows them.
+        /// The encounter from its first episode (a won battle finishes the episode, so a pushed state puts it back; troop,
+        /// when given, the ids of the episode's enemies), its label, its window's fight, a team change and the prepare
+        /// window's start button, then the battle to its end (touch runs while it plays); the params of its battle_finish
+        /// as the program's output (into output when given) shows them.
         /// </summary>
-        private JsonArray encounter(string startButton, Action touch, StringWriter output = null)
+        private JsonArray encounter(string startButton, Action touch, StringWriter output = null, string[] troop = null)
         {
             Assert.True(_start.push("data/push/encounter_cove.json"));
+            if (troop != null)
+                Assert.True(_start.game.push(new JsonArray(JsonNode.Parse("{\"name\": \"user_update\", \"users\": {\"1001\": {\"missions\": {\"active\": "
+                    + "{\"enc_cove\": {\"episodes\": {\"ep_1\": {\"enemy\": " + new JsonArray(troop.Select(id => (JsonNode)new JsonObject { ["id"] = id, ["l"] = 1 }).ToArray()).ToJsonString()
+                    + "}}}}}}}}"))));
             Assert.True(_start.runUntil(() => GameObject.Find("SceneObjectLabels/enc_cove/_encounterProgress").GetComponent<Text>().text == "(0/4)"));
             tapLabel("enc_cove");
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_diego") != null));
+            Assert.True(_start.runUntil(() => (troop ?? new[] { "hero_diego" }).All(id => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_" + id) != null)));
             tap("GlobalCanvas/EncounterWindow(Main)/fightButton");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
 
