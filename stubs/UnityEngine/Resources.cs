@@ -174,6 +174,8 @@ namespace UnityEngine
             ["StatsPanel/_currencyLayout"] = ("_type", "battle_points, autobattle_points, gold, premium, clan_points, tech_points"),
             // The reboot hint's label: the format that its countdown fills.
             ["RebootHint/_reconnectText"] = ("GUILocalized", "dialog/reboot_hint/text"),
+            // The gear window's item name: the format that the item's id fills.
+            ["GearWindow/_nameText"] = ("GUILocalized", "item/{0}/name"),
         };
         /// Values that a prefab sets and the code reads back: a label's text before the code writes it (parsed as a number),
         /// a camera's offset from what it looks at ("x,y,z"; a blank zero offset puts the camera on its target), an
