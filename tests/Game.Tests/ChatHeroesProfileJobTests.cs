@@ -94,7 +94,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Hero info's gear slot shows the item the player holds; its equip sends hero_add_gear with the hero and
+        /// Hero info's gear slot shows the item the player holds, named in the gear window; its equip sends hero_add_gear with the hero and
         /// the slot, and the answer equips it.
         /// </summary>
         [Fact]
@@ -104,6 +104,7 @@ namespace Game.Tests
             touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_jack_upgradable");
             touch(Menu + "_infoButton");
             touch("HeroInfoScreen/_window/_gearLayout/1/GearItem(Clone)");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/GearWindow/_nameText")?.GetComponent<TMPro.TextMeshProUGUI>().text.StartsWith("Sabre (") == true));
             touch("GlobalCanvas/GearWindow/_addGearButton");
 
             Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_jack"].gear[0].equipped == 1));

@@ -222,6 +222,8 @@ namespace Game.Tests
             Assert.True(_clan.start.runUntil(() => GameObject.Find(Window + "/_clanActivity/_chart/_part(Clone)") != null, 5));
             _clan.click(Window + "/_clanActivity/_clanLogBtn");
             Assert.NotNull(GameObject.Find("GlobalCanvas/ClanLogWindow/_logs/_content/_prefabs0(Clone)"));
+            // The event log's row of the clan's won war names the rival clan.
+            Assert.Equal("Black Sails", GameObject.Find("GlobalCanvas/ClanLogWindow/_logs/_content/_prefabs0(Clone)/eventName").GetComponent<Text>().text);
             _clan.click("GlobalCanvas/ClanLogWindow/_closeButton");
         }
 
@@ -332,6 +334,8 @@ namespace Game.Tests
             const string item = "GlobalCanvas/ShopWindow/_scrollRect/_content/1";
             _clan.click(popup("clan_store.json"));
             Assert.Equal("Gear bag", GameObject.Find(item + "/_nameText").GetComponent<TMPro.TextMeshProUGUI>().text);
+            // The first item, a hero's cards, is named by the hero.
+            Assert.Equal("Jack", GameObject.Find("GlobalCanvas/ShopWindow/_scrollRect/_content/0/_nameText").GetComponent<TMPro.TextMeshProUGUI>().text);
             _clan.click(item + "/buyButton_Affordable");
             Assert.Equal(1, (int)_clan.sent("clan_store_buy")["args"]["product_idx"]);
         }
@@ -364,6 +368,7 @@ namespace Game.Tests
             Assert.Equal((502, 2100), ((int)args["clan_id"], (int)args["time"]));
             // The rival, now at war with the clan, is no longer offered an attack.
             Assert.True(_clan.start.runUntil(() => !rival.Find("clanWarAttackButton").gameObject.activeSelf, 5));
+            Assert.Equal("At war", rival.Find("clanWarText").GetComponent<Text>().text);
             _clan.click("GlobalCanvas/LeagueWindow/_closeButton");
             _clan.push("clan_war_start.json");
             Assert.True(_clan.start.runUntil(() => TheGame.ioc.getClass<Game.Clan.ClanWar.IClanWarModel>().isClanInWar, 5));
