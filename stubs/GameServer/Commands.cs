@@ -143,7 +143,12 @@ namespace GameServer
 						["users_info"] = pick(info, userIds)
 					};
 				case "get_game_profile":
-					return new JsonObject { ["game_profile"] = pick((JsonObject)_data.players["game_profile"], new[] { message["user_id"].ToString() }) };
+					// players.json's profile; the player's own with what its writes kept in the player's game_profile.
+					var profileUser = message["user_id"].ToString();
+					var gameProfile = pick((JsonObject)_data.players["game_profile"], new[] { profileUser });
+					if (profileUser == session.userId && gameProfile[profileUser] is JsonObject own)
+						keepDiff(own, (JsonObject)player["game_profile"][profileUser]);
+					return new JsonObject { ["game_profile"] = gameProfile };
 				case "check":
 					// The tech tree's check comes when its buff in work is due.
 					if ((string)args["type"] == "tech_tree")
@@ -161,6 +166,10 @@ namespace GameServer
 					return battle((string)message["battle_id"], "probability_attack");
 				case "battle_finish":
 					var battleData = _battles[(string)message["battle_id"]];
+					if (battleData["event_id"] != null)
+						return clanBossEnd(session, (string)battleData["event_id"], (int)message["result"] == 1, (int)message["params"][7][1], events);
+					if (battleData["war_id"] != null)
+						return clanWarEnd(session.userId, (string)battleData["war_id"], (string)battleData["enemy_id"], (int)message["result"] == 1);
 					var finished = battleRewards(session, battleData, (int)message["result"] == 1, events);
 					// A PvP building's battle ends with the building's state, which its end window waits for.
 					var target = (string)battleData["ident"];
@@ -297,14 +306,21 @@ namespace GameServer
 				case "booster_open":
 					return reward(session, boosterContents((string)message["id"]), events);
 				case "clan_donate_hero":
-					// The donated count joins the request's count and the donor's share, as the chat reads the request.
+					// The donated count joins the request's count and the donor's share, as the chat reads the request, and
+					// leaves the donor's cards of the hero (its exp).
 					var request = (JsonObject)player["clan"]["requests"][(string)args["request_id"]]["data"];
 					request["count"] = (int)request["count"] + (int)args["count"];
 					keep(request, "info", session.userId, ((int?)request["info"]?[session.userId] ?? 0) + (int)args["count"]);
-					return section("clan", "requests", (string)args["request_id"]);
+					var donated = player["heroes"]["by_id"][(string)request["hero"]];
+					donated["exp"] = (int)donated["exp"] - (int)args["count"];
+					return merge(section("clan", "requests", (string)args["request_id"]), section("heroes", "by_id", (string)request["hero"]));
 				case "clan_edit_settings":
+					// The fields change in the player's clan and in the clan that search, ladder and profiles read.
 					foreach (var field in args)
+					{
 						player["clan"]["info"][field.Key] = field.Value?.DeepClone();
+						_data.clans[(string)player["clan"]["id"]][field.Key] = field.Value?.DeepClone();
+					}
 					return section("clan", "info");
 				case "clan_promote":
 				case "clan_reduce":
@@ -314,14 +330,17 @@ namespace GameServer
 				case "clan_kick":
 					return clanKick((string)args["target_id"]);
 				case "clan_leave":
+					return clanLeave();
 				case "clan_destroy":
+					// The clan leaves the clans that search, ladder and profiles read, and the player leaves it.
+					_data.clans.Remove((string)player["clan"]["id"]);
 					return clanLeave();
 				case "clan_apply_request":
 				case "clan_reject_request":
 					return clanRequestClose((string)args["request_id"], name == "clan_apply_request");
 				case "clan_invite":
-					// The candidate invited: an open invite in the clan's invites log, which the requests tab lists.
-					player["clan"]["invites_log"].AsArray().Add(new JsonObject { ["user_id"] = (string)args["target_id"], ["status"] = RequestOpen, ["init_at"] = DateTime.UtcNow.ToString(ClanTimeFormat) });
+					// The candidate invited: a sent invite in the clan's invites log, which the requests tab lists as requested.
+					player["clan"]["invites_log"].AsArray().Add(new JsonObject { ["user_id"] = (string)args["target_id"], ["status"] = InviteSent, ["init_at"] = DateTime.UtcNow.ToString(ClanTimeFormat) });
 					return section("clan", "invites_log");
 				case "clan_join":
 				case "clan_invite_apply":
@@ -408,8 +427,11 @@ namespace GameServer
 
 		/// <summary>A clan request's or invite's status while open, and once applied or rejected.</summary>
 		private const int RequestOpen = 0, RequestApplied = 2, RequestRejected = 3;
-		/// <summary>A clan request's type when it asks for a hero's cards.</summary>
+		/// <summary>A sent invite's status in the invites log (none), which the client reads as requested.</summary>
+		private const int InviteSent = -1;
+		/// <summary>A clan request's type when it asks for a hero's cards, and its cooldown's name (clans.json's cooldowns).</summary>
 		private const int HeroRequest = 0;
+		private const string HeroRequestCooldown = "clan_hero_exp";
 		/// <summary>A league war's status while it is prepared (league clans' war.status).</summary>
 		private const string WarPrepared = "prepared";
 		/// <summary>How the clan's times (events, invites) are written.</summary>
@@ -534,9 +556,47 @@ namespace GameServer
 		}
 
 		/// <summary>
+		/// A clan boss battle's end: the progress points of the boss's stages whose troops it beat (as the end window adds
+		/// them) join the clan's run and the player's part of it (diff, and count of battles), and a won battle gives the
+		/// clan points of the stage after the run's value (clan_events/IDENT.json's ranges: [points, additional, clan
+		/// reward]), as the boss window names the battle's reward.
+		/// </summary>
+		private JsonObject clanBossEnd(Session session, string eventId, bool won, int setsKilled, JsonArray events)
+		{
+			var clanEvent = ((JsonObject)_data.player["clan"]["events"]).First(x => (string)x.Value["id"] == eventId || x.Key == eventId);
+			var template = _data.dict("clan_events/" + clanEvent.Value["ident"] + ".json");
+			var ranges = (JsonArray)template["ranges"];
+			var next = ranges[Math.Min(ranges.Count(x => (int)clanEvent.Value["value"] >= (int)x[0]), ranges.Count - 1)];
+			var points = ((JsonArray)template["stages"]).Take(setsKilled).Sum(x => (int)x["progress_points"]);
+			clanEvent.Value["value"] = (int)clanEvent.Value["value"] + points;
+			var mine = clanEvent.Value["data"][session.userId] ??= new JsonObject { ["diff"] = 0, ["count"] = 0 };
+			mine["diff"] = (int)mine["diff"] + points;
+			mine["count"] = (int)mine["count"] + 1;
+			var given = reward(session, won ? new JsonArray(new JsonArray("clan_points", (int)next[2])) : null, events);
+			return merge(given, section("clan", "events", clanEvent.Key));
+		}
+
+		/// <summary>
+		/// A clan war battle's end: the player's fight is over (no target), counted in its battles and victories, and the
+		/// loser (the rival of a won battle, else the player) is out (live 0), as the client reads a fight's end; the war's
+		/// state is the answer, on which the sea waits again.
+		/// </summary>
+		private JsonObject clanWarEnd(string userId, string warId, string rivalId, bool won)
+		{
+			var war = _data.player["clan"]["wars"][warId];
+			var ours = (string)war["attacker"] == (string)_data.player["clan"]["id"] ? "attackers" : "defenders";
+			var me = war["data"][ours]["users"][userId];
+			me["target"] = "0";
+			me["battles"] = (int)me["battles"] + 1;
+			me["victory"] = (int)me["victory"] + (won ? 1 : 0);
+			(won ? war["data"][ours == "attackers" ? "defenders" : "attackers"]["users"][rivalId] : me)["live"] = 0;
+			return section("clan", "wars", warId);
+		}
+
+		/// <summary>
 		/// The player's open request for the hero's cards, its goal what the hero lacks for its next level (heroes/ID.json's
-		/// levels, less the hero's exp), in the clan's requests; its message goes to the clan's chat room, where the chat
-		/// shows its card.
+		/// levels, less the hero's exp), in the clan's requests, and the next request's cooldown for clans.json's
+		/// clan_hero_exp seconds; its message goes to the clan's chat room, where the chat shows its card.
 		/// </summary>
 		private JsonObject clanHeroRequest(Session session, string heroId)
 		{
@@ -556,7 +616,10 @@ namespace GameServer
 			var room = "clan_" + clan["id"];
 			if (toChat != null && _data.chatRooms[room] != null)
 				toChat(new JsonArray(ChatCommands.newMessage(_data.chatRooms, room, session.userId, "request", "request_id:" + requestId)));
-			return section("clan", "requests", requestId);
+			clan["cooldowns"][HeroRequestCooldown] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + (int)_data.dict("clans.json")["cooldowns"][HeroRequestCooldown];
+			var diff = section("clan", "requests", requestId);
+			diff["clan"]["cooldowns"] = clan["cooldowns"].DeepClone();
+			return diff;
 		}
 
 		/// <summary>
@@ -656,8 +719,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A new clan of the asked fields, led by the player, kept in clans; a name that a clan of
-		/// clans.json has already is answered with service_clan.result error "name_is_already_use".
+		/// A new clan of the asked fields, led by the player, kept in clans with its members and no activities yet, for
+		/// clans.json's create_price; a name that a clan of clans.json has already is answered with service_clan.result
+		/// error "name_is_already_use".
 		/// </summary>
 		private JsonObject clanCreate(Session session, JsonObject args)
 		{
@@ -676,11 +740,14 @@ namespace GameServer
 				["members"] = new JsonObject { [session.userId] = new JsonObject { ["rank"] = "clan_leader" } },
 				["requests"] = new JsonObject(), ["invites"] = new JsonObject(), ["events"] = new JsonObject(), ["wars"] = new JsonObject()
 			};
+			_data.clans[id]["members"] = clan["members"].DeepClone();
+			_data.clans[id]["activities"] = new JsonObject();
 			_data.player["clan"] = clan.DeepClone();
-			return new JsonObject {
+			pay((JsonArray)_data.dict("clans.json")["settings"]["create_price"]);
+			return merge(new JsonObject {
 				["clan"] = clan,
 				["service_clan"] = new JsonObject { ["result"] = new JsonObject { ["status"] = "ok", ["message"] = string.Empty } }
-			};
+			}, section("wealth"));
 		}
 
 		/// <summary>
@@ -745,7 +812,8 @@ namespace GameServer
 				parameters["enemy_id"] = rivalId;
 			}
 			battle["enemy"] = enemy ?? rivalTeam(parameters) ?? (_data.battles["enemies"][type] ?? _data.battles["enemies"]["default"]).DeepClone();
-			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["ident"] = (string)parameters?["ident"], ["enemy_id"] = (string)parameters?["enemy_id"], ["battle"] = battle.DeepClone() };
+			_battles[id] = new JsonObject { ["type"] = type, ["mission"] = mission, ["episode"] = episode, ["ident"] = (string)parameters?["ident"], ["enemy_id"] = (string)parameters?["enemy_id"],
+				["event_id"] = (string)parameters?["event_id"], ["war_id"] = war == null ? null : (string)parameters["war_id"], ["battle"] = battle.DeepClone() };
 			return new JsonObject { ["battle"] = new JsonObject { [id] = battle } };
 		}
 
