@@ -243,7 +243,8 @@ namespace Game.Tests
         /// <summary>
         /// Job 7, the clan war variant: a pushed war's button opens the sea of the war; a tap there searches a rival, the
         /// pushed match sails both ships to their meeting point, and a tap then opens the prepare window of a clan war
-        /// battle, whose end returns to the sea.
+        /// battle, whose end returns to the sea; the war's state after the fight matches the player with no rival, so the
+        /// sea does not wait for that battle's start again.
         /// </summary>
         [Fact]
         public void clanWarSeaRunsAClanWarBattle()
@@ -257,6 +258,8 @@ namespace Game.Tests
             Assert.True(_start.runUntil(() => _start.click("ShipBattle") && GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
             tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
             fight(BattleType.ClanWar, () => SceneUtils.objectOfType<GameGUI.ShipBattle>() != null);
+            _start.runFrames(1);
+            Assert.False(SceneUtils.objectOfType<ShipsBattleController>().stateAnim.GetBool("WaitForBattleStart"));
             tap("GlobalCanvas/statsPanel/backButton");
             Assert.True(_start.runUntil(() => GameObject.Find("SceneObjectLabels/enc_cove") != null));
         }

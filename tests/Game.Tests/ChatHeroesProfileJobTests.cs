@@ -44,15 +44,21 @@ namespace Game.Tests
 
         /// <summary>
         /// A donation to a clan mate's hero request gives what the request still lacks, up to the donor's cards of
-        /// the hero (goal 100, count 20, own hero_diego cards 40: 40).
+        /// the hero (goal 100, count 20, own hero_diego cards 40: 40), which the donor no longer has; the player's own
+        /// request then locks the request button for its cooldown.
         /// </summary>
         [Fact]
-        public void donationGivesWhatTheRequestLacksUpToOwnCards()
+        public void donationGivesOwnCardsUpToWhatTheRequestLacksAndARequestLocksTheButton()
         {
             openClanRoom();
             touch(Chat + "_chatView/_scrollRect/_content/1 1/_donateBtn");
 
             Assert.True(_start.runUntil(() => (int?)_start.data.player["clan"]["requests"]["req_1"]["data"]["info"]["1001"] == 40));
+            Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_chatView/_scrollRect/_content/1 1/_cardsHave").GetComponent<Text>().text == "You have 0"));
+            touch(Chat + "_requestBtn");
+            touch("GlobalCanvas/RequestHeroWindow/_scrollRect/_content/HeroPortrait_hero_anne");
+            touch("GlobalCanvas/RequestHeroWindow/_applyRequest");
+            Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_requestBtnLabel").GetComponent<Text>().text == "Recharging"));
             close(Chat + "_closeButton");
         }
 
@@ -166,8 +172,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The top bar's profile button shows the player's own profile, whose edit changes the avatar to the one picked; on
-        /// the global map the back button opens the settings, and their apply sends the changed profile visibility.
+        /// The top bar's profile button shows the player's own profile, whose edit changes the name typed and the avatar
+        /// picked; on the global map the back button opens the settings, and their apply sends the changed profile
+        /// visibility; the profile opened again shows the new name.
         /// </summary>
         [Fact]
         public void profileButtonShowsOwnProfileAndSettingsApplyVisibility()
@@ -175,6 +182,7 @@ namespace Game.Tests
             touch("GlobalCanvas/statsPanel/_profileButton");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/ProfileWindow/_profileName")?.GetComponent<Text>().text == "Captain"));
             touch("GlobalCanvas/ProfileWindow/_editButton");
+            type("GlobalCanvas/ProfileAvatarWindow/_profileName", "Sea Dog");
             touch("GlobalCanvas/ProfileAvatarWindow/_portraits/_groupContainerPrefab(Clone)/ava_2/_button");
             touch("GlobalCanvas/ProfileAvatarWindow/_applyButton");
             Assert.True(_start.runUntil(() => (string)_start.data.player["game_profile"]["1001"]["avatar"] == "ava_2"
@@ -193,6 +201,9 @@ namespace Game.Tests
             touch("GlobalCanvas/SettingsWindow/_applyButton");
 
             Assert.True(_start.runUntil(() => (bool?)_start.data.player["game_profile"]["1001"]["locked"] == true));
+            touch("GlobalCanvas/statsPanel/_profileButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/ProfileWindow/_profileName")?.GetComponent<Text>().text == "Sea Dog"));
+            close("GlobalCanvas/ProfileWindow/_closeButton");
             // Back to the region screen for the other jobs: its label on the map, then the enter once the camera is there.
             _start.enterRegion("region_1");
             Assert.True(_start.runUntil(() => GameObject.Find("RegionPresenter/_chatBtn/_chatBtn") != null));

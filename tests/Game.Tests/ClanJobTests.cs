@@ -23,6 +23,7 @@ namespace Game.Tests
         readonly StringBuilder _log = new StringBuilder();
         readonly TextWriter _console = Console.Out;
         readonly JsonNode _clan;
+        JsonNode _clanEntry;
 
         /// <summary>The player in the clan of player.json.</summary>
         public ClanStart() : this(null)
@@ -39,17 +40,19 @@ namespace Game.Tests
             start.data.player.Remove("offers");
             change?.Invoke(start.data.player);
             _clan = start.data.player["clan"].DeepClone();
+            _clanEntry = start.data.clans[(string)_clan["id"]]?.DeepClone();
             Console.SetOut(new Tee(_console, _log));
             Assert.True(start.runUntil(() => GameObject.Find("RegionScreen/_clanButton") != null && TheGame.ioc.getClass<IPlayerState>().state.clan != null));
             start.runFrames(1);
         }
 
         /// <summary>
-        /// The server puts the player back in the start's clan (its id, info and members, pushed), for the jobs that follow
-        /// one that leaves it.
+        /// The server puts the player back in the start's clan (its id, info and members, pushed), and the clan back in its
+        /// clans, for the jobs that follow one that leaves or destroys it.
         /// </summary>
         public void rejoin()
         {
+            lock (start.data.sync) start.data.clans[(string)_clan["id"]] = _clanEntry.DeepClone();
             var clan = new JsonObject { ["id"] = _clan["id"].DeepClone(), ["info"] = _clan["info"].DeepClone(), ["members"] = _clan["members"].DeepClone() };
             start.game.push(new JsonArray(new JsonObject { ["name"] = "clan_update", ["users"] = new JsonObject { ["1001"] = new JsonObject { ["clan"] = clan } } }));
             Assert.True(start.runUntil(() => ClanGOHelper.isPlayerInClan, 5));
@@ -74,6 +77,12 @@ namespace Game.Tests
             start.click(go);
             // A window takes no closing touch in its first half second.
             start.runFrames(0.7f);
+        }
+
+        /// <summary>A touch on the clan window's tab, which an earlier job may have left selected (named then "…_Selected").</summary>
+        public void tab(string name)
+        {
+            click(GameObject.Find("GlobalCanvas/ClanWindow/_tabPanel/" + name) ?? GameObject.Find("GlobalCanvas/ClanWindow/_tabPanel/" + name + "_Selected"));
         }
 
         /// <summary>A touch on a row, then on the item of the menu it opens.</summary>
@@ -186,7 +195,7 @@ namespace Game.Tests
 
         /// <summary>
         /// An accepted request's user joins the members; a request that arrives then is declined, and the closed
-        /// requests' rows take no touch (only the open invite's row keeps its line).
+        /// requests' rows take no touch, as the sent invites' (requested) rows: none keeps its line.
         /// </summary>
         [Fact]
         public void joinRequestsAreAcceptedAndDeclined()
@@ -201,17 +210,24 @@ namespace Game.Tests
             _clan.start.runFrames(0.5f);
             _clan.menu(request + "/clickElement", request + "/deny");
             Assert.Equal("req_3", (string)_clan.sent("clan_reject_request")["args"]["request_id"]);
-            Assert.True(_clan.start.runUntil(() => GameObject.Find(request).transform.parent.Cast<Transform>().Count(x => x.Find("line").gameObject.activeSelf) == 1, 5));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(request).transform.parent.Cast<Transform>().Count(x => x.Find("line").gameObject.activeSelf) == 0, 5));
         }
 
+        /// <summary>A candidate is invited: the requests tab lists the sent invite as requested, a row that takes no touch.</summary>
         [Fact]
         public void candidatesAreLoadedAndInvited()
         {
             const string candidate = Window + "/_candidatesView/_scrollRect/_content/_candidateItemPrefab(Clone)";
+            const string request = Window + "/_requestView/_scrollRect/_content/_requestItemPrefab(Clone)";
+            Func<int> untouchable = () => GameObject.Find(request).transform.parent.Cast<Transform>().Count(x => x.gameObject.activeSelf && !x.Find("line").gameObject.activeSelf);
+            _clan.tab("Requests");
+            var before = untouchable();
             _clan.click(Window + "/_tabPanel/Candidates");
             Assert.NotNull(_clan.sent("clan_get_candidates"));
             _clan.menu(candidate + "/clickElement", candidate + "/invite");
             Assert.Equal("1003", (string)_clan.sent("clan_invite")["args"]["target_id"]);
+            _clan.tab("Requests");
+            Assert.True(_clan.start.runUntil(() => untouchable() == before + 1, 5));
         }
 
         [Fact]
@@ -267,24 +283,51 @@ namespace Game.Tests
             _clan.click("GlobalCanvas/BattlePrepareWindow/_startBattleButton_Affordable");
             _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
             Assert.Equal("clan_event_1", (string)_clan.sent("battle_start")["battle_id"]);
-            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow") != null, 30));
+            // Each gesture touched, the boss's stage is beaten: the end window shows the answer's reward, the next stage's
+            // clan points (clan_boss_kraken.json's ranges: 50), and the boss's window then the run's points, 40 and the stage's 100.
+            var until = DateTime.Now.AddSeconds(60);
+            while (GameObject.Find("GlobalCanvas/BattleEndWindow") == null && DateTime.Now < until)
+            {
+                _clan.start.click("GestureManagerView/GestureTap(Clone)");
+                EngineLoop.RunFrame(GameStart.FrameSeconds);
+            }
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow/_rewardPanel/RewardItem(Clone)/_text")?.GetComponent<TMPro.TextMeshProUGUI>().text == "50", 5));
             _clan.start.runFrames(1);
             _clan.click("GlobalCanvas/BattleEndWindow/_closeButton");
             Assert.True(_clan.start.runUntil(() => GameObject.Find("RegionScreen/_clanButton") != null));
+            const string boss = "GlobalCanvas/BossWindow (Boss)";
+            _clan.click("SceneObjectLabels/clan_boss_kraken");
+            if (!_clan.start.runUntil(() => GameObject.Find(boss) != null, 3)) _clan.click("SceneObjectLabels/clan_boss_kraken");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(boss + "/_progressText")?.GetComponent<Text>().text == "140 of 100 points", 5));
+            _clan.click(boss + "/_closeButton");
         }
 
+        /// <summary>
+        /// The edited country shows in the clan's activity tab, which the clan's profile gives; the destroyed clan is gone
+        /// from the ladder that opens then.
+        /// </summary>
         [Fact]
         public void settingsEditAndDestroyTheClan()
         {
             _clan.click(Window + "/_clanSettingsBtnHolder/_clanSettingsBtn");
             _clan.type("GlobalCanvas/ClanCreateWindow/_powerInput", "250");
+            var flags = GameObject.Find("GlobalCanvas/ClanCreateWindow/_countryFlags").transform.Cast<Transform>().Where(x => x.gameObject.activeSelf);
+            _clan.click(flags.ElementAt(2).Find("button").gameObject);
             _clan.click("GlobalCanvas/ClanCreateWindow/_editButton");
-            Assert.Equal(250, (int)_clan.sent("clan_edit_settings")["args"]["min_power"]);
+            var args = _clan.sent("clan_edit_settings")["args"];
+            Assert.Equal((250, "DE"), ((int)args["min_power"], (string)args["region"]));
+            _clan.tab("Activity");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Window + "/_clanActivity/_flagDesc")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Germany", 5));
             _clan.click(Window + "/_clanSettingsBtnHolder/_clanSettingsBtn");
             _clan.click("GlobalCanvas/ClanCreateWindow/_deleteButton");
             _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
             Assert.NotNull(_clan.sent("clan_destroy"));
             Assert.True(_clan.start.runUntil(() => GameObject.Find(Window) == null, 5));
+            _clan.click("RegionScreen/_clanButton");
+            Assert.NotNull(_clan.sent("clan_search"));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanLadderWindow/_clanView/_scrollRect/_content/_itemPrefab(Clone)/clanInfo/clanName")?.GetComponent<Text>().text == "Black Sails", 5));
+            Assert.DoesNotContain(GameObject.Find("GlobalCanvas/ClanLadderWindow/_clanView/_scrollRect/_content").GetComponentsInChildren<Text>(), x => x.text == "Sea Wolves");
+            _clan.click("GlobalCanvas/ClanLadderWindow/_closeButton");
             _clan.rejoin();
         }
     }
@@ -445,6 +488,13 @@ namespace Game.Tests
             var args = _clan.sent("clan_create")["args"];
             Assert.Equal(("Iron Tide", "tprivate", 900), ((string)args["name"], (string)args["type"], (int)args["min_rating"]));
             Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanWindow/_clanInfo/clanName")?.GetComponent<Text>().text == "Iron Tide", 5));
+            // The price (clans.json's create_price, 100 premium) is taken: the top bar's premium, 100, reads 0.
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/statsPanel/_currencyLayout").GetComponentsInChildren<GameGUI.CurrencyItem>()
+                .Select(x => x.transform.Find("_value").GetComponent<Text>().text).Contains("0"), 5));
+            // The new clan's activity tab: its profile, with no activity yet.
+            _clan.click("GlobalCanvas/ClanWindow/_tabPanel/Activity");
+            Assert.Equal("503", (string)_clan.sent("clan_get_profile")["args"]["clan_id"]);
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanWindow/_clanActivity/_chart/_part(Clone)") != null, 5));
             _clan.click("GlobalCanvas/ClanWindow/_closeButton");
             // The server takes the player out of the new clan again, for the other jobs of this start.
             _clan.push("clan_left.json");
