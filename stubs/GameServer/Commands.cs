@@ -5,8 +5,8 @@
 // upgrade, ...) is kept in memory, the price that its data names taken from the wealth (answered in "wealth"), and
 // so is what pushed events change; any other command gets an empty diff. A reward that the data names (an episode's
 // action rewards, a direct message's, a quest's, a hero task's, a PvP building's pending rewards, a clan store
-// item, a claimed clan event's, a bought or opened booster, a tournament's, a subscription's) is given as
-// its own values in the command's event, then the player's new totals in a "sync" event.
+// item, a claimed clan event's, a won clan boss battle's stage reward, a bought or opened booster, a tournament's, a
+// subscription's) is given as its own values in the command's event, then the player's new totals in a "sync" event.
 using System;
 using System.Collections.Generic;
 using System.Linq;
