@@ -387,8 +387,8 @@ namespace GameServer
 					var questId = (string)message["id"];
 					var quest = _data.dict("quests.json")["objects"][questId];
 					player["quests"]["current"].AsObject().Remove(questId);
-					keep(player["quests"].AsObject(), "completed", questId, "1");
-					var claimedQuest = new JsonObject { ["-current"] = new JsonObject { [questId] = new JsonObject() }, ["completed"] = new JsonObject { [questId] = "1" } };
+					var claimedQuest = keep(player["quests"].AsObject(), "completed", questId, "1");
+					claimedQuest["-current"] = new JsonObject { [questId] = new JsonObject() };
 					return merge(reward(session, quest?["rewards"]?.DeepClone() as JsonArray, events), new JsonObject { ["quests"] = claimedQuest });
 				case "tech_tree_change_name":
 					player["tech_tree"]["ship_name"] = (string)args["new_name"];

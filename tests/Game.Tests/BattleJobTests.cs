@@ -295,14 +295,7 @@ namespace Game.Tests
         {
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/SimpleWarningWindow/okButton") != null));
             tap("GlobalCanvas/SimpleWarningWindow/okButton");
-            // The battle's frames run without runUntil's pause for the servers, which the battle asks nothing until its end.
-            var until = DateTime.Now.AddSeconds(60);
-            while (GameObject.Find("GlobalCanvas/BattleEndWindow") == null && DateTime.Now < until)
-            {
-                touch?.Invoke();
-                EngineLoop.RunFrame(GameStart.FrameSeconds);
-            }
-            Assert.NotNull(GameObject.Find("GlobalCanvas/BattleEndWindow"));
+            Assert.True(_start.runBattle(touch));
             Assert.Equal(type, BattleController.instance.battleType);
             // A won battle's end window first claims its rewards.
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow/_claimButton") != null || GameObject.Find("GlobalCanvas/BattleEndWindow/_closeButton") != null));

@@ -287,12 +287,7 @@ namespace Game.Tests
             Assert.Equal("clan_event_1", (string)_clan.sent("battle_start")["battle_id"]);
             // Each gesture touched, the boss's stage is beaten: the end window shows the answer's reward, the next stage's
             // clan points (clan_boss_kraken.json's ranges: 50), and the boss's window then the run's points, 40 and the stage's 100.
-            var until = DateTime.Now.AddSeconds(60);
-            while (GameObject.Find("GlobalCanvas/BattleEndWindow") == null && DateTime.Now < until)
-            {
-                _clan.start.click("GestureManagerView/GestureTap(Clone)");
-                EngineLoop.RunFrame(GameStart.FrameSeconds);
-            }
+            _clan.start.runBattle(() => _clan.start.click("GestureManagerView/GestureTap(Clone)"));
             Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow/_rewardPanel/RewardItem(Clone)/_text")?.GetComponent<TMPro.TextMeshProUGUI>().text == "50", 5));
             _clan.start.runFrames(1);
             _clan.click("GlobalCanvas/BattleEndWindow/_closeButton");

@@ -82,6 +82,21 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Runs a battle's frames until its end window shows, 60 s at most, touch called before each; false when it did not
+        /// show. The frames run without runUntil's pause for the servers, which the battle asks nothing until its end.
+        /// </summary>
+        public bool runBattle(Action touch)
+        {
+            var until = DateTime.Now.AddSeconds(60);
+            while (GameObject.Find("GlobalCanvas/BattleEndWindow") == null && DateTime.Now < until)
+            {
+                touch?.Invoke();
+                EngineLoop.RunFrame(FrameSeconds);
+            }
+            return GameObject.Find("GlobalCanvas/BattleEndWindow") != null;
+        }
+
+        /// <summary>
         /// Runs frames for the given seconds of real time.
         /// </summary>
         public void runFrames(float seconds)
