@@ -86,7 +86,7 @@ namespace GameGUI
 				_window.show((GOHero)hero);
 		}
 
-		private void onHeroUpdated(PlayerHero after, PlayerHero before)
+		private void onHeroUpdated(PlayerHero before, PlayerHero after)
 		{
 			var current = _heroes == null ? null : _heroes[_index] as PlayerHero;
 			if (current == null || current.id != after.id)
