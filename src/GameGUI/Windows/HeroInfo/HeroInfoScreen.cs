@@ -9,13 +9,14 @@ using UnityEngine.UI;
 namespace GameGUI
 {
 	/// <summary>
-	/// Screen that hosts the hero info window and steps through a list of heroes.
+	/// Screen that hosts the hero info window and the hero's model, and steps through a list of heroes.
 	/// </summary>
 	public class HeroInfoScreen : GUIScreen
 	{
 		[SerializeField] private HeroInfoWindow _window;
 		[SerializeField] private Button _previousButton;
 		[SerializeField] private Button _nextButton;
+		[SerializeField] private GUICharacterStandPoint _standPoint;
 
 		private readonly LazyInjection<IHeroCollectionModel> _heroCollectionModel = new LazyInjection<IHeroCollectionModel>();
 		private IList _heroes;
@@ -39,6 +40,7 @@ namespace GameGUI
 			_previousButton.onClick.AddListener(() => step(-1));
 			_nextButton.onClick.AddListener(() => step(1));
 			_window.onCloseButton += guiManager.instance.openPreviousScreen;
+			_window.onEnhancePreview += enhance => _standPoint.hero.setEnhance(enhance);
 			_heroCollectionModel.instance.onHeroUpdated += onHeroUpdated;
 		}
 
@@ -84,6 +86,7 @@ namespace GameGUI
 				_window.show((PlayerHero)hero);
 			else if (hero is GOHero)
 				_window.show((GOHero)hero);
+			_standPoint.replaceHero(hero is PlayerHero ? ((PlayerHero)hero).goHero : (GOHero)hero, HeroController.HeroType.Idle);
 		}
 
 		private void onHeroUpdated(PlayerHero before, PlayerHero after)
