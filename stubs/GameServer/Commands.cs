@@ -41,14 +41,23 @@ namespace GameServer
 
 		/// <summary>
 		/// Keeps the player's part of pushed events (a quest's node, a clan's finished event) in the state the stand-in
-		/// answers from.
+		/// answers from; the members of the player's clan, and the player's leave of a clan, reach the clans that search,
+		/// ladder and profiles read.
 		/// </summary>
 		public void pushed(JsonArray events)
 		{
 			lock (_data.sync)
 				foreach (var e in events)
 					foreach (var user in (e["users"] as JsonObject) ?? new JsonObject())
+					{
+						var left = (string)_data.player["clan"]?["id"] ?? string.Empty;
 						keepDiff(_data.player, (JsonObject)user.Value);
+						var clanId = (string)_data.player["clan"]?["id"] ?? string.Empty;
+						if (clanId != left && _data.clans[left]?["members"]?.DeepClone() is JsonObject staying && staying.Remove(user.Key))
+							keepMembers(left, staying);
+						if (clanId != string.Empty)
+							keepMembers(clanId, (JsonObject)_data.player["clan"]["members"]);
+					}
 		}
 
 		/// <summary>
@@ -115,7 +124,7 @@ namespace GameServer
 					heroes["team"] = message["team"].DeepClone();
 					return new JsonObject { ["heroes"] = new JsonObject { ["team"] = message["team"].DeepClone() } };
 				case "clan_search":
-					var clanIds = _data.clans.Where(x => matches(x.Value, (string)args?["name"])).Select(x => x.Key).ToArray();
+					var clanIds = _data.clans.Where(x => clanMeets(x.Value, args, session.userId)).Select(x => x.Key).ToArray();
 					return new JsonObject {
 						["clan"] = new JsonObject { ["search"] = new JsonArray(clanIds.Select(x => (JsonNode)x).ToArray()) },
 						["clans_info"] = pick(_data.clans, clanIds)
@@ -137,7 +146,7 @@ namespace GameServer
 					return new JsonObject { ["users_info"] = pick((JsonObject)_data.players["users_info"], ids(args)) };
 				case "user_search":
 					var info = (JsonObject)_data.players["users_info"];
-					var userIds = info.Where(x => x.Key != session.userId && matches(x.Value, (string)args?["name"])).Select(x => x.Key).ToArray();
+					var userIds = info.Where(x => x.Key != session.userId && userMeets(x.Value, args)).Select(x => x.Key).ToArray();
 					return new JsonObject {
 						["users"] = new JsonObject { ["search"] = new JsonArray(userIds.Select(x => (JsonNode)x).ToArray()) },
 						["users_info"] = pick(info, userIds)
@@ -346,11 +355,13 @@ namespace GameServer
 				case "clan_kick":
 					return clanKick((string)args["target_id"]);
 				case "clan_leave":
-					return clanLeave();
+					return clanLeave(session.userId);
 				case "clan_destroy":
-					// The clan leaves the clans that search, ladder and profiles read, and the player leaves it.
+					// The clan leaves the clans that search, ladder and profiles read, its members no longer in it, and the
+					// player leaves it.
+					keepMembers((string)player["clan"]["id"], new JsonObject());
 					_data.clans.Remove((string)player["clan"]["id"]);
-					return clanLeave();
+					return clanLeave(session.userId);
 				case "clan_apply_request":
 				case "clan_reject_request":
 					return clanRequestClose((string)args["request_id"], name == "clan_apply_request");
@@ -457,6 +468,12 @@ namespace GameServer
 		private const string WarPrepared = "prepared";
 		/// <summary>How the clan's times (events, invites) are written.</summary>
 		private const string ClanTimeFormat = "yyyy-MM-dd HH:mm:ss";
+		/// <summary>
+		/// The parts of the player's clan that the clan holds, keyed by id (its requests, events, wars) and listed (its sent
+		/// invites, candidates): a created clan starts them empty, and they leave with a left one.
+		/// </summary>
+		private static readonly string[] KeyedClanParts = { "requests", "requests_finalize", "events", "events_finished", "wars" };
+		private static readonly string[] ListedClanParts = { "invites_log", "candidates" };
 
 		/// <summary>The clan ranks, highest first, as clans.json's stash limits name them.</summary>
 		private string[] clanRanks()
@@ -470,6 +487,7 @@ namespace GameServer
 			var ranks = clanRanks();
 			var member = _data.player["clan"]["members"][userId];
 			member["rank"] = ranks[Math.Clamp(Array.IndexOf(ranks, (string)member["rank"]) + step, 0, ranks.Length - 1)];
+			keepMembers((string)_data.player["clan"]["id"], (JsonObject)_data.player["clan"]["members"]);
 			return section("clan", "members", userId);
 		}
 
@@ -482,6 +500,7 @@ namespace GameServer
 			var rank = members[userId]["rank"].DeepClone();
 			members[userId]["rank"] = leader["rank"].DeepClone();
 			leader["rank"] = rank;
+			keepMembers((string)_data.player["clan"]["id"], members);
 			return section("clan", "members");
 		}
 
@@ -492,20 +511,47 @@ namespace GameServer
 			var kicked = pick((JsonObject)clan["members"], new[] { userId });
 			clan["members"].AsObject().Remove(userId);
 			clan["info"]["size"] = clan["members"].AsObject().Count;
+			keepMembers((string)clan["id"], (JsonObject)clan["members"]);
 			return new JsonObject { ["clan"] = new JsonObject { ["-members"] = kicked, ["info"] = clan["info"].DeepClone() } };
 		}
 
 		/// <summary>
-		/// The player leaves the clan (a destroyed one too): no clan id and no members; the info goes with the diff, as the
-		/// clan window closes on it.
+		/// The player leaves the clan (a destroyed one too): no clan id and no members, and what the player held of the clan
+		/// leaves with it (its keyed and listed parts), as the client clears a left clan's requests, events and wars; the
+		/// info goes with the diff, as the clan window closes on it. The clan that search, ladder and profiles read keeps the
+		/// other members.
 		/// </summary>
-		private JsonObject clanLeave()
+		private JsonObject clanLeave(string userId)
 		{
 			var clan = _data.player["clan"];
-			var members = clan["members"].DeepClone();
+			var members = (JsonObject)clan["members"].DeepClone();
+			var staying = (JsonObject)members.DeepClone();
+			staying.Remove(userId);
+			keepMembers((string)clan["id"], staying);
 			clan["id"] = "";
 			clan["members"] = new JsonObject();
-			return new JsonObject { ["clan"] = new JsonObject { ["id"] = "", ["-members"] = members, ["info"] = clan["info"]?.DeepClone() } };
+			var left = merge(new JsonObject { ["id"] = "", ["-members"] = members, ["info"] = clan["info"]?.DeepClone() }, emptyClanParts(clan));
+			return new JsonObject { ["clan"] = left };
+		}
+
+		/// <summary>
+		/// Empties the parts of the player's clan that the clan holds, as a created clan starts them and a left one takes
+		/// them: the diff removes a keyed part's keys ("-part") and gives a listed part empty.
+		/// </summary>
+		private static JsonObject emptyClanParts(JsonNode clan)
+		{
+			var diff = new JsonObject();
+			foreach (var part in KeyedClanParts)
+			{
+				diff["-" + part] = new JsonArray(((clan[part] as JsonObject) ?? new JsonObject()).Select(x => (JsonNode)x.Key).ToArray());
+				clan[part] = new JsonObject();
+			}
+			foreach (var part in ListedClanParts)
+			{
+				diff[part] = new JsonArray();
+				clan[part] = new JsonArray();
+			}
+			return diff;
 		}
 
 		/// <summary>
@@ -522,6 +568,7 @@ namespace GameServer
 				return diff;
 			clan["members"][request["user_id"].ToString()] = new JsonObject { ["rank"] = clanRanks().Last() };
 			clan["info"]["size"] = clan["members"].AsObject().Count;
+			keepMembers((string)clan["id"], (JsonObject)clan["members"]);
 			diff["clan"]["members"] = clan["members"].DeepClone();
 			diff["clan"]["info"] = clan["info"].DeepClone();
 			return withUsers(diff, clan["members"]);
@@ -533,17 +580,42 @@ namespace GameServer
 		/// </summary>
 		private JsonObject clanJoin(Session session, string clanId)
 		{
-			var info = (JsonObject)_data.clans[clanId].DeepClone();
-			var members = (JsonObject)info["members"] ?? new JsonObject();
-			info.Remove("members");
-			info.Remove("activities");
+			var members = (JsonObject)_data.clans[clanId]["members"]?.DeepClone() ?? new JsonObject();
 			members[session.userId] = new JsonObject { ["rank"] = clanRanks().Last() };
-			info["size"] = members.Count;
+			keepMembers(clanId, members);
+			var info = clanInfo(clanId);
 			var clan = _data.player["clan"];
 			clan["id"] = clanId;
 			clan["info"] = info;
 			clan["members"] = members;
 			return withUsers(new JsonObject { ["clan"] = new JsonObject { ["id"] = clanId, ["info"] = info.DeepClone(), ["members"] = members.DeepClone() } }, members);
+		}
+
+		/// <summary>The clan of clans.json as the player's clan and users_info name it: its fields, no members or activities.</summary>
+		private JsonObject clanInfo(string clanId)
+		{
+			var info = (JsonObject)_data.clans[clanId].DeepClone();
+			info.Remove("members");
+			info.Remove("activities");
+			return info;
+		}
+
+		/// <summary>
+		/// The clan that search, ladder and profiles read (clans.json's, none once destroyed) takes the members, its size their
+		/// count; each user who was or is among them is named by it in players.json's users_info and game_profile, or, out of
+		/// it, by no clan (unnamed).
+		/// </summary>
+		private void keepMembers(string clanId, JsonObject members)
+		{
+			var kept = _data.clans[clanId] as JsonObject;
+			if (kept == null)
+				return;
+			var users = ((JsonObject)kept["members"] ?? new JsonObject()).Select(x => x.Key).Union(members.Select(x => x.Key)).ToArray();
+			kept["members"] = members.DeepClone();
+			kept["size"] = members.Count;
+			foreach (var part in new[] { "users_info", "game_profile" })
+				foreach (var user in users.Where(x => _data.players[part][x] != null))
+					_data.players[part][user]["clan"] = members.ContainsKey(user) ? clanInfo(clanId) : new JsonObject { ["id"] = "", ["name"] = "" };
 		}
 
 		/// <summary>
@@ -746,9 +818,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A new clan of the asked fields, led by the player, kept in clans with its members and no activities yet, for
-		/// clans.json's create_price; a name that a clan of clans.json has already is answered with service_clan.result
-		/// error "name_is_already_use".
+		/// A new clan of the asked fields, led by the player, with no requests, sent invites, events or wars, kept in clans
+		/// with its members and no activities yet, for clans.json's create_price; a name that a clan of clans.json has
+		/// already is answered with service_clan.result error "name_is_already_use".
 		/// </summary>
 		private JsonObject clanCreate(Session session, JsonObject args)
 		{
@@ -764,11 +836,11 @@ namespace GameServer
 			_data.clans[id]["clan_id"] = id;
 			var clan = new JsonObject {
 				["id"] = id, ["info"] = info,
-				["members"] = new JsonObject { [session.userId] = new JsonObject { ["rank"] = "clan_leader" } },
-				["requests"] = new JsonObject(), ["invites"] = new JsonObject(), ["events"] = new JsonObject(), ["wars"] = new JsonObject()
+				["members"] = new JsonObject { [session.userId] = new JsonObject { ["rank"] = "clan_leader" } }, ["invites"] = new JsonObject()
 			};
-			_data.clans[id]["members"] = clan["members"].DeepClone();
+			emptyClanParts(clan);
 			_data.clans[id]["activities"] = new JsonObject();
+			keepMembers(id, (JsonObject)clan["members"]);
 			_data.player["clan"] = clan.DeepClone();
 			pay((JsonArray)_data.dict("clans.json")["settings"]["create_price"]);
 			return merge(new JsonObject {
@@ -1037,6 +1109,37 @@ namespace GameServer
 		private static bool matches(JsonNode item, string name)
 		{
 			return string.IsNullOrEmpty(name) || ((string)item["name"] ?? string.Empty).Contains(name, StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
+		/// Whether the clan meets clan_search's filters: its name, its clan points (score) and members (size) from the
+		/// asked ones, its country (region) where one is asked, and with available the client's join check (ClanModel): the
+		/// player in no clan, the player's power (users_info) and rating reaching the clan's min_power and min_rating, the
+		/// clan at no war.
+		/// </summary>
+		private bool clanMeets(JsonNode clan, JsonObject args, string userId)
+		{
+			var region = (string)args?["region"];
+			var joinable = string.IsNullOrEmpty((string)_data.player["clan"]?["id"]) && atLeast(_data.players["users_info"][userId]?["power"], clan["min_power"])
+				&& atLeast(_data.player["rating"]?["player"], clan["min_rating"]) && (bool?)clan["on_war"] != true;
+			return matches(clan, (string)args?["name"]) && atLeast(clan["score"], args?["rating"]) && atLeast(clan["size"], args?["size"])
+				&& (string.IsNullOrEmpty(region) || (string)clan["region"] == region) && ((int?)args?["available"] != 1 || joinable);
+		}
+
+		/// <summary>
+		/// Whether the user meets user_search's filters: the name, rating and power from the asked ones, and with
+		/// is_not_clan_member no clan (its clan unnamed, as the client's invite check reads it).
+		/// </summary>
+		private static bool userMeets(JsonNode user, JsonObject args)
+		{
+			return matches(user, (string)args?["name"]) && atLeast(user["rating"], args?["rating"]) && atLeast(user["power"], args?["power"])
+				&& ((int?)args?["is_not_clan_member"] != 1 || string.IsNullOrEmpty((string)user["clan"]?["name"]));
+		}
+
+		/// <summary>Whether the value reaches the least one asked (none asked: any).</summary>
+		private static bool atLeast(JsonNode value, JsonNode least)
+		{
+			return ((int?)value ?? 0) >= ((int?)least ?? 0);
 		}
 
 		private static string[] ids(JsonObject args)
