@@ -47,14 +47,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The server puts the player back in the start's clan (its id, info and members, pushed), and the clan back in its
-        /// clans, for the jobs that follow one that leaves or destroys it.
+        /// The server puts the player back in the start's clan (all the player held of it, which a leave takes, pushed), and
+        /// the clan back in its clans, for the jobs that follow one that leaves or destroys it.
         /// </summary>
         public void rejoin()
         {
             lock (start.data.sync) start.data.clans[(string)_clan["id"]] = _clanEntry.DeepClone();
-            var clan = new JsonObject { ["id"] = _clan["id"].DeepClone(), ["info"] = _clan["info"].DeepClone(), ["members"] = _clan["members"].DeepClone() };
-            start.game.push(new JsonArray(new JsonObject { ["name"] = "clan_update", ["users"] = new JsonObject { ["1001"] = new JsonObject { ["clan"] = clan } } }));
+            start.game.push(new JsonArray(new JsonObject { ["name"] = "clan_update", ["users"] = new JsonObject { ["1001"] = new JsonObject { ["clan"] = _clan.DeepClone() } } }));
             Assert.True(start.runUntil(() => ClanGOHelper.isPlayerInClan, 5));
         }
 
@@ -153,6 +152,7 @@ namespace Game.Tests
     {
         const string Window = "GlobalCanvas/ClanWindow";
         const string Member = Window + "/_memberView/_scrollRect/_content/_clanItemPrefab(Clone)";
+        const string LadderRow = "GlobalCanvas/ClanLadderWindow/_clanView/_scrollRect/_content/_itemPrefab(Clone)";
         readonly ClanStart _clan;
 
         public ClanJobTests(ClanStart clan)
@@ -164,7 +164,8 @@ namespace Game.Tests
         /// <summary>
         /// A member is promoted (an officer's row offers a reduce), reduced and kicked; once the server makes them
         /// first assistant, made leader after the warning (only the player's own row offers a removal, its leave); that row
-        /// leaves the clan after its warning, which closes the window.
+        /// leaves the clan after its warning, which closes the window, and the ladder then counts the clan's members
+        /// without the player.
         /// </summary>
         [Fact]
         public void memberRowsChangeRanksKickAndLeave()
@@ -190,6 +191,10 @@ namespace Game.Tests
             _clan.click("GlobalCanvas/SimpleWarningWindow/okButton");
             Assert.NotNull(_clan.sent("clan_leave"));
             Assert.True(_clan.start.runUntil(() => GameObject.Find(Window) == null, 5));
+            _clan.click("RegionScreen/_clanButton");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(LadderRow + "/clanInfo/clanName")?.GetComponent<Text>().text == "Sea Wolves"
+                && GameObject.Find(LadderRow + "/clanInfo/memberCount").GetComponent<TMPro.TextMeshProUGUI>().text == "Members: 1", 5));
+            _clan.click("GlobalCanvas/ClanLadderWindow/_closeButton");
             _clan.rejoin();
         }
 
@@ -400,6 +405,8 @@ namespace Game.Tests
             Transform rival = null;
             Assert.True(_clan.start.runUntil(() => (rival = GameObject.Find("GlobalCanvas/LeagueWindow/_ladder")?.transform.Cast<Transform>()
                 .Where(x => x.name == "_itemPrefab(Clone)" && x.gameObject.activeSelf).ElementAtOrDefault(1)) != null, 5));
+            // The rival's row shows its rating, league.json's score.
+            Assert.Equal("80", rival.Find("clanRaiting").GetComponent<Text>().text);
             _clan.click(rival.Find("clanWarAttackButton").gameObject);
             _clan.click("GlobalCanvas/ClanWarStartWindow/attackButton_Affordable");
             var args = _clan.sent("clan_init_war")["args"];
@@ -463,6 +470,22 @@ namespace Game.Tests
             _clan.click("GlobalCanvas/ClanWindow/_closeButton");
             _clan.push("clan_left.json");
             Assert.True(_clan.start.runUntil(() => !ClanGOHelper.isPlayerInClan, 5));
+            // The advanced search's country (the flags' 3rd after all, Germany: no clan), then its members from 2 (Sea Wolves).
+            _clan.click("RegionScreen/_clanButton");
+            Action<int, string> search = (flag, members) => {
+                _clan.click(Ladder + "/advancedSearchButton");
+                _clan.click(GameObject.Find("GlobalCanvas/ClanSearchWindow/clanFlags").transform.Cast<Transform>().Where(x => x.gameObject.activeSelf).ElementAt(flag).Find("button").gameObject);
+                _clan.type("GlobalCanvas/ClanSearchWindow/_memberInput", members);
+                _clan.click("GlobalCanvas/ClanSearchWindow/searchApplyButton");
+            };
+            search(3, "0");
+            Assert.NotNull(_clan.sent("clan_search", "\"region\":\"DE\""));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Ladder + "/emptyLabel") != null && GameObject.Find(Row) == null, 5));
+            search(0, "2");
+            Assert.NotNull(_clan.sent("clan_search", "\"size\":2"));
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(Row + "/clanInfo/clanName")?.GetComponent<Text>().text == "Sea Wolves"
+                && GameObject.Find(Row).transform.parent.Cast<Transform>().Count(row => row.gameObject.activeSelf) == 1, 5));
+            _clan.click(Ladder + "/_closeButton");
         }
 
         /// <summary>
@@ -491,6 +514,14 @@ namespace Game.Tests
             // The price (clans.json's create_price, 100 premium) is taken: the top bar's premium, 100, reads 0.
             Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/statsPanel/_currencyLayout").GetComponentsInChildren<GameGUI.CurrencyItem>()
                 .Select(x => x.transform.Find("_value").GetComponent<Text>().text).Contains("0"), 5));
+            // The new clan's candidate invited: its requests tab lists the sent invite alone.
+            const string candidate = "GlobalCanvas/ClanWindow/_candidatesView/_scrollRect/_content/_candidateItemPrefab(Clone)";
+            const string request = "GlobalCanvas/ClanWindow/_requestView/_scrollRect/_content/_requestItemPrefab(Clone)";
+            _clan.click("GlobalCanvas/ClanWindow/_tabPanel/Candidates");
+            _clan.menu(candidate + "/clickElement", candidate + "/invite");
+            Assert.Equal("1003", (string)_clan.sent("clan_invite")["args"]["target_id"]);
+            _clan.click("GlobalCanvas/ClanWindow/_tabPanel/Requests");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find(request)?.transform.parent.Cast<Transform>().Count(x => x.gameObject.activeSelf) == 1, 5));
             // The new clan's activity tab: its profile, with no activity yet.
             _clan.click("GlobalCanvas/ClanWindow/_tabPanel/Activity");
             Assert.Equal("503", (string)_clan.sent("clan_get_profile")["args"]["clan_id"]);
