@@ -266,7 +266,7 @@ namespace GameServer
 					return merge(section("tech_tree", "buffs", (string)args["buff"]), section("wealth"));
 				case "hero_fuse":
 					// The next gear level, for its price in heroes.json's gear prices, with the slots of heroes_gear.json's next
-					// tier to fill (the last level keeps its own).
+					// tier to fill (a tier that names none keeps the hero's own).
 					var fused = (JsonObject)player["heroes"]["by_id"][(string)message["id"]];
 					pay(rarityPrice(_data.dict("heroes.json")["gear"]["price"]["data"][((int)fused["gear_level"] + 1).ToString()], (string)message["id"]));
 					fused["gear_level"] = (int)fused["gear_level"] + 1;
@@ -302,8 +302,8 @@ namespace GameServer
 					// The hero as it recovers (checks.json), and the free skip is spent: the global flag not_free_skip_stamina.
 					return merge(check("heroes", new JsonArray((string)message["id"])), keep(player, "flags", "not_free_skip_stamina", 1));
 				case "hero_skip_time":
-					// The hero as it recovers (checks.json), for the least price of heroes.json's stamina skips (min_price).
-					pay(new JsonArray(new JsonArray("premium", (int)_data.dict("heroes.json")["stamina"]["min_price"])));
+					// The hero as it recovers (checks.json), for the premium that skipPrice gives the hero's wait.
+					pay(new JsonArray(new JsonArray("premium", skipPrice((string)message["id"]))));
 					return merge(check("heroes", new JsonArray((string)message["id"])), section("wealth"));
 				case "user_change_name":
 					player["nickname"] = (string)message["value"];
@@ -404,9 +404,11 @@ namespace GameServer
 				case "tech_tree_skip_time":
 					return finishBuffWork(true);
 				case "tournament_claim_rewards":
-					// The finished tournament's rewards ([{place, rewards}]) are given, and it leaves the player's tournaments.
+					// The finished tournament's rewards ([{place, rewards}]) of the player's place (its users' place) are
+					// given, and it leaves the player's tournaments.
 					var tournaments = (JsonObject)player["tournaments"]["available"];
-					var prizes = ((tournaments[(string)message["id"]]?["rewards"] as JsonArray) ?? new JsonArray()).SelectMany(x => (JsonArray)x["rewards"]);
+					var place = (int?)tournaments[(string)message["id"]]?["users"]?[session.userId]?["place"];
+					var prizes = ((tournaments[(string)message["id"]]?["rewards"] as JsonArray) ?? new JsonArray()).Where(x => (int)x["place"] == place).SelectMany(x => (JsonArray)x["rewards"]);
 					tournaments.Remove((string)message["id"]);
 					var prize = reward(session, new JsonArray(prizes.Select(x => x.DeepClone()).ToArray()), events);
 					return merge(prize, new JsonObject { ["tournaments"] = new JsonObject { ["available"] = new JsonObject { ["-" + message["id"]] = new JsonObject() } } });
@@ -672,6 +674,29 @@ namespace GameServer
 		private JsonArray rarityPrice(JsonNode byRarity, string heroId)
 		{
 			return (JsonArray)byRarity[Array.IndexOf(Rarities, (string)_data.dict("heroes/" + heroId + ".json")["rarity"])];
+		}
+
+		/// <summary>
+		/// The premium of a hero's paid stamina skip, as the client prices it from heroes.json's stamina and the weight of
+		/// the hero's level (heroes/ID.json: its parameters up to level 1): a full refill costs min_price and grows with the
+		/// weight above 145 towards max_price; the share of a full refill still to wait (the hero's stamina cooldown and the
+		/// battles' worth of stamina it lacks) is paid, within min_price and max_price, rounded up; none once the wait is
+		/// within free_time_left.
+		/// </summary>
+		private int skipPrice(string heroId)
+		{
+			var stamina = _data.dict("heroes.json")["stamina"];
+			var template = _data.dict("heroes/" + heroId + ".json");
+			var hero = _data.player["heroes"]["by_id"][heroId];
+			int restore = (int)stamina["restore_time"], cost = (int)stamina["battle_cost"], min = (int)stamina["min_price"], max = (int)stamina["max_price"];
+			var full = (int)template["parameters"]["stamina"] != 0 ? (int)template["parameters"]["stamina"] : (int)stamina["maximum"][(string)template["rarity"]];
+			var weight = (float)((int)hero["l"] <= 1 ? template["parameters"] : template["levels"][(int)hero["l"]])["weight"];
+			var cooldown = (string)hero["status"] == "on_duty" ? (long)hero["stamina_left"] : (long)hero["stamina_timestamp"] - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			var wait = cooldown + ((full - (int)hero["stamina"]) / cost - 1) * restore;
+			if (wait <= (int)stamina["free_time_left"])
+				return 0;
+			var refill = (float)(max - min) / 4306f * (float)Math.Pow(weight - 145f, 0.82f) + min;
+			return (int)Math.Ceiling(Math.Max(min, Math.Min(max, refill * wait / (full / cost * restore))));
 		}
 
 		/// <summary>

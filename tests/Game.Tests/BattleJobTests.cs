@@ -237,13 +237,22 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Job 7, the tournament variant: a finished tournament's popup opens its preview; once it runs, its info window
-        /// attacks a rival, and the battle's end waits for the tournament's state, which battle_finish brings with the
-        /// battle in the player's count.
+        /// Job 7, the tournament variant: a finished tournament's popup opens its preview, whose claim gives the rewards
+        /// of the player's place (1: premium 50, not place 2's gold); pushed again and running, its info window lists the
+        /// rows and attacks a rival, and the battle's end waits for the tournament's state, which battle_finish brings
+        /// with the battle in the player's count.
         /// </summary>
         [Fact]
         public void tournamentAttackRunsATournamentBattle()
         {
+            var wealth = TheGame.ioc.getClass<IPlayerState>().state.wealth;
+            int premium = wealth.premium, gold = wealth.gold;
+            Assert.True(_start.click(_start.popupAfter(() => Assert.True(_start.push("data/push/tournament_result.json")))));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/TournamentPreviewWindow/_claimButton") != null, 10));
+            tap("GlobalCanvas/TournamentPreviewWindow/_claimButton");
+            Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.wealth.premium == premium + 50));
+            Assert.Equal(gold, TheGame.ioc.getClass<IPlayerState>().state.wealth.gold);
+            tap("GlobalCanvas/TournamentPreviewWindow/_closeButton");
             Assert.True(_start.click(_start.popupAfter(() => Assert.True(_start.push("data/push/tournament_result.json")))));
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/TournamentPreviewWindow") != null, 10));
             Assert.True(_start.push("data/push/tournament_start.json"));

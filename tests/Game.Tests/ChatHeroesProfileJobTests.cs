@@ -138,18 +138,49 @@ namespace Game.Tests
 
         /// <summary>
         /// A hero whose gear is all equipped offers the fuse in its portrait's menu; paid, it sends hero_fuse and
-        /// the answer's gear level is applied.
+        /// the answer's gear level is applied; the hero keeps its gear (heroes_gear.json's tier 2 names no slots), so
+        /// the menu offers the fuse again, to the top gear level (2), and the hero takes it.
         /// </summary>
         [Fact]
         public void collectionMenuFusesFullyGearedHero()
         {
             touch("RegionScreen/_heroesButton");
-            touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_anne");
-            touch(Menu + "_upgradeGearButton");
-            touch(Menu + "_subPanelOkButton_Affordable");
+            foreach (var level in new[] { 1, 2 })
+            {
+                touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_anne");
+                touch(Menu + "_upgradeGearButton");
+                touch(Menu + "_subPanelOkButton_Affordable");
 
-            Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_anne"].gear_level == 1));
+                Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_anne"].gear_level == level));
+            }
             close("GlobalCanvas/HeroCollectionWindow/_closeButton");
+        }
+
+        /// <summary>
+        /// A hero short of stamina (hero_stamina.json) offers the skip in hero info: the first is free, the next shows
+        /// the price that its weight and wait give (heroes/hero_anne.json, heroes.json's stamina) and takes it from the
+        /// premium (the price falls with the wait, so by the time the stand-in takes it, it may be one less).
+        /// </summary>
+        [Fact]
+        public void heroInfoStaminaSkipTakesThePriceItShows()
+        {
+            const string skip = "HeroInfoScreen/_window/_skipRecoverPayElement_Affordable";
+            var state = TheGame.ioc.getClass<IPlayerState>().state;
+            Assert.True(_start.push("data/push/hero_stamina.json"));
+            touch("RegionScreen/_heroesButton");
+            touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_anne");
+            touch(Menu + "_infoButton");
+            touch(skip);
+            Assert.True(_start.runUntil(() => Data.GameObjects.GOPlayerExtension.getGlobalFlag(state, Game.Quest.GlobalFlags.not_free_skip_stamina)));
+            Assert.True(_start.push("data/push/hero_stamina.json"));
+            Assert.True(_start.runUntil(() => GameObject.Find(skip + "/_priceText") != null));
+            var price = int.Parse(GameObject.Find(skip + "/_priceText").GetComponent<Text>().text);
+            var premium = state.wealth.premium;
+            touch(skip);
+
+            Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.wealth.premium < premium));
+            Assert.InRange(premium - TheGame.ioc.getClass<IPlayerState>().state.wealth.premium, price - 1, price);
+            close("HeroInfoScreen/_window/_closeButton");
         }
 
         /// <summary>
