@@ -101,7 +101,7 @@ namespace Game.Tests
 
         /// <summary>
         /// Hero info's gear slot shows the item the player holds, named in the gear window; its equip sends hero_add_gear with the hero and
-        /// the slot, and the answer equips it.
+        /// the slot, and the answer equips it. The enhance preview shows the hero's model one enhancement up (its second grade).
         /// </summary>
         [Fact]
         public void heroInfoGearSlotEquipsHeldItem()
@@ -109,6 +109,8 @@ namespace Game.Tests
             touch("RegionScreen/_heroesButton");
             touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_jack_upgradable");
             touch(Menu + "_infoButton");
+            touch("HeroInfoScreen/_window/_enhancePreviewButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("HeroInfoScreen/_standPoint/hero_jack/Grade2") != null));
             touch("HeroInfoScreen/_window/_gearLayout/1/GearItem(Clone)");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/GearWindow/_nameText")?.GetComponent<TMPro.TextMeshProUGUI>().text.StartsWith("Sabre (") == true));
             touch("GlobalCanvas/GearWindow/_addGearButton");
