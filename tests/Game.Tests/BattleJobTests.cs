@@ -148,9 +148,11 @@ namespace Game.Tests
                     + "}}}}}}}}"))));
             Assert.True(_start.runUntil(() => GameObject.Find("SceneObjectLabels/enc_cove/_encounterProgress").GetComponent<Text>().text == "(0/4)"));
             tapLabel("enc_cove");
-            Assert.True(_start.runUntil(() => (troop ?? new[] { "hero_diego" }).All(id => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_" + id) != null)));
+            Func<string, bool> listed = list => (troop ?? new[] { "hero_diego" }).All(id => GameObject.Find("GlobalCanvas/" + list + "/_content/HeroPortrait_" + id) != null);
+            Assert.True(_start.runUntil(() => listed("EncounterWindow(Main)/enemiesList")));
             tap("GlobalCanvas/EncounterWindow(Main)/fightButton");
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
+            // The prepare window lists the enemies too.
+            Assert.True(_start.runUntil(() => listed("BattlePrepareWindow/_enemiesList")));
 
             tap("GlobalCanvas/BattlePrepareWindow/_teamList/_content/HeroPortrait_hero_anne");
             tap("GlobalCanvas/BattlePrepareWindow/" + startButton);

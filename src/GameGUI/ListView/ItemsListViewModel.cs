@@ -6,7 +6,8 @@ namespace GameGUI.ListView
 {
     /// <summary>
     /// Items for a list view: all items, and the current ones that pass the filter, in sort
-    /// order. Changes reach the current list on refresh.
+    /// order. Changes reach the current list on refresh; while no view follows the list, replaced
+    /// items reach it at once.
     /// </summary>
     public class ItemsListViewModel<T> : IItemsListViewModel
     {
@@ -77,6 +78,7 @@ namespace GameGUI.ListView
         public virtual void replace(IEnumerable<T> items)
         {
             _items = items == null ? new List<T>() : new List<T>(items);
+            if (onRefresh == null) _current = build();
         }
 
         /// <summary>
