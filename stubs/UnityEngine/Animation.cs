@@ -1,6 +1,7 @@
 // Part of the engine stand-in (stubs/UnityEngine): Animator and the legacy Animation keep their parameters,
 // states and clip times; a state's time runs with Time.time. No controller graph is evaluated; an Animator with a
-// controller enters its default state (the controller's first clip) and calls its clip's events as their times come.
+// controller enters its default state (the controller's first clip), calls its clip's events as their times come, and
+// at the end of a clip that does not loop passes to the controller's next clip (a transition on exit time).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -162,7 +163,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Run by the player loop after Update: a live Animator with a controller enters its default state (the first clip)
-        /// and calls, on its object's behaviours, the events of its current state's clip whose time has come since last.
+        /// and calls, on its object's behaviours, the events of its current state's clip whose time has come since last;
+        /// a clip that does not loop, once played, passes to the controller's next.
         /// </summary>
         internal void step()
         {
@@ -177,6 +179,8 @@ namespace UnityEngine
             float time = l.startTime * clip.length + (now - l.enteredAt) * speed, done = _eventsDone;
             _eventsDone = time;
             foreach (var e in clip.events) if (e.time > done && e.time <= time && Object.alive(this)) Messages.send(gameObject, e.functionName, null);
+            int next = Array.IndexOf(clips, clip) + 1;
+            if (clip.wrapMode != WrapMode.Loop && time >= clip.length && next < clips.Length) Play(clips[next].name, 0);
         }
 
         /// <summary>The behaviour of type T on the controller's states: one kept per animator, made on first request.</summary>

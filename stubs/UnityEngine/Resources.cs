@@ -136,6 +136,8 @@ namespace UnityEngine
     ///   code copies beside themselves (GUIUtils.dupe) or uses in place.
     /// - A behaviour whose handlers only its prefab's animation calls (ClipEvents) comes with that prefab's Animator, whose
     ///   default clip calls them at their times once the object is in the world.
+    /// - An Animator field that Controllers names holds its prefab's controller, whose states follow each other at their
+    ///   clips' ends.
     internal static class Placeholders
     {
         const int BlankElements = 8;
@@ -196,6 +198,13 @@ namespace UnityEngine
         {
             // A notification popup slides in, stays a while, slides out and destroys itself.
             ["NotificationQueueItem"] = new[] { ("fireShown", 0.5f), ("fireDestroy", 8f) },
+        };
+        /// Animators that a prefab's field holds with their controller: "Behaviour/field" to the controller's states in order,
+        /// "name=seconds" each, each passing to the next at its clip's end. The lengths are the stand-in's choice; the real
+        /// controller is prefab content. A reward panel flies for 2 s and then rests in Done, where its widget leaves.
+        static readonly Dictionary<string, string> Controllers = new Dictionary<string, string>
+        {
+            ["RewardBlender/_rewardPanelAnimator"] = "Fly=2 Done=1",
         };
         /// Parts of a prefab that the code finds only by their kind (a battle shot's timeline, the camera's span and the
         /// events): the prefab at the path on the left holds a child a part, named as the behaviour it carries, with the
@@ -488,6 +497,9 @@ namespace UnityEngine
                         if (value is UI.Text text && preset != null) text.text = preset;
                         addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
                         setValue(value as Component, type.Name + "/" + f.Name);
+                        if (value is Animator animator && Controllers.TryGetValue(key, out string states))
+                            animator.runtimeAnimatorController = new RuntimeAnimatorController { name = f.Name, animationClips = states.Split(' ')
+                                .Select(x => x.Split('=')).Select(v => new AnimationClip { name = v[0], length = (float)parse(typeof(float), v[1]) }).ToArray() };
                     }
                 }
             }

@@ -302,7 +302,12 @@ namespace Game.Tests
             // A won battle's end window first claims its rewards.
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow/_claimButton") != null || GameObject.Find("GlobalCanvas/BattleEndWindow/_closeButton") != null));
             if (GameObject.Find("GlobalCanvas/BattleEndWindow/_claimButton") != null)
+            {
                 tap("GlobalCanvas/BattleEndWindow/_claimButton");
+                // The reward's panel shows, and leaves at its animation's end.
+                Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RewardBlender") != null));
+                Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RewardBlender") == null, 5));
+            }
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow/_closeButton") != null));
             tap("GlobalCanvas/BattleEndWindow/_closeButton");
             returned = returned ?? (() => SceneUtils.objectOfType<RegionPresenter>() != null && GameObject.Find("SceneObjectLabels/enc_cove") != null);
