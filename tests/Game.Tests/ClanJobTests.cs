@@ -236,7 +236,7 @@ namespace Game.Tests
             _clan.click(Window + "/_tabPanel/Activity");
             Assert.Equal("501", (string)_clan.sent("clan_get_profile")["args"]["clan_id"]);
             Assert.True(_clan.start.runUntil(() => GameObject.Find(Window + "/_clanActivity/_chart/_part(Clone)") != null, 5));
-            _clan.click(Window + "/_clanActivity/_clanLogBtn");
+            _clan.click(Window + "/_clanActivity/_clanLogBtnHolder/_clanLogBtn");
             Assert.NotNull(GameObject.Find("GlobalCanvas/ClanLogWindow/_logs/_content/_prefabs0(Clone)"));
             // The event log's row of the clan's won war names the rival clan.
             Assert.Equal("Black Sails", GameObject.Find("GlobalCanvas/ClanLogWindow/_logs/_content/_prefabs0(Clone)/eventName").GetComponent<Text>().text);
@@ -454,6 +454,10 @@ namespace Game.Tests
             Assert.True(_clan.start.runUntil(() => GameObject.Find(Row + "/clanInfo/clanName")?.GetComponent<Text>().text == "Black Sails", 5));
             _clan.click(Row + "/itemButton");
             Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanWindow/_clanInfo/clanName")?.GetComponent<Text>().text == "Black Sails", 5));
+            // Its activity tab shows its profile's country, without the log that only the player's own clan offers.
+            _clan.click("GlobalCanvas/ClanWindow/_tabPanel/Activity");
+            Assert.True(_clan.start.runUntil(() => GameObject.Find("GlobalCanvas/ClanWindow/_clanActivity/_flagDesc")?.GetComponent<TMPro.TextMeshProUGUI>().text == "World", 5));
+            Assert.Null(GameObject.Find("GlobalCanvas/ClanWindow/_clanActivity/_clanLogBtnHolder"));
             _clan.click("GlobalCanvas/ClanWindow/_closeButton");
             _clan.click(Row + "/joinButton");
             Assert.Equal("502", (string)_clan.sent("clan_join")["args"]["clan_id"]);
