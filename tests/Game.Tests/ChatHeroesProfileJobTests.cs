@@ -101,7 +101,7 @@ namespace Game.Tests
 
         /// <summary>
         /// Hero info's gear slot shows the item the player holds, named in the gear window; its equip sends hero_add_gear with the hero and
-        /// the slot, and the answer equips it.
+        /// the slot, and the answer equips it. Its ability's tooltip tells the ability.
         /// </summary>
         [Fact]
         public void heroInfoGearSlotEquipsHeldItem()
@@ -114,6 +114,10 @@ namespace Game.Tests
             touch("GlobalCanvas/GearWindow/_addGearButton");
 
             Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_jack"].gear[0].equipped == 1));
+            // The active ability's tooltip: its kind, and its description filled from the hero's ability (heroes/hero_jack.json).
+            touch("HeroInfoScreen/_window/Ability(Clone)_Active");
+            Assert.Equal(("Active ability", "Hits 1.5 times as hard for 2 turns."), (GameObject.Find("HeroInfoScreen/_window/Ability(Clone)_Active/Tooltip/_title").GetComponent<Text>().text,
+                GameObject.Find("HeroInfoScreen/_window/Ability(Clone)_Active/Tooltip/_description").GetComponent<Text>().text));
             close("HeroInfoScreen/_window/_closeButton");
         }
 
