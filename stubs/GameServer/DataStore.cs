@@ -101,9 +101,10 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A server data file. A time in it may be written "now", "now+N" or "now-N" (seconds from the
-		/// stand-in's start), so cooldowns, offers and events keep their place against the clock; followed by " date",
-		/// it is written as the clans' times are ("yyyy-MM-dd HH:mm:ss", UTC).
+		/// A server data file. A time in it may be written "now", "now+N" or "now-N" (seconds from the file's
+		/// read: the stand-in's start for its data, the push for a push file, each sign-in for lobby.json), so cooldowns,
+		/// offers and events keep their place against the clock; followed by " date", it is written as the clans' times are
+		/// ("yyyy-MM-dd HH:mm:ss", UTC).
 		/// </summary>
 		public static JsonObject read(string file)
 		{
