@@ -136,6 +136,8 @@ namespace UnityEngine
     ///   code copies beside themselves (GUIUtils.dupe) or uses in place.
     /// - A behaviour whose handlers only its prefab's animation calls (ClipEvents) comes with that prefab's Animator, whose
     ///   default clip calls them at their times once the object is in the world.
+    /// - An Animator field that Controllers names holds its prefab's controller, whose states follow each other at their
+    ///   clips' ends.
     internal static class Placeholders
     {
         const int BlankElements = 8;
@@ -143,7 +145,8 @@ namespace UnityEngine
         static readonly string[] TemplateWords = { "prefab", "template" };
         static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Prefab fields ("Behaviour/field") that hold a child of the owner: one the code copies beside itself, or uses in place.
-        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab" };
+        static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab",
+            "HeroInfoWindow/_abilityPrefab" };
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Fields ("Behaviour/field") whose object the prefab saves hidden, where the code reads that state back (the gear
@@ -197,6 +200,13 @@ namespace UnityEngine
             // A notification popup slides in, stays a while, slides out and destroys itself.
             ["NotificationQueueItem"] = new[] { ("fireShown", 0.5f), ("fireDestroy", 8f) },
         };
+        /// Animators that a prefab's field holds with their controller: "Behaviour/field" to the controller's states in order,
+        /// "name=seconds" each, each passing to the next at its clip's end. The lengths are the stand-in's choice; the real
+        /// controller is prefab content. A reward panel flies for 2 s and then rests in Done, where its widget leaves.
+        static readonly Dictionary<string, string> Controllers = new Dictionary<string, string>
+        {
+            ["RewardBlender/_rewardPanelAnimator"] = "Fly=2 Done=1",
+        };
         /// Parts of a prefab that the code finds only by their kind (a battle shot's timeline, the camera's span and the
         /// events): the prefab at the path on the left holds a child a part, named as the behaviour it carries, with the
         /// values of its fields as the prefab's Inspector saves them ("field=value ..."). The values are the stand-in's
@@ -229,6 +239,7 @@ namespace UnityEngine
         /// field is in place, never a template.
         static readonly Dictionary<string, string> HeldFields = new Dictionary<string, string> { ["BattleScreen/tacticsPlaceholder"] = null,
             ["ClanWindow/_clanSettingsBtn"] = null, ["BossListWindow/_availableBossList"] = null, ["BossListWindow/_unavailableBossList"] = null,
+            ["ClanActivityView/_clanLogBtn"] = null,
             ["ProfileAvatarWindow/_groupNamePrefab"] = "_portraits", ["ProfileAvatarWindow/_groupContainerPrefab"] = "_portraits",
             ["HeroPortrait/_levelText"] = null, ["HeroPortrait/_enhancementImages"] = null };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
@@ -488,6 +499,9 @@ namespace UnityEngine
                         if (value is UI.Text text && preset != null) text.text = preset;
                         addNamed((value as GameObject)?.transform ?? (value as Component)?.transform, type.Name + "/" + f.Name);
                         setValue(value as Component, type.Name + "/" + f.Name);
+                        if (value is Animator animator && Controllers.TryGetValue(key, out string states))
+                            animator.runtimeAnimatorController = new RuntimeAnimatorController { name = f.Name, animationClips = states.Split(' ')
+                                .Select(x => x.Split('=')).Select(v => new AnimationClip { name = v[0], length = (float)parse(typeof(float), v[1]) }).ToArray() };
                     }
                 }
             }

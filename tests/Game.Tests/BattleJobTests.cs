@@ -148,9 +148,11 @@ namespace Game.Tests
                     + "}}}}}}}}"))));
             Assert.True(_start.runUntil(() => GameObject.Find("SceneObjectLabels/enc_cove/_encounterProgress").GetComponent<Text>().text == "(0/4)"));
             tapLabel("enc_cove");
-            Assert.True(_start.runUntil(() => (troop ?? new[] { "hero_diego" }).All(id => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_" + id) != null)));
+            Func<string, bool> listed = list => (troop ?? new[] { "hero_diego" }).All(id => GameObject.Find("GlobalCanvas/" + list + "/_content/HeroPortrait_" + id) != null);
+            Assert.True(_start.runUntil(() => listed("EncounterWindow(Main)/enemiesList")));
             tap("GlobalCanvas/EncounterWindow(Main)/fightButton");
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
+            // The prepare window lists the enemies too.
+            Assert.True(_start.runUntil(() => listed("BattlePrepareWindow/_enemiesList")));
 
             tap("GlobalCanvas/BattlePrepareWindow/_teamList/_content/HeroPortrait_hero_anne");
             tap("GlobalCanvas/BattlePrepareWindow/" + startButton);
@@ -309,7 +311,12 @@ namespace Game.Tests
             // A won battle's end window first claims its rewards.
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow/_claimButton") != null || GameObject.Find("GlobalCanvas/BattleEndWindow/_closeButton") != null));
             if (GameObject.Find("GlobalCanvas/BattleEndWindow/_claimButton") != null)
+            {
                 tap("GlobalCanvas/BattleEndWindow/_claimButton");
+                // The reward's panel shows, and leaves at its animation's end.
+                Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RewardBlender") != null));
+                Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RewardBlender") == null, 5));
+            }
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow/_closeButton") != null));
             tap("GlobalCanvas/BattleEndWindow/_closeButton");
             returned = returned ?? (() => SceneUtils.objectOfType<RegionPresenter>() != null && GameObject.Find("SceneObjectLabels/enc_cove") != null);
