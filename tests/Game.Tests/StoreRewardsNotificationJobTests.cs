@@ -48,7 +48,7 @@ namespace Game.Tests
         /// <summary>
         /// A PvP building's reward pops up the sites list, a row for each building with its name; a site's travel
         /// takes the player to its region, where, once the windows of the region's entry are closed, its building
-        /// window opens with the building's preview: the player's own, whose claim gives its pending rewards.
+        /// window opens with the building's preview: the player's own, whose claim gives its pending rewards and shows them.
         /// </summary>
         [Fact]
         public void sitesListRowTravelsToTheSiteAndOpensItsWindow()
@@ -77,6 +77,7 @@ namespace Game.Tests
             Assert.True(_start.click(own + "/_buttonClaim"));
             Assert.True(_start.runUntil(() => GameObject.Find(own + "/_buttonClaim") == null, 10));
             Assert.Equal(gold + 100, TheGame.ioc.getClass<IPlayerState>().state.wealth.gold);
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RewardBlender/_rewardPanel/RewardItem(Clone)/_text")?.GetComponent<TMPro.TextMeshProUGUI>().text == "100"));
             // Back to region 1 for the other jobs: the window's close, the top bar's back to the map, region 1's label and enter.
             _start.runFrames(0.6f);
             Assert.True(_start.click(own + "/_closeButton"));

@@ -52,7 +52,7 @@ namespace Game.PvP.Building
         public void pvpBuildingClaimRewards(Action<RecompenseHelper> onDone, Action<string> onError)
         {
             send(new SMPVPBuildingClaimRewards(buildingType),
-                message => onDone?.Invoke(ServerMessageUtility.rewardFromUser(ServerMessageUtility.getUserFromEvent(message))), onError);
+                user => onDone?.Invoke(ServerMessageUtility.rewardFromUser(user)), onError, true);
         }
 
         public void pvpBuildingEnhance(Action onDone, Action<string> onError)
@@ -65,10 +65,10 @@ namespace Game.PvP.Building
             send(new SMPVPBuildingChangeTroops(buildingType), _ => onDone?.Invoke(), onError);
         }
 
-        private void send(SMBase message, Action<Dictionary<string, object>> onDone, Action<string> onError)
+        private void send(SMBase message, Action<Dictionary<string, object>> onDone, Action<string> onError, bool filterResponse = false)
         {
             _log.LogFormat(LogTag, "{0} '{1}'", message.name, buildingType);
-            _server.sendMessage(message, (command, answer) => onDone(answer), onError);
+            _server.sendMessage(message, (command, answer) => onDone(answer), onError, filterResponse);
         }
 
         private void onBuildingsChanged(string command, Dictionary<string, object> buildings)

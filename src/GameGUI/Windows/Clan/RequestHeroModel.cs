@@ -92,8 +92,8 @@ namespace GameGUI.Windows.Clan
 			var count = request == null ? 0 : Math.Min(request.goal - request.count, request.cardsHave);
 			_server.sendMessage(new SMDonateHero(request_id, count), (command, message) =>
 			{
-				if (onDone != null) onDone(ServerMessageUtility.rewardFromUser(ServerMessageUtility.getUserFromEvent(message)));
-			}, error => _log.LogError(LogTag, error));
+				if (onDone != null) onDone(ServerMessageUtility.rewardFromUser(message));
+			}, error => _log.LogError(LogTag, error), true);
 		}
 
 		/// <summary>

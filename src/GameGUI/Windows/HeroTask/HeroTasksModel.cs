@@ -74,8 +74,8 @@ namespace GameGUI.Windows.HeroTask
         {
             _server.sendMessage(new SMHeroTaskClaim(id), (command, message) =>
             {
-                if (onDone != null) onDone(ServerMessageUtility.rewardFromUser(ServerMessageUtility.getUserFromEvent(message)));
-            }, error => _log.LogError(LogTag, error));
+                if (onDone != null) onDone(ServerMessageUtility.rewardFromUser(message));
+            }, error => _log.LogError(LogTag, error), true);
         }
 
         public void cleanOldTasks()
