@@ -1043,7 +1043,7 @@ namespace GameServer
 			};
 		}
 
-		private static JsonArray enemies(JsonArray troop)
+		internal static JsonArray enemies(JsonArray troop)
 		{
 			return new JsonArray(troop.Select(x => (JsonNode)new JsonObject { ["id"] = (string)x["id"], ["l"] = (int)x["level"] }).ToArray());
 		}

@@ -77,7 +77,8 @@ namespace GameServer
 
 		/// <summary>
 		/// The server runs the day's weekly mission: the player's weekly-day mission is today's (UTC) of missions.json's
-		/// weekly-day missions, Monday first in the order of their ids, as the client picks the day's.
+		/// weekly-day missions, Monday first in the order of their ids, as the client picks the day's, its episodes with the
+		/// enemies of their troops there.
 		/// </summary>
 		private void startTodaysWeekly()
 		{
@@ -91,6 +92,8 @@ namespace GameServer
 			active.Remove(weekly.Key);
 			weekly.Value["id"] = days[day];
 			weekly.Value["mid"] = days[day];
+			foreach (var episode in weekly.Value["episodes"].AsObject())
+				episode.Value["enemy"] = GameCommands.enemies((JsonArray)dict("missions.json")["objects"][days[day]]["episodes"][episode.Key]["troop"]);
 			active[days[day]] = weekly.Value;
 		}
 

@@ -172,12 +172,15 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Job 7, the weekly variant: its label opens the weekly window, whose attack runs a weekly battle.
+        /// Job 7, the weekly variant: its label opens the weekly window with the enemy of the day's mission's troop,
+        /// whose attack runs a weekly battle.
         /// </summary>
         [Fact]
         public void weeklyLabelRunsAWeeklyBattle()
         {
-            variant("weekly", "WeeklyWindow/_enemies", "WeeklyWindow/_attackButton", "_startAutoBattleButton_Affordable", BattleType.Weekly);
+            var day = _start.data.player["missions"]["active"].AsObject().First(x => x.Key.StartsWith("weekly_day")).Key;
+            var enemy = (string)_start.data.dict("missions.json")["objects"][day]["episodes"]["ep_1"]["troop"][0]["id"];
+            variant("weekly", "WeeklyWindow/_enemies/HeroPortrait_" + enemy, "WeeklyWindow/_attackButton", "_startAutoBattleButton_Affordable", BattleType.Weekly);
         }
 
         /// <summary>
