@@ -95,6 +95,13 @@ namespace Game.Tests
 
             // An encounter already started fights its own next episode, not the chests' submission it also holds.
             closePopups();
+            // A label off screen (a quest's talk zooms the camera in) is first flown to, as the user taps it twice.
+            var cove = GameObject.Find("SceneObjectLabels/enc_cove").GetComponent<Game.MapObjects.Labels.Label>();
+            if (!cove.isInScreenRange)
+            {
+                _start.click("SceneObjectLabels/enc_cove");
+                Assert.True(_start.runUntil(() => cove.isInScreenRange && !TheGame.ioc.getClass<IGameEffects>().inputBlocked, 10));
+            }
             _start.click("SceneObjectLabels/enc_cove");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_diego") != null, 10));
         }
@@ -110,9 +117,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Job 8: the pushed node's actions run (a talk closed by a touch, the global map opened, a wait for a
-        /// region screen), quest_node_actions_complete goes out, the next pushed node runs, the quest's completion
-        /// is handled and the finished daily quest's popup opens the quests window.
+        /// Job 8: the pushed node's actions run (a talk closed by a touch and its letterbox hidden, the global map
+        /// opened, a wait for a region screen), quest_node_actions_complete goes out, the next pushed node runs, the
+        /// quest's completion is handled and the finished daily quest's popup opens the quests window.
         /// </summary>
         [Fact]
         public void questNodeActionsRunAndTheQuestCompletes()
@@ -132,6 +139,8 @@ namespace Game.Tests
             readTalk();
             _start.click("GlobalCanvas/Talk");
             Assert.True(_start.runUntil(() => _region.answers.Count(x => x == "quest_node_actions_complete") == 2, 10));
+            // The talks' letterbox leaves with the node, so the idle moments that popups wait for come again.
+            Assert.True(_start.runUntil(() => !TheGame.ioc.getClass<IGameEffects>().letterboxed, 5));
 
             _start.push("data/push/quest_complete.json");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/notificationQueue/NotificationQueueItem") != null, 10));
