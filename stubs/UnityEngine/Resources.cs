@@ -239,7 +239,7 @@ namespace UnityEngine
         /// field is in place, never a template.
         static readonly Dictionary<string, string> HeldFields = new Dictionary<string, string> { ["BattleScreen/tacticsPlaceholder"] = null,
             ["ClanWindow/_clanSettingsBtn"] = null, ["BossListWindow/_availableBossList"] = null, ["BossListWindow/_unavailableBossList"] = null,
-            ["ClanActivityView/_clanLogBtn"] = null,
+            ["ClanActivityView/_clanLogBtn"] = null, ["ShopItem/buyButton"] = null,
             ["ProfileAvatarWindow/_groupNamePrefab"] = "_portraits", ["ProfileAvatarWindow/_groupContainerPrefab"] = "_portraits",
             ["HeroPortrait/_levelText"] = null, ["HeroPortrait/_enhancementImages"] = null };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();

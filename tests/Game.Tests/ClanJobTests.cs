@@ -379,7 +379,7 @@ namespace Game.Tests
             Assert.Equal("Gear bag", GameObject.Find(item + "/_nameText").GetComponent<TMPro.TextMeshProUGUI>().text);
             // The first item, a hero's cards, is named by the hero.
             Assert.Equal("Jack", GameObject.Find("GlobalCanvas/ShopWindow/_scrollRect/_content/0/_nameText").GetComponent<TMPro.TextMeshProUGUI>().text);
-            _clan.click(item + "/buyButton_Affordable");
+            _clan.click(item + "/buyButtonHolder/buyButton_Affordable");
             Assert.Equal(1, (int)_clan.sent("clan_store_buy")["args"]["product_idx"]);
         }
 

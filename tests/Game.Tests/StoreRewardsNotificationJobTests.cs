@@ -147,20 +147,37 @@ namespace Game.Tests
         /// <summary>
         /// The heroes window's store start lists the boosters; buying one for gold goes to the server, whose answer
         /// brings the booster, which is opened: the booster screen shows the hero it holds (boosters.json: a common
-        /// hero) on its stand, with the cards it adds.
+        /// hero) on its stand, with the cards it adds. Its continue goes back to the store, where a booster above the
+        /// player's premium leads to the premium store: the subscription's card offers no buy but its window, with the
+        /// billing's price.
         /// </summary>
         [Fact]
         public void heroesStoreBoosterBuyShowsTheBoostersHeroOnTheBoosterScreen()
         {
             Assert.True(_start.click("RegionScreen/_heroesButton"));
             Assert.True(_start.runUntil(() => _start.click("GlobalCanvas/HeroCollectionWindow/_getNewHeroesButton"), 10));
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButton_Affordable") != null, 10));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButtonHolder/buyButton_Affordable") != null, 10));
 
-            Assert.True(_start.click("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButton_Affordable"));
+            Assert.True(_start.click("GlobalCanvas/ShopWindow/_scrollRect/_content/booster_01/buyButtonHolder/buyButton_Affordable"));
 
             Assert.True(_start.runUntil(() => GameObject.Find("BoosterScreen/_stand/stand/hero_jack") != null, 10));
             var cards = TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_jack"].exp;
             Assert.Equal((cards - 1) + " +1", GameObject.Find("BoosterScreen/_heroCount").GetComponent<Text>().text);
+
+            const string shop = "GlobalCanvas/ShopWindow/_scrollRect/_content/";
+            _start.runFrames(0.6f);
+            Assert.True(_start.click("BoosterScreen/_continueButton"));
+            Assert.True(_start.runUntil(() => GameObject.Find(shop + "booster_02/buyButtonHolder/buyButton_NotAffordable") != null, 10));
+            _start.runFrames(0.6f);
+            Assert.True(_start.click(shop + "booster_02/buyButtonHolder/buyButton_NotAffordable"));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/SimpleWarningWindow/okButton") != null, 10));
+            _start.runFrames(0.6f);
+            Assert.True(_start.click("GlobalCanvas/SimpleWarningWindow/okButton"));
+            Assert.True(_start.runUntil(() => GameObject.Find(shop + "pack_sub_weekly/subscriptionInfoButton") != null, 10));
+            Assert.False(GameObject.Find(shop + "pack_sub_weekly").GetComponent<Store.ShopItem>().buyButton.gameObject.activeInHierarchy);
+            _start.runFrames(0.6f);
+            Assert.True(_start.click(shop + "pack_sub_weekly/subscriptionInfoButton"));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/SubscriptionWindow/_price")?.GetComponent<Text>().text == "2.99 USD", 10));
         }
     }
 }
