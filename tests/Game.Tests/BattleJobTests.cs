@@ -191,6 +191,21 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Job 7, the daily ship variant: its label opens the battle window with the captain its episode names
+        /// (missions.json), whose fight runs the ship's battle.
+        /// </summary>
+        [Fact]
+        public void dailyShipLabelRunsAShipBattleAgainstTheEpisodesCaptain()
+        {
+            tapLabel("ship_1");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleWindow (PvPShip)/ProfileView/_nickName")?.GetComponent<Text>().text == "Redbeard"));
+            tap("GlobalCanvas/BattleWindow (PvPShip)/_fightButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
+            tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
+            fight(BattleType.PvPShip);
+        }
+
+        /// <summary>
         /// A variant's start: its label, its window (shown once shown is there), the window's fight, then the prepare
         /// window's start button, and the battle of the type to its end.
         /// </summary>
