@@ -146,7 +146,7 @@ namespace UnityEngine
         static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Prefab fields ("Behaviour/field") that hold a child of the owner: one the code copies beside itself, or uses in place.
         static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab",
-            "HeroInfoWindow/_abilityPrefab" };
+            "HeroInfoWindow/_abilityPrefab", "DailyRewardListWindow/_dailyPrefab" };
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Fields ("Behaviour/field") whose object the prefab saves hidden, where the code reads that state back (the gear

@@ -30,16 +30,16 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A finished daily reward quest pops up; its tap opens the daily reward list, where buying a reward
-        /// sends daily_reward_buy with its id and the answer activates it.
+        /// A finished daily reward quest pops up; its tap opens the daily reward list, whose rows stand in it, where
+        /// buying a reward sends daily_reward_buy with its id and the answer activates it.
         /// </summary>
         [Fact]
         public void dailyRewardPopupOpensTheListWhereABuyActivatesTheReward()
         {
             tapPopupOf("daily_reward");
-            Assert.True(_start.runUntil(() => GameObject.Find("daily_02/_startButton_Affordable") != null, 10));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/DailyRewardListWindow/daily_02/_startButton_Affordable") != null, 10));
 
-            Assert.True(_start.click("daily_02/_startButton_Affordable"));
+            Assert.True(_start.click("GlobalCanvas/DailyRewardListWindow/daily_02/_startButton_Affordable"));
 
             var state = TheGame.ioc.getClass<IPlayerState>().state;
             Assert.True(_start.runUntil(() => state.daily_rewards["daily_02"].active, 10));
