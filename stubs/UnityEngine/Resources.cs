@@ -241,6 +241,7 @@ namespace UnityEngine
             ["ClanWindow/_clanSettingsBtn"] = null, ["BossListWindow/_availableBossList"] = null, ["BossListWindow/_unavailableBossList"] = null,
             ["ClanActivityView/_clanLogBtn"] = null, ["ShopItem/buyButton"] = null,
             ["ProfileAvatarWindow/_groupNamePrefab"] = "_portraits", ["ProfileAvatarWindow/_groupContainerPrefab"] = "_portraits",
+            ["HeroPortraitStamina/_staminaPartPrefab"] = "_staminaContainer",
             ["HeroPortrait/_levelText"] = null, ["HeroPortrait/_enhancementImages"] = null };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();

@@ -81,7 +81,8 @@ namespace Game.Tests
 
         /// <summary>
         /// The heroes start opens the collection; the upgrade in a portrait's menu, paid, sends hero_upgrade and the
-        /// answer's level is applied, and the top bar's gold falls by the level's price (heroes/hero_jack.json: 150).
+        /// answer's level is applied, and the top bar's gold falls by the level's price (heroes/hero_jack.json: 150). The
+        /// portrait's stamina shows its pips in their row.
         /// </summary>
         [Fact]
         public void heroesStartUpgradesHeroFromCollection()
@@ -89,6 +90,7 @@ namespace Game.Tests
             var gold = TheGame.ioc.getClass<IPlayerState>().state.wealth.gold;
             touch("RegionScreen/_heroesButton");
             const string portrait = "GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_jack_upgradable";
+            Assert.True(_start.runUntil(() => GameObject.Find(portrait + "/HeroPortraitStamina(Clone)/_staminaContainer/_staminaPartPrefab(Clone)") != null));
             touch(portrait);
             touch(Menu + "_upgradeButton");
             touch(Menu + "_subPanelOkButton_Affordable");
