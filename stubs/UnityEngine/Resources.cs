@@ -150,8 +150,9 @@ namespace UnityEngine
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Fields ("Behaviour/field") whose object the prefab saves hidden, where the code reads that state back (the gear
-        /// window's suitable heroes, shown only in its inventory mode).
-        static readonly HashSet<string> HiddenFields = new HashSet<string> { "GearWindow/_heroesSuitableList" };
+        /// window's suitable heroes, shown only in its inventory mode) or shows it only on a change (a chat tab's mute and
+        /// block marks, shown once the room is muted).
+        static readonly HashSet<string> HiddenFields = new HashSet<string> { "GearWindow/_heroesSuitableList", "ChatToggle/_mute", "ChatToggle/_block" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
         /// GUI animation that the code adds itself, an image-effects camera, a portrait's experience bar that it adds once, a
         /// window (a prefab of its own that the GUI manager loads; a view asks for one to tell a window from a list row).

@@ -63,8 +63,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A pushed private message shows its popup; a tap opens the chat on the private room with the sender, which
-        /// the leave button leaves (leave_private_room), and the clan room is picked in its place.
+        /// A pushed private message shows its popup; a tap opens the chat on the private room with the sender, whose
+        /// tab shows the block mark once the sender is blocked (the clan room's, not muted, no mark); the leave button
+        /// leaves it (leave_private_room), and the clan room is picked in its place.
         /// </summary>
         [Fact]
         public void privateMessagePopupOpensPrivateRoomToLeave()
@@ -72,6 +73,10 @@ namespace Game.Tests
             tapPopupAfter(() => Assert.True(_start.push("data/push/private_message.json")));
 
             Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_roomsGO/private_1001_1002")?.GetComponent<ChatToggle>().isOn == true));
+            Assert.Null(GameObject.Find(Chat + "_roomsGO/clan_501/_mute"));
+            touch(Chat + "_mutePlayerBtn");
+            touch(Chat + "_muteSometime");
+            Assert.True(_start.runUntil(() => GameObject.Find(Chat + "_roomsGO/private_1001_1002/_block") != null));
             touch(Chat + "_leaveBtn");
             touch(Chat + "_leaveContinue");
             Assert.True(_start.runUntil(() => { lock (_start.data.sync) return !_start.data.chatRooms.ContainsKey("private_1001_1002"); }));
