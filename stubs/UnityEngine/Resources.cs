@@ -146,12 +146,13 @@ namespace UnityEngine
         static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Prefab fields ("Behaviour/field") that hold a child of the owner: one the code copies beside itself, or uses in place.
         static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab",
-            "HeroInfoWindow/_abilityPrefab" };
+            "HeroInfoWindow/_abilityPrefab", "DailyRewardListWindow/_dailyPrefab" };
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Fields ("Behaviour/field") whose object the prefab saves hidden, where the code reads that state back (the gear
-        /// window's suitable heroes, shown only in its inventory mode).
-        static readonly HashSet<string> HiddenFields = new HashSet<string> { "GearWindow/_heroesSuitableList" };
+        /// window's suitable heroes, shown only in its inventory mode) or shows it only on a change (a chat tab's mute and
+        /// block marks, shown once the room is muted).
+        static readonly HashSet<string> HiddenFields = new HashSet<string> { "GearWindow/_heroesSuitableList", "ChatToggle/_mute", "ChatToggle/_block" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
         /// GUI animation that the code adds itself, an image-effects camera, a portrait's experience bar that it adds once, a
         /// window (a prefab of its own that the GUI manager loads; a view asks for one to tell a window from a list row).
@@ -239,8 +240,9 @@ namespace UnityEngine
         /// field is in place, never a template.
         static readonly Dictionary<string, string> HeldFields = new Dictionary<string, string> { ["BattleScreen/tacticsPlaceholder"] = null,
             ["ClanWindow/_clanSettingsBtn"] = null, ["BossListWindow/_availableBossList"] = null, ["BossListWindow/_unavailableBossList"] = null,
-            ["ClanActivityView/_clanLogBtn"] = null,
+            ["ClanActivityView/_clanLogBtn"] = null, ["ShopItem/buyButton"] = null,
             ["ProfileAvatarWindow/_groupNamePrefab"] = "_portraits", ["ProfileAvatarWindow/_groupContainerPrefab"] = "_portraits",
+            ["HeroPortraitStamina/_staminaPartPrefab"] = "_staminaContainer",
             ["HeroPortrait/_levelText"] = null, ["HeroPortrait/_enhancementImages"] = null };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
