@@ -168,8 +168,9 @@ namespace GameServer
 				case "battle_start":
 					// The battle's price is taken (battlePrice). A PvP building's battle starts when the server confirms it
 					// afterwards, with a pushed battle_started.
-					pay(battlePrice(_battles[(string)message["battle_id"]], (int?)message["params"]?["is_autobattle"] == 1));
-					if ((string)_battles[(string)message["battle_id"]]["type"] == "pvp_building")
+					var startedBattle = _battles[(string)message["battle_id"]];
+					pay(battlePrice(startedBattle, (int?)message["params"]?["is_autobattle"] == 1));
+					if ((string)startedBattle["type"] == "pvp_building")
 					{
 						var started = new JsonArray { userEvent(session, "battle_started", battle((string)message["battle_id"], "probability_attack")) };
 						System.Threading.Tasks.Task.Delay(500).ContinueWith(_ => session.push(started));
@@ -418,8 +419,9 @@ namespace GameServer
 					// The finished tournament's rewards ([{place, rewards}]) of the player's place (its users' place) are
 					// given, and it leaves the player's tournaments.
 					var tournaments = (JsonObject)player["tournaments"]["available"];
-					var place = (int?)tournaments[(string)message["id"]]?["users"]?[session.userId]?["place"];
-					var prizes = ((tournaments[(string)message["id"]]?["rewards"] as JsonArray) ?? new JsonArray()).Where(x => (int)x["place"] == place).SelectMany(x => (JsonArray)x["rewards"]);
+					var tournament = tournaments[(string)message["id"]];
+					var place = (int?)tournament?["users"]?[session.userId]?["place"];
+					var prizes = ((tournament?["rewards"] as JsonArray) ?? new JsonArray()).Where(x => (int)x["place"] == place).SelectMany(x => (JsonArray)x["rewards"]);
 					tournaments.Remove((string)message["id"]);
 					var prize = reward(session, new JsonArray(prizes.Select(x => x.DeepClone()).ToArray()), events);
 					return merge(prize, new JsonObject { ["tournaments"] = new JsonObject { ["available"] = new JsonObject { ["-" + message["id"]] = new JsonObject() } } });

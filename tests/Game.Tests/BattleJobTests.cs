@@ -200,22 +200,19 @@ namespace Game.Tests
         [Fact]
         public void dailyShipLabelRunsAShipBattleAgainstTheEpisodesCaptain()
         {
-            tapLabel("ship_1");
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleWindow (PvPShip)/ProfileView/_nickName")?.GetComponent<Text>().text == "Redbeard"));
-            tap("GlobalCanvas/BattleWindow (PvPShip)/_fightButton");
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
-            tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
-            fight(BattleType.PvPShip);
+            variant("ship_1", "BattleWindow (PvPShip)/ProfileView/_nickName", "BattleWindow (PvPShip)/_fightButton", "_startAutoBattleButton_Affordable",
+                BattleType.PvPShip, "Redbeard");
         }
 
         /// <summary>
-        /// A variant's start: its label, its window (shown once shown is there), the window's fight, then the prepare
-        /// window's start button, and the battle of the type to its end.
+        /// A variant's start: its label, its window (shown once shown is there, showing shownText where one is given), the
+        /// window's fight, then the prepare window's start button, and the battle of the type to its end.
         /// </summary>
-        private void variant(string label, string shown, string fightButton, string startButton, BattleType type)
+        private void variant(string label, string shown, string fightButton, string startButton, BattleType type, string shownText = null)
         {
             tapLabel(label);
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/" + shown) != null));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/" + shown) != null
+                && (shownText == null || GameObject.Find("GlobalCanvas/" + shown).GetComponent<Text>().text == shownText)));
             tap("GlobalCanvas/" + fightButton);
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow") != null));
             tap("GlobalCanvas/BattlePrepareWindow/" + startButton);
