@@ -219,6 +219,10 @@ namespace GameServer
 					// request names the building only.
 					player["pvp_buildings"]["by_id"][(string)message["type"]]["building_data"]["troops"] = heroesHeld((JsonArray)player["heroes"]["team"]);
 					return section("pvp_buildings", "by_id", (string)message["type"]);
+				case "pvp_building_send_message":
+					// The player's building shows the message the request names (an id of custom_messages) from now on.
+					player["pvp_buildings"]["by_id"][(string)message["type"]]["building_data"]["message"] = (string)message["message_id"];
+					return section("pvp_buildings", "by_id", (string)message["type"], "building_data");
 				case "view_direct_message":
 					var letter = (JsonObject)player["direct_messages"][(string)message["message_id"]];
 					letter["status"] = "read";

@@ -236,13 +236,14 @@ namespace UnityEngine
         /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
         /// of their own: "Behaviour/field" (an array's elements too, as a portrait's stars) sits under a blank child named
         /// field + "Holder"; or that the prefab puts under another of the behaviour's fields, where the code looks for what it
-        /// copies beside them (the avatar window's groups under its portraits): "Behaviour/field" to that field's name. A held
+        /// copies beside them (the avatar window's groups under its portraits) or shows and hides them (a taunt bubble's
+        /// texts): "Behaviour/field" to that field's name. A held
         /// field is in place, never a template.
         static readonly Dictionary<string, string> HeldFields = new Dictionary<string, string> { ["BattleScreen/tacticsPlaceholder"] = null,
             ["ClanWindow/_clanSettingsBtn"] = null, ["BossListWindow/_availableBossList"] = null, ["BossListWindow/_unavailableBossList"] = null,
             ["ClanActivityView/_clanLogBtn"] = null, ["ShopItem/buyButton"] = null,
             ["ProfileAvatarWindow/_groupNamePrefab"] = "_portraits", ["ProfileAvatarWindow/_groupContainerPrefab"] = "_portraits",
-            ["HeroPortraitStamina/_staminaPartPrefab"] = "_staminaContainer",
+            ["HeroPortraitStamina/_staminaPartPrefab"] = "_staminaContainer", ["TauntMessenger/_text"] = "_bubble", ["TauntMessenger/_userName"] = "_bubble",
             ["HeroPortrait/_levelText"] = null, ["HeroPortrait/_enhancementImages"] = null };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();

@@ -227,6 +227,7 @@ namespace Game.Tests
         {
             touch("GlobalCanvas/statsPanel/_profileButton");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/ProfileWindow/_profileName")?.GetComponent<Text>().text == "Captain"));
+            Assert.Equal("Battles", GameObject.Find("GlobalCanvas/ProfileWindow/_tabPanel/Battles")?.GetComponent<TabButton>().text.text);
             touch("GlobalCanvas/ProfileWindow/_editButton");
             type("GlobalCanvas/ProfileAvatarWindow/_profileName", "Sea Dog");
             touch("GlobalCanvas/ProfileAvatarWindow/_portraits/_groupContainerPrefab(Clone)/ava_2/_button");

@@ -53,34 +53,87 @@ namespace Game.Tests
         [Fact]
         public void sitesListRowTravelsToTheSiteAndOpensItsWindow()
         {
-            const string own = "GlobalCanvas/PVPBuildingWindow (Own)";
+            openSitesList();
+            Assert.NotNull(siteRow("Bay Fort"));
+            travelToCliffFort();
+            Assert.Equal("sc_region_2", TheGame.ioc.getClass<IGUIManager>().currentScreen.name);
+            var gold = TheGame.ioc.getClass<IPlayerState>().state.wealth.gold;
+            _start.runFrames(0.6f);
+            Assert.True(_start.click(OwnBuilding + "/_buttonClaim"));
+            Assert.True(_start.runUntil(() => GameObject.Find(OwnBuilding + "/_buttonClaim") == null, 10));
+            Assert.Equal(gold + 100, TheGame.ioc.getClass<IPlayerState>().state.wealth.gold);
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RewardBlender/_rewardPanel/RewardItem(Clone)/_text")?.GetComponent<TMPro.TextMeshProUGUI>().text == "100"));
+            _start.runFrames(0.6f);
+            Assert.True(_start.click(OwnBuilding + "/_closeButton"));
+            backToRegion1();
+        }
+
+        /// <summary>
+        /// A PvP building's label shows its owner's message in a bubble; the owner picks another in the building's window
+        /// (the one set now not offered), which goes out with pvp_building_send_message and then shows over the label. An
+        /// owned site's row in the sites list offers its claim only while a reward is pending.
+        /// </summary>
+        [Fact]
+        public void tauntMessagePickedInTheOwnBuildingShowsOverItsLabel()
+        {
+            const string bubble = "SceneObjectLabels/{0}/_iconBackground/TauntMessenger/_bubble/";
+            Assert.True(_start.runUntil(() => GameObject.Find(string.Format(bubble, "pvp_fort_region_1") + "_text") != null, 30));
+            Assert.Equal(("Come and take it!", "Bosun"), bubbleTexts(string.Format(bubble, "pvp_fort_region_1")));
+
+            openSitesList();
+            Assert.True(_start.click(siteRow("Cliff Fort").Find("_claimButton").gameObject));
+            Assert.True(_start.runUntil(() => !siteRow("Cliff Fort").Find("_claimButton").gameObject.activeSelf, 10));
+            travelToCliffFort();
+            _start.runFrames(0.6f);
+            Assert.True(_start.click(OwnBuilding + "/_messageSubWindowButton"));
+            const string messages = OwnBuilding + "/TauntMessageSubWindow/_content/";
+            Assert.True(_start.runUntil(() => GameObject.Find(messages + "no_mercy") != null));
+            Assert.False(GameObject.Find(messages + "cliffs_are_mine").GetComponent<Button>().interactable);
+            Assert.True(_start.click(messages + "no_mercy"));
+            Assert.True(_start.runUntil(() => (string)_start.data.player["pvp_buildings"]["by_id"]["pvp_fort_region_2"]["building_data"]["message"] == "no_mercy"));
+            _start.runFrames(0.6f);
+            Assert.True(_start.click(OwnBuilding + "/_closeButton"));
+            Assert.True(_start.runUntil(() => bubbleTexts(string.Format(bubble, "pvp_fort_region_2")).Item1 == "No mercy for intruders!", 40));
+            Assert.Equal("Captain", bubbleTexts(string.Format(bubble, "pvp_fort_region_2")).Item2);
+            backToRegion1();
+        }
+
+        private const string OwnBuilding = "GlobalCanvas/PVPBuildingWindow (Own)";
+
+        private static (string, string) bubbleTexts(string bubble)
+        {
+            return (GameObject.Find(bubble + "_text")?.GetComponent<Text>().text, GameObject.Find(bubble + "_userName")?.GetComponent<Text>().text);
+        }
+
+        /// <summary>A PvP building's reward pushed, its popup tapped: the sites list with Cliff Fort's row.</summary>
+        private void openSitesList()
+        {
             tapPopupOf("pvp_building_reward");
             Assert.True(_start.runUntil(() => siteRow("Cliff Fort") != null, 10));
-            Assert.NotNull(siteRow("Bay Fort"));
             _start.runFrames(0.6f);
+        }
 
+        /// <summary>
+        /// Cliff Fort's travel; the user closes what the region shows on entry (a direct message, an offer) until the
+        /// building's window opens.
+        /// </summary>
+        private void travelToCliffFort()
+        {
             Assert.True(_start.click(siteRow("Cliff Fort").Find("_transportButton").gameObject));
-
-            var guiManager = TheGame.ioc.getClass<IGUIManager>();
-            // The user closes what the region shows on entry (a direct message, an offer) until the building's window opens.
             Assert.True(_start.runUntil(() =>
             {
-                if (GameObject.Find(own) != null)
+                if (GameObject.Find(OwnBuilding) != null)
                     return true;
                 _start.closeEntryPopup();
                 return false;
             }, 30));
-            Assert.True(_start.runUntil(() => GameObject.Find(own + "/_buildingName").GetComponent<TMPro.TextMeshProUGUI>().text == "Cliff Fort"));
-            Assert.Equal("sc_region_2", guiManager.currentScreen.name);
-            var gold = TheGame.ioc.getClass<IPlayerState>().state.wealth.gold;
-            _start.runFrames(0.6f);
-            Assert.True(_start.click(own + "/_buttonClaim"));
-            Assert.True(_start.runUntil(() => GameObject.Find(own + "/_buttonClaim") == null, 10));
-            Assert.Equal(gold + 100, TheGame.ioc.getClass<IPlayerState>().state.wealth.gold);
-            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/RewardBlender/_rewardPanel/RewardItem(Clone)/_text")?.GetComponent<TMPro.TextMeshProUGUI>().text == "100"));
-            // Back to region 1 for the other jobs: the window's close, the top bar's back to the map, region 1's label and enter.
-            _start.runFrames(0.6f);
-            Assert.True(_start.click(own + "/_closeButton"));
+            Assert.True(_start.runUntil(() => GameObject.Find(OwnBuilding + "/_buildingName").GetComponent<TMPro.TextMeshProUGUI>().text == "Cliff Fort"));
+        }
+
+        /// <summary>Back to region 1 for the other jobs: the top bar's back to the map, region 1's label and enter.</summary>
+        private void backToRegion1()
+        {
+            var guiManager = TheGame.ioc.getClass<IGUIManager>();
             _start.runFrames(0.3f);
             Assert.True(_start.click("GlobalCanvas/statsPanel/backButton"));
             Assert.True(_start.runUntil(() => guiManager.currentScreen?.name == "GlobalMapScreen" && GameObject.Find("SceneObjectLabels/region_1") != null, 20));

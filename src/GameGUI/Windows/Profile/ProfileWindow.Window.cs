@@ -90,7 +90,7 @@ namespace GameGUI.Windows.Profile
 			_lookAtShipButton.onClick.AddListener(() => onLookAtShip?.Invoke());
 			_privateChatButton.onClick.AddListener(() => onOpenPrivateChat?.Invoke());
 			_unblockPrivateChatButton.onClick.AddListener(() => onUnblockPrivateChat?.Invoke());
-			_tabPanel.init(Enum.GetNames(typeof(Tab)), index => !_disabledTabs.Contains(_tabs[index]));
+			_tabPanel.init(Array.ConvertAll(_tabs, tab => _localization.instance.localizedOrKey(LocPathBase + "/tab/" + tab.ToString().ToLower())), index => !_disabledTabs.Contains(_tabs[index]));
 			_tabPanel.onSelected += index => onTabChanged?.Invoke(_tabs[index]);
 		}
 

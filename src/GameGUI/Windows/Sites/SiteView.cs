@@ -1,3 +1,4 @@
+using Game.PvP.Building;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -5,7 +6,7 @@ namespace GameGUI.Windows.Sites
 {
 	/// <summary>
 	/// One site's row in the sites list: its name and region, and, for a site in an opened region, the buttons that
-	/// travel there and attack it through the sites window; an owned site's button claims its reward.
+	/// travel there and attack it through the sites window; an owned site's button claims its pending reward.
 	/// </summary>
 	public class SiteView : MonoBehaviour, ISiteView
 	{
@@ -26,7 +27,7 @@ namespace GameGUI.Windows.Sites
 			_attackButton.gameObject.SetActive(site.isActive && !site.userIsOwner);
 			_attackButton.onClick.RemoveAllListeners();
 			_attackButton.onClick.AddListener(() => GetComponentInParent<ISitesView>().onAttackPvPBuilding(site.id));
-			_claimButton.gameObject.SetActive(site.userIsOwner);
+			_claimButton.gameObject.SetActive(site.userIsOwner && (site.data as PvPBuildingWrapper)?.hasReward == true);
 			_claimButton.onClick.RemoveAllListeners();
 			_claimButton.onClick.AddListener(() => GetComponentInParent<ISitesView>().onClaimReward(site.id,
 				recompense => RewardBlender.load().showUI(_claimButton.transform.position, recompense)));
