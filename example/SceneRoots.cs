@@ -1,7 +1,7 @@
 // What each of the game's scenes holds at its root, since the scenes themselves are not written: scene name
-// to entries "Type [name] [#tag] [!Other] [field=value] [@x,y,z]", each a blank placeholder that carries the
-// project's behaviour (or the engine's component) named Type, with what is under it no Other, and the field
-// set as in the scene's Inspector; see
+// to entries "Type [name] [#tag] [!Other] [+Part] [field=value] [@x,y,z]", each a blank placeholder that carries the
+// project's behaviour (or the engine's component) named Type, with what is under it no Other, the engine's
+// component Part beside it, and the field set as in the scene's Inspector; see
 // UnityEngine.SceneManagement.SceneManager.Roots. Only what the code finds in a scene by type or name is here.
 // The host and the tests load scenes with this table.
 using System.Collections.Generic;
@@ -35,8 +35,9 @@ public static class SceneRoots
         // The ship's cabins, parts of its model, are named by their buffs; so are their outlines (TechTreeSettings' outlineName).
         ["TechTreeScreen"] = new[] { "TechTreeScreen", "TechTreeRegionPresenter", "ShipCameraController", "Camera MainCamera #MainCamera", "Transform ship_sloop/buff_hull #ShipCabin", "Transform ship_sloop/buff_cannons #ShipCabin",
             "MeshRenderer ship_sloop/buff_hull_outline", "MeshRenderer ship_sloop/buff_cannons_outline" },
-        // The hero info window's gear slots hold no gear item until the window puts one in each.
-        ["HeroInfoScreen"] = new[] { "HeroInfoScreen !GearItem" },
+        // The hero info window's gear slots hold no gear item until the window puts one in each; the screen is a canvas,
+        // whose raycaster the window asks whether a touch is on its buttons.
+        ["HeroInfoScreen"] = new[] { "HeroInfoScreen !GearItem +Canvas" },
         ["BattleScreen"] = new[] { "BattleScreen", "HeroesHealthPanel", "GestureManagerView" },
         ["arena_beach"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },
         ["arena_ship"] = new[] { "ImageEffects", "Camera MainCamera #MainCamera", "ModificationEnvironment", "DofAutofocus", "CutscenePlayer" },

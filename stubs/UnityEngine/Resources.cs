@@ -236,14 +236,20 @@ namespace UnityEngine
         /// Fields that the code shows and hides through their parent (field.transform.parent), which the prefab gives a holder
         /// of their own: "Behaviour/field" (an array's elements too, as a portrait's stars) sits under a blank child named
         /// field + "Holder"; or that the prefab puts under another of the behaviour's fields, where the code looks for what it
-        /// copies beside them (the avatar window's groups under its portraits): "Behaviour/field" to that field's name. A held
-        /// field is in place, never a template.
+        /// copies beside them (the avatar window's groups under its portraits) or shows and hides them as its children (hero
+        /// info's buttons in their rows): "Behaviour/field" to that field's name, which is filled first. A held field is in
+        /// place, never a template.
         static readonly Dictionary<string, string> HeldFields = new Dictionary<string, string> { ["BattleScreen/tacticsPlaceholder"] = null,
             ["ClanWindow/_clanSettingsBtn"] = null, ["BossListWindow/_availableBossList"] = null, ["BossListWindow/_unavailableBossList"] = null,
             ["ClanActivityView/_clanLogBtn"] = null, ["ShopItem/buyButton"] = null,
             ["ProfileAvatarWindow/_groupNamePrefab"] = "_portraits", ["ProfileAvatarWindow/_groupContainerPrefab"] = "_portraits",
             ["HeroPortraitStamina/_staminaPartPrefab"] = "_staminaContainer",
-            ["HeroPortrait/_levelText"] = null, ["HeroPortrait/_enhancementImages"] = null };
+            ["HeroPortrait/_levelText"] = null, ["HeroPortrait/_enhancementImages"] = null,
+            ["HeroInfoWindow/_enhancePreviewButton"] = "_buttonsFirstContainer", ["HeroInfoWindow/_upgradePreviewButton"] = "_buttonsFirstContainer",
+            ["HeroInfoWindow/_upgradeGearPreviewButton"] = "_buttonsFirstContainer", ["HeroInfoWindow/_skipRecoverPayElement"] = "_buttonsFirstContainer",
+            ["HeroInfoWindow/_enhanceLockedButton"] = "_buttonsSecondContainer", ["HeroInfoWindow/_enhancePayElement"] = "_buttonsSecondContainer",
+            ["HeroInfoWindow/_enhanceBattlePointsPayElement"] = "_buttonsSecondContainer", ["HeroInfoWindow/_upgradePayElement"] = "_buttonsSecondContainer",
+            ["HeroInfoWindow/_upgradeGearPayElement"] = "_buttonsSecondContainer" };
         static readonly Dictionary<string, Type> _behaviours = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<(string, Type), Object[]> _sheets = new Dictionary<(string, Type), Object[]>();
@@ -465,7 +471,7 @@ namespace UnityEngine
                 addNamed(owner, type.Name);
                 for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                 {
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).OrderBy(x => !HeldFields.ContainsValue(x.Name)))
                     {
                         string key = t.Name + "/" + f.Name;
                         PrefabValues.TryGetValue(key, out string preset);

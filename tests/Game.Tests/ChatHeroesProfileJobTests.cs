@@ -109,7 +109,7 @@ namespace Game.Tests
         /// <summary>
         /// Hero info's gear slot shows the item the player holds, named in the gear window; its equip sends hero_add_gear with the hero and
         /// the slot, and the answer equips it. Its ability's tooltip tells the ability; the enhance preview shows the hero's model one
-        /// enhancement up (its second grade).
+        /// enhancement up (its second grade), and no fuse (the hero's gear is not all equipped).
         /// </summary>
         [Fact]
         public void heroInfoGearSlotEquipsHeldItem()
@@ -117,8 +117,9 @@ namespace Game.Tests
             touch("RegionScreen/_heroesButton");
             touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_jack_upgradable");
             touch(Menu + "_infoButton");
-            touch("HeroInfoScreen/_window/_enhancePreviewButton");
+            touch("HeroInfoScreen/_window/_buttonsFirstContainer/_enhancePreviewButton");
             Assert.True(_start.runUntil(() => GameObject.Find("HeroInfoScreen/_standPoint/hero_jack/Grade2") != null));
+            Assert.DoesNotContain(GameObject.Find("HeroInfoScreen/_window").GetComponentsInChildren<Transform>(), t => t.name.StartsWith("_upgradeGear"));
             touch("HeroInfoScreen/_window/_gearLayout/1/GearItem(Clone)");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/GearWindow/_nameText")?.GetComponent<TMPro.TextMeshProUGUI>().text.StartsWith("Sabre (") == true));
             touch("GlobalCanvas/GearWindow/_addGearButton");
@@ -153,21 +154,32 @@ namespace Game.Tests
         /// <summary>
         /// A hero whose gear is all equipped offers the fuse in its portrait's menu; paid, it sends hero_fuse and
         /// the answer's gear level is applied; the hero keeps its gear (heroes_gear.json's tier 2 names no slots), so
-        /// the menu offers the fuse again, to the top gear level (2), and the hero takes it.
+        /// hero info offers the fuse again, to the top gear level (2), and the hero takes it; there the info offers no fuse.
         /// </summary>
         [Fact]
         public void collectionMenuFusesFullyGearedHero()
         {
+            const string info = "HeroInfoScreen/_window/";
             touch("RegionScreen/_heroesButton");
             foreach (var level in new[] { 1, 2 })
             {
                 touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_anne");
-                touch(Menu + "_upgradeGearButton");
-                touch(Menu + "_subPanelOkButton_Affordable");
+                if (level == 1)
+                {
+                    touch(Menu + "_upgradeGearButton");
+                    touch(Menu + "_subPanelOkButton_Affordable");
+                }
+                else
+                {
+                    touch(Menu + "_infoButton");
+                    touch(info + "_buttonsFirstContainer/_upgradeGearPreviewButton");
+                    touch(info + "_buttonsSecondContainer/_upgradeGearPayElement_Affordable");
+                }
 
                 Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_anne"].gear_level == level));
             }
-            close("GlobalCanvas/HeroCollectionWindow/_closeButton");
+            Assert.True(_start.runUntil(() => !GameObject.Find("HeroInfoScreen/_window").GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("_upgradeGear"))));
+            close(info + "_closeButton");
         }
 
         /// <summary>
@@ -178,7 +190,7 @@ namespace Game.Tests
         [Fact]
         public void heroInfoStaminaSkipTakesThePriceItShows()
         {
-            const string skip = "HeroInfoScreen/_window/_skipRecoverPayElement_Affordable";
+            const string skip = "HeroInfoScreen/_window/_buttonsFirstContainer/_skipRecoverPayElement_Affordable";
             var state = TheGame.ioc.getClass<IPlayerState>().state;
             Assert.True(_start.push("data/push/hero_stamina.json"));
             touch("RegionScreen/_heroesButton");
