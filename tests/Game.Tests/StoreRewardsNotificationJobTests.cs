@@ -76,9 +76,8 @@ namespace Game.Tests
         [Fact]
         public void tauntMessagePickedInTheOwnBuildingShowsOverItsLabel()
         {
-            const string bubble = "SceneObjectLabels/{0}/_iconBackground/TauntMessenger/_bubble/";
-            Assert.True(_start.runUntil(() => GameObject.Find(string.Format(bubble, "pvp_fort_region_1") + "_text") != null, 30));
-            Assert.Equal(("Come and take it!", "Bosun"), bubbleTexts(string.Format(bubble, "pvp_fort_region_1")));
+            Assert.True(_start.runUntil(() => bubbleTexts("pvp_fort_region_1").Item1 != null, 30));
+            Assert.Equal(("Come and take it!", "Bosun"), bubbleTexts("pvp_fort_region_1"));
 
             openSitesList();
             Assert.True(_start.click(siteRow("Cliff Fort").Find("_claimButton").gameObject));
@@ -93,15 +92,17 @@ namespace Game.Tests
             Assert.True(_start.runUntil(() => (string)_start.data.player["pvp_buildings"]["by_id"]["pvp_fort_region_2"]["building_data"]["message"] == "no_mercy"));
             _start.runFrames(0.6f);
             Assert.True(_start.click(OwnBuilding + "/_closeButton"));
-            Assert.True(_start.runUntil(() => bubbleTexts(string.Format(bubble, "pvp_fort_region_2")).Item1 == "No mercy for intruders!", 40));
-            Assert.Equal("Captain", bubbleTexts(string.Format(bubble, "pvp_fort_region_2")).Item2);
+            Assert.True(_start.runUntil(() => bubbleTexts("pvp_fort_region_2").Item1 == "No mercy for intruders!", 40));
+            Assert.Equal("Captain", bubbleTexts("pvp_fort_region_2").Item2);
             backToRegion1();
         }
 
         private const string OwnBuilding = "GlobalCanvas/PVPBuildingWindow (Own)";
 
-        private static (string, string) bubbleTexts(string bubble)
+        /// <summary>The texts of a building label's taunt bubble while it shows (none while hidden).</summary>
+        private static (string, string) bubbleTexts(string building)
         {
+            var bubble = "SceneObjectLabels/" + building + "/_iconBackground/TauntMessenger/_bubble/";
             return (GameObject.Find(bubble + "_text")?.GetComponent<Text>().text, GameObject.Find(bubble + "_userName")?.GetComponent<Text>().text);
         }
 

@@ -69,7 +69,7 @@ namespace GameGUI.TauntMessage
 		public TauntMessageData nextMessage(MessageSource type, string sourceId, out int showDelay)
 		{
 			showDelay = 0;
-			PvPBuildingState building = null;
+			PvPBuildingState building;
 			var buildings = _playerState.state.pvp_buildings.by_id;
 			if (type != MessageSource.Building || buildings == null || !buildings.TryGetValue(sourceId ?? string.Empty, out building)
 				|| building.building_data == null || string.IsNullOrEmpty(building.building_data.message))
