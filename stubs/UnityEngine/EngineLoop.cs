@@ -233,7 +233,7 @@ namespace UnityEngine
             var corners = new Vector3[4];
             (go.transform as RectTransform)?.GetWorldCorners(corners);
             var touch = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = (corners[0] + corners[2]) / 2 };
-            SetTouches(new Touch { position = touch.position });
+            SetTouches(new Touch { position = touch.position, _on = go });
             touch.pointerPress = EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerDownHandler);
             frame();
             SetTouches();

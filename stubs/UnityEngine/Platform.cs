@@ -76,6 +76,8 @@ namespace UnityEngine
     public struct Touch
     {
         public Vector2 position { get; set; }
+        /// Stand-in only: the object that the host's touch is on.
+        internal GameObject _on;
     }
 
     /// Input as the host feeds it (EngineLoop.SetMouse, PressMouse, ReleaseMouse, PressKey, ReleaseKey, SetTouches);

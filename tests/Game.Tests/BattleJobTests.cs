@@ -35,6 +35,8 @@ namespace Game.Tests
     public class BattleJobTests : IClassFixture<BattleStart>
     {
         private readonly GameStart _start;
+        /// <summary>The game time at which the last battle's end window showed.</summary>
+        private float _endWindowAt;
 
         public BattleJobTests(BattleStart fixture)
         {
@@ -46,7 +48,8 @@ namespace Game.Tests
         /// window's team change goes out as set_team, and the battle runs on the battle screen to its end window. In a
         /// watched battle whose gestures no one touches, each gesture's time runs out: battle_finish counts no gesture won.
         /// From battle_finish on, the end sequence plays once before the end window and its loop once behind it while the
-        /// window is claimed and closed, each for its shot's time (not each frame).
+        /// window is claimed and closed, each for its shot's time (not each frame): one each 5 s (the stand-in's end shot)
+        /// that the test keeps the windows open.
         /// </summary>
         [Fact]
         public void encounterLabelLeadsThroughPreviewAndPrepareToTheBattleEnd()
@@ -56,7 +59,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "hero_jack" }, _start.data.player["heroes"]["team"].AsArray().Select(x => (string)x));
             Assert.Equal(0, (int)finish[0]);
             var end = output.ToString().Split('\n').SkipWhile(line => !(line.Contains(" OUT: ") && line.Contains("\"battle_finish\"")));
-            Assert.InRange(end.Count(line => line.Contains("Is shooter sequence")), 2, 3);
+            Assert.InRange(end.Count(line => line.Contains("Is shooter sequence")), 2, 3 + (int)((Time.time - _endWindowAt) / 5));
         }
 
         /// <summary>
@@ -322,6 +325,7 @@ namespace Game.Tests
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/SimpleWarningWindow/okButton") != null));
             tap("GlobalCanvas/SimpleWarningWindow/okButton");
             Assert.True(_start.runBattle(touch));
+            _endWindowAt = Time.time;
             Assert.Equal(type, BattleController.instance.battleType);
             // A won battle's end window first claims its rewards.
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattleEndWindow/_claimButton") != null || GameObject.Find("GlobalCanvas/BattleEndWindow/_closeButton") != null));

@@ -109,7 +109,8 @@ namespace Game.Tests
         /// <summary>
         /// Hero info's gear slot shows the item the player holds, named in the gear window; its equip sends hero_add_gear with the hero and
         /// the slot, and the answer equips it. Its ability's tooltip tells the ability; the enhance preview shows the hero's model one
-        /// enhancement up (its second grade), and no fuse (the hero's gear is not all equipped).
+        /// enhancement up (its second grade), and no fuse (the hero's gear is not all equipped); a touch outside the pay row
+        /// gives back the preview buttons.
         /// </summary>
         [Fact]
         public void heroInfoGearSlotEquipsHeldItem()
@@ -120,6 +121,9 @@ namespace Game.Tests
             touch("HeroInfoScreen/_window/_buttonsFirstContainer/_enhancePreviewButton");
             Assert.True(_start.runUntil(() => GameObject.Find("HeroInfoScreen/_standPoint/hero_jack/Grade2") != null));
             Assert.DoesNotContain(GameObject.Find("HeroInfoScreen/_window").GetComponentsInChildren<Transform>(), t => t.name.StartsWith("_upgradeGear"));
+            touch("HeroInfoScreen/_window/_title");
+            Assert.True(_start.runUntil(() => GameObject.Find("HeroInfoScreen/_window/_buttonsFirstContainer/_enhancePreviewButton") != null
+                && GameObject.Find("HeroInfoScreen/_standPoint/hero_jack/Grade2") == null, 5));
             touch("HeroInfoScreen/_window/_gearLayout/1/GearItem(Clone)");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/GearWindow/_nameText")?.GetComponent<TMPro.TextMeshProUGUI>().text.StartsWith("Sabre (") == true));
             touch("GlobalCanvas/GearWindow/_addGearButton");
@@ -155,6 +159,7 @@ namespace Game.Tests
         /// A hero whose gear is all equipped offers the fuse in its portrait's menu; paid, it sends hero_fuse and
         /// the answer's gear level is applied; the hero keeps its gear (heroes_gear.json's tier 2 names no slots), so
         /// hero info offers the fuse again, to the top gear level (2), and the hero takes it; there the info offers no fuse.
+        /// Her next enhancement is locked: its button's tooltip names it and the hero level it needs.
         /// </summary>
         [Fact]
         public void collectionMenuFusesFullyGearedHero()
@@ -179,6 +184,10 @@ namespace Game.Tests
                 Assert.True(_start.runUntil(() => TheGame.ioc.getClass<IPlayerState>().state.heroes.by_id["hero_anne"].gear_level == level));
             }
             Assert.True(_start.runUntil(() => !GameObject.Find("HeroInfoScreen/_window").GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("_upgradeGear"))));
+            touch(info + "_buttonsFirstContainer/_enhancePreviewButton");
+            touch(info + "_buttonsSecondContainer/_enhanceLockedButton");
+            Assert.True(_start.runUntil(() => GameObject.Find(info + "_buttonsSecondContainer/_enhanceLockedButton/Tooltip/_description")?.GetComponent<Text>().text
+                == "Enhancement I opens at hero level 2.", 5));
             close(info + "_closeButton");
         }
 

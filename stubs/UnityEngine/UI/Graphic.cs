@@ -143,21 +143,19 @@ namespace UnityEngine.UI
         public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
     }
 
-    /// <summary>Finds the raycast-target graphics under its canvas whose rect holds the pointer position, topmost first.</summary>
+    /// <summary>Finds what lies under a touch at the pointer position within its canvas: the object the host touched and what
+    /// holds it, innermost first. Every blank rect lies on one spot, so the rects do not tell what is under a touch.</summary>
     public class GraphicRaycaster : BaseRaycaster
     {
         public override Camera eventCamera { get { var c = GetComponent<Canvas>(); return c == null ? null : c.worldCamera; } }
 
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
-            var graphics = GetComponentsInChildren<Graphic>();
-            for (int i = graphics.Length - 1; i >= 0; i--)
-            {
-                var g = graphics[i];
-                if (g.raycastTarget && g.IsActive() && g.rectTransform != null && !blocked(g.transform)
-                    && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, eventData.position, eventCamera))
-                    resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, module = this, screenPosition = eventData.position });
-            }
+            foreach (Touch touch in Input._touches)
+                if (touch.position == eventData.position && touch._on != null)
+                    for (Transform t = touch._on.transform; t != null && t.IsChildOf(transform); t = t.parent)
+                        if (!blocked(t))
+                            resultAppendList.Add(new RaycastResult { gameObject = t.gameObject, module = this, screenPosition = eventData.position });
         }
 
         /// <summary>A canvas group that does not block raycasts lets them through its graphics.</summary>
