@@ -9,7 +9,7 @@ namespace Platform
 	public static class PermanentGameObjects
 	{
 		private const string GlobalGO = "Global_Gameobjects";
-		private const string PermanentGO = "PermanentGameObjects";
+		public const string PermanentGO = "PermanentGameObjects";
 
 		[InitOnFirstStartHomeThread]
 		public static void init()

@@ -224,22 +224,24 @@ namespace UnityEngine
         public static void ReleaseKey(KeyCode key) { Input._keysHeld.Remove(key); }
         public static void SetTouches(params Touch[] touches) { Input._touches = touches ?? new Touch[0]; }
 
-        /// A touch on the object: the press (and the finger at the centre of the object's rect) is seen in Input for one frame
-        /// (which frame runs), then the finger lifts and
-        /// the click lands, as pointer events to the object's handlers and its parents'.
+        /// A touch on the object: the press (and the finger, and the mouse, at the centre of the object's rect) is seen in Input
+        /// for one frame (which frame runs), then the finger lifts and the click lands, as pointer events to the handlers of the
+        /// topmost raycast target there (the object, unless a full-screen one such as a blocker is drawn over it) and its parents'.
         public static void Touch(GameObject go, Action frame)
         {
             PressMouse(0);
             var corners = new Vector3[4];
             (go.transform as RectTransform)?.GetWorldCorners(corners);
             var touch = new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = (corners[0] + corners[2]) / 2 };
+            SetMouse(touch.position);
             SetTouches(new Touch { position = touch.position, _on = go });
-            touch.pointerPress = EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerDownHandler);
+            GameObject hit = UI.GraphicRaycaster.topmost(go);
+            touch.pointerPress = EventSystems.ExecuteEvents.ExecuteHierarchy(hit, touch, EventSystems.ExecuteEvents.pointerDownHandler);
             frame();
             SetTouches();
             ReleaseMouse(0);
-            EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerUpHandler);
-            EventSystems.ExecuteEvents.ExecuteHierarchy(go, touch, EventSystems.ExecuteEvents.pointerClickHandler);
+            EventSystems.ExecuteEvents.ExecuteHierarchy(hit, touch, EventSystems.ExecuteEvents.pointerUpHandler);
+            EventSystems.ExecuteEvents.ExecuteHierarchy(hit, touch, EventSystems.ExecuteEvents.pointerClickHandler);
         }
 
         /// Typing on the phone's keyboard that a touch on the input field opened: its text is typed in one frame run,

@@ -155,8 +155,9 @@ namespace UnityEngine
         static readonly HashSet<string> HiddenFields = new HashSet<string> { "GearWindow/_heroesSuitableList", "ChatToggle/_mute", "ChatToggle/_block" };
         /// Components (and their kinds) whose presence is a state the code tests, not a part of a prefab: a running tween or
         /// GUI animation that the code adds itself, an image-effects camera, a portrait's experience bar that it adds once, a
-        /// window (a prefab of its own that the GUI manager loads; a view asks for one to tell a window from a list row).
-        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects", "HeroPortraitExperience", "GUIDialog" };
+        /// window (a prefab of its own that the GUI manager loads; a view asks for one to tell a window from a list row), an
+        /// effect's part that the particle player moves out to the world (on a blank effect it would take the effect itself).
+        static readonly HashSet<string> NotParts = new HashSet<string> { "iTween", "BaseAnimationComponent", "ImageEffects", "HeroPortraitExperience", "GUIDialog", "ParticlesToWorld" };
         /// Children that the code finds by walking a prefab's children by name (SceneUtils.findChild), which Transform.Find
         /// cannot answer: the object holding the behaviour named on the left (or its field, "Behaviour/field"), or the
         /// prefab of that name, holds them.

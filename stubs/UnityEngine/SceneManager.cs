@@ -91,6 +91,12 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
+        /// Moves a root object (and what is under it) into another loaded scene, as out of DontDestroyOnLoad.
+        public static void MoveGameObjectToScene(GameObject go, Scene scene)
+        {
+            if (Object.alive(go) && go.transform.parent == null && scene.isLoaded) go.setScene(scene.handle);
+        }
+
         // As in the engine, LoadScene completes at the start of the next frame.
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { EngineLoop.onNextFrame(() => load(sceneName, mode)); }

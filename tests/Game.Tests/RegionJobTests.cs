@@ -26,17 +26,17 @@ namespace Game.Tests
         {
             _region = region;
             _start = region.start;
-            closePopups();
+            closePopups(_start);
         }
 
         /// <summary>
         /// Closes the popups the region shows on entry with their buttons, as the user does (the direct message's
         /// claim and ok, the offer's close), until none has come for two seconds; any other window stays.
         /// </summary>
-        private void closePopups()
+        internal static void closePopups(GameStart start)
         {
-            for (var quiet = DateTime.Now.AddSeconds(2); DateTime.Now < quiet; _start.runFrames(0.2f))
-                if (_start.closeEntryPopup())
+            for (var quiet = DateTime.Now.AddSeconds(2); DateTime.Now < quiet; start.runFrames(0.2f))
+                if (start.closeEntryPopup())
                     quiet = DateTime.Now.AddSeconds(2);
         }
 
@@ -69,7 +69,7 @@ namespace Game.Tests
         /// </summary>
         private void travel(string regionLabel, string regionMission, string arrived)
         {
-            closePopups();
+            closePopups(_start);
             _start.enterRegion(regionLabel);
             Assert.True(_start.runUntil(() => screen == regionMission && GameObject.Find("SceneObjectLabels/" + arrived) != null, 20));
         }
@@ -85,7 +85,12 @@ namespace Game.Tests
             _start.click("SceneObjectLabels/enc_wreck");
             Assert.True(_start.runUntil(() => SceneUtils.objectOfType<EncounterWindow>() != null, 10));
             Assert.NotNull(_start.data.player["missions"]["active"]["enc_wreck"]);
-            Assert.NotNull(GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_jack"));
+            // An enemy's info menu hides at a touch outside it.
+            const string jack = "GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_jack";
+            _start.click(jack);
+            Assert.True(_start.runUntil(() => GameObject.Find(jack + "/HeroPortraitInfoMenu/_infoButton") != null, 5));
+            _start.click("GlobalCanvas/EncounterWindow(Main)/_missionName");
+            Assert.Null(GameObject.Find(jack + "/HeroPortraitInfoMenu"));
 
             var player = TheGame.ioc.getClass<IPlayerState>();
             int gold = player.state.wealth.gold;
@@ -94,7 +99,7 @@ namespace Game.Tests
             Assert.Contains("chest_1", ((JsonArray)_start.data.player["missions"]["active"]["daily_chest_1"]["finished_episodes"]).Select(x => (string)x));
 
             // An encounter already started fights its own next episode, not the chests' submission it also holds.
-            closePopups();
+            closePopups(_start);
             // A label off screen (a quest's talk zooms the camera in) is first flown to, as the user taps it twice.
             var cove = GameObject.Find("SceneObjectLabels/enc_cove").GetComponent<Game.MapObjects.Labels.Label>();
             if (!cove.isInScreenRange)
@@ -133,7 +138,7 @@ namespace Game.Tests
             _start.click("SceneObjectLabels/region_1");
             travel("region_1", "sc_region_1", "enc_cove");
             Assert.True(_start.runUntil(() => _region.answers.Contains("quest_node_actions_complete"), 10));
-            closePopups();
+            closePopups(_start);
 
             _start.push("data/push/quest_node_next.json");
             readTalk();
@@ -147,6 +152,48 @@ namespace Game.Tests
             Assert.True(TheGame.ioc.getClass<IPlayerState>().state.quests.completed.ContainsKey("quest_intro"));
             _start.click("GlobalCanvas/notificationQueue/NotificationQueueItem");
             Assert.True(_start.runUntil(() => SceneUtils.objectOfType<QuestsWindow>() != null, 10));
+        }
+    }
+
+    /// <summary>The tutorial's steps, on a start of their own: a window left open by another job would hold the arrow back.</summary>
+    [Collection("engine loop")]
+    public class TutorialJobTests : IClassFixture<RegionStart>
+    {
+        private const string Target = "GlobalCanvas/statsPanel/_profileButton";
+
+        private readonly RegionStart _region;
+        private readonly GameStart _start;
+
+        public TutorialJobTests(RegionStart region)
+        {
+            _region = region;
+            _start = region.start;
+            RegionJobTests.closePopups(_start);
+        }
+
+        /// <summary>
+        /// Job 8: the tutorial node's arrow and tip stand at the top bar's profile button, which is then the only element
+        /// that takes a touch (the offer icon opens nothing); a touch on it opens the profile once, the node completes and
+        /// its arrow and tip leave.
+        /// </summary>
+        [Fact]
+        public void tutorialNodeLeavesOnlyItsTargetInteractive()
+        {
+            _start.push("data/push/quest_tutorial.json");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/Blocker_for_all_but__profileButton") != null, 10));
+            Assert.NotNull(GameObject.Find(Target + "/arrow_profile"));
+            Assert.Equal("Your captain's profile: tap here.", GameObject.Find("GlobalCanvas/tip_profile/_text").GetComponent<UnityEngine.UI.Text>().text);
+
+            int sent = _region.answers.Count;
+            _start.click("GlobalCanvas/statsPanel/_offersLayout/OfferIcon/offerButton");
+            _start.runFrames(1);
+            Assert.Null(SceneUtils.objectOfType<OfferWindow>());
+            _start.click(Target);
+            Assert.True(_start.runUntil(() => SceneUtils.objectOfType<GameGUI.Windows.Profile.ProfileWindow>() != null, 10));
+            _start.runFrames(1);
+            Assert.Equal(new[] { "quest_node_actions_complete", "get_game_profile" }, _region.answers.Skip(sent));
+            Assert.Null(GameObject.Find(Target + "/arrow_profile"));
+            Assert.Null(GameObject.Find("GlobalCanvas/tip_profile"));
         }
     }
 }

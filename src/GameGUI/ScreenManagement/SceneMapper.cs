@@ -11,7 +11,7 @@ namespace GameGUI.ScreenManagement
 {
     /// <summary>
     /// Maps a screen name to its scenes through the SceneMap settings and keeps the screen stack.
-    /// The logic scene replaces all loaded scenes; the environment, shared and child scenes are
+    /// The logic scene replaces all loaded scenes but the permanent one; the environment, shared and child scenes are
     /// added to it. A screen not in the map is a logic scene of the same name.
     /// </summary>
     public class SceneMapper : IScreenManager
@@ -103,16 +103,24 @@ namespace GameGUI.ScreenManagement
         }
 
         /// <summary>
-        /// The first scene replaces everything when single is set; the rest come additively.
+        /// When single is set, the first scene replaces every loaded scene but the permanent one (which
+        /// holds the global canvas), in the same frame, and becomes the active scene; the rest come additively.
         /// </summary>
         private IEnumerator loadScenes(string[] unload, string[] scenes, bool single, string screenName)
         {
+            if (single)
+                foreach (var scene in Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name).ToArray())
+                    if (scene != Platform.PermanentGameObjects.PermanentGO)
+                        SceneManager.UnloadSceneAsync(scene);
             foreach (var scene in unload ?? new string[0])
                 yield return SceneManager.UnloadSceneAsync(scene);
             for (int i = 0; i < scenes.Length; i++)
             {
                 _log.LogFormat(LogTag, "loading scene '{0}' for '{1}'", scenes[i], screenName);
-                yield return SceneManager.LoadSceneAsync(scenes[i], single && i == 0 ? LoadSceneMode.Single : LoadSceneMode.Additive);
+                var loading = SceneManager.LoadSceneAsync(scenes[i], LoadSceneMode.Additive);
+                if (single && i == 0)
+                    loading.completed += _ => SceneManager.SetActiveScene(SceneManager.GetSceneByName(scenes[0]));
+                yield return loading;
             }
             _eventDispatcher.executeEvent(GlobalEventsName.ScenesLoaded, screenName);
         }

@@ -1,6 +1,7 @@
 using Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 namespace Platform.App
 {
@@ -24,9 +25,20 @@ namespace Platform.App
             var canvas = Instantiate(Resources.Load<GameGUI.GUICanvasGlobalContainer>("GlobalCanvas"));
             canvas.name = "GlobalCanvas";
             canvas.gameObject.AddComponent<Canvas>();
+            // Its raycaster, as a canvas whose buttons take touches holds one.
+            canvas.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
             canvas.statsPanel.gameObject.SetActive(false);
             TheGame.ioc.getClass<Core.IEventDispatcher>().addEventListener(Core.GlobalEventsName.GameStart, _ => canvas.statsPanel.gameObject.SetActive(true));
+            // Kept until the permanent scene loads, which then holds it, so the scene lookups find the windows.
             DontDestroyOnLoad(canvas.gameObject);
+            UnityEngine.Events.UnityAction<Scene, LoadSceneMode> keep = null;
+            keep = (scene, mode) =>
+            {
+                if (scene.name != PermanentGameObjects.PermanentGO) return;
+                SceneManager.sceneLoaded -= keep;
+                SceneManager.MoveGameObjectToScene(canvas.gameObject, scene);
+            };
+            SceneManager.sceneLoaded += keep;
             DontDestroyOnLoad(Instantiate(Resources.Load<FadePanel>("FadePanel")).gameObject);
             ReflectionUtility.executeAllStaticWithAttribute<InitOnFirstStartHomeThreadAttribute>();
         }

@@ -29,11 +29,15 @@ namespace UnityEngine
         public bool blocksRaycasts { get; set; } = true;
     }
 
-    /// <summary>Screen-point tests against a RectTransform's world corners; a camera is taken as an overlay (screen = world).</summary>
+    /// <summary>Screen-point tests against a RectTransform's world corners; a camera is taken as an overlay (screen = world).
+    /// Every blank rect lies on one spot, so at the point of the host's touch a rect holds it when the touched object is the
+    /// rect's or under it.</summary>
     public static class RectTransformUtility
     {
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
+            foreach (Touch touch in Input._touches)
+                if (touch.position == screenPoint && touch._on != null) return touch._on.transform.IsChildOf(rect);
             var c = new Vector3[4];
             rect.GetWorldCorners(c);
             return screenPoint.x >= Mathf.Min(c[0].x, c[2].x) && screenPoint.x <= Mathf.Max(c[0].x, c[2].x)
@@ -156,6 +160,40 @@ namespace UnityEngine.UI
                     for (Transform t = touch._on.transform; t != null && t.IsChildOf(transform); t = t.parent)
                         if (!blocked(t))
                             resultAppendList.Add(new RaycastResult { gameObject = t.gameObject, module = this, screenPosition = eventData.position });
+        }
+
+        /// <summary>What takes a touch on go, the topmost raycast target under it: a graphic that its canvas stretches over the
+        /// whole screen (each rect up to the canvas anchored to its parent's corners), drawn after go and not part of it, such
+        /// as a blocker; else go itself.</summary>
+        internal static GameObject topmost(GameObject go)
+        {
+            Transform canvas = null;
+            for (Transform t = go.transform; t != null; t = t.parent) if (t.gameObject.find(typeof(Canvas)) != null) canvas = t;
+            GameObject top = go;
+            bool after = false;
+            foreach (Transform t in drawOrder(canvas))
+            {
+                after |= t == go.transform;
+                if (after && !t.IsChildOf(go.transform) && t.gameObject.find(typeof(Graphic)) is Graphic g && g.raycastTarget && g.enabled && !blocked(t) && fills(t, canvas))
+                    top = t.gameObject;
+            }
+            return top;
+        }
+
+        static IEnumerable<Transform> drawOrder(Transform t)
+        {
+            if (t == null) yield break;
+            yield return t;
+            foreach (Transform child in t)
+                if (child.gameObject.activeSelf)
+                    foreach (Transform d in drawOrder(child)) yield return d;
+        }
+
+        static bool fills(Transform t, Transform canvas)
+        {
+            for (; t != canvas; t = t.parent)
+                if (!(t is RectTransform r) || r.anchorMin != Vector2.zero || r.anchorMax != Vector2.one) return false;
+            return true;
         }
 
         /// <summary>A canvas group that does not block raycasts lets them through its graphics.</summary>
