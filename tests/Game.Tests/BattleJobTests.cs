@@ -208,6 +208,20 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Job 7, the tutorial variant: quest_tutorial's node n2, pushed, starts the battle of its mission (tutorial_battle_1, a
+        /// mission of type tutorial) in the prepare window with the episode's enemy, whose start runs a tutorial battle to its
+        /// end window, and the end returns to the region.
+        /// </summary>
+        [Fact]
+        public void questNodeRunsATutorialBattle()
+        {
+            Assert.True(_start.push("data/push/quest_tutorial_battle.json"));
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/BattlePrepareWindow/_enemiesList/_content/HeroPortrait_hero_diego") != null));
+            tap("GlobalCanvas/BattlePrepareWindow/_startAutoBattleButton_Affordable");
+            fight(BattleType.Tutorial);
+        }
+
+        /// <summary>
         /// A variant's start: its label, its window (shown once shown is there, showing shownText where one is given), the
         /// window's fight, then the prepare window's start button, and the battle of the type to its end.
         /// </summary>
