@@ -369,7 +369,7 @@ namespace Game.Tests
     {
         /// <summary>
         /// Job 7, the test battle scene: the bench scene TestBattleStandalone, started on its own (as the editor plays the
-        /// open scene) with the dictionaries an earlier start of the game kept, opens the TestBattleScene screen; heroes
+        /// open scene) with the dictionaries an earlier start of the game kept and no server, opens the TestBattleScene screen; heroes
         /// picked in its lists fight on the battle screen, and the battle's end returns to the bench.
         /// </summary>
         [Fact]
@@ -383,6 +383,9 @@ namespace Game.Tests
             }
             using (var start = new GameStart("TestBattleStandalone", kept))
             {
+                // Started as the README starts it, with no server: the game's start beside it stops at its connection
+                // message (a sign-in would open the player's region over the bench).
+                TheGame.ioc.getClass<Core.ISettings>().serverConfigurations.configurations["local"].lobbyServer = "http://127.0.0.1:" + GameStart.freePort() + "/";
                 Assert.True(start.runUntil(() => UnityEngine.GameObject.Find("TestBattleScene/fightButton") != null));
                 start.runFrames(1);
                 var bench = UnityEngine.Object.FindObjectOfType<TestBattleScene>();
