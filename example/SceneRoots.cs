@@ -22,10 +22,11 @@ public static class SceneRoots
         ["bootstrap"] = new[] { "Bootstrap", "SplashScreen" },
         // A region's logic scene is named by its mission id (GUIScreen.name is its scene's name).
         // Its pools are named by the daily mission (chests, ships) or "PvPShips", as the region model looks them up;
-        // chests are no ships.
-        ["sc_region_1"] = new[] { "RegionScreen", "RegionPresenter", "ObjectsPool daily_chest_1 !ShipAgent @0,0,20", "ObjectsPool daily_ship_1 @0,0,20", "ObjectsPool PvPShips @0,0,20" }
+        // chests are no ships. The region screen is a canvas, whose raycaster a tutorial step asks whether a touch is on
+        // its target there.
+        ["sc_region_1"] = new[] { "RegionScreen +Canvas", "RegionPresenter", "ObjectsPool daily_chest_1 !ShipAgent @0,0,20", "ObjectsPool daily_ship_1 @0,0,20", "ObjectsPool PvPShips @0,0,20" }
             .Concat(seaMap("enc_cove", "enc_reef", "enc_wreck", "enc_fort", "weekly", "pvp_fort_region_1", "clan_boss_kraken", "region_2")).ToArray(),
-        ["sc_region_2"] = new[] { "RegionScreen", "RegionPresenter", "ObjectsPool PvPShips" }.Concat(seaMap("enc_bay", "region_1", "pvp_fort_region_2")).ToArray(),
+        ["sc_region_2"] = new[] { "RegionScreen +Canvas", "RegionPresenter", "ObjectsPool PvPShips" }.Concat(seaMap("enc_bay", "region_1", "pvp_fort_region_2")).ToArray(),
         ["region_1"] = new[] { "PlaneOcean" },
         ["region_2"] = new[] { "PlaneOcean" },
         ["GlobalMapScreen"] = new[] { "GlobalMapScreen", "RegionPresenter", "ObjectsPool PvPShips" }.Concat(seaMap("region_1", "region_2")).ToArray(),

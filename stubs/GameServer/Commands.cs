@@ -320,8 +320,11 @@ namespace GameServer
 					pay(new JsonArray(new JsonArray("premium", skipPrice((string)message["id"]))));
 					return merge(check("heroes", new JsonArray((string)message["id"])), section("wealth"));
 				case "user_change_name":
+					// The name in the profile and in the player's users_info here and in players.json, which name the clan's members.
 					player["nickname"] = (string)message["value"];
-					return merge(profile(session, "name", message["value"]), new JsonObject { ["nickname"] = (string)message["value"] });
+					_data.players["users_info"][session.userId]["name"] = (string)message["value"];
+					player["users_info"][session.userId]["name"] = (string)message["value"];
+					return merge(merge(profile(session, "name", message["value"]), new JsonObject { ["nickname"] = (string)message["value"] }), section("users_info", session.userId));
 				case "user_change_avatar":
 					return profile(session, "avatar", message["avatar"]);
 				case "user_change_profile":

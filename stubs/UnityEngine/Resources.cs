@@ -146,7 +146,7 @@ namespace UnityEngine
         static readonly HashSet<string> TemplateFields = new HashSet<string> { "ChatView/_chatMessage" };
         /// Prefab fields ("Behaviour/field") that hold a child of the owner: one the code copies beside itself, or uses in place.
         static readonly HashSet<string> OwnTemplates = new HashSet<string> { "TabPanel/_prefab", "ClanLadderWindow/_tabPabelPrefab", "GearStats/_attributePrefab",
-            "HeroInfoWindow/_abilityPrefab", "DailyRewardListWindow/_dailyPrefab" };
+            "HeroInfoWindow/_abilityPrefab", "HeroInfoWindow/_statPrefab", "DailyRewardListWindow/_dailyPrefab" };
         /// Serialized lists ("Behaviour/field") that the code fills with the rows it makes.
         static readonly HashSet<string> OwnLists = new HashSet<string> { "UserView`2/userElements" };
         /// Fields ("Behaviour/field") whose object the prefab saves hidden, where the code reads that state back (the gear
@@ -201,6 +201,8 @@ namespace UnityEngine
         {
             // A notification popup slides in, stays a while, slides out and destroys itself.
             ["NotificationQueueItem"] = new[] { ("fireShown", 0.5f), ("fireDestroy", 8f) },
+            // A rating change counts to its new value, shows it a while and destroys itself.
+            ["RatingChange"] = new[] { ("applyComplete", 2f), ("hideComplete", 5f) },
         };
         /// Animators that a prefab's field holds with their controller: "Behaviour/field" to the controller's states in order,
         /// "name=seconds" each, each passing to the next at its clip's end. The lengths are the stand-in's choice; the real
@@ -224,10 +226,11 @@ namespace UnityEngine
             ["BattleScenes/Shots/end"] = new[] { ("CinemaShot", "Firetime=0 Duration=5") },
         };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
-        /// on the object itself (a portrait's animator): "Behaviour/field" to null; or to a component on the object of another
+        /// on the object itself (a portrait's animator; the global canvas, which the code finds by its object's name and
+        /// sorts over the scenes' canvases): "Behaviour/field" to null; or to a component on the object of another
         /// of its fields, named on the right (the keyboard's native edit box sits on its input field, whose text it edits).
         static readonly Dictionary<string, string> OwnFields = new Dictionary<string, string> { ["HeroPortrait/animator"] = null,
-            ["CustomKeyboard/testNativeEdit"] = "inputField" };
+            ["GUICanvasGlobalContainer/_canvas"] = null, ["CustomKeyboard/testNativeEdit"] = "inputField" };
         /// Toggles that a prefab lays out as tabs (the kind on the left): each sits in a ToggleGroup on its parent, and its
         /// onValueChanged calls the handler on the right (the prefab's listener: named in the code, called by nothing in it).
         static readonly Dictionary<string, string> Tabs = new Dictionary<string, string> { ["ChatToggle"] = "changeToggle" };

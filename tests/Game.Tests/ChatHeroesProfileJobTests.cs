@@ -107,8 +107,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Hero info's gear slot shows the item the player holds, named in the gear window; its equip sends hero_add_gear with the hero and
-        /// the slot, and the answer equips it. Its ability's tooltip tells the ability; the enhance preview shows the hero's model one
+        /// Hero info shows the hero's stat rows; its gear slot shows the item the player holds, named in the gear window; its
+        /// equip sends hero_add_gear with the hero and the slot, and the answer equips it. Its ability's tooltip tells the ability; the enhance preview shows the hero's model one
         /// enhancement up (its second grade), and no fuse (the hero's gear is not all equipped); a touch outside the pay row
         /// gives back the preview buttons.
         /// </summary>
@@ -118,6 +118,9 @@ namespace Game.Tests
             touch("RegionScreen/_heroesButton");
             touch("GlobalCanvas/HeroCollectionWindow/_scrollRect/_content/HeroPortrait_hero_jack_upgradable");
             touch(Menu + "_infoButton");
+            // Its stat rows in the window, each with its value.
+            Assert.True(_start.runUntil(() => new[] { "BaseDamage", "BaseMaxHealth", "BaseCritChance", "BaseInitiative" }
+                .All(stat => GameObject.Find("HeroInfoScreen/_window/_statPrefab(Clone)_" + stat + "/_value")?.GetComponent<Text>().text.Length > 0)));
             touch("HeroInfoScreen/_window/_buttonsFirstContainer/_enhancePreviewButton");
             Assert.True(_start.runUntil(() => GameObject.Find("HeroInfoScreen/_standPoint/hero_jack/Grade2") != null));
             Assert.DoesNotContain(GameObject.Find("HeroInfoScreen/_window").GetComponentsInChildren<Transform>(), t => t.name.StartsWith("_upgradeGear"));

@@ -173,8 +173,8 @@ namespace Game.Tests
 
         /// <summary>
         /// Job 8: the tutorial node's arrow and tip stand at the top bar's profile button, which is then the only element
-        /// that takes a touch (the offer icon opens nothing); a touch on it opens the profile once, the node completes and
-        /// its arrow and tip leave.
+        /// that takes a touch (the offer icon, the region's heroes button and a map label open nothing); a touch on it opens
+        /// the profile once, the node completes and its arrow and tip leave.
         /// </summary>
         [Fact]
         public void tutorialNodeLeavesOnlyItsTargetInteractive()
@@ -186,6 +186,9 @@ namespace Game.Tests
 
             int sent = _region.answers.Count;
             _start.click("GlobalCanvas/statsPanel/_offersLayout/OfferIcon/offerButton");
+            // The blocker on the global canvas is over the region screen's canvas and the map's labels too.
+            _start.click("RegionScreen/_heroesButton");
+            _start.click("SceneObjectLabels/enc_cove");
             _start.runFrames(1);
             Assert.Null(SceneUtils.objectOfType<OfferWindow>());
             _start.click(Target);
@@ -194,6 +197,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "quest_node_actions_complete", "get_game_profile" }, _region.answers.Skip(sent));
             Assert.Null(GameObject.Find(Target + "/arrow_profile"));
             Assert.Null(GameObject.Find("GlobalCanvas/tip_profile"));
+            Assert.Null(SceneUtils.objectOfType<GameGUI.Windows.HeroCollection.HeroCollectionWindow>());
         }
     }
 }

@@ -2,6 +2,7 @@
 // Nothing is drawn: the components keep the values they are given.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine.EventSystems;
 
@@ -163,21 +164,37 @@ namespace UnityEngine.UI
         }
 
         /// <summary>What takes a touch on go, the topmost raycast target under it: a graphic that its canvas stretches over the
-        /// whole screen (each rect up to the canvas anchored to its parent's corners), drawn after go and not part of it, such
-        /// as a blocker; else go itself.</summary>
+        /// whole screen (each rect up to the canvas anchored to its parent's corners), drawn after go in go's canvas and not
+        /// part of it, or drawn by a canvas sorted over go's (the global canvas over a scene's canvas and the map's labels,
+        /// which no canvas holds), such as a blocker; else go itself.</summary>
         internal static GameObject topmost(GameObject go)
         {
-            Transform canvas = null;
-            for (Transform t = go.transform; t != null; t = t.parent) if (t.gameObject.find(typeof(Canvas)) != null) canvas = t;
+            Transform canvas = outermost(go.transform);
             GameObject top = go;
             bool after = false;
             foreach (Transform t in drawOrder(canvas))
             {
                 after |= t == go.transform;
-                if (after && !t.IsChildOf(go.transform) && t.gameObject.find(typeof(Graphic)) is Graphic g && g.raycastTarget && g.enabled && !blocked(t) && fills(t, canvas))
-                    top = t.gameObject;
+                if (after && !t.IsChildOf(go.transform) && target(t) && fills(t, canvas)) top = t.gameObject;
             }
+            int order = canvas == null ? int.MinValue : ((Canvas)canvas.gameObject.find(typeof(Canvas))).sortingOrder;
+            foreach (Canvas over in Object.FindObjectsOfType<Canvas>().Where(c => c.isActiveAndEnabled && c.sortingOrder > order && outermost(c.transform) == c.transform).OrderBy(c => c.sortingOrder))
+                foreach (Transform t in drawOrder(over.transform))
+                    if (target(t) && fills(t, over.transform)) top = t.gameObject;
             return top;
+        }
+
+        /// <summary>The outermost object holding a canvas that t is in, or null.</summary>
+        static Transform outermost(Transform t)
+        {
+            Transform canvas = null;
+            for (; t != null; t = t.parent) if (t.gameObject.find(typeof(Canvas)) != null) canvas = t;
+            return canvas;
+        }
+
+        static bool target(Transform t)
+        {
+            return t.gameObject.find(typeof(Graphic)) is Graphic g && g.raycastTarget && g.enabled && !blocked(t);
         }
 
         static IEnumerable<Transform> drawOrder(Transform t)
