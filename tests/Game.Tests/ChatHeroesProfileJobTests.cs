@@ -108,9 +108,9 @@ namespace Game.Tests
 
         /// <summary>
         /// Hero info shows the hero's stat rows; its gear slot shows the item the player holds, named in the gear window; its
-        /// equip sends hero_add_gear with the hero and the slot, and the answer equips it. Its ability's tooltip tells the ability; the enhance preview shows the hero's model one
-        /// enhancement up (its second grade), and no fuse (the hero's gear is not all equipped); a touch outside the pay row
-        /// gives back the preview buttons.
+        /// equip sends hero_add_gear with the hero and the slot, and the answer equips it. Its ability's tooltip tells the
+        /// ability; the enhance preview shows the hero's model one enhancement up (its second grade), and no fuse (the hero's
+        /// gear is not all equipped); a touch outside the pay row gives back the preview buttons.
         /// </summary>
         [Fact]
         public void heroInfoGearSlotEquipsHeldItem()
