@@ -24,9 +24,6 @@ namespace Platform.App
             // player, so it starts with the player's game and then hides itself by the top_panel flag.
             var canvas = Instantiate(Resources.Load<GameGUI.GUICanvasGlobalContainer>("GlobalCanvas"));
             canvas.name = "GlobalCanvas";
-            canvas.gameObject.AddComponent<Canvas>();
-            // Its raycaster, as a canvas whose buttons take touches holds one.
-            canvas.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
             canvas.statsPanel.gameObject.SetActive(false);
             TheGame.ioc.getClass<Core.IEventDispatcher>().addEventListener(Core.GlobalEventsName.GameStart, _ => canvas.statsPanel.gameObject.SetActive(true));
             // Kept until the permanent scene loads, which then holds it, so the scene lookups find the windows.
