@@ -131,7 +131,11 @@ namespace GameServer
 			{
 				lock (stream) stream.Write(bytes, 0, bytes.Length);
 			}
-			catch (Exception) {}
+			catch (Exception e)
+			{
+				// The connection the frame was for is gone; a session's frames wait for its resend after RSY.
+				Console.WriteLine("write failed: {0}", e.Message);
+			}
 		}
 
 		private void serve(TcpClient client)

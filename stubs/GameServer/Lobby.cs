@@ -63,10 +63,18 @@ namespace GameServer
 				body = DataStore.utf8("{\"code\":500}");
 			}
 			Console.WriteLine("lobby: {0} {1} -> {2}", request.HttpMethod, request.Url.PathAndQuery, status);
-			context.Response.StatusCode = status;
-			context.Response.ContentLength64 = body.Length;
-			context.Response.OutputStream.Write(body, 0, body.Length);
-			context.Response.Close();
+			try
+			{
+				context.Response.StatusCode = status;
+				context.Response.ContentLength64 = body.Length;
+				context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.Close();
+			}
+			catch (Exception e)
+			{
+				// A client that gave up on its request (the stand-in stopped a while) is gone: its reply is lost, the lobby goes on.
+				Console.WriteLine("lobby: reply to {0} failed: {1}", request.Url.PathAndQuery, e.Message);
+			}
 		}
 
 		private byte[] answer(HttpListenerRequest request, ref int status)

@@ -217,13 +217,15 @@ namespace UnityEngine
         /// choice; the real timeline is prefab content. A player's hit shows the gesture GestureTap and then the damage;
         /// an enemy's attack shows the damage; the tactics shot before a player's hit offers the tactics, whose time-out
         /// comes before the shot's end; the end shot (the end sequence's and its loop's) lasts as the winners' shot before
-        /// the end window, so the loop behind the window plays it once each 5 s, not each frame.
+        /// the end window, so the loop behind the window plays it once each 5 s, not each frame; the selector shot (a QTE
+        /// shot) shows the gesture GestureMultiSelect for its default time, after which the first target is picked.
         static readonly Dictionary<string, (string, string)[]> PrefabParts = new Dictionary<string, (string, string)[]>
         {
             ["BattleScenes/Shots/hit"] = new[] { ("ShowGestureGlobal", "Firetime=0.5 Duration=3 gestureName=GestureTap"), ("HeroDamage", "Firetime=3.5 Duration=0.5") },
             ["BattleScenes/Shots/attack"] = new[] { ("HeroDamage", "Firetime=1 Duration=1") },
             ["BattleScenes/Shots/tactics"] = new[] { ("CinemaShot", "Firetime=0 Duration=3"), ("ShowTactics", "Firetime=0.2 Duration=2.5") },
             ["BattleScenes/Shots/end"] = new[] { ("CinemaShot", "Firetime=0 Duration=5") },
+            ["BattleScenes/Shots/select"] = new[] { ("ShowGestureGlobal", "Firetime=0.5 Duration=5 gestureName=GestureMultiSelect") },
         };
         /// Fields that a prefab wires to a component of the behaviour's own object, where the code also looks that component up
         /// on the object itself (a portrait's animator; the global canvas, which the code finds by its object's name and

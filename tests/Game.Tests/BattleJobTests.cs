@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using Game.Battle;
 using Game.MapObjects.Labels;
@@ -110,6 +111,52 @@ namespace Game.Tests
             Assert.Contains("100/100", rage);
             Assert.Equal("0/100", rage[rage.IndexOf("100/100") + 1]);
             Assert.Contains("Bonus damage", shown);
+        }
+
+        /// <summary>
+        /// Job 6: against two enemies each attack of the player first offers its target, a target a living enemy; a touch on
+        /// the second enemy's target makes the attack that follows hit that enemy, and a choice left to run out hits the
+        /// first. Without a choice the attack hits the one enemy left.
+        /// </summary>
+        [Fact]
+        public void pickedTargetTakesTheAttackThatFollows()
+        {
+            var picks = new List<int>();
+            var hits = new List<int>();
+            int? pick = null;
+            float[] before = null;
+            encounter("_startBattleButton_Affordable", () =>
+            {
+                if (BattleController.instance == null)
+                    return;
+                var model = (IBattleModel)typeof(BattleController).GetField("_battleModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BattleController.instance);
+                var enemies = model.getHeroes().Select((hero, id) => (hero, id)).Where(x => x.hero.Side == Data.GameObjects.HeroSide.Enemy).ToArray();
+                var gesture = UnityEngine.Object.FindObjectOfType<GameGUI.GestureMultiSelect>();
+                if (gesture != null && gesture.isActive && pick == null)
+                {
+                    var ids = (List<int>)typeof(GameGUI.GestureMultiSelect).GetField("_enemiesId", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gesture);
+                    Assert.Equal(enemies.Count(x => x.hero.IsLive), gesture.transform.Cast<Transform>().Count(t => t.name.StartsWith("_targets") && t.gameObject.activeSelf));
+                    Assert.True(ids.Count > 1);
+                    // The first choice is touched on the second enemy, the next left to run out.
+                    pick = picks.Count == 0 ? ids[1] : ids[0];
+                    picks.Add(pick.Value);
+                    if (picks.Count == 1)
+                        Assert.True(_start.click("GestureManagerView/GestureMultiSelect(Clone)/_targets1"));
+                }
+                // The player's attacks (an enemy's own attack may cost it health too).
+                var attacker = Array.Find(model.currentStep?.Heroes ?? new Data.Battle.BattleStepHero[0], x => x.Role == HeroRole.Attacker);
+                foreach (int id in enemies.Where(x => before != null && attacker?.Side == Data.GameObjects.HeroSide.Player && x.hero.CurrentHealth < before[x.id]).Select(x => x.id))
+                {
+                    if (pick != null)
+                        hits.Add(id);
+                    else
+                        Assert.Equal(1, enemies.Count(x => before[x.id] > 0));
+                    pick = null;
+                }
+                before = model.getHeroes().Select(hero => hero.CurrentHealth).ToArray();
+            }, null, new[] { "hero_diego", "hero_jack" });
+            Assert.True(picks.Count > 1);
+            Assert.Equal(picks, hits);
         }
 
         /// <summary>
