@@ -23,9 +23,8 @@ namespace Common
 		    Type[] allTypes = getAllTypes(assembly);
 		    foreach (Type type in allTypes)
 			{
-				// Only classes implementing or deriving from T pass, but abstract classes pass too
-				// and Activator then throws on them.
-				if (!type.IsClass || interfaceType.IsAssignableFrom(type) == false)
+				// Only non-abstract classes implementing or deriving from T pass.
+				if (!type.IsClass || type.IsAbstract || interfaceType.IsAssignableFrom(type) == false)
 				{
 					continue;
 				}
@@ -45,7 +44,7 @@ namespace Common
 		    Type[] allTypes = getAllTypes(assembly);
 		    foreach (Type type in allTypes)
 			{
-				if (!type.IsClass || interfaceType.IsAssignableFrom(type) == false)
+				if (!type.IsClass || type.IsAbstract || interfaceType.IsAssignableFrom(type) == false)
 				{
 					continue;
 				}
