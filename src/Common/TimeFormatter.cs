@@ -244,9 +244,8 @@ namespace Common
         public static String formatTimeLeft(this TimeSpan span)
         {
             var totalTime = String.Empty;
-            int days = (int)span.TotalDays;
-            int hours = (int)(span - TimeSpan.FromDays(days)).TotalHours;
-            int minutes = (int) (span - TimeSpan.FromDays(days) - TimeSpan.FromHours(hours)).TotalMinutes;
+            int hours = (int)span.TotalHours;
+            int minutes = (int) (span - TimeSpan.FromHours(hours)).TotalMinutes;
 
             var timeAgo = getKeyByPath("clans/clan_window/chat/time_ago");
             var timeNow = getKeyByPath("clans/clan_window/chat/time_now");
@@ -255,7 +254,7 @@ namespace Common
             // Used as-is when hours is zero and minutes is not; the format text must hold a {0}
             // slot.
             totalTime = String.Format(timeAgo, minutes + time);
-            // Days are left out of this text, so 1 day 2 hours shows as 2 hours.
+            // Whole days are counted into the hours, so 1 day 2 hours shows as 26 hours.
             if (hours == 0 && minutes == 0)
             {
                 totalTime = timeNow;
