@@ -269,7 +269,7 @@ namespace Common
 				if (object.ReferenceEquals(x, null) || object.ReferenceEquals(y, null)) return false;
  
 				// Check whether the keys are equal. 
-				return x.Key == y.Key;
+				return EqualityComparer<K>.Default.Equals(x.Key, y.Key);
 			}
 
 			public int GetHashCode(KeyValuePair<K, V> item)
@@ -468,8 +468,8 @@ namespace Common
 			// gives -1.
 			while (count > 1 && res != -1)
 			{
-				// At index 0 the start becomes -1, so the search cannot go further back.
-				res = source.LastIndexOf(c, res - 1);
+				// At index 0 there is nothing further back, so the result is -1.
+				res = res > 0 ? source.LastIndexOf(c, res - 1) : -1;
 				count--;
 			}
 			return res;
