@@ -64,7 +64,7 @@ namespace Data.GameObjects.Clan
         }
 
         /// <summary>
-        /// Throws if id is not numeric or min_power is null, since .Value is read with no check.
+        /// Throws if id is not numeric; a missing min_power falls back to 0.
         /// </summary>
         public GOClanMeta(GOClanInfo clanInfo)
         {
@@ -75,7 +75,7 @@ namespace Data.GameObjects.Clan
             name = clanInfo.name;
             score = clanInfo.score;
             min_rating = clanInfo.min_rating;
-            min_power = clanInfo.min_power.Value;
+            min_power = clanInfo.min_power.GetValueOrDefault();
             region = clanInfo.region;
             // Every clan gets the size limit from the player's own clan settings, and that clan
             // data has to be loaded first.
@@ -196,7 +196,7 @@ namespace Data.GameObjects.Clan
         public ClanType type;
         public int min_rating;
         /// <summary>
-        /// Nullable because the server can leave it out; GOClanMeta reads .Value with no check.
+        /// Nullable because the server can leave it out; GOClanMeta falls back to 0 when it is missing.
         /// </summary>
         public int? min_power;
         public string avatar;
