@@ -68,7 +68,7 @@ namespace Data
                 locedWords.AddRange(localeBadWords("en_US"));
             }
 
-            var conf = new FilterConfig() {BadWords = locedWords.ToArray()};
+            var conf = new FilterConfig() {BadWords = locedWords.ToArray(), ReplaceString = string.Empty};
             Init(conf);
         }
 
@@ -201,7 +201,7 @@ namespace Data
 
             string content = storage.readText(string.Format("offensive_words_{0}", locale));
             // A missing word file gives an empty list for that locale.
-            return content == null ? new string[0] : content.Split('\n');
+            return content == null ? new string[0] : content.Split(new[] {'\r', '\n'}, StringSplitOptions.RemoveEmptyEntries);
         }
 
         public class FilterConfig
