@@ -63,6 +63,8 @@ public class DivisionElement: ClanElement
 		// previous clan.
 		clanWarAttackUnavailableButton.onClick.RemoveAllListeners();
 		clanWarTextButton.onClick.RemoveAllListeners();
+		clanWarElements.gameObject.SetActive(warState != ClanWarState.not_available);
+		clanWarAttackUnavailableButton.gameObject.SetActive(false);
 
 		if (warState == ClanWarState.not_available)
 		{
