@@ -61,7 +61,10 @@ public class ExtraDataSource<T> : IListViewDataSource<T>
 		{
 			this.ShowExtraSpace(index);
 		}
-		this.Update();
+		if (this.OnUpdate != null)
+		{
+			this.OnUpdate();
+		}
 	}
 
 	public void Update()
