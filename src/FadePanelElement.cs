@@ -18,6 +18,7 @@ public class FadePanelElement : MonoBehaviour {
 	private FadeSettings					_currentFadeSetting;
 	private bool							_isFadeIn; // True: we are fade in (or already in), false: fade out (or already out).
 	private bool							_isAnimate; // Busy.
+	private int								_fadeVersion; // Identifies the latest requested fade.
 
 	private LazyInjection<IScheduler>		_scheduler			= new LazyInjection<IScheduler>();
 	private LazyInjection<IHomeThreadHelper>		_homeThreadHelper	= new LazyInjection<IHomeThreadHelper>();
@@ -161,11 +162,14 @@ public class FadePanelElement : MonoBehaviour {
 
 		_isFadeIn = isFadeIn;
 		_isAnimate = true;
+		var version = ++_fadeVersion;
 		// The coroutine starts 100 ms later; _isAnimate is already true meanwhile, so callbacks
 		// and setFade calls treat it as animating.
 		_scheduler.instance.schedule(100, x => {
 			// time is in seconds here and passed on as milliseconds.
-			_fadeCoroutine = _homeThreadHelper.instance.executeCoroutine(animateFade(time * 1000, isFadeIn ? _currentFadeSetting.fadeTo : _currentFadeSetting.fadeFrom), fadeComplete);
+			if (version == _fadeVersion) {
+				_fadeCoroutine = _homeThreadHelper.instance.executeCoroutine(animateFade(time * 1000, isFadeIn ? _currentFadeSetting.fadeTo : _currentFadeSetting.fadeFrom), fadeComplete);
+			}
 		});
 	}
 
