@@ -209,7 +209,7 @@ public class GUIPVPMediator : GUIBaseBattleMediator
             battleEndPresenter.close();
 
             // The repeat starts a new mediator for the same tournament.
-            IoCUtility.instantiateWithDependencies<GUIPVPMediator>(TheGame.ioc, _tourId, _parameters, false);
+            IoCUtility.instantiateWithDependencies<GUIPVPMediator>(TheGame.ioc, _tourId, _userId, _tournamentIdent, _parameters);
         };
     }
 
