@@ -371,6 +371,7 @@ namespace Game.Battle
 
             ActivateParticle.onPlayParticle -= playParticle;
 
+            HeroChangeWeapon.onChangeWeapon -= heroChangeWeapon;
             ChangeWeaponVisible.onChangeWeaponVisible -= changeWeaponVisible;
 
             ShowTactics.onShowTactics -= showTactics;
@@ -1521,7 +1522,7 @@ namespace Game.Battle
             {
                 _sequenceController.prepareShotWithType(_battleModel.currentStep.getCutsceneType(true));
             }
-            if (_battleModel.currentStep.ActionType == SequenceType.FreeAttack)
+            if (_battleModel.currentStep != null && _battleModel.currentStep.ActionType == SequenceType.FreeAttack)
             {
                 if (value > 0)
                 {
