@@ -1411,13 +1411,13 @@ namespace Game.Battle
             {
                 // Auto-battle fakes a gesture score from the attack probability instead of waiting
                 // for input. N is the expected success level, and the two random ranges are built
-                // around it. value1 is drawn between max(2*SuccessEVCoef1, 0) and 2*min(1-N, N) +
+                // around it. value1 is drawn between max(2N-1, 0) and 2*min(1-N, N) +
                 // max(2N-1, 0). value2 is drawn from a half-unit window that starts at
                 // max(min(N-0.25, 0.5), 0). The final score is the mean of the two. For example,
-                // with N = 0.6 and SuccessEVCoef1 = 0, value1 falls in [0, 1.0] and value2 in
+                // with N = 0.6, value1 falls in [0.2, 1.0] and value2 in
                 // [0.35, 0.85].
                 var N = (_battleModel.battleParameters.parameters.SuccessEVCoef1*(_battleModel.battleGenerator.attackProbability))/_battleModel.battleParameters.parameters.SuccessEVCoef2 + _battleModel.battleParameters.parameters.SuccessEVCoef3;
-                float value1 = UnityEngine.Random.Range(Mathf.Max(2 * _battleModel.battleParameters.parameters.SuccessEVCoef1, 0), 2 * Mathf.Min(1 - N, N) + Mathf.Max(2 * N - 1, 0));
+                float value1 = UnityEngine.Random.Range(Mathf.Max(2 * N - 1, 0), 2 * Mathf.Min(1 - N, N) + Mathf.Max(2 * N - 1, 0));
                 float value2 = UnityEngine.Random.Range(Mathf.Max(Mathf.Min(N - 0.25f, 0.5f), 0), Mathf.Max(Mathf.Min(N - 0.25f, 0.5f), 0) + 0.5f);
                 autobattleResult = (value1 + value2) * 0.5f;
             }

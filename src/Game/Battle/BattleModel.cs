@@ -270,7 +270,7 @@ namespace Game.Battle
 				// Expected block chance grows linearly with the generator's attack probability;
 				// the two random ranges then give a timing result around it, averaged below.
 				float expectedBlockChance = (battleParameters.parameters.SuccessEVCoef1 * battleGenerator.attackProbability) / battleParameters.parameters.SuccessEVCoef2 + battleParameters.parameters.SuccessEVCoef3;
-				float minTimingZone = UnityEngine.Random.Range(Mathf.Max(2f * battleParameters.parameters.SuccessEVCoef1, 0f), 2f * Mathf.Min(1f - expectedBlockChance, expectedBlockChance) + Mathf.Max(2f * expectedBlockChance - 1f, 0f));
+				float minTimingZone = UnityEngine.Random.Range(Mathf.Max(2f * expectedBlockChance - 1f, 0f), 2f * Mathf.Min(1f - expectedBlockChance, expectedBlockChance) + Mathf.Max(2f * expectedBlockChance - 1f, 0f));
 				float maxTimingZone = UnityEngine.Random.Range(Mathf.Max(Mathf.Min(expectedBlockChance - 0.25f, 0.5f), 0f), Mathf.Max(Mathf.Min(expectedBlockChance - 0.25f, 0.5f), 0f) + 0.5f);
 
 				currentStep = generateNextBattleStepWithQTE(0.5f * (minTimingZone + maxTimingZone));
