@@ -15,7 +15,7 @@ namespace Game.Battle.Generator
         }
 
         protected override AbilityEnemiesCount abilityEnemiesCount() { return AbilityEnemiesCount.Single; }
-        protected override AbilitySide abilitySide() { return AbilitySide.Allies; }
+        protected override AbilitySide abilitySide() { return AbilitySide.Enemies; }
 
         public override BattleStep turnCorrectBeforeDamage(BattleStep step, HeroRole heroRole)
         {
