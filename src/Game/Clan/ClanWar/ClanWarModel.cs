@@ -456,9 +456,12 @@ namespace Game.Clan.ClanWar
 
                         continue;
                     }
-                    _warId = _w.Key;
-                    _isClanInWar = false;
-                    _isItBattle = false;
+                    if (!_isClanInWar)
+                    {
+                        _warId = _w.Key;
+                        _isClanInWar = false;
+                        _isItBattle = false;
+                    }
 
                     if (onClanWarEnd != null)
                     {
