@@ -593,12 +593,13 @@ namespace Game
 				paidType = result == null ? 0 : (result.paidType);
 				userCountry = result == null ? "WW" : result.userCountry;
 				subscriptionAvailable = result == null ? false : result.subscriptionAvailable;
-				// This line and the one below read result without a null check, so a null result
-				// throws inside the callback before signal is called.
-				InitStatHelper.addAdditionalFields(userId, result.sessionNumber + 1, result.regdate, result.partner, result.login_partner, _settings.localSettings.clientVersion);
+				// The lines below read result only when it is not null, so signal is always
+				// reached.
+				if (result != null)
+					InitStatHelper.addAdditionalFields(userId, result.sessionNumber + 1, result.regdate, result.partner, result.login_partner, _settings.localSettings.clientVersion);
 				InitStatHelper.sendEvent(InitStatHelper.InitStep.run_step_client_application, "status/pd", "rcpt");
 
-	            if (result.survival_user)//sending event, because Server.IResourceVerifier create after ping server
+	            if (result != null && result.survival_user)//sending event, because Server.IResourceVerifier create after ping server
                     _dispatcher.executeEvent("custom_thirdparty_events", "expected_loyal");
 
 				waitForSocialApplication.signal ();
@@ -654,7 +655,7 @@ namespace Game
 				}
 
 				// The file list is fetched as JSON and passed to the verifier as text. An empty
-				// response counts as "nothing to check" and breaks out without signalling
+				// response counts as "nothing to check" and breaks out after signalling
 				// downloadDataTask.
 				var bulkDownloaderTask = new Server.Auxiliary.BulkDownloaderTask (fileList, "XXX");
 				var bulkDownloadClient = (IJsonHttpClient)_jsonHttpClientFactory.create ();
@@ -671,6 +672,8 @@ namespace Game
 				} else if(bulkDownloadClient.hasResult == false) {
 					InitStatHelper.sendEvent(InitStatHelper.InitStep.run_step_client_check, StatFieldName.files_count, 0);
 					InitStatHelper.sendEvent(InitStatHelper.InitStep.run_step_client_check, "status/pd", "dl_finish");
+					_filteredFiles = new List<BulkDownloaderTask>();
+					downloadDataTask.signal();
 					break;
 				}
 
