@@ -60,6 +60,8 @@ namespace Game.Tests
             Assert.Equal("region_2", SceneUtils.objectOfType<RegionPresenter>().regionId);
             _start.click("GlobalCanvas/statsPanel/backButton");
             Assert.True(_start.runUntil(() => screen == "GlobalMapScreen" && GameObject.Find("SceneObjectLabels/region_1") != null, 20));
+            // Region 1's finished main encounters count in its progress.
+            Assert.Equal("2/4", GameObject.Find("SceneObjectLabels/region_1/_regionProgress").GetComponent<UnityEngine.UI.Text>().text);
             travel("region_1", "sc_region_1", "enc_cove");
         }
 

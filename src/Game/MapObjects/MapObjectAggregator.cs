@@ -224,7 +224,8 @@ namespace Game.MapObjects
 				foreach (var missionId in mainMissionIds)
 				{
 					var encounterInstance = (MapObjectEncounter)getObjectOnRegion(opensMission, missionId);
-					if (encounterInstance.state == MapObjectEncounter.State.Finished)
+					if (encounterInstance.state == MapObjectEncounter.State.Finished
+						|| encounterInstance.state == MapObjectEncounter.State.HideCompleted)
 					{
 						mainQuestsCompleted++;
 					}
