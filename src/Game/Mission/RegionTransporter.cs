@@ -105,6 +105,8 @@ namespace Game.Mission {
 
 			// The sort is ordinal on strings, so "region_10" sorts before "region_2" and is not
 			// necessarily the highest-numbered region.
+			if(openedRegions.Count == 0)
+				return false;
 			var currentRegion = openedRegions[openedRegions.Count - 1];
 
 			string regionMissionId = _regionsLibrary.itemById(currentRegion).opensMission;
