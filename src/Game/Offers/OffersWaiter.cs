@@ -148,9 +148,14 @@ namespace Game.Offers
 			// The store model lives exactly as long as the window and is disposed when it closes.
 			StoreScreenModel storeScreenModel = IoCHelper.instantiate<StoreScreenModel>();
 			_offerWindow = _guiManager.loadWindow<GameGUI.OfferWindow>();
+			GameGUI.OfferWindow offerWindow = _offerWindow;
 			_offerWindow.onClosed += delegate
 			{
 				storeScreenModel.Dispose();
+				if (_offerWindow == offerWindow)
+				{
+					_offerWindow = null;
+				}
 			};
 			storeScreenModel.getOffer(offerData, delegate(IList<ProductWrapper> products)
 			{
@@ -191,7 +196,7 @@ namespace Game.Offers
 					_offerWindowOpenTime = Time.time;
 					_offerWindow.onClosed += delegate
 					{
-						offerStat("offer_closed", offerWrapper.Value.id, offerWrapper.Value.itemIdent, !_offerWindow.isLocked, Time.time - _offerWindowOpenTime);
+						offerStat("offer_closed", offerWrapper.Value.id, offerWrapper.Value.itemIdent, !offerWindow.isLocked, Time.time - _offerWindowOpenTime);
 					};
 					string formatedPrice = offerWrapper.Value.product.formatedPrice;
 					string beforeDiscountFormatedPrice = getBeforeDiscountFormatedPrice(formatedPrice, offerWrapper.Value.product.price, offerWrapper.Value.offer.client.discount_rate);
