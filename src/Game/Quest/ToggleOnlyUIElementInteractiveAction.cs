@@ -31,6 +31,7 @@ namespace Game.Quest
 		private ISchedulerTask _schedulerTask;
 		private ICoroutineState _coroutineState;
 		private IEventDispatcher _eventDispatcher;
+		private GraphicRaycaster _buttonRaycaster;
 
 		public ToggleOnlyUIElementInteractiveAction(IHomeThreadHelper homeThread, ILog log, IEventDispatcher eventDispatcher, IParticlePlayer particlePlayer, IScheduler scheduler)
             : base(log)
@@ -105,6 +106,7 @@ namespace Game.Quest
 					// A raycaster on the target is turned off while the step runs and turned back
 					// on after the click.
 					buttonRaycaster = _target.GetComponent<GraphicRaycaster>();
+					_buttonRaycaster = buttonRaycaster;
 					if(buttonRaycaster != null)
 					{
 						buttonRaycaster.enabled = false;
@@ -224,6 +226,12 @@ namespace Game.Quest
 			{
 				_coroutineState.cancel();
 				_coroutineState = null;
+			}
+
+			if(_buttonRaycaster != null)
+			{
+				_buttonRaycaster.enabled = true;
+				_buttonRaycaster = null;
 			}
 
             base.shutdownActions();
