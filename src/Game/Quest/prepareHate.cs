@@ -106,6 +106,10 @@ namespace Game.Quest
                     // Takes each hero's faction ability; its target faction decides whether any
                     // enemy is hated.
                     GOHeroAbility hateAbility = availableHeroes[i].goHero.HeroAbilities.Find(delegate (GOHeroAbility ability) { return ability.AbilityType == AbilityType.Faction; }) as GOHeroAbility;
+                    if (hateAbility == null)
+                    {
+                        continue;
+                    }
 
                     GOHero[] neededHeroes = Array.FindAll(enemies, delegate (GOHero enemy) { return enemy.Faction == hateAbility.target_faction; });
                     // The first matching hero in dictionary order wins.
