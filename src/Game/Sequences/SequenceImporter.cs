@@ -284,10 +284,10 @@ namespace Game.Sequences
 				object shot = convertNode(context, _convertersMap, node, links);
 				if (shot == null)
 				{
-					// Failed nodes are skipped without adding to convertedNodes. After that, list
-					// positions no longer match node indices, so later links would point to the
-					// wrong nodes.
+					// Failed nodes keep a null entry in convertedNodes, so list positions still
+					// match node indices and later links point to the right nodes.
 					_log.LogError("Error processing node '{0}'!\n", node.name);
+					context.convertedNodes.Add(null);
 					continue;
 				}
 				else
