@@ -89,7 +89,8 @@ namespace Game.ShipsBattle
         }
         if (index == this._myId)
         {
-          this._myShipPointer.gameObject.SetActive(false);
+          this._myShipPointer.init(ships[index].GetComponent<SceneObject>());
+          this._myShipPointer.gameObject.SetActive(true);
         }
       }
     }
