@@ -233,8 +233,8 @@ namespace Game.Store {
 			var dummyLayout = GetComponent<LayoutElement>();
 			// A card spanning several columns also covers the gaps between them, e.g. width_multi
 			// 2, preferred width 400 and spacing 20 gives 2*400 + 20*1 = 820. This multiplies the
-			// current preferred width, not the width stored in Awake.
-			dummyLayout.preferredWidth = spanned > 1 ? spanned * dummyLayout.preferredWidth + _owner.layoutSpacing * (spanned - 1) : _originLayoutPreferredWidth;
+			// width stored in Awake, not the current preferred width.
+			dummyLayout.preferredWidth = spanned > 1 ? spanned * _originLayoutPreferredWidth + _owner.layoutSpacing * (spanned - 1) : _originLayoutPreferredWidth;
 		}
 
 		void setPrice(string cashPrice, RecompenseHelper price, bool isSubscribe) {
