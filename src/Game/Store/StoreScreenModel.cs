@@ -288,8 +288,7 @@ namespace Game.Store
                 });
             } else if (itemWrapper.price != null)
             {
-                // When the player cannot pay, input is never unblocked on this path, because the
-                // block was taken above.
+                // When the player cannot pay, the block taken above is released at once.
                 if (_playerState.state.canPayWithNotify(itemWrapper.price))
                 {
                     if (itemWrapper.booster != null)
@@ -324,6 +323,9 @@ namespace Game.Store
                         _log.LogErrorFormat(LogTag, "don't know how to buy item '{0}'", itemWrapper.id);
                         _gameEffects.unblockInput(BlockSender.ShopModel);
                     }
+                } else
+                {
+                    _gameEffects.unblockInput(BlockSender.ShopModel);
                 }
             } else
             {
