@@ -250,9 +250,10 @@ namespace Game.TechTree
                 var buff = buffWrapper.template;
                 for (int i = buff.min_level; i <= buff.max_level; i++)
                 {
-                    // Assumes playerBuffData exists for every buff in the template; the
+                    // A buff without playerBuffData has no level reached yet; the
                     // in-progress buff counts one level higher.
-                    var lvl = upgradingBuff == item ? buffWrapper.playerBuffData.current_lvl + 1 : buffWrapper.playerBuffData.current_lvl;
+                    var curLvl = buffWrapper.playerBuffData != null ? buffWrapper.playerBuffData.current_lvl : buff.min_level - 1;
+                    var lvl = upgradingBuff == item ? curLvl + 1 : curLvl;
                     if (i <= lvl)
                     {
                         // levels[i][1] holds the price recompense for level i; levels[i][0] is
@@ -325,7 +326,8 @@ namespace Game.TechTree
             // remains in progress.
             for (int i = 0; i < _oldLevelUpBuffCache.Count; i++)
             {
-                if (tech_tree.unlocking_buff == null && tech_tree.updating_buff == null)
+                if ((tech_tree.unlocking_buff == null || string.IsNullOrEmpty(tech_tree.unlocking_buff.name)) &&
+                    (tech_tree.updating_buff == null || string.IsNullOrEmpty(tech_tree.updating_buff.name)))
                 {
                     if (onBuffUpdatingComplete != null)
                     {
@@ -335,7 +337,7 @@ namespace Game.TechTree
             }
 
             // A buff is reported as started only if it was not already in work before the change.
-            if (tech_tree.unlocking_buff != null &&
+            if (tech_tree.unlocking_buff != null && !string.IsNullOrEmpty(tech_tree.unlocking_buff.name) &&
                 !_oldLevelUpBuffCache.Contains(tech_tree.unlocking_buff.name))
             {
                 if (onBuffUpdating != null)
@@ -344,7 +346,7 @@ namespace Game.TechTree
                 }
             }
 
-            if (tech_tree.updating_buff != null &&
+            if (tech_tree.updating_buff != null && !string.IsNullOrEmpty(tech_tree.updating_buff.name) &&
                 !_oldLevelUpBuffCache.Contains(tech_tree.updating_buff.name))
             {
                 if (onBuffUpdating != null)

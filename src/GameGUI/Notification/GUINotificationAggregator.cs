@@ -585,7 +585,7 @@ namespace GameGUI.Notification
 
 		private void onUpgradeShip(string path, Dictionary<string, object> state)
 		{
-			if (state != null && _playerState.state.tech_tree.updating_buff == null)
+			if (state != null && (_playerState.state.tech_tree.updating_buff == null || string.IsNullOrEmpty(_playerState.state.tech_tree.updating_buff.name)))
 			{
 				enqueueBuildingsNotifications(state.Keys.Select(Common.MergeObject.getFieldName).ToList(), new List<string>(), NotificationQueueItemData.Type.TechTreeBuffUpdated);
 				notificationsForType(NotificationType.ShipUpgrade, new List<string> { "shipUpgrade" });
