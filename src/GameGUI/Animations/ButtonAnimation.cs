@@ -13,7 +13,10 @@ namespace GameGUI.Animations
 	
         private void Start()
         {
-            targetButton = targetButton ?? GetComponent<ButtonExtended>();
+            if (!targetButton)
+            {
+                targetButton = GetComponent<ButtonExtended>();
+            }
             // Nothing is subscribed when there is no button or animator, so this component then
             // does nothing.
             if (!targetButton || !targetButton.animator)
