@@ -330,6 +330,8 @@ namespace GameGUI.Chat
             // chunk.
             _loadingStatuses[_currentRoomId].historyPending = false;
             _loadingStatuses[_currentRoomId].loadedChunk = -1;
+            _chatWindow.onMessagesStartReached -= getPreviousHistoryChunk;
+            _chatWindow.onMessagesStartReached += getPreviousHistoryChunk;
 
             _chatModel.clearNotifOnRoom(roomId);
             
@@ -338,7 +340,7 @@ namespace GameGUI.Chat
 
         /// <summary>
         /// Pages history backwards through numbered chunks; chunk 1 is the oldest, and reaching it
-        /// ends paging for this window.
+        /// ends paging until a channel is selected again.
         /// </summary>
         private void getPreviousHistoryChunk()
         {
@@ -357,8 +359,8 @@ namespace GameGUI.Chat
             { 
                 _chatWindow.setLoading(false, false);
                 _log.Log(LogTag, "all history already loaded");
-                // Unsubscribing stops all further paging requests until the view is activated
-                // again, including for other rooms opened afterwards.
+                // Unsubscribing stops further paging requests until a channel is selected again,
+                // which subscribes the handler anew.
                 _chatWindow.onMessagesStartReached -= getPreviousHistoryChunk;
                 return;
             }
