@@ -48,6 +48,8 @@ public class GUILocalized : MonoBehaviour
 
 		foreach (var item in _localizedItems)
 		{
+			// Each pass follows a (re)load of the locale data, so earlier translations may be stale.
+			item.translated = false;
 			if(item.localizationPaths == null || item.localizationPaths.Count == 0)
 			{
 				_log.instance.LogErrorFormat(LogTag, "game object '{0}' has no localization paths!", gameObject.name);
