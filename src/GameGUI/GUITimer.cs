@@ -203,12 +203,13 @@ namespace GameGUI
             // Finishes only once now has passed stop; when now equals stop the timer shows a zero
             // span for one more tick.
             if (now > stop && !settings.infinite) {
-                if (settings.onComplete != null)
-                    settings.onComplete();
+                Action onComplete = settings.onComplete;
 
-                // Removed after the callback runs; if the callback recreates a timer for the same
-                // label, that new timer is removed here as well.
+                // Removed before the callback runs; if the callback recreates a timer for the same
+                // label, that new timer stays.
                 tryRemoveTimerObj(settings.textField);
+                if (onComplete != null)
+                    onComplete();
                 return true;
             }
 
