@@ -25,6 +25,7 @@ namespace GameGUI
 
 		Action<HeroPortraitExperience> _syncUpgradeArrow;
 		bool _collected;
+		UnityEngine.Events.UnityAction _removeNotification;
 
 		public PlayerHero Data { get; set; }
 		public RectTransform Rect { get { return (RectTransform)transform; } }
@@ -117,9 +118,15 @@ namespace GameGUI
 				btn.addTargetGraphic(widget.bkg);
 				btn.addTargetGraphic(widget.text);
 			};
+			if (_removeNotification != null)
+			{
+				GetComponent<Button>().onClick.RemoveListener(_removeNotification);
+				_removeNotification = null;
+			}
 			if (_collected == false)
 			{
-				GetComponent<Button>().onClick.AddListener(target.removeNotification);
+				_removeNotification = target.removeNotification;
+				GetComponent<Button>().onClick.AddListener(_removeNotification);
 			}
 		}
 
