@@ -193,6 +193,7 @@ namespace GameGUI
 					{
 						portrait.transform.SetParent(portraitPositions[i]);
 						portrait.transform.localPosition = Vector3.zero;
+						break;
 					}
 				}
 			}
