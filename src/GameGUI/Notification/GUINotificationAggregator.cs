@@ -445,7 +445,7 @@ namespace GameGUI.Notification
 			// The to-capture list accumulates: it adds buildings owned before and drops those
 			// owned now. Owned {a,b} before and {b} after adds a and removes b, so a lost building
 			// stays badged until recaptured.
-			var pvpBuildingsToCaptureAll = notificationsForType(NotificationType.PvPBuildingToCapture);
+			var pvpBuildingsToCaptureAll = new List<string>(notificationsForType(NotificationType.PvPBuildingToCapture));
 			Common.Utils.executeForAll(pvpBuildingsOwned, pvpBuildingsToCaptureAll.Add);
 			Common.Utils.executeForAll(pvpBuildingsToCapture, item =>
 			{
@@ -1187,8 +1187,8 @@ namespace GameGUI.Notification
 			if (_list.TryGetValue(type, out var notifList) && notifList != null)
 			{
 				notifications.RemoveAll(notifList.Contains);
-				notifList.AddRange(notifications);
-				notifListCombined = notifList;
+				notifListCombined = new List<string>(notifList);
+				notifListCombined.AddRange(notifications);
 			}
 			else
 			{
