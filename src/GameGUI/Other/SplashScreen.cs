@@ -180,6 +180,9 @@ namespace GameGUI.Other {
 		public void showHelp() {
 			if(!_isHelpshiftShowed) {
 				var shift = HelpshiftSdk.getInstance();
+				if(shift == null) {
+					return;
+				}
 				var gameController = TheGame.ioc.getClass<Game.IGameController>(false);
 				if(shift != null && !string.IsNullOrEmpty(gameController.userId)) {
 					shift.updateMetaData(HelpshiftHelper.getCommonMetaData());
