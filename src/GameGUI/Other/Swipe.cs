@@ -42,6 +42,7 @@ namespace GameGUI.Other {
 
 			if (Input.GetMouseButton (0)) {
 				var move = Input.mousePosition - _oldPosition.Value;
+				_oldPosition = Input.mousePosition;
 
 				if (move.x > 0) {
 					_delta[(int)SwipeDirection.Right]	+= move.x;
