@@ -253,7 +253,7 @@ namespace GameGUI
             }
             else
             {
-                GUIUtils.shakeLock(_lockedIcon.gameObject);
+                if (_lockedIcon != null) GUIUtils.shakeLock(_lockedIcon.gameObject);
                 if (onProfileClickFailed != null) onProfileClickFailed();
 			}
 
