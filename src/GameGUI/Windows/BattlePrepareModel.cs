@@ -93,7 +93,8 @@ namespace GameGUI.Windows
             else
             {
                 teamHeroesModel.replace(inTeam, inAvailable);
-                inventoryHeroesModel.replace(inAvailable, inTeam);
+                inventoryHeroesModel.refresh(inAvailable);
+                inventoryHeroesModel.refresh(inTeam);
             }
         }
 
