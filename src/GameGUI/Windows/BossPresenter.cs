@@ -116,7 +116,7 @@ namespace GameGUI.Windows
 			List<GOClanMember> currentMembers = _clanModel.getClanMembers(_playerState.state.clan.members);
 
 			// fill empty members data
-			var clanEventMembers = new Dictionary<string, ClanEventUserData>(clanEvent.eventData.data);
+			var clanEventMembers = (clanEvent.eventData != null && clanEvent.eventData.data != null) ? new Dictionary<string, ClanEventUserData>(clanEvent.eventData.data) : new Dictionary<string, ClanEventUserData>();
 			for (int i = 0; i < currentMembers.Count; i++)
 				if (!clanEventMembers.ContainsKey(currentMembers[i].user.userId))
 					clanEventMembers.Add(currentMembers[i].user.userId, new ClanEventUserData(){ count = 0, diff = 0 });
@@ -145,7 +145,9 @@ namespace GameGUI.Windows
 					return comp;
 				else if(m1.member.user != null && m2.member.user != null)
 					return m1.member.user.userInfo.name.CompareTo(m2.member.user.userInfo.name);
-				else if(m2.member.user == null)
+				else if(m1.member.user == null && m2.member.user == null)
+					return 0;
+				else if(m1.member.user == null)
 					return 1;
 				else
 					return -1;

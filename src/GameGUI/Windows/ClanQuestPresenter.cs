@@ -145,7 +145,7 @@ namespace GameGUI.Windows {
 			var members = _clanModel.getClanMembers(_playerState.instance.state.clan.members);
 			// A copy is made so that zero-point entries for members without data never touch the
 			// event's own dictionary.
-			var eventData = new Dictionary<string, ClanEventUserData>(clanEvent.eventData.data);
+			var eventData = (clanEvent.eventData != null && clanEvent.eventData.data != null) ? new Dictionary<string, ClanEventUserData>(clanEvent.eventData.data) : new Dictionary<string, ClanEventUserData>();
 
 			for(int i = 0; i < members.Count; i++) {
 				if(!eventData.ContainsKey(members[i].user.userId))
@@ -177,7 +177,9 @@ namespace GameGUI.Windows {
 					return compare;
 				} else if(m1.member.user != null && m2.member.user != null) {
 					return m1.member.user.userInfo.name.CompareTo(m2.member.user.userInfo.name);
-				} else if(m2.member.user == null) {
+				} else if(m1.member.user == null && m2.member.user == null) {
+					return 0;
+				} else if(m1.member.user == null) {
 					return 1;
 				}
 				return -1;
