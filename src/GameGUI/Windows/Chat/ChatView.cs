@@ -64,7 +64,7 @@ namespace GameGUI.Windows.Chat {
 			}
 
 			// Messages typed none are never stored or shown.
-			messages						= messages.FindAll(x => x.messageType != MessageType.none);
+			messages						= messages?.FindAll(x => x.messageType != MessageType.none) ?? new List<Message>();
 			_data.AddRange(messages);
 			// Newest first: the list is sorted by dateTime in descending order, so _data.First()
 			// is always the most recent message.
