@@ -304,9 +304,9 @@ namespace GameGUI.Windows.Chat {
 				var roomMenu = _roomsMenu[j];
 				Debug.LogWarning("Room by id: " + roomMenu.id + " was destroyed.");
 				if (roomMenu.isOn) {
-					// This can return the toggle being removed itself when it is first in the
-					// list. The list is empty only if every toggle is gone.
-					var room = _roomsMenu.FirstOrDefault();
+					// Picks a toggle whose room is still listed. None is left only if every room
+					// is gone.
+					var room = _roomsMenu.FirstOrDefault(x => rooms.Any(r => r.id == x.id));
 					if (room == null) {
 						Debug.LogWarning("All rooms destroy!");
 						close();
