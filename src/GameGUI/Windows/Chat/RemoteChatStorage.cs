@@ -5,8 +5,8 @@ using Data;
 namespace GameGUI.Windows.Chat
 {
 	/// <summary>
-	/// Per-player chat state: muted rooms and the last message read in each room. Every numbered
-	/// division room maps to one "division" key.
+	/// Per-player chat state: muted rooms and the last message read in each room. Muting maps every
+	/// numbered division room to one "division" key; read positions are kept per room id.
 	/// </summary>
 	public class RemoteChatStorage
 	{
@@ -55,8 +55,7 @@ namespace GameGUI.Windows.Chat
 
 		/// <summary>
 		/// The stored read position only moves forward, ordered by chunk and then by chunk_ident.
-		/// The id here is not collapsed for divisions, while getViewedRooms collapses it, so a
-		/// numbered division id stored here is never read back.
+		/// Positions are keyed by the room id as given, divisions included.
 		/// </summary>
 		public void updateViewedRooms(string roomID, int chunk, int chunk_ident)
 		{
@@ -98,10 +97,6 @@ namespace GameGUI.Windows.Chat
 		{
 			// Returns a copy. A room never seen reads as chunk 0, ident 0.
 			var tempMessageID = new MessageID {chunk = 0, chunk_ident = 0};
-			if (roomID.Contains(DivisionExcept)){
-				roomID = DivisionExcept;
-			}
-
 			if (viewedRooms.ContainsKey(roomID)){
 				tempMessageID.chunk = viewedRooms[roomID].chunk;
 				tempMessageID.chunk_ident = viewedRooms[roomID].chunk_ident;
@@ -111,10 +106,6 @@ namespace GameGUI.Windows.Chat
 
 		public void deleteViewesRooms(string roomID)
 		{
-			if (roomID.Contains(DivisionExcept)){
-				roomID = DivisionExcept;
-			}
-
 			if (viewedRooms.ContainsKey(roomID)){
 				viewedRooms.Remove(roomID);
 			}
