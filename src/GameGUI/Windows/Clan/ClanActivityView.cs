@@ -34,6 +34,8 @@ namespace GameGUI.Windows.Clan
 
         private string            _clanId;
         private string            _playerId;
+        private string            _ratingFormat;
+        private string            _createDateFormat;
         
         private readonly LazyInjection<ILocalization> _localization = new LazyInjection<ILocalization>();
         private readonly LazyInjection<IClanHelper> _clanHelper = new LazyInjection<IClanHelper>();
@@ -82,12 +84,14 @@ namespace GameGUI.Windows.Clan
             // dialog/clan_profile/country/fr; localizedOrKey falls back to the key itself.
             _flagDesc.text = _localization.instance.localizedOrKey(FlagLocPath + clanData.region);
             
-            // Rating and date labels use their own text as the format string, so a second call
-            // gets text that was already filled in.
-            _rating.text = string.Format(_rating.text, clanData.score);
+            // Rating and date labels use their own text as the format string; it is kept from
+            // the first call so later calls format from the original text.
+            if (_ratingFormat == null) _ratingFormat = _rating.text;
+            if (_createDateFormat == null) _createDateFormat = _createDate.text;
+            _rating.text = string.Format(_ratingFormat, clanData.score);
             // created_at must be parseable by DateTime.Parse or this throws; it is shown as
             // day.month.year.
-            _createDate.text = string.Format(_createDate.text, DateTime.Parse(clanData.created_at).ToString("dd.MM.yyyy"));
+            _createDate.text = string.Format(_createDateFormat, DateTime.Parse(clanData.created_at).ToString("dd.MM.yyyy"));
         }
 
         public void showChart(List<Chart> parts)
