@@ -550,6 +550,7 @@ namespace GameGUI.Windows.Clan
                 obj.isLock = _playerState.state.clan.members.Count >= ClanGOHelper.playerClanData.settings.size;
             }
 
+            if (_playerState.state.clan.invites_log != null)
             foreach (var req in _playerState.state.clan.invites_log.Distinct())
             {
                 var obj = new GOClanRequest()
@@ -627,7 +628,7 @@ namespace GameGUI.Windows.Clan
 
                 if (!string.IsNullOrEmpty(user.clan.name))
                     return InviteReason.none;
-                else if (_playerState.state.clan.invites_log.Any(x => x.user_id == userId))
+                else if (_playerState.state.clan.invites_log != null && _playerState.state.clan.invites_log.Any(x => x.user_id == userId))
                     return InviteReason.alreadyInvited;
                 else if (ClanGOHelper.playerClanData.settings.size <= _playerState.state.clan.members.Count)
                     return InviteReason.clanFull;
