@@ -294,7 +294,7 @@ namespace GameGUI.Windows.Clan
                         {
                             var clansInLeague = ClanGOHelper.playerClanData.league.size;
                             int? k = ClanGOHelper.playerClanData.league.leagues[myLeague].promotion;
-                            if (k == -1) k = ClanGOHelper.playerClanData.league.promotion;
+                            if (k == -1 || k == null) k = ClanGOHelper.playerClanData.league.promotion;
                             // For size 10 and promotion 2: ceil(10/4)-1 = 2, 2*10+1 = 21, max(21,
                             // 5) = 21.
                             newRibbon.clansInDivision = (int)Math.Max(Math.Ceiling((clansInLeague / (2 * (double?)k)).Value - 1) * clansInLeague + 1, Math.Ceiling(clansInLeague / 2.0));
