@@ -39,7 +39,7 @@ namespace GameGUI.Windows.Gear {
                 var item = itemGO.GetComponent<GearItem>();
 
                 item.update(data, true);
-                item.onClick += () => {
+                item.onClick = () => {
                     // onClicked is raised without a null check and needs a subscriber.
                     onClicked(data);
                     toggleCurrent(item);
@@ -48,6 +48,9 @@ namespace GameGUI.Windows.Gear {
                 // Items are rebuilt when pages change, so selection is restored by inventory id.
                 if (_viewingId == data.inventoryId) {
                     toggleCurrent(item);
+                } else if (_viewing == item) {
+                    item.showNormal();
+                    _viewing = null;
                 }
             };
             
