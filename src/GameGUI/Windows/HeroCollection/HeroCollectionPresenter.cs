@@ -94,7 +94,7 @@ namespace GameGUI.Windows.HeroCollection
                         // The refresh is done once per list, not per hero, so the carousel
                         // rebuilds a single time after the catch-up.
                         _availableHeroesModel.refresh(false);
-                        for (var i = 0; i < _unavailableHeroesModel.count; i++)
+                        for (var i = _unavailableHeroesModel.count - 1; i >= 0; i--)
                         {
                             onHeroUpdated(_unavailableHeroesModel.current[i],
                                 playerHeroes.Find(hero => hero.id == _unavailableHeroesModel.current[i].id));
