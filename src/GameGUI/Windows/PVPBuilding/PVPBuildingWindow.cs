@@ -467,8 +467,8 @@ namespace GameGUI.Windows.PVPBuilding {
         }
 
         /// <summary>
-        /// An empty or null list hides the list. On the first fill the list is replaced whole;
-        /// later calls replace slot by slot so onResetData can animate each change.
+        /// An empty or null list hides the list. On the first fill, or when the hero count changes,
+        /// the list is replaced whole; otherwise it is replaced slot by slot so onResetData can animate each change.
         /// </summary>
         private void setTroopList(IList<GOHero> current, bool notFromEnhanced) {
             // current is formatted before the null check below.
@@ -482,13 +482,12 @@ namespace GameGUI.Windows.PVPBuilding {
             _troopsList.gameObject.SetActive(true);
             // Drops pending portrait animations before new ones are queued by the replacements.
             GetComponent<AnimatorController>().removeGroup("HeroPortraitGroup");
-            if(was.Count == 0) {
+            if(was.Count != current.Count) {
                 vm.replace(current);
                 vm.refresh();
                 return;
             } else {
-                // Indexes current by the previous count, so current must have at least as many
-                // heroes as the list already shows.
+                // Indexes current by the previous count; both lists have the same count here.
                 for(int i = 0;i < was.Count;i++) {
                     vm.replace(was[i], current[i]);
                 }
