@@ -189,6 +189,9 @@ namespace GameGUI.Windows {
         protected void setCustomback() {
             backImg.color = GUIConstant.OtherOurClanColor;
             changeLineColor(GUIConstant.OtherOurClanColor);
+            if(backPositionImg != null) {
+                backPositionImg.color = GUIConstant.ColorInfo;
+            }
             if(_playerId != null && id == _playerId) {
                 backImg.color = GUIConstant.PlayerClanColor;
                 changeLineColor(GUIConstant.PlayerClanColor);
