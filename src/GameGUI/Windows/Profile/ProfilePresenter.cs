@@ -384,7 +384,7 @@ namespace GameGUI.Windows.Profile
 	    {
             if (!_profileView.checkActiveDialog()) return;
 			// Defender cards are optional; null is passed when the player has no team.
-			var cards = _showingProfile.defenders.defenders == null ? null : _showingProfile.defenders.defenders.team;
+			var cards = _showingProfile.defenders == null || _showingProfile.defenders.defenders == null ? null : _showingProfile.defenders.defenders.team;
             _guiManager.openScreen<TechTreeScreen>(_showingProfile.tech_tree.ident, screen => screen.setShipInfo(_showingProfile.tech_tree, cards, !isMe));
 	    }
 
