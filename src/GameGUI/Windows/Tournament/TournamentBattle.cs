@@ -75,8 +75,12 @@ namespace GameGUI.Windows.Tournament
 			this._profileLeft.update(self.userId);
 			this._profileLeft.updateСustomBorder();
 
-			this._profileRight.update(other.userId);
-			this._profileRight.updateСustomBorder();
+			this._profileRight.gameObject.SetActive(other != null);
+			if (other != null)
+			{
+				this._profileRight.update(other.userId);
+				this._profileRight.updateСustomBorder();
+			}
 		}
 
 		private void loadProfileWidgets()
