@@ -153,7 +153,10 @@ namespace GraphEditor.Auxiliary
             if (jsonD.ContainsKey("stop"))
                 model.stop = jsonD["stop"] as string;
             if (jsonD.ContainsKey("questTags"))
-                model.questTags = jsonD["questTags"] as List<string>;
+            {
+                List<object> questTags = jsonD["questTags"] as List<object>;
+                model.questTags = questTags != null ? questTags.ConvertAll(t => t as string) : null;
+            }
 
             // Check model for consistency
             int linksCount = model.links.Count / 2;
