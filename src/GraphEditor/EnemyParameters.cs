@@ -17,12 +17,13 @@ namespace GraphEditor
         }
 
         /// <summary>
-        /// Copies name, level and enhance_int.
+        /// Copies name, level, enhance and enhance_int.
         /// </summary>
         public EnemyParameters(EnemyParameters enemyParameters)
         {
             name = enemyParameters.name;
             level = enemyParameters.level;
+            enhance = enemyParameters.enhance;
             enhance_int = enemyParameters.enhance_int;
         }
     }
