@@ -96,6 +96,17 @@ namespace GraphEditor
             counters = nodeEncounter.counters.ConvertAll<VisualNodeCounter>(x => new VisualNodeCounter(x));
 
             battle_modifiers_available = nodeEncounter.battle_modifiers_available;
+
+            isExtraEncounter = nodeEncounter.isExtraEncounter;
+            isAutolevel = nodeEncounter.isAutolevel;
+            coef_of_variation = nodeEncounter.coef_of_variation;
+            coef_of_scale = nodeEncounter.coef_of_scale;
+            rnd_team_generate = nodeEncounter.rnd_team_generate == null ? null : new RndTeamGenerate { min = nodeEncounter.rnd_team_generate.min, max = nodeEncounter.rnd_team_generate.max };
+            autolevelOffset = nodeEncounter.autolevelOffset;
+            @override = nodeEncounter.@override?.ConvertAll<AutolevelOverride>(x => new AutolevelOverride { level = x.level, weight = x.weight });
+            autobattle_price = nodeEncounter.autobattle_price;
+            battleArena = nodeEncounter.battleArena;
+            autolevelMultiplier = nodeEncounter.autolevelMultiplier;
         }
 
         /// <summary>
