@@ -45,14 +45,16 @@ namespace GraphEditor
         }
 
         /// <summary>
-        /// Rewards and counters are copied per element, together with the gold range bounds.
+        /// Rewards, inventory and counters are copied per element, together with count and the gold range bounds.
         /// </summary>
         public NodeMultiChest(NodeMultiChest nodeMultiChest)
             : base(nodeMultiChest)
         {
             nodeType = NodeType;
 
+            count = nodeMultiChest.count;
             rewards = nodeMultiChest.rewards.ConvertAll<Loot>(x => new Loot(x));
+            inventory = nodeMultiChest.inventory.ConvertAll<Loot>(x => new Loot(x));
             counters = nodeMultiChest.counters.ConvertAll<VisualNodeCounter>(x => new VisualNodeCounter(x));
             vip_multiplier_type = nodeMultiChest.vip_multiplier_type;
             
