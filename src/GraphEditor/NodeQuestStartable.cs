@@ -23,10 +23,10 @@ namespace GraphEditor
         }
 
         /// <summary>
-        /// Declared virtual rather than override, so it hides Node.Clone. A call through a Node
-        /// reference uses Node's version.
+        /// Overrides Node.Clone, so a call through a Node
+        /// reference uses this version.
         /// </summary>
-        public virtual object Clone()
+        public override object Clone()
         {
             return new NodeQuestStartable(this);
         }
