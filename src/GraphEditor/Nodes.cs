@@ -63,6 +63,7 @@ namespace GraphEditor
             isEncounter = node.isEncounter;
             initial_quest = node.initial_quest;
             autobattle_price = node.autobattle_price;
+            version = node.version;
         }
 
         public override object Clone()
@@ -168,6 +169,9 @@ namespace GraphEditor
             disabled = node.disabled;
             regionName = node.regionName;
             priority = node.priority;
+            version = node.version;
+            picture = node.picture;
+            series = node.series;
         }
 
         public override object Clone()
