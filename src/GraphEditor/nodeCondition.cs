@@ -7,7 +7,7 @@ namespace GraphEditor
 
         public NodeCondition() : base()
         {
-
+            nodeType = NodeType;
         }
 
         /// <summary>
