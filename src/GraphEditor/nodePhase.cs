@@ -26,6 +26,7 @@ namespace GraphEditor
 
             requirements = nodePhase.requirements.ConvertAll(x => new QuestRequirements(x));
             goals = nodePhase.goals.ConvertAll(x => new QuestRequirements(x));
+            blockInput = nodePhase.blockInput;
         }
 
         public override object Clone()
