@@ -626,6 +626,7 @@ public class HeroController : MonoBehaviour
             var name = animations[i];
             
             var clip = _resourceManager.instance.getResource<AnimationClip>(name);
+            name = clip.name;
             animation.AddClip(clip, name);
             animation[name].time = animationTime;
 
