@@ -328,8 +328,8 @@ public partial class ImageEffects : MonoBehaviour
 			_mainCameraRT.filterMode = FilterMode.Bilinear;
 			_mainCameraRT.hideFlags = HideFlags.DontSave;
 			_mainCameraRT.Create();
-			MainCamera.targetTexture = _mainCameraRT;
 		}
+		MainCamera.targetTexture = _mainCameraRT;
 
 		_imageEffectsCamera = GetComponent<Camera>();
 		// This camera draws no geometry and clears nothing; its image comes only from the blits in
@@ -1073,10 +1073,8 @@ public partial class ImageEffects : MonoBehaviour
 				temp.DiscardContents();
 				Graphics.Blit(dest, temp, _materialBlur, 6);
 
-
-				var temp1 = temp;
-				temp = dest;
-				dest = temp1;
+				dest.DiscardContents();
+				Graphics.Blit(temp, dest);
 
 				break;
 			}
