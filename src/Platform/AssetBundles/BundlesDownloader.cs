@@ -170,11 +170,12 @@ namespace Platform.AssetBundles
                     var isDownload = downloadedFiles.Find(bundle => bundle.Contains(localBundlePath)) != null;
 
                     int bundleRevision;
-                    // A bundle with no server revision is dropped without lowering
-                    // _remainTaskCount, so waitForTasks never completes.
+                    // A bundle with no server revision is dropped but still counted as done in
+                    // _remainTaskCount.
                     if (!_bundlesOnServer.TryGetValue(serverBundlePath, out bundleRevision))
                     {
                         _log.LogErrorFormat(LogTag, "Bundle {0} was not found on server!", serverBundlePath);
+                        _remainTaskCount--;
                         continue;
                     }
 
