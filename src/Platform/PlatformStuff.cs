@@ -188,7 +188,7 @@ namespace Platform
             case SystemLanguage.Spanish:
                 return "es-ES";
 		    case SystemLanguage.Portuguese:
-		        return "pt_BR";
+		        return "pt-BR";
 		    case SystemLanguage.English:
                     return "en-US";
             default:
