@@ -73,11 +73,11 @@ namespace Platform
 				// Bundle asset names keep their file extension. Typed lookups without an extension
 				// try each known extension in turn, for example "ui/icon" becomes "ui/icon.tga",
 				// then "ui/icon.psd", and so on.
-				if (type == typeof(Sprite) || type == typeof(Texture))
+				if ((type == typeof(Sprite) || type == typeof(Texture)) && FileUtility.withoutExtension(path) == path)
 				{
 					result = bundlesLoadWithExtensions<T>(path, SpriteFileExtensions);
 				}
-				else if (type == typeof(AnimationClip))
+				else if (type == typeof(AnimationClip) && FileUtility.withoutExtension(path) == path)
 				{
 					result = bundlesLoadWithExtensions<T>(path, AnimationFileExtensions);
 				}
