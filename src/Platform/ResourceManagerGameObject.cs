@@ -110,11 +110,11 @@ namespace Platform
             }
 
             AssetBundleRecord record = _assetBundles[key];
+            deindexResources(record);
+
             // Passing false keeps objects that were already loaded alive. Passing true destroys
             // them, even if they are still referenced.
             record.assetBundle.Unload(unloadAllObjects);
-
-            deindexResources(record);
 
             _assetBundles.Remove(key);
         }
@@ -155,13 +155,17 @@ namespace Platform
 
         void deindexResources(AssetBundleRecord record)
         {
-            // The names are read before lowercasing, unlike in indexResources. A name that was
-            // never indexed would throw KeyNotFoundException here.
+            // The names are read before lowercasing, unlike in indexResources. A name that is
+            // not indexed is skipped.
             foreach (string resourceName in record.assetBundle.GetAllAssetNames())
             {
                 // Entries owned by another bundle are skipped, so unloading this bundle does not
                 // break that bundle's lookups.
-                AssetBundleRecord otherRecord = _resourceToBundle[resourceName];
+                AssetBundleRecord otherRecord;
+                if (!_resourceToBundle.TryGetValue(resourceName, out otherRecord))
+                {
+                    continue;
+                }
                 if (record != otherRecord)
                 {
                     _log.LogFormat(LogTag, "Warning: can't remove link to asset {0} 'cause it is linked to another bundle {1}",
@@ -210,7 +214,7 @@ namespace Platform
             }
 
 	        // Cached bundles still go through the request, but progress is not reported for them.
-	        // The loop below also spins without yielding until the request finishes.
+	        // The loop below yields each frame until the request finishes.
 	        bool isDownload = !Caching.IsVersionCached(url, version);
 
             // Start a download of the given URL
@@ -229,8 +233,8 @@ namespace Platform
                     {
                         if (onProgress != null)
                             onProgress(webRequest.downloadProgress);
-                        yield return null;
                     }
+                    yield return null;
                 } while (!webRequest.isDone);
 
                 if (webRequest.isError)
@@ -252,6 +256,12 @@ namespace Platform
                 }
 
                 AssetBundle bundle = ((DownloadHandlerAssetBundle)webRequest.downloadHandler).assetBundle;
+                if (bundle == null)
+                {
+                    _log.LogErrorFormat(LogTag, "Error: asset bundle {0} could not be loaded", url);
+                    callback(null, "Asset bundle could not be loaded");
+                    yield break;
+                }
                 _log.LogFormat(LogTag, "Loaded. Time {0} ms", (DateTime.Now - startTime).TotalMilliseconds );
 
                 AssetBundleRecord record = new AssetBundleRecord
