@@ -145,10 +145,11 @@ namespace Platform
             // new wait while this loop runs is not checked in this pass.
             for (int i = _waitingLoadedList.Count - 1; i >= 0; --i)
             {
-                if (checkSceneLoaded(scenes, _waitingLoadedList[i].sceneNames))
+                if (i < _waitingLoadedList.Count && checkSceneLoaded(scenes, _waitingLoadedList[i].sceneNames))
                 {
-                    _waitingLoadedList[i].onReady();
+                    SceneLoadedContex ready = _waitingLoadedList[i];
                     _waitingLoadedList.RemoveAt(i);
+                    ready.onReady();
                 }
             }
         }
