@@ -341,11 +341,11 @@ namespace Platform {
 
         /// <summary>
         /// The search starts at the parent, so a T on this object itself is never sent to. A root
-        /// object has a null parent, and calling GetComponentInParent on it would throw.
+        /// object has a null parent, so nothing is sent.
         /// </summary>
         public static void sendMessageUp<T>(this GameObject gameObject, Action<T> action, bool firstOccurence = true) where T : class {
             Transform parent = gameObject.transform.parent;
-            T target = parent.GetComponentInParent<T>();
+            T target = parent == null ? null : parent.GetComponentInParent<T>();
             while (target != null) {
                 action(target);
                 if (firstOccurence) {
@@ -373,7 +373,12 @@ namespace Platform {
             PropertyInfo[] properties = type.GetProperties(flags);
             foreach (PropertyInfo property in properties) {
                 Debug.Log(property.Name);
-                Debug.Log(property.GetValue(original, null));
+                try {
+                    Debug.Log(property.GetValue(original, null));
+                }
+                catch {
+                    // properties that can't be read are not logged
+                }
                 if (property.CanWrite) {
                     try {
                         property.SetValue(copy, property.GetValue(original, null), null);
