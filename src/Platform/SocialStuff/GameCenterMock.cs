@@ -14,6 +14,7 @@ namespace Platform.SocialStuff {
                     userName = "Full Mock Name"
                 };
                 this.serverAuthenticationData = new object();
+                this.authenticated = true;
                 if (onDone != null) {
                     onDone();
                 }
