@@ -111,7 +111,7 @@ namespace Platform.Storage {
                 bool hadSeparator = isSeparator(basePath[basePath.Length - 1]);
                 // Skips the separator after the base path. For example, "a/b/c" relative to "a"
                 // gives "b/c".
-                var relativePath = path.Substring(basePath.Length + (hadSeparator ? 0 : 1));
+                var relativePath = path.Substring(Math.Min(path.Length, basePath.Length + (hadSeparator ? 0 : 1)));
                 return relativePath;
             }
             return path;

@@ -50,7 +50,7 @@ namespace Server.Auxiliary
 			{
 				if (serverPath.StartsWith(item.Key))
 				{
-					var bareServerRelativePath = serverPath.Substring(item.Key.Length + 1);
+					var bareServerRelativePath = serverPath.Substring(Math.Min(serverPath.Length, item.Key.Length + 1));
 					localPath = item.Value + bareServerRelativePath;
 					break;
 				}
