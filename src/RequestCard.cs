@@ -23,6 +23,7 @@ public class RequestCard : HeroPortrait, ICarouselItem<PlayerHero>, IDisposable
     public Action<RequestCard> onRequestCardClick;
     private int                _expDiff;
     private HeroPortraitExperience _portraitExperiencePrefab;
+    private UnityEngine.Events.UnityAction _onClickListener;
 
     #endregion
 
@@ -101,9 +102,13 @@ public class RequestCard : HeroPortrait, ICarouselItem<PlayerHero>, IDisposable
         }
 
 
-        // A listener is added on every Init and none is removed, so a card initialised twice calls
-        // onRequestCardClick twice per click.
-        GetComponent<ButtonExtended>().onClick.AddListener(() => { onRequestCardClick(this); });
+        // The click listener is added only once, so a card initialised twice still calls
+        // onRequestCardClick once per click.
+        if (_onClickListener == null)
+        {
+            _onClickListener = () => { onRequestCardClick(this); };
+            GetComponent<ButtonExtended>().onClick.AddListener(_onClickListener);
+        }
 
     }
 }
