@@ -22,6 +22,7 @@ public class SendStatOnScroll : MonoBehaviour
         {
             return;
         }
+        GetComponent<ScrollRect>().onValueChanged.AddListener(scrolled);
     }
 
     void scrolled(Vector2 value)
