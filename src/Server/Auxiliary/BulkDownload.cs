@@ -46,7 +46,11 @@ namespace Server.Auxiliary {
 			_catalog = null;
 			string jsonString = _storage.readText(CatalogFile);
 			if (!string.IsNullOrEmpty(jsonString)) {
-				_catalog = BulkDownloaderTaskParser.deserialize(jsonString);
+				try {
+					_catalog = BulkDownloaderTaskParser.deserialize(jsonString);
+				} catch (Exception) {
+					_catalog = null;
+				}
 			}
 
 			if (_catalog == null) {

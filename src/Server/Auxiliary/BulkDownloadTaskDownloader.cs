@@ -34,7 +34,11 @@ namespace Server.Auxiliary {
 
 			if (remoteTaskUrl == _settings.serverConfiguration.resourceRevisions) {
 				// A parse failure sets the property to null, replacing any earlier result.
-				versionsResult = BulkDownloaderTaskParser.deserialize(request.resultBody);
+				try {
+					versionsResult = BulkDownloaderTaskParser.deserialize(request.resultBody);
+				} catch (System.Exception) {
+					versionsResult = null;
+				}
 				if (versionsResult == null) {
 					yield break;
 				}
