@@ -76,6 +76,7 @@ namespace Server.Auxiliary {
 			// Blocks do not nest. A second begin is ignored, but it can still mark the block as
 			// complex.
 			if (_uiTasks != null) {
+				_complexOperation |= complexOperation;
 				return;
 			}
 			_gameEffects.blockInput(true);
