@@ -515,7 +515,7 @@ namespace Game
 
 			yield return client.get (currentConfiguration.lobbyServerURL+"config/" + serverId);
 
-			if (!client.waitDone())
+			if (!client.waitDone() || !client.hasGoodResult)
 			{
 				_log.LogError(LogTag, "connection with lobby server is failed with " + client.errorDetails);
 				if (client.isConnectionError()) {
@@ -533,7 +533,7 @@ namespace Game
 
 			yield return client.get (configPath);
 
-			if (!client.waitDone())
+			if (!client.waitDone() || !client.hasGoodResult)
 			{
 				_log.LogError(LogTag, "get config is failed with " + client.errorDetails);
 				if (client.isConnectionError()) {
@@ -562,7 +562,7 @@ namespace Game
 			_settings.additionalServersUrl = currentConfiguration.additionalServersUrl;
 			yield return client.get (currentConfiguration.lobbyServerURL+"settings/" + serverId);
 
-			if (!client.waitDone())
+			if (!client.waitDone() || !client.hasGoodResult)
 			{
 				_log.LogError(LogTag, "get settings is failed with " + client.errorDetails);
 				showSingleFatalErrorDialog(new string[] { "error/cant_load_server_config", "message/check_internet" });

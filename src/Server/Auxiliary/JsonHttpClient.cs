@@ -99,6 +99,7 @@ namespace Server.Auxiliary {
 				// above, not here.
 				result = _serializer.parse(request.resultBody);
 			} catch (Exception) {
+				result = null;
 				if (onError != null) {
 					// 0 signals a 2xx response whose body was not valid JSON.
 					onError(0);
