@@ -71,8 +71,9 @@ namespace Server.Auxiliary
 		public ICoroutineInstruction downloadFileAsync(string serverBaseDirectory, string fileNameOnServer, string fileNameOnClient, int version)
 		{
 			downloadAsyncFailed = false;
+			var state = new DownloadState(fileNameOnServer, this);
 			var info = addTaskCheckThread(serverBaseDirectory, fileNameOnServer, fileNameOnClient, version);
-			return new DownloadState(fileNameOnServer, this);
+			return state;
 		}
 
 		ResourceDownloadInfo addTaskCheckThread(string serverBaseDirectory, string fileNameOnServer, string fileNameOnClient, int version)
@@ -81,33 +82,37 @@ namespace Server.Auxiliary
 			lock (_downloadQueue)
 			{
 				_downloadQueue.Enqueue(info);
-			}
 
-			if (!_active)
-			{
-				_log.Log(LogTag, "Thread start.");
-				_active = true;
-				_thread = new Thread(new ParameterizedThreadStart(worker));
-				_thread.Name = LogTag;
-				_thread.Start();
+				if (!_active)
+				{
+					_log.Log(LogTag, "Thread start.");
+					_active = true;
+					_thread = new Thread(new ParameterizedThreadStart(worker));
+					_thread.Name = LogTag;
+					_thread.Start();
+				}
 			}
 			return info;
 		}
 
 		/// <summary>
-		/// Runs on the background thread until the queue is empty or Dispose clears _active, then
-		/// calls Dispose itself; the next addTask starts a new thread.
+		/// Runs on the background thread until the queue is empty, then clears _active, or until
+		/// Dispose clears _active, then calls Dispose itself; the next addTask starts a new thread.
 		/// </summary>
 		void worker(object parameter)
 		{
 			while (_active)
 			{
 				Thread.Sleep(1);
-				// This unlocked check lets the thread exit as soon as the queue is empty; the
-				// locked check below repeats it because another thread may dequeue in between.
-				if (_downloadQueue.Count == 0)
+				// This check lets the thread exit as soon as the queue is empty; _active is cleared
+				// under the lock so that a concurrent addTask starts a new thread.
+				lock (_downloadQueue)
 				{
-					break;
+					if (_downloadQueue.Count == 0)
+					{
+						_active = false;
+						return;
+					}
 				}
 				ResourceDownloadInfo downloadInfo;
 				lock (_downloadQueue)
@@ -232,6 +237,7 @@ namespace Server.Auxiliary
 				code = (int) response.StatusCode;
 				if (code != 200)
 				{
+					response.Close();
 					return code;
 				}
 				using (var inputStream = response.GetResponseStream())
@@ -248,6 +254,7 @@ namespace Server.Auxiliary
 				if (response != null)
 				{
 					code = (int) response.StatusCode;
+					response.Close();
 				}
 			}
 			return code;
