@@ -51,6 +51,10 @@ namespace Server
 			// Only one worker at a time; a second connect while active returns false.
 			if (_active) return false;
 
+			// Wait for a previously closed worker to finish before reusing the shared state.
+			if (_worker != null && _worker.IsAlive)
+				_worker.Join();
+
 			_sendQueue = new Queue<byte[]>();
 			_memoryStream = new MemoryStream();
 			_worker = new Thread(mainCycle) { Name = "TcpClient Worker" };
@@ -117,6 +121,7 @@ namespace Server
 				{
 					_client.Close();
 					_client = null;
+					_active = false;
 					invokeOnConnectionError(string.Format("AddressFamily.InterNetwork failed with {0}\n\nAddressFamily.InterNetworkV6 failed with {1}", ip4exception, ip6exception));
 					return;
 				}
@@ -125,6 +130,7 @@ namespace Server
 			{
 				_client.Close();
 				_client = null;
+				_active = false;
 				invokeOnConnectionError(exception.ToString());
 				return;
 			}
@@ -142,7 +148,7 @@ namespace Server
 						break;
 					}
 
-					if (_client.Available > 0)
+					if (_client.Available > 0 || _client.Poll(0, SelectMode.SelectRead))
 					{
 						var dataLength = _client.Receive(buffer);
                         if (dataLength > 0)

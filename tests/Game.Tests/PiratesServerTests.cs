@@ -49,7 +49,8 @@ namespace Game.Tests
 
             server.connect(() => connected = true);
             runUntil(() => game.Pending());
-            var peer = new Peer(game.AcceptSocket());
+            var socket = game.AcceptSocket();
+            var peer = new Peer(socket);
             var syn = peer.read().Split(' ');
             Assert.Equal("/mcore/server/backend/Game?uid=" + platform.getDeviceId(), backendPath);
             Assert.Equal(new[] { "SYN", "QUE", "game-1", "auth-1" }, new[] { syn[0], syn[1], syn[2], syn[3] });
@@ -71,6 +72,11 @@ namespace Game.Tests
             Assert.Equal("hero_upgrade", ((Dictionary<string, object>)first.eventList[0])["name"]);
             Assert.Equal("hero_fuse", ((Dictionary<string, object>)second.eventList[0])["name"]);
             Assert.Equal(new[] { "hero_fuse", "hero_upgrade" }, events);
+
+            // The server closes the connection: the client sees it at once and reconnects with its key.
+            socket.Close();
+            runUntil(() => game.Pending());
+            Assert.StartsWith("RSY key-1", new Peer(game.AcceptSocket()).read());
             server.shutdown();
             game.Stop();
             lobby.Stop();
