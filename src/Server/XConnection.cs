@@ -572,6 +572,10 @@ namespace Server
                     if (int.TryParse(shopData[1], out messageID))
                     {
                         emptitizeBuffer(messageID);
+                        if (_networkClient == null)
+                        {
+                            return;
+                        }
                     }
                     else
                     {
