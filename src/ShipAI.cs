@@ -14,6 +14,8 @@ public class ShipAI : MonoBehaviour
 
     public event Action<ShipAI> onPathComplete;
 
+    private bool pathActive;
+
     public void updateShipMovement(ShipMovement movement)
     {
         shipMovement = movement;
@@ -27,6 +29,8 @@ public class ShipAI : MonoBehaviour
     {
         if ( navMeshAgent.hasPath )
         {
+            pathActive = true;
+
             if ( checkOnStopDistance(navMeshAgent.stoppingDistance) )
             {
                 navMeshAgent.ResetPath();
@@ -49,9 +53,10 @@ public class ShipAI : MonoBehaviour
             navMeshAgent.transform.localPosition = Vector3.zero;
             navMeshAgent.transform.localEulerAngles = Vector3.zero;
         }
-        else
+        else if (pathActive)
         {
-            // Raised every frame while there is no path, not once per arrival.
+            // Raised once per arrival, when a followed path ends.
+            pathActive = false;
             if (onPathComplete != null)
             {
                 onPathComplete(this);
@@ -63,8 +68,8 @@ public class ShipAI : MonoBehaviour
     {
         var path = new NavMeshPath();
         navMeshAgent.CalculatePath(position, path);
-        // An invalid path status still counts as reachable; only a partial path is rejected.
-        return path.status != NavMeshPathStatus.PathPartial;
+        // Only a complete path counts as reachable; partial and invalid paths are rejected.
+        return path.status == NavMeshPathStatus.PathComplete;
     }
 
     public void setPosition(Vector3 position)
