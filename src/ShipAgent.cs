@@ -72,12 +72,13 @@ public class ShipAgent : MonoBehaviour
             if (value)
             {
                 _agent.Stop();
-                SailController.IsSailsRaised = false;
+                if (SailController != null)
+                    SailController.IsSailsRaised = false;
             }
             else
             {
                 _agent.Resume();
-                if (!_isStopped && shipEnabled)
+                if (!_isStopped && shipEnabled && SailController != null)
                 {
                     SailController.IsSailsRaised = true;
                 }
@@ -100,7 +101,10 @@ public class ShipAgent : MonoBehaviour
         }
 
         // Sails start raised only when a destination is already set and the ship is not stopped.
-        SailController.IsSailsRaised = _destination != Vector3.zero && !shipStopped;
+        if (SailController != null)
+        {
+            SailController.IsSailsRaised = _destination != Vector3.zero && !shipStopped;
+        }
     }
 
     private void LateUpdate()
@@ -144,6 +148,14 @@ public class ShipAgent : MonoBehaviour
             //Only start checking the timer or rolling a new destination when close to the destination
             if (distance < StopDistance * 0.2f)
             {
+                // Fires once for each destination; the flag is cleared only when a new destination
+                // is chosen.
+                if (!_isDestinationReached && onDestinationReached != null)
+                {
+                    onDestinationReached(this);
+                    _isDestinationReached = true;
+                }
+
                 if (_isStopped)
                 {
                     _stopTimer += Time.deltaTime;
@@ -171,14 +183,6 @@ public class ShipAgent : MonoBehaviour
                         _isDiceRolled = false;
                         _isDestinationReached = false;
                     }
-                }
-
-                // Fires once for each destination; the flag is cleared only when a new destination
-                // is chosen.
-                if (!_isDestinationReached && onDestinationReached != null)
-                {
-                    onDestinationReached(this);
-                    _isDestinationReached = true;
                 }
             }
         }
