@@ -598,10 +598,10 @@ public class ShipsBattleController : MonoBehaviour
             {
                 changeCurrentState(ClanWarPlayerState.waiting_for_start_battle);
             }
-            // Starts the attacker's countdown label from the mediator's prepare time; needs
-            // _clanWarMediator set, as it is after a search.
+            // Starts the attacker's countdown label from the mediator's prepare time; without a
+            // mediator (a match restored on entry, no search ran) no countdown is shown.
             _shipRegionPresenter.activateMatchLabel(ship.shipID,
-                _clanWarMediator.prepareRemainTime, ClanGOHelper.playerClanData.war.attack_time);
+                _clanWarMediator != null ? _clanWarMediator.prepareRemainTime : -1, ClanGOHelper.playerClanData.war.attack_time);
         }
         else
         {
@@ -841,7 +841,7 @@ public class ShipsBattleController : MonoBehaviour
         {
             changeCurrentState(ClanWarPlayerState.search_opponent);
         }
-        if (_currentState == ClanWarPlayerState.waiting_for_start_battle)
+        if (_currentState == ClanWarPlayerState.waiting_for_start_battle && _clanWarMediator != null)
         {
             _clanWarMediator.showPrepare();
         }
