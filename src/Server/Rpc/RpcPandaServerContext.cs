@@ -1,55 +1,51 @@
-using System;
-using System.Collections.Generic;
-using Common;
-using Core;
+using Server;
+using Data.Server;
 using Data.Settings;
 
 namespace Server.Rpc
-{	
+{
 	/// <summary>
-	/// Session data for the social application. Every field starts at its type's default until it
-	/// is filled.
+	/// Wraps the callback-based social sign-in in a waitable instruction and keeps the last reply
+	/// or error for the caller to read after the wait.
 	/// </summary>
-	public class SocialApplication
+	public class RpcPandaServerContext : IRpcPandaServerContext
 	{
-		public long userId = default(long);
-		public string auth = default(string);
-		public string bundlePart = default(string);
-		public TimeSpan gmtOffsetServer = default(TimeSpan);
-		public TimeSpan gmtOffsetClient = default(TimeSpan);
-		public Dictionary<string, object> overrideCfg = default(Dictionary<string, object>);
-		public string abTestDictUri = default(string);
-		public string abTestPrefix = default(string);
-		public int sessionNumber = default(int);
-		public int paidType = default(int);
-		public string userCountry = default(string);
-		public object regdate = default(object);
-		public object nowdate = default(object);
-		public bool subscriptionAvailable = default(bool);
-		public bool survival_user = default(bool);
-		public string partner = default(string);
-		public string login_partner = default(string);
-		public int dataRewrite = default(int);
-		public string version = default(string);
-		public long banExpireAt = default(long);
-		public bool banIsPermanent = default(bool);
-		public string banReason = default(string);
-		public string activePath, noncestr, timestamp, userType, modelsInfo, layerNames, encryptKey;
-		public string abTestPath { get { return abTestPrefix; } }
-		public string userBanReason { get { return banReason; } }
-		public string mac { get { return auth; } }
-		/// <summary>
-		/// The lobby's "now", in unix seconds.
-		/// </summary>
-		public long time { get { return nowdate == null ? 0 : Convert.ToInt64(nowdate); } }
-	}
+		private readonly IRpcPandaServer _rpcPanda;
 
-	/// <summary>
-	/// A named server configuration chosen from the server settings.
-	/// </summary>
-	public class ConnectionParameters
-	{
-		public PiratesServerSettings.Configuration configuration;
-		public string configurationName;
+		public RpcPandaServerContext(IRpcPandaServer rpcPanda)
+		{
+			_rpcPanda = rpcPanda;
+		}
+
+
+		public SocialApplication socialApplicationReply {get; private set;}
+		public FrontServerParameters frontServerParameters {get; private set;}
+		public ConnectionParameters connectionParameters {get; private set;}
+		public string bundlePart {get; private set;}
+		public string error {get; private set;}
+		public bool isError { get { return !string.IsNullOrEmpty(error); } }
+
+
+		public ICoroutineInstruction socialAuthentication(PandaRegistrationContext data)
+		{
+		    var state = new WaitForSignal();
+			// Clears the previous error so isError reflects only this call.
+			error = null;
+            _rpcPanda.socialAuthentication(data,
+            (reply) =>
+            {
+				socialApplicationReply = reply;
+                state.signal();
+            },
+            (error) =>
+			{
+				this.error = error;
+				state.signal();
+			});
+
+		    // Callers wait on this until either callback signals it.
+		    return state;
+		}
+
 	}
 }
