@@ -45,7 +45,6 @@ namespace Game
         /// </summary>
         protected IServer Server { get { return _server; } }
         protected IServer server { get { return _server; } }
-        protected IServer bbt { get { return _server; } }
         protected IServer commandSender { get { return _server; } }
 
         protected void sendMessage(Data.Server.SMBase message, Action<ServerAnswer> callback = null)

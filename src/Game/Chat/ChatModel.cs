@@ -125,22 +125,22 @@ namespace Game.Chat
             {
                 return;
             }
-            bbt.sendMessage(new SMSendMessage(room_id, message));
+            server.sendMessage(new SMSendMessage(room_id, message));
         }
 
         public void getHistory(string room_id, int chunk_id)
         {
-            bbt.sendMessage(new SMGetHistory(room_id, chunk_id));
+            server.sendMessage(new SMGetHistory(room_id, chunk_id));
         }
 
         public void createPrivateRoom(string userId)
         {
-            bbt.sendMessage(new SMCreatePrivateRoom(userId));
+            server.sendMessage(new SMCreatePrivateRoom(userId));
         }
 
         public void leavePrivateRoom(string roomId)
         {
-            bbt.sendMessage(new SMLeavePrivateRoom(roomId));
+            server.sendMessage(new SMLeavePrivateRoom(roomId));
             // Clears the room's notification immediately instead of waiting for the next rooms
             // meta.
             _eventDispatcher.instance.executeEventImmediately( 
@@ -150,20 +150,20 @@ namespace Game.Chat
 
         public void reportMesage(string roomId, int chunk, int chunk_ident)
         {
-            bbt.sendMessage(new SMReportMessage(roomId, chunk, chunk_ident));
+            server.sendMessage(new SMReportMessage(roomId, chunk, chunk_ident));
         }
 
         public void banUser(string roomId, int duration)
         {
             // A room without another member resolves to friend id 0, which is still sent.
             int friendId = getFriendId(roomId);
-            bbt.sendMessage(new SMBanUser(roomId, friendId, duration));
+            server.sendMessage(new SMBanUser(roomId, friendId, duration));
         }
 
         public void unbanUser(string roomId)
         {
             int friendId = getFriendId(roomId);
-            bbt.sendMessage(new SMUnbanUserWithRoomID(roomId, friendId));
+            server.sendMessage(new SMUnbanUserWithRoomID(roomId, friendId));
         }
 
         public void unbanUserById(int userId)
@@ -173,11 +173,11 @@ namespace Game.Chat
             RoomInfo room = getRoomInfoByUserID(userId);
             if (room != null)
             {
-                bbt.sendMessage(new SMUnbanUserWithRoomID(room.id, userId));
+                server.sendMessage(new SMUnbanUserWithRoomID(room.id, userId));
             }
             else 
             {
-                bbt.sendMessage(new SMUnbanUser(userId));
+                server.sendMessage(new SMUnbanUser(userId));
             }
             
         }

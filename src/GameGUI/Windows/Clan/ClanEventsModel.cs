@@ -57,12 +57,12 @@ namespace GameGUI.Windows.Clan
 		/// </summary>
 		public void activateEvent(string eventId)
 		{
-			bbt.sendMessage(new SMClanEventActivate(eventId));
+			server.sendMessage(new SMClanEventActivate(eventId));
 		}
 
 		public void claimEventReward(string eventId)
 		{
-			bbt.sendMessage(new SMClanEventClaimReward(eventId));
+			server.sendMessage(new SMClanEventClaimReward(eventId));
 		}
 
 		[UserStateHandler("clan.store")]

@@ -66,7 +66,7 @@ namespace GameGUI.Windows.Clan
 
 		public void loadUserInfo(List<string> user_id)
 		{
-			bbt.sendMessage(new SMLoadUserInfo(user_id));
+			server.sendMessage(new SMLoadUserInfo(user_id));
 		}
 
 		public void loadClanLog()

@@ -39,12 +39,12 @@ namespace GameGUI.Windows.Clan
 
         public void claimStash()
         {
-            bbt.sendMessage(new SMClaimStash());
+            server.sendMessage(new SMClaimStash());
         }
 
         public void editStash(float leader, float first_assistant, float officier, float member)
         {
-            bbt.sendMessage(new SMEditStashSetting(leader, first_assistant, officier, member));
+            server.sendMessage(new SMEditStashSetting(leader, first_assistant, officier, member));
         }
 
         /// <summary>

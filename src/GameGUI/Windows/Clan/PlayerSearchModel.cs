@@ -34,7 +34,7 @@ namespace GameGUI.Windows.Clan
 
         public void search(int rating, int power, int page, string name, int notMember)
         {
-            bbt.sendMessage(new SMCPlayersSearch(rating, power, page, name, notMember));
+            server.sendMessage(new SMCPlayersSearch(rating, power, page, name, notMember));
         }
         
         [ServerMessageHandler("user_search")]

@@ -145,7 +145,7 @@ namespace GameGUI.Windows.Profile {
 
         public void setProfileSettings(bool profileVisible, bool searchLocked) {
             // Sent without blocking the UI and without waiting for a result.
-            bbt.sendMessage(new SMChangeProfileSettings(profileVisible, searchLocked));
+            server.sendMessage(new SMChangeProfileSettings(profileVisible, searchLocked));
         }
 
         public string avatarIdToImageId(string avatarId) {

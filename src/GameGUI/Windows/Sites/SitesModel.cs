@@ -99,7 +99,7 @@ namespace GameGUI.Windows.Sites
 				{
 					// Requests a preview for each closed building so its state gets refreshed from
 					// the server.
-					bbt.sendMessage(new SMPVPBuildingPreview(building.Key));
+					server.sendMessage(new SMPVPBuildingPreview(building.Key));
 				}
 			}
 
