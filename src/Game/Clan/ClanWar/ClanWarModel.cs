@@ -131,17 +131,17 @@ namespace Game.Clan.ClanWar
         /// </summary>
         public Dictionary<string, bool> getPlayers(string clanId)
         {
-            Dictionary<string, bool> _robotMap = new Dictionary<string, bool>();
+            Dictionary<string, bool> _aliveMap = new Dictionary<string, bool>();
 
             if (_currentClanWar.attacker == clanId)
             {
                 for (int i = 0; i < _currentClanWar.data.attackers.vector.Count; i++)
                 {
                     var _uid = _currentClanWar.data.attackers.vector[i];
-                    _robotMap.Add(_uid, _currentClanWar.data.attackers.users[_uid].live == 1);
+                    _aliveMap.Add(_uid, _currentClanWar.data.attackers.users[_uid].live == 1);
                 }
 
-                return _robotMap;
+                return _aliveMap;
             }
 
             if (_currentClanWar.defender == clanId)
@@ -149,10 +149,10 @@ namespace Game.Clan.ClanWar
                 for (int i = 0; i < _currentClanWar.data.defenders.vector.Count; i++)
                 {
                     var _uid = _currentClanWar.data.defenders.vector[i];
-                    _robotMap.Add(_uid, _currentClanWar.data.defenders.users[_uid].live == 1);
+                    _aliveMap.Add(_uid, _currentClanWar.data.defenders.users[_uid].live == 1);
                 }
 
-                return _robotMap;
+                return _aliveMap;
             }
 
             return new Dictionary<string, bool>();
@@ -163,19 +163,19 @@ namespace Game.Clan.ClanWar
         /// </summary>
         public Dictionary<string, GOClanWarUser> getPlayersData()
         {
-            Dictionary<string, GOClanWarUser> _robotMap = new Dictionary<string, GOClanWarUser>();
+            Dictionary<string, GOClanWarUser> _players = new Dictionary<string, GOClanWarUser>();
 
             foreach (KeyValuePair<string, GOClanWarUser> _user in _currentClanWar.data.attackers.users)
             {
-                _robotMap.Add(_user.Key, _user.Value);
+                _players.Add(_user.Key, _user.Value);
             }
 
             foreach (KeyValuePair<string, GOClanWarUser> _user in _currentClanWar.data.defenders.users)
             {
-                _robotMap.Add(_user.Key, _user.Value);
+                _players.Add(_user.Key, _user.Value);
             }
 
-            return _robotMap;
+            return _players;
         }
 
         /// <summary>
@@ -185,13 +185,13 @@ namespace Game.Clan.ClanWar
         /// </summary>
         public void updateBattles()
         {
-            foreach (var _lol in _currentClanWar.data.attackers.users)
+            foreach (var _attacker in _currentClanWar.data.attackers.users)
             {
-                if (_lol.Value.on_battle == 1 || (((_lol.Key == _playerState.id && _lol.Value.target != "0") || _lol.Value.target == _playerState.id)))
+                if (_attacker.Value.on_battle == 1 || (((_attacker.Key == _playerState.id && _attacker.Value.target != "0") || _attacker.Value.target == _playerState.id)))
                 {
                     if (onPlayersMatches != null)
                     {
-                        onPlayersMatches(isOurClanAttack ? _lol.Key : _lol.Value.target, isOurClanAttack ? _lol.Value.target : _lol.Key, _lol.Value.is_attacker == 1 ? _lol.Key : _lol.Value.target, false);
+                        onPlayersMatches(isOurClanAttack ? _attacker.Key : _attacker.Value.target, isOurClanAttack ? _attacker.Value.target : _attacker.Key, _attacker.Value.is_attacker == 1 ? _attacker.Key : _attacker.Value.target, false);
                     }
                 }
             }
@@ -386,7 +386,7 @@ namespace Game.Clan.ClanWar
             bool _isClanInWar = false;
             bool _isItBattle = false;
             bool _isOurClanAttack = false;
-            int _elapsedTime = 0;
+            int _timeLeft = 0;
             int _periodTime = 0;
             string _clanWarEnemy = string.Empty;
             // Cleared on each pass so that a war which is no longer present never stays selected.
@@ -417,9 +417,7 @@ namespace Game.Clan.ClanWar
                     DateTime _end = DateTime.ParseExact(_w.Value.ended_at, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                     DateTime _start = DateTime.ParseExact(_w.Value.started_at, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                     _periodTime = (int)(_end - _start).TotalSeconds;
-                    // Despite its name, this holds the seconds left until the end, not the seconds
-                    // already passed.
-                    _elapsedTime = (int)(Utils.dateTimeToUnixTimeStamp(_end) - _servertime.serverOffset - Utils.dateTimeToUnixTimeStamp(_servertime.now));
+                    _timeLeft = (int)(Utils.dateTimeToUnixTimeStamp(_end) - _servertime.serverOffset - Utils.dateTimeToUnixTimeStamp(_servertime.now));
                 }
 
                 if (_w.Value.status == ClanWarStatus.prepared)
@@ -431,7 +429,7 @@ namespace Game.Clan.ClanWar
                     DateTime _end = DateTime.ParseExact(_w.Value.ended_at, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                     DateTime _start = DateTime.ParseExact(_w.Value.started_at, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                     _periodTime = (int)(_end - _start).TotalSeconds;
-                    _elapsedTime = (int)(Utils.dateTimeToUnixTimeStamp(_end) - _servertime.serverOffset - Utils.dateTimeToUnixTimeStamp(_servertime.now));
+                    _timeLeft = (int)(Utils.dateTimeToUnixTimeStamp(_end) - _servertime.serverOffset - Utils.dateTimeToUnixTimeStamp(_servertime.now));
                     _clanWarEnemy = _isOurClanAttack ? _w.Value.defender : _w.Value.attacker;
 
                     _isItBattle = false;
@@ -474,7 +472,7 @@ namespace Game.Clan.ClanWar
             }
 
             // Broadcasts the whole summary. With no wars at all, only the in-war flag is sent.
-            _eventDispatcher.executeEvent("clan_war_state_change", new object[] { _isClanInWar, _isItBattle, _elapsedTime, _periodTime, _isOurClanAttack, _clanWarEnemy });
+            _eventDispatcher.executeEvent("clan_war_state_change", new object[] { _isClanInWar, _isItBattle, _timeLeft, _periodTime, _isOurClanAttack, _clanWarEnemy });
         }
 
         public enum ClanWarSide
