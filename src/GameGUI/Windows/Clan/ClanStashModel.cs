@@ -103,7 +103,7 @@ namespace GameGUI.Windows.Clan
 
             // Once the server has posted a pending payout, its clan_points value replaces the
             // computed estimate.
-            RecompenseHelper _helper = isRewardAvalible();
+            RecompenseHelper _helper = getPendingReward();
             if (_helper != null)
             {
                 _reward = _helper.clan_points;
@@ -151,7 +151,7 @@ namespace GameGUI.Windows.Clan
         /// Returns the pending payout only when it exists and its list is not empty, and null
         /// otherwise, so callers can treat null as nothing to claim.
         /// </summary>
-        public RecompenseHelper isRewardAvalible()
+        public RecompenseHelper getPendingReward()
         {
             Stash _stash = _playerState.state.clan.stash;
             if (_stash != null && _stash.salary != null && !_playerState.state.clan.stash.salary.isListEmpty)

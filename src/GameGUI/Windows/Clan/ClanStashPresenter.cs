@@ -33,7 +33,7 @@ namespace GameGUI.Windows.Clan
             _stashDataView = _guiManager.loadWindow<StashDataView>();
             _stashDataView.show();
 
-            _stashDataView.setStashData(_clanStashModel.getClanStashValue(), _clanStashModel.getMyStashReward(), _clanStashModel.isRewardAvalible());
+            _stashDataView.setStashData(_clanStashModel.getClanStashValue(), _clanStashModel.getMyStashReward(), _clanStashModel.getPendingReward());
             // These handlers are never removed; the view is assumed to be closed together with the
             // presenter.
             _stashDataView.onManageClick += showManageWindow;
@@ -50,7 +50,7 @@ namespace GameGUI.Windows.Clan
 
         private void refreshStashData()
         {
-            _stashDataView.setStashData(_clanStashModel.getClanStashValue(), _clanStashModel.getMyStashReward(), _clanStashModel.isRewardAvalible());
+            _stashDataView.setStashData(_clanStashModel.getClanStashValue(), _clanStashModel.getMyStashReward(), _clanStashModel.getPendingReward());
         }
 
         private void showManageWindow()
@@ -73,7 +73,7 @@ namespace GameGUI.Windows.Clan
             _manageStashView.onApplyClick -= applyChanges;
 
             _manageStashView.close();
-            _stashDataView.setStashData(_clanStashModel.getClanStashValue(), _clanStashModel.getMyStashReward(leader, first_assistant, officier, member), _clanStashModel.isRewardAvalible());
+            _stashDataView.setStashData(_clanStashModel.getClanStashValue(), _clanStashModel.getMyStashReward(leader, first_assistant, officier, member), _clanStashModel.getPendingReward());
         }
 
         private void logShow()

@@ -26,9 +26,9 @@ namespace GameGUI.Windows.Clan
 		/// </summary>
 		int getMyStashReward(float leader, float first_assistant, float officier, float member);
 		/// <summary>
-		/// A reward object, despite the name.
+		/// The pending payout, or null when there is nothing to claim.
 		/// </summary>
-		RecompenseHelper isRewardAvalible();
+		RecompenseHelper getPendingReward();
 		/// <summary>
 		/// Applies a stash change pushed from the server.
 		/// </summary>
