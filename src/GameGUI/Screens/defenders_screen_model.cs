@@ -16,7 +16,7 @@ using Math = System.Math;
 
 namespace GameGUI.Screens {
 
-public class HeroCollectionModelReg : IServiceInitializer {
+public class DefendersScreenModelReg : IServiceInitializer {
 	public void registerServices(IIoC ioc) {
 		ioc.register<IDefendersScreenModel, DefendersScreenModel>();
 	}

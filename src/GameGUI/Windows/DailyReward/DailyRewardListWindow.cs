@@ -10,7 +10,7 @@ namespace GameGUI.Windows.DailyReward {
   /// <summary>
   /// Registers the template library that is read from daily_rewards.json.
   /// </summary>
-  public class VIPStatusLibraryReg : IServiceInitializer {
+  public class DailyRewardLibraryReg : IServiceInitializer {
     public void registerServices(IIoC ioc) {
       ioc.register<ISimpleLibrary<DailyRewardTemplate>, DailyRewardLibrary>();
     }

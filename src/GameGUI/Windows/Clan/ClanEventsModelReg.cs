@@ -8,7 +8,7 @@ namespace GameGUI.Windows.Clan
     /// <summary>
     /// Binds the clan events interface to its model in the IoC container.
     /// </summary>
-    public class ClaEventModelReg : IServiceInitializer
+    public class ClanEventsModelReg : IServiceInitializer
     {
         public void registerServices(IIoC ioc)
         {

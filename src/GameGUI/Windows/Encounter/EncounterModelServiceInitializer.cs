@@ -3,7 +3,7 @@ using Data.GameObjects;
 using Game.Mission;
 
 namespace GameGUI.Windows.Encounter {
-    public class MissionHelperServiceInitializer : IServiceInitializer {
+    public class EncounterModelServiceInitializer : IServiceInitializer {
         /// <summary>
         /// Each IEncounterModel request is served by a factory that builds an EncounterModel.
         /// </summary>
