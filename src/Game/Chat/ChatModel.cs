@@ -331,11 +331,11 @@ namespace Game.Chat
             {
                 // Orders by room type, then creation time; the keys are taken from the resulting
                 // dictionary's enumeration.
-                Dictionary<string, ChatRoom> temarooms = _chat.rooms
+                Dictionary<string, ChatRoom> sortedRooms = _chat.rooms
                     .OrderBy(c => c.Value.type)
                     .ThenBy(c => c.Value.created_at)
                     .ToDictionary(c => c.Key, c => c.Value);
-                rooms.AddRange(temarooms.Select(room => room.Key));
+                rooms.AddRange(sortedRooms.Select(room => room.Key));
             }
             return rooms;
         }

@@ -202,14 +202,14 @@ namespace Game.MapObjects.Labels
                 return null;
             }
 
-            RegionTemplate te = regionsLib.itemById(regionId);
-            if (string.IsNullOrEmpty(te.complete_quest))
+            RegionTemplate region = regionsLib.itemById(regionId);
+            if (string.IsNullOrEmpty(region.complete_quest))
             {
                 return null;
             }
 
             IQuestLibrary questLib = TheGame.ioc.getClass<IQuestLibrary>(false);
-            QuestTemplate regionQuest = questLib.getQuest(te.complete_quest);
+            QuestTemplate regionQuest = questLib.getQuest(region.complete_quest);
             if (regionQuest == null || string.IsNullOrEmpty(regionQuest.picture))
             {
                 return null;

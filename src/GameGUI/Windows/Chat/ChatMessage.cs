@@ -384,7 +384,7 @@ namespace GameGUI.Windows.Chat
 
             _alreadyReportedGo.gameObject.SetActive(false);
 
-            updServicetemText(message.banUserName, Data.serviceMessage.banTime, Data.serviceMessage.isPrivate);
+            updateServiceMessageText(message.banUserName, Data.serviceMessage.banTime, Data.serviceMessage.isPrivate);
         }
 
         private void profileLoad(object id)
@@ -397,13 +397,13 @@ namespace GameGUI.Windows.Chat
                 {
                     usersLibrary.getUser(userId, user =>
                     {
-                        updServicetemText(user.name, Data.serviceMessage.banTime, Data.serviceMessage.isPrivate);
+                        updateServiceMessageText(user.name, Data.serviceMessage.banTime, Data.serviceMessage.isPrivate);
                     });
                 }
             }
         }
 
-        private void updServicetemText(string name, string banTime, bool isPrivate)
+        private void updateServiceMessageText(string name, string banTime, bool isPrivate)
         {
             var title = new List<string>();
 

@@ -257,33 +257,33 @@ namespace GameGUI.Windows.Chat {
 			var roomIndex = 0;
 			var i = 0;
 			foreach (var room in rooms) {
-				ChatToggle cht;
+				ChatToggle toggle;
 				if (!_roomsMenu.Any(x => x.id == room.id)) {
 					GameObject roomObject = Instantiate<GameObject>(_roomGO, _roomsGO.transform);
 					roomObject.transform.localScale = Vector3.one;
 					roomObject.SetActive(true);
-					cht = roomObject.GetComponent<ChatToggle>();
-					cht.onToggleOn += activateAnotherChannel;
-					_roomsMenu.Add(cht);
+					toggle = roomObject.GetComponent<ChatToggle>();
+					toggle.onToggleOn += activateAnotherChannel;
+					_roomsMenu.Add(toggle);
 				} else {
-					cht = _roomsMenu.First(x => x.id == room.id);
+					toggle = _roomsMenu.First(x => x.id == room.id);
 				}
                 
-				cht.init(room.type, room.id, room.friendId, room.banInfo);
+				toggle.init(room.type, room.id, room.friendId, room.banInfo);
 				if (room.isIgnore) {
-					cht.muteChannel(true);
+					toggle.muteChannel(true);
 					// Only ever set to true here. It is reset when activateAnotherChannel reads
 					// the toggle's mute state.
 					_curretChMuteState = true;
 				}
 				if (room.isFriendLock) {
-					cht.muteChannel(true);
+					toggle.muteChannel(true);
 				} else if (!room.isFriendLock && room.type == RoomType.@private) {
-					cht.unMuteFriend();
+					toggle.unMuteFriend();
 				}
 				if (room.id == activeRoom) {
 					roomIndex = i;
-					cht.activateToogle();
+					toggle.activateToogle();
 					isRoomBan(room.banInfo);
 					if (fromReboot) {
 						if(onChannelChange != null)
