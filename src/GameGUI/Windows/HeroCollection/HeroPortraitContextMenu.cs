@@ -212,10 +212,10 @@ namespace GameGUI.Windows.HeroCollection
 			// A click is inside the menu if the pointer is over any object that has this menu as a
 			// parent; any other click hides it.
 			List<BaseRaycaster> list = new List<BaseRaycaster>(base.GetComponentsInChildren<GraphicRaycaster>());
-			bool flag = !GUIUtils.isPointerOver(list, (GameObject go) => {
+			bool clickedOutside = !GUIUtils.isPointerOver(list, (GameObject go) => {
 				return go.GetComponentInParent<HeroPortraitContextMenu>() != null;
 			});
-			if (flag)
+			if (clickedOutside)
 			{
 				this.hide();
 			}
@@ -232,19 +232,19 @@ namespace GameGUI.Windows.HeroCollection
 			this._sideSubpanel.gameObject.SetActive(false);
 			this.init(portrait);
 
-			bool flag;
-			bool flag2;
-			bool flag3;
-			int time;
-			this._heroCollectionModel.instance.heroChangeable(this.hero, out flag, out flag2, out time, out flag3);
-			int num = (int)this._heroCollectionModel.instance.timeUntilFullStamina(this.hero);
+			bool isUpgradable;
+			bool isEnhanceable;
+			bool isSkippable;
+			int enhanceNeedLevel;
+			this._heroCollectionModel.instance.heroChangeable(this.hero, out isUpgradable, out isEnhanceable, out enhanceNeedLevel, out isSkippable);
+			int secondsToFullStamina = (int)this._heroCollectionModel.instance.timeUntilFullStamina(this.hero);
 			// An on-duty hero that is still recovering shows the skip button with a frozen,
 			// non-interactive timer instead of a live countdown.
-			bool flag4 = num > 0 && this.hero.isOnDuty();
-			this._upgradeButton.gameObject.SetActive(flag);
-			this._enhanceButton.gameObject.SetActive(flag2);
+			bool isRecoveringOnDuty = secondsToFullStamina > 0 && this.hero.isOnDuty();
+			this._upgradeButton.gameObject.SetActive(isUpgradable);
+			this._enhanceButton.gameObject.SetActive(isEnhanceable);
 			this._upgradeGearButton.gameObject.SetActive(this._gearModel.instance.canFuse(this.hero.gear_level, this._gearModel.instance.wrapHeroGear(this.hero.goHero)));
-			this._skipButton.gameObject.SetActive(flag3 || flag4);
+			this._skipButton.gameObject.SetActive(isSkippable || isRecoveringOnDuty);
 			// Runs the refresh once now, so the price and label are right before the first timer
 			// tick.
 			this._refreshSkipPriceTask.method(this._refreshSkipPriceTask);
@@ -254,16 +254,16 @@ namespace GameGUI.Windows.HeroCollection
 			// enhance level.
 			this._enhanceText.text = string.Format(this._enhanceText.text, this.hero.getEnhanceLevelString(this.hero.enhanceLevel + 1));
 			this._infoButton.GetComponent<Animator>().SetBool("Shown", true);
-			this._skipButton.GetComponent<Animator>().SetBool("Shown", flag3 || flag4);
-			if (flag3)
+			this._skipButton.GetComponent<Animator>().SetBool("Shown", isSkippable || isRecoveringOnDuty);
+			if (isSkippable)
 			{
-				this._guiTimer.instance.createUpdateTimer(GUITimerSettings.fromDuration(this._restoreTimer, num));
+				this._guiTimer.instance.createUpdateTimer(GUITimerSettings.fromDuration(this._restoreTimer, secondsToFullStamina));
 				this._restoreTimer.color = Color.white;
 				this._skipButton.interactable = true;
 			}
-			else if (flag4)
+			else if (isRecoveringOnDuty)
 			{
-				this._restoreTimer.text = TimeFormatter.formatTimeMedium(num);
+				this._restoreTimer.text = TimeFormatter.formatTimeMedium(secondsToFullStamina);
 				this._restoreTimer.color = GUIConstant.ColorFreeze;
 				this._skipButton.interactable = false;
 			}
