@@ -370,7 +370,7 @@ public abstract class CameraController : MonoBehaviour, IPlayerCamera
         iTween.ValueTo(gameObject,
             iTween.Hash
             (
-                "from", (int) 0, "to", (float) 1, "time", time, "easeType", iTween.EaseType.easeInOutQuad, "name", "setAnimatedPositionTween",
+                "from", 0, "to", 1f, "time", time, "easeType", iTween.EaseType.easeInOutQuad, "name", "setAnimatedPositionTween",
                 "onUpdate", "setAnimatedPosition", "onComplete", "animateComplete",
                 "ignoreTimescale", true
             )

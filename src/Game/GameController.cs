@@ -407,11 +407,9 @@ namespace Game
 			cooldown.restart();
 			_gameModel.restart();
 
-			var flag = true;
 			var settings = TheGame.ioc.getClass<Data.Settings.IGameSettings>().settings;
-			flag = settings.googlePlayAskAuth;
 			Platform.SocialStuff.IAuthenticationProvider ap = TheGame.ioc.getClass<Platform.SocialStuff.IAuthenticationProvider>();
-			if (flag) {
+			if (settings.googlePlayAskAuth) {
 				ap.authenticate (null);
 			}
 

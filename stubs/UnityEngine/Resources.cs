@@ -108,7 +108,7 @@ namespace UnityEngine
         }
     }
 
-    /// The blank stand-ins for assets that are not on disk (see PLAN: a prefab or scene named N). Their objects are
+    /// The blank stand-ins for assets that are not on disk (a prefab or scene named N). Their objects are
     /// flagged placeholders (GameObject._placeholder, which Instantiate copies) and answer what a real prefab holds:
     /// - GetComponent/GetComponentInChildren/GetComponentInParent of a concrete component type that is missing gives a
     ///   blank one on the object asked (part). Not for a second behaviour of a project kind the object already holds

@@ -190,8 +190,8 @@ namespace Game.ShipsBattle
       // Points without a SceneObject get no label and return null; callers here use the result
       // without checking.
       SceneObject component = point.GetComponent<SceneObject>();
-      if ((UnityEngine.Object) component == (UnityEngine.Object) null)
-        return (ShipBattleLabel) null;
+      if (component == null)
+        return null;
       if (!isMatch)
         component.isClanShip = true;
       else

@@ -139,7 +139,7 @@ namespace GameGUI.Other {
 		}
 
 		private void setLastHintShown() {
-			var viewedHintText	= (string) null;
+			string viewedHintText	= null;
 
 			if (_hintsShown.Count != 0) {
 				viewedHintText	= _hintsShown[_hintsShown.Count - 1];
