@@ -103,7 +103,7 @@ namespace GameGUI
 			{
 				if (this.__modifierSprites == null)
 				{
-					this.__modifierSprites = Resources.LoadAll<Sprite>("GUI/Sprites/icon_modifiers");
+					this.__modifierSprites = Resources.LoadAll<Sprite>(ModifierIconsPath);
 				}
 				return this.__modifierSprites;
 			}
@@ -201,7 +201,7 @@ namespace GameGUI
 			// kept for shutdown. Throws if no GUICanvasGlobalContainer exists.
 			Camera mainCamera = SceneUtils.objectOfType<GUICanvasGlobalContainer>().UICamera;
 			this._camNearValueTemp = mainCamera.nearClipPlane;
-			mainCamera.nearClipPlane = -500f;
+			mainCamera.nearClipPlane = NearCamSetting;
 			this.rageBar.gameObject.SetActive(true);
 			this.rageBar.onAnimateComplete += this.rageTweenComplete;
 			// Rage starts at zero with no description.
@@ -278,7 +278,7 @@ namespace GameGUI
 
 		public void toggleUI(BattleInterface type)
 		{
-			this._log.instance.LogFormat("BattleScreen", "switching interface to '{0}'", new object[]
+			this._log.instance.LogFormat(LogTag, "switching interface to '{0}'", new object[]
 			{
 				type
 			});
@@ -406,7 +406,7 @@ namespace GameGUI
 			iTween.ValueTo(base.gameObject, iTween.Hash(new object[]
 			{
 				"name",
-				"BloomItensityTween",
+				BloomItensityTweenName,
 				"from",
 				this._lastBloomItensityValue,
 				"to",
@@ -423,7 +423,7 @@ namespace GameGUI
 			iTween.ValueTo(base.gameObject, iTween.Hash(new object[]
 			{
 				"name",
-				"BloomTresholdName",
+				BloomTresholdTweenName,
 				"from",
 				this._lastBloomTresholdValue,
 				"to",
@@ -461,7 +461,7 @@ namespace GameGUI
 			iTween.ValueTo(base.gameObject, iTween.Hash(new object[]
 			{
 				"name",
-				"BloomItensityTween",
+				BloomItensityTweenName,
 				"from",
 				this._imageEffects.bloom.intensity,
 				"to",
@@ -480,7 +480,7 @@ namespace GameGUI
 			iTween.ValueTo(base.gameObject, iTween.Hash(new object[]
 			{
 				"name",
-				"BloomTresholdName",
+				BloomTresholdTweenName,
 				"from",
 				0.02f,
 				"to",
@@ -510,8 +510,8 @@ namespace GameGUI
 		{
 			// Tweens are stopped by name. The restore tweens reuse the same names, so these calls
 			// stop them too.
-			iTween.StopByName(base.gameObject, "BloomItensityTween");
-			iTween.StopByName(base.gameObject, "BloomTresholdName");
+			iTween.StopByName(base.gameObject, BloomItensityTweenName);
+			iTween.StopByName(base.gameObject, BloomTresholdTweenName);
 		}
 
 		private void changeBattleUIVisible(bool isVisible, float duration = 0.5f)

@@ -96,9 +96,8 @@ namespace GameGUI
 			_progressFill.color = GUIConstant.ColorInfo;
 			_button.onClick.AddListener(delegate
 			{
-				// Compares against the same literal as ReadyStateName; the icon counts as
-				// claimable only while showReady set this image.
-				bool isReady = imageName == "free_booster_ready";
+				// The icon counts as claimable only while showReady set this image.
+				bool isReady = imageName == ReadyStateName;
 				if (isReady)
 				{
 					// Disabled before raising onClaimClick so a second tap cannot claim twice;
@@ -127,7 +126,7 @@ namespace GameGUI
 			// Blocks cooldown until a caller sets canCooldown again, so a late cooldown update
 			// cannot hide the ready state; it is stored and replayed instead.
 			canCooldown = false;
-			imageName = "free_booster_ready";
+			imageName = ReadyStateName;
 			_timer.instance.remove(_progressTask);
 			_freeSplash.gameObject.SetActive(true);
 			if (_effect == null)

@@ -131,18 +131,18 @@ namespace Game.Offers
 			// Guards against a second window while one is loaded or still waiting for products.
 			if (_offerWindow != null)
 			{
-				_log.LogError("OffersController", "offer window already loaded!!!");
+				_log.LogError(LogTag, "offer window already loaded!!!");
 				return;
 			}
 			OfferData offerData = _offerModel.getOfferData();
 			if (offerData == null)
 			{
-				_log.LogError("OffersController", "offer data is null!!!");
+				_log.LogError(LogTag, "offer data is null!!!");
 				return;
 			}
 			if (string.IsNullOrEmpty(offerData.product_id))
 			{
-				_log.LogError("OffersController", "no product_id in offer data!!!");
+				_log.LogError(LogTag, "no product_id in offer data!!!");
 				return;
 			}
 			// The store model lives exactly as long as the window and is disposed when it closes.
@@ -172,12 +172,12 @@ namespace Game.Offers
 				// if the product is missing, the window is closed rather than shown.
 				if (!offerWrapper.HasValue)
 				{
-					_log.LogError("OffersController", "failed to obtain offer product!!!");
+					_log.LogError(LogTag, "failed to obtain offer product!!!");
 					closeOfferWindow();
 				}
 				else if (_guiManager.currentWindow != _offerWindow)
 				{
-					_log.LogError("OffersController", "failed to show offer window in time, another window opened");
+					_log.LogError(LogTag, "failed to show offer window in time, another window opened");
 					closeOfferWindow();
 				}
 				else

@@ -10,7 +10,7 @@ namespace Game.PvP.Building
 		private const string TemplatesFilePath = "pvp_buildings.json";
 
 		public PvPBuildingsLibrary(ILog log, ISimpleDiskStorage simpleStorage)
-			: base(log, simpleStorage, "pvp_buildings.json")
+			: base(log, simpleStorage, TemplatesFilePath)
 		{
 		}
 

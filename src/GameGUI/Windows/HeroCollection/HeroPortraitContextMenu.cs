@@ -314,7 +314,7 @@ namespace GameGUI.Windows.HeroCollection
 		{
 			// The price refresh task runs only while the skip subpanel is open, since only that
 			// one has a price that changes over time.
-			if (state == "skip")
+			if (state == SkipState)
 			{
 				this._refreshSkipPriceTask.start();
 			}
@@ -324,7 +324,7 @@ namespace GameGUI.Windows.HeroCollection
 			}
 			// Enhance is the one state with a second pay option, so the layout is tightened to fit
 			// two buttons: font size 36 and spacing -4, instead of 54 and 20.
-			bool active = state == "enhance";
+			bool active = state == EnhanceState;
 			this._subPanelOkButtonTwo.gameObject.SetActive(active);
 			this._subPanelCancelButton.GetComponentInChildren<Text>().fontSize = ((!active) ? 54 : 36);
 			this._subPanelOkButton.GetComponentInChildren<VerticalLayoutGroup>().spacing = (float)((!active) ? 20 : -4);
@@ -357,7 +357,7 @@ namespace GameGUI.Windows.HeroCollection
 			});
 			this._enhanceButton.onClick.AddListener(delegate
 			{
-				this.showSubpanel("enhance", this.hero.goHero.EnhancePremiumPrice, delegate(string id)
+				this.showSubpanel(EnhanceState, this.hero.goHero.EnhancePremiumPrice, delegate(string id)
 				{
 					this._heroCollectionModel.instance.enhance(id, Recompense.premium);
 				});
@@ -375,7 +375,7 @@ namespace GameGUI.Windows.HeroCollection
 			});
 			this._skipButton.onClick.AddListener(delegate
 			{
-				this.showSubpanel("skip", this._heroCollectionModel.instance.skipRecoverPrice(this.hero), new Action<string>(this._heroCollectionModel.instance.skipRecover));
+				this.showSubpanel(SkipState, this._heroCollectionModel.instance.skipRecoverPrice(this.hero), new Action<string>(this._heroCollectionModel.instance.skipRecover));
 			});
 			// A second listener on the info button, so info also closes the menu.
 			this._infoButton.onClick.AddListener(delegate
