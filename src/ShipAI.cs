@@ -14,7 +14,7 @@ public class ShipAI : MonoBehaviour
 
     public event Action<ShipAI> onPathComplete;
 
-    private bool pathActive;
+    private bool _pathActive;
 
     public void updateShipMovement(ShipMovement movement)
     {
@@ -29,7 +29,7 @@ public class ShipAI : MonoBehaviour
     {
         if ( navMeshAgent.hasPath )
         {
-            pathActive = true;
+            _pathActive = true;
 
             if ( checkOnStopDistance(navMeshAgent.stoppingDistance) )
             {
@@ -53,10 +53,10 @@ public class ShipAI : MonoBehaviour
             navMeshAgent.transform.localPosition = Vector3.zero;
             navMeshAgent.transform.localEulerAngles = Vector3.zero;
         }
-        else if (pathActive)
+        else if (_pathActive)
         {
             // Raised once per arrival, when a followed path ends.
-            pathActive = false;
+            _pathActive = false;
             if (onPathComplete != null)
             {
                 onPathComplete(this);
