@@ -184,7 +184,7 @@ namespace GameGUI.Other {
 					return;
 				}
 				var gameController = TheGame.ioc.getClass<Game.IGameController>(false);
-				if(shift != null && !string.IsNullOrEmpty(gameController.userId)) {
+				if(!string.IsNullOrEmpty(gameController.userId)) {
 					shift.updateMetaData(HelpshiftHelper.getCommonMetaData());
 				}
 				var config = new Dictionary<string, object>();
