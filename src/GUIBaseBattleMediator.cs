@@ -296,10 +296,9 @@ public abstract class GUIBaseBattleMediator : GUIMediator
 		    _modifier = modifiers != null && modifiers.Count > 0 ? modifiers[0] as String : String.Empty;
 		    if (onDone != null)
 		    {
-		        // onError is not used here; only success reaches the caller.
 		        onDone(serverAnswer);
 		    }
-		});
+		}, onError);
     }
 
     protected virtual GOHero[] getPlayerHeroes()

@@ -139,7 +139,8 @@ public class LetterBox : MonoBehaviour, IPrioritizedSorting
     }
 
     /// <summary>
-    /// Both callbacks are cleared after each completion, so each callback runs at most once.
+    /// Both callbacks are cleared before the completed one runs, so each callback runs at most once
+    /// and one that the callback stores for a new request is kept.
     /// </summary>
     private void letterboxAnimateComplete()
     {
@@ -147,6 +148,8 @@ public class LetterBox : MonoBehaviour, IPrioritizedSorting
             this.gameObject.SetActive(false);
         
         var callback = appearing ? _onLetterboxComplete : _onUnletterboxComplete;
+        _onLetterboxComplete = null;
+        _onUnletterboxComplete = null;
         
         if (callback != null)
             callback();
@@ -155,9 +158,6 @@ public class LetterBox : MonoBehaviour, IPrioritizedSorting
         {
             changeTextVisible(true);
         }
-
-        _onLetterboxComplete = null;
-        _onUnletterboxComplete = null;
     }
 
     private void changeTextVisible(bool visible)

@@ -40,7 +40,7 @@ public class PerformanceStatSender : MonoBehaviour
     
     private void Start()
     {
-        // The first sample is taken once, 5 seconds after start.
+        // The first sample is taken 5 seconds after start, then every 20 seconds.
         _scheduler.instance.schedule(5000, onScheduledTimerExecute);
     }
 
@@ -54,7 +54,9 @@ public class PerformanceStatSender : MonoBehaviour
 
     private void onScheduledTimerExecute(object obj)
     {
-        onTimerExecute();
+        // A component destroyed within the first 5 seconds starts no timer, as OnDestroy has run.
+        if (this != null)
+            _timerTask = _timer.instance.createExecute(DataCheckTimer, task => onTimerExecute());
     }
 
     private void onTimerExecute()

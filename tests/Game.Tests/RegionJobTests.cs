@@ -100,17 +100,35 @@ namespace Game.Tests
             Assert.True(_start.runUntil(() => player.state.wealth.gold == gold + 30, 10));
             Assert.Contains("chest_1", ((JsonArray)_start.data.player["missions"]["active"]["daily_chest_1"]["finished_episodes"]).Select(x => (string)x));
 
-            // An encounter already started fights its own next episode, not the chests' submission it also holds.
             closePopups(_start);
-            // A label off screen (a quest's talk zooms the camera in) is first flown to, as the user taps it twice.
-            var cove = GameObject.Find("SceneObjectLabels/enc_cove").GetComponent<Game.MapObjects.Labels.Label>();
-            if (!cove.isInScreenRange)
-            {
-                _start.click("SceneObjectLabels/enc_cove");
-                Assert.True(_start.runUntil(() => cove.isInScreenRange && !TheGame.ioc.getClass<IGameEffects>().inputBlocked, 10));
-            }
-            _start.click("SceneObjectLabels/enc_cove");
+            // A side encounter under way while its quest reloads shows the reload's timer.
+            _start.game.push(new JsonArray(JsonNode.Parse(@"{""name"": ""user_update"", ""users"": {""1001"": {""missions"": {""active"": {""enc_reef"": {
+                ""id"": ""enc_reef"", ""mid"": ""enc_reef"", ""level"": 1, ""active_episodes"": [""ep_1""], ""finished_episodes"": [],
+                ""episodes"": {""ep_1"": {""enemy"": [{""id"": ""hero_diego"", ""l"": 1}], ""level"": 1}}}}}}}}")));
+            tapLabel("enc_reef");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Side)/_cooldownTimer") != null, 10));
+            _start.runFrames(1);
+            _start.click("GlobalCanvas/EncounterWindow(Side)/_closeButton");
+            Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Side)") == null, 5));
+
+            // An encounter already started fights its own next episode, not the chests' submission it also holds.
+            tapLabel("enc_cove");
             Assert.True(_start.runUntil(() => GameObject.Find("GlobalCanvas/EncounterWindow(Main)/enemiesList/_content/HeroPortrait_hero_diego") != null, 10));
+        }
+
+        /// <summary>
+        /// A touch on a map label; one off screen (a quest's talk zooms the camera in) is first flown to, as the user
+        /// taps it twice.
+        /// </summary>
+        private void tapLabel(string id)
+        {
+            var label = GameObject.Find("SceneObjectLabels/" + id).GetComponent<Game.MapObjects.Labels.Label>();
+            if (!label.isInScreenRange)
+            {
+                _start.click("SceneObjectLabels/" + id);
+                Assert.True(_start.runUntil(() => label.isInScreenRange && !TheGame.ioc.getClass<IGameEffects>().inputBlocked, 10));
+            }
+            _start.click("SceneObjectLabels/" + id);
         }
 
         /// <summary>

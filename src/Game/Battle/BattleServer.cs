@@ -30,9 +30,14 @@ namespace Game.Battle
 
         public string currentBattleId { get; private set; }
 
-        public void requestBattle(string type, SMBattlePreviewParams parameters, Action<Dictionary<string, object>> onDone)
+        public void requestBattle(string type, SMBattlePreviewParams parameters, Action<Dictionary<string, object>> onDone, Action<string> onError = null)
         {
-            _server.sendMessage(new SMBattlePreview(type, parameters), (command, user) => battleReceived(user, onDone), onError, true);
+            _server.sendMessage(new SMBattlePreview(type, parameters), (command, user) => battleReceived(user, onDone), error =>
+            {
+                this.onError(error);
+                if (onError != null)
+                    onError(error);
+            }, true);
         }
 
         public void requestBattleASYNC(string type, SMBattlePreviewParams parameters, Action<Dictionary<string, object>> onDone)

@@ -12,7 +12,7 @@ namespace Game.Battle
     public interface IBattleServer
     {
         string currentBattleId { get; }
-        void requestBattle(string type, SMBattlePreviewParams parameters, Action<Dictionary<string, object>> onDone);
+        void requestBattle(string type, SMBattlePreviewParams parameters, Action<Dictionary<string, object>> onDone, Action<string> onError = null);
         /// <summary>
         /// The same request without the slow connection notice.
         /// </summary>

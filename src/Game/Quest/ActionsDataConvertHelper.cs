@@ -188,8 +188,8 @@ namespace Game.Quest
         }
 
         /// <summary>
-        /// Bools and Position2D are stored in the file form produced by serializeField; every type
-        /// not listed here is assigned as is.
+        /// Bools, loot lists and Position2D are stored in the file form produced by serializeField;
+        /// every type not listed here is assigned as is.
         /// </summary>
         void parseField(object currentData, FieldInfo field, object setData)
         {
@@ -207,8 +207,7 @@ namespace Game.Quest
             }
             else if (field.FieldType == typeof(List<GraphEditor.Loot>))
             {
-                // Loot lists are always reset to empty here, whatever the file holds.
-                field.SetValue(currentData, new List<GraphEditor.Loot>());
+                field.SetValue(currentData, parseAsLoot(setData));
             }
             else if (field.FieldType == typeof(List<string>))
             {
@@ -243,6 +242,31 @@ namespace Game.Quest
         float parseFloat(object data)
         {
             return Convert.ToSingle(data);
+        }
+
+        /// <summary>
+        /// Reads the form that serializeAsLoot writes: a string after the item name is the
+        /// inventory name, and a value after the count is the chance.
+        /// </summary>
+        List<GraphEditor.Loot> parseAsLoot(object data)
+        {
+            return (data as List<object>).ConvertAll((obj) =>
+            {
+                List<object> lootData = obj as List<object>;
+                GraphEditor.Loot loot = new GraphEditor.Loot();
+                loot.itemName = lootData[0] as string;
+                int index = 1;
+                if (lootData[index] is string)
+                {
+                    loot.inventoryName = lootData[index++] as string;
+                }
+                loot.count = Convert.ToInt32(lootData[index++]);
+                if (index < lootData.Count)
+                {
+                    loot.chance = parseFloat(lootData[index]);
+                }
+                return loot;
+            });
         }
 
         Data.Position2D parsePosition2D(object data)

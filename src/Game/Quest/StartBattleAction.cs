@@ -18,7 +18,7 @@ namespace Game.Quest
         public string battleId;
 
         /// <summary>
-        /// Drives both the enemy heroes in the preview and the prepare window.
+        /// Drives the enemy heroes in the preview.
         /// </summary>
         [ActionField("Show Preview:", 2)]
         public bool showPreview = true;
@@ -75,7 +75,7 @@ namespace Game.Quest
             flowParameters.isEnemyHeroesInPreviewAvailable = data.showPreview;
             // The preview window is always disabled here whatever showPreview says.
             flowParameters.isPreviewWindowAvailable = false;
-            flowParameters.isPrepareWindowAvailable = data.showPreview;
+            flowParameters.isPrepareWindowAvailable = data.showPlayerPrepare;
             flowParameters.isShowStartSequence = data.showPresentSequence;
             flowParameters.isShowEndSequence = data.showEndSequence;
             flowParameters.isReturnOnPreviousScreen = data.returnOnPrevScreen;

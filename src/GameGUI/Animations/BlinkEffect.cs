@@ -37,9 +37,9 @@ namespace GameGUI.Animations
                 if (_active)
                 {
                     iTween.Stop(gameObject);
-                    GetComponent<Image>().enabled = false;
                     _active = false;
                 }
+                GetComponent<Image>().enabled = false;
 
                 return;
             }

@@ -19,6 +19,7 @@ namespace GameGUI.Windows {
         private readonly IEventDispatcher _eventDispatcher;
         private readonly ILocalization _localization;
         private readonly IGUIManager _guiManager;
+        private readonly Server.IServerTime _serverTime;
 
         private IEncounterView _view;
         private bool _isAttacking;
@@ -27,11 +28,12 @@ namespace GameGUI.Windows {
         public event Action onNext;
 
         public EncounterPresenter(IMapObjectAggregator mapObjectAggregator, IEventDispatcher eventDispatcher,
-                                  ILocalization localization, IGUIManager guiManager) {
+                                  ILocalization localization, IGUIManager guiManager, Server.IServerTime serverTime) {
             _mapObjectAggregator = mapObjectAggregator;
             _eventDispatcher = eventDispatcher;
             _localization = localization;
             _guiManager = guiManager;
+            _serverTime = serverTime;
         }
 
         /// <summary>
@@ -76,9 +78,10 @@ namespace GameGUI.Windows {
             _view.setRewards(rewards);
             // Appends a Main or Side tag to the view name only when isMain is given.
             _view.name += isMain.HasValue ? (isMain.Value ? "(Main)" : "(Side)") : string.Empty;
-            // Starts with the timer hidden; the cooldown branch sets the real timer after this
-            // call returns.
-            _view.setCooldownTimer(0, 0);
+            // The mission's cooldown info sets the timer; without it the timer starts hidden, and the
+            // cooldown branch sets the real timer after this call returns.
+            _view.setCooldownTimer(cooldownInfo == null ? 0 : cooldownInfo.cooldownEndTime - _serverTime.nowTimestamp,
+                cooldownInfo == null ? 0 : cooldownInfo.cooldownTime);
             _view.show();
         }
 

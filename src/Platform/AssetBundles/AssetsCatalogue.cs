@@ -84,7 +84,7 @@ namespace Platform.AssetBundles
 
             for (int i = 0; i < levels.Count; i++)
             {
-                List<string> bundles = _catalogue.bundles[levels[i]];
+                List<string> bundles = new List<string>(_catalogue.bundles[levels[i]]);
                 // Exceptions listed for any level in the chain are removed from the bundles of
                 // every level in the chain, so a later level can drop bundles of earlier ones.
                 removeExceptionBundles(ref bundles, levels);
@@ -147,8 +147,7 @@ namespace Platform.AssetBundles
                     continue;
                 }
                 var exceptionsBundles = _catalogue.bundles_exception[level];
-                // This removes items from the catalogue's own list, since bundlesForLevel passes
-                // the stored list, not a copy.
+                // bundlesForLevel passes a copy, so the catalogue's own list stays whole.
                 var removedCount = bundles.RemoveAll(x => exceptionsBundles.Contains(x));
                 _log.LogFormat(LogTag, "removed '{0}' bundles for level '{1}' for bundles_exception group reason", removedCount, level);
             }

@@ -65,7 +65,7 @@ namespace GameGUI.Windows.Clan
 
 			if (value)
 			{
-				if (inviteReason != InviteReason.none)
+				if (inviteReason != InviteReason.canInvite)
 				{
 					// The reason's tooltip key goes with the menu item; for young users the
 					// required level is passed as its argument.
